@@ -1,0 +1,11 @@
+using UnityEngine;
+using LorriMex;
+
+/// <summary>
+/// Holds a list of entry points and adds no members of its own.
+/// </summary>
+public class Module_Packet_Base_V3 : RTab {
+    public REntryList Points;
+
+    public Module_Packet_Base_V3() { }
+}

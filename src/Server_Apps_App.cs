@@ -1,0 +1,23 @@
+using UnityEngine;
+using LorriMex;
+
+/// <summary>
+/// List tab whose items are single application versions.
+/// </summary>
+[System.Serializable]
+[RAtt (ERAtt.Name, "List", ERAtt.Description, "List of applications")]
+public class Server_Apps_App : RTab
+{
+    [RAtt (ERAtt.Name, "Apps", ERAtt.Description, "List of applications")]
+    public REntryList Apps;
+
+    public Server_Apps_App ()
+    {
+    }
+
+    public Server_Apps_Item App (int i)
+    {
+        // Throws on a bad index or an item of another type.
+        return (Server_Apps_Item)(Apps [i]);
+    }
+}

@@ -222,7 +222,7 @@ public class GPU_Blur : GPU_Base
 		}
 
 		// Several patterns may be joined with "|".
-		string[] ff = filename.Split("|");
+		string[] ff = RStringExtensions.Split(filename, "|");
 		List<string> iff = new List<string>();
 		// The leading empty item lets the user select no image.
 		iff.Add("");

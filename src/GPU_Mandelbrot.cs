@@ -158,10 +158,10 @@ public class GPU_Mandelbrot : GPU_Base
 					q2 = (mp - (sc / 2)).ToV3XY;
 					q1 = new V2(q0.x, q2.y).ToV3XY;
 					q3 = new V2(q2.x, q0.y).ToV3XY;
-					line0 = RTab.Pkg.DrawLine(line0, gpu.transform, q0, q1, 5, Color.black);
-					line1 = RTab.Pkg.DrawLine(line1, gpu.transform, q1, q2, 5, Color.black);
-					line2 = RTab.Pkg.DrawLine(line2, gpu.transform, q2, q3, 5, Color.black);
-					line3 = RTab.Pkg.DrawLine(line3, gpu.transform, q3, q0, 5, Color.black);
+					line0 = RTab.Pkg.DrawLine(line0, gpu.transform, q0, q1, 5, Color.black, 0);
+					line1 = RTab.Pkg.DrawLine(line1, gpu.transform, q1, q2, 5, Color.black, 0);
+					line2 = RTab.Pkg.DrawLine(line2, gpu.transform, q2, q3, 5, Color.black, 0);
+					line3 = RTab.Pkg.DrawLine(line3, gpu.transform, q3, q0, 5, Color.black, 0);
 				}
 			}
 			else if (RightMouse())

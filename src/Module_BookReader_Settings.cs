@@ -148,7 +148,7 @@ public class Module_BookReader_Settings : RTab
         }
         catch (Exception e)
         {
-            Write("e = " + e.ToString());
+            RBase.Write("e = " + e.ToString());
         }
     }
 

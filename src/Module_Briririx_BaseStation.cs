@@ -113,7 +113,7 @@ public class Module_Briririx_BaseStation: RTab {
 		if(!IsValidIp((string)EvalAddr) || !IsValidMac((string)EvalMacAddr)){
 			return;
 		}
-		if (IPConnection.v==(int)ERIPConnection.LocalAreaNetwork) {
+		if (IPConnection.v==(int)ERIPConnection.Local) {
 			// Windows adapters are picked by name, so this only works when the connection keeps
 			// the name "Local Area Connection".
 			string netsh = "interface ip set address name=\"Local Area Connection\" static " + (string)EvalAddr + " 255.255.255.0";
@@ -447,9 +447,9 @@ public class Module_Briririx_BaseStation: RTab {
 				// Strings are sized as whole 32-bit words at one byte per separated part: a
 				// six-part MAC gives ceil(6/4)=2 words, a four-part IP gives 1. A string with no
 				// separator adds nothing.
-				if(s.Contains(":")){l += (ushort)RMath.Ceil( s.Split(":").Length / 4f );
-				}else if(s.Contains(".")){l += (ushort)RMath.Ceil( s.Split(".").Length / 4f );
-				}else if(s.Contains("-")){l += (ushort)RMath.Ceil( s.Split("-").Length / 4f );
+				if(s.Contains(":")){l += (ushort)RMath.Ceil( RStringExtensions.Split(s, ":").Length / 4f );
+				}else if(s.Contains(".")){l += (ushort)RMath.Ceil( RStringExtensions.Split(s, ".").Length / 4f );
+				}else if(s.Contains("-")){l += (ushort)RMath.Ceil( RStringExtensions.Split(s, "-").Length / 4f );
 				}
 			}else if(o is Int64 || o is UInt64){
 				l+=2;
@@ -480,7 +480,7 @@ public class Module_Briririx_BaseStation: RTab {
 				if(v is string){
 					string t = (string)v;
 					if(t.Contains(":")){
-						string[] h = t.Split(":");
+						string[] h = RStringExtensions.Split(t, ":");
 						ulong n=0;
 						for(int i=0;i<h.Length;i++){
 							// Each hex pair is shifted in as one byte, so a six-byte MAC becomes a
@@ -490,14 +490,14 @@ public class Module_Briririx_BaseStation: RTab {
 						}
 						v = n;
 					}else if(t.Contains("-")){
-						string[] h = t.Split("-");
+						string[] h = RStringExtensions.Split(t, "-");
 						ulong n=0;
 						for(int i=0;i<h.Length;i++){
 							n = (n<<8) + byte.Parse(h[i], System.Globalization.NumberStyles.HexNumber);
 						}
 						v = n;
 					}else if(t.Contains(".")){
-						string[] h = t.Split(".");
+						string[] h = RStringExtensions.Split(t, ".");
 						uint n=0;
 						for(int i=0;i<h.Length;i++){
 							n = (n<<8) + byte.Parse(h[i], System.Globalization.NumberStyles.Integer);
@@ -896,7 +896,7 @@ public class Module_Briririx_BaseStation: RTab {
 			if(fi.Name.StartsWith("Address")){
 				string s = ((REntryString)fi.GetValue(this)).v;
 				if(s.IsNotEmpty()){
-					string[] ss = s.Split(":");
+					string[] ss = RStringExtensions.Split(s, ":");
 					string addr = ss[0].Trim();
 					string val = ss[1].Trim();
 					ushort addr_o = ushort.Parse(addr,System.Globalization.NumberStyles.HexNumber);

@@ -1263,7 +1263,7 @@ public void Write(REntryString entryString)
 	if(val.IsNotEmpty()){
 		// The text before the first colon is the hex address, and the text after it is the hex
 		// value. Text without a colon makes the index 1 access throw.
-		var valSplit = val.Split(":");
+		var valSplit = RStringExtensions.Split(val, ":");
 		var _addressStr = valSplit[0].Trim();
 		var _valStr = valSplit[1].Trim();		
 		// Parsing as UInt16 and UInt32 means an address above 0xFFFF, or a value above 0xFFFFFFFF,

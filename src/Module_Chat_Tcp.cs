@@ -206,7 +206,7 @@ public class Module_Chat_Tcp : RTab
             }
             catch (Exception e)
             {
-                Write("Client Connect ", e);
+                RBase.Write("Client Connect ", e);
                 return;
             }
             Method_Connect.Name = "Disconnect";

@@ -379,7 +379,7 @@ public class Module_DEM_3D : RTab
 		// negative infinity.
 		element.Ball.Dem.Damping = 2 * element.Ball.Dem.En * (element.Ball.Dem.Stiffness * element.Ball.Dem.Mass / (Mathf.PI.Sqr() + element.Ball.Dem.En.Sqr())).Sqrt();
 		element.Ball.Sphere = Pkg.DrawSphere(element.Ball.Sphere, transform, position.dUnity(),
-			ElementRadius, Color.yellow);
+			ElementRadius, Color.yellow, 0);
 		element.Ball.Sphere.Active(ShowElements);
 		element.Ball.Dem.Parent = element.Ball.Spring.Parent = element.Ball.Parent = element;
 		Elements.Add(element);

@@ -75,18 +75,18 @@ public class Module_Rockery_Bishop : RTab
 		surfaceMap = new RMap();
 		SetMapPoint(surfaceMap,
 			Wall.DownslopeCorner,
-			Wall.RockFrontTop * new V2(1, 0.95),
-			Wall.RockFrontTop * new V2(1, 0.98) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 0.2, 0),
-			Wall.RockFrontTop * new V2(1, 1) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 0.4, 0),
-			Wall.RockFrontTop * new V2(1, 0.98) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 0.6, 0),
-			Wall.RockFrontTop * new V2(1, 0.97) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 0.8, 0),
-			Wall.RockFrontTop * new V2(1, 0.95) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 1, 0),
-			Wall.WallBackTop + V2.XAxis * 0.01,
+			Wall.RockFrontTop * new V2(1, 0.95f),
+			Wall.RockFrontTop * new V2(1, 0.98f) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 0.2f, 0),
+			Wall.RockFrontTop * new V2(1, 1) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 0.4f, 0),
+			Wall.RockFrontTop * new V2(1, 0.98f) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 0.6f, 0),
+			Wall.RockFrontTop * new V2(1, 0.97f) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 0.8f, 0),
+			Wall.RockFrontTop * new V2(1, 0.95f) + new V2((Wall.RockBackTop.x - Wall.RockFrontTop.x) * 1, 0),
+			Wall.WallBackTop + V2.XAxis * 0.01f,
 			Wall.DrainTop,
 			Wall.RoadCorner);
 		soilMap = new RMap();
 		SetMapPoint(soilMap,
-			new V2(-0.01, Wall.Geometry.D),
+			new V2(-0.01f, Wall.Geometry.D),
 			Wall.WallFrontBottom,
 			Wall.RockBackBottom,
 			Wall.DrainBackBottom,
@@ -128,8 +128,8 @@ public class Module_Rockery_Bishop : RTab
 		oldElements = Elements;
 		Elements = new RElements();
 		Elements.SetMinMaxResolution(
-			min.ToV3XY - 0.01 * V3.ZAxis,
-			max.ToV3XY - 0.001 * V3.ZAxis,
+			min.ToV3XY - 0.01f * V3.ZAxis,
+			max.ToV3XY - 0.001f * V3.ZAxis,
 			spacing);
 
 		for(int i = 0; i < Elements.ElementN; i++)
@@ -179,8 +179,8 @@ public class Module_Rockery_Bishop : RTab
 											b = SliceLines[i+1];
 								RLine q = new RLine()
 								{
-									p0 = new V3(a.SliceFailure.x, a.SliceFailure.y, -0.2),
-									p1 = new V3(b.SliceFailure.x, b.SliceFailure.y, -0.2),
+									p0 = new V3(a.SliceFailure.x, a.SliceFailure.y, -0.2f),
+									p1 = new V3(b.SliceFailure.x, b.SliceFailure.y, -0.2f),
 									r = 0.06f,
 									color = Color.blue,
 								};
@@ -189,8 +189,8 @@ public class Module_Rockery_Bishop : RTab
 								{
 									RLine q0 = new RLine()
 									{
-										p0 = new V3(c.x, c.y, -0.2),
-										p1 = new V3(a.SliceFailure.x, a.SliceFailure.y, -0.2),
+										p0 = new V3(c.x, c.y, -0.2f),
+										p1 = new V3(a.SliceFailure.x, a.SliceFailure.y, -0.2f),
 										r = 0.06f,
 										color = Color.blue,
 									};
@@ -202,16 +202,16 @@ public class Module_Rockery_Bishop : RTab
 									{
 										q = new RLine()
 										{
-											p0 = new V3(b.SliceFailure.x, b.SliceFailure.y, -0.2),
-											p1 = new V3(b.SliceTop.x, b.SliceTop.y, -0.2),
+											p0 = new V3(b.SliceFailure.x, b.SliceFailure.y, -0.2f),
+											p1 = new V3(b.SliceTop.x, b.SliceTop.y, -0.2f),
 											r = 0.06f,
 											color = Color.blue,
 										};
 										circles.Add(q);
 										q = new RLine()
 										{
-											p0 = new V3(c.x, c.y, -0.2),
-											p1 = new V3(b.SliceTop.x, b.SliceTop.y, -0.2),
+											p0 = new V3(c.x, c.y, -0.2f),
+											p1 = new V3(b.SliceTop.x, b.SliceTop.y, -0.2f),
 											r = 0.06f,
 											color = Color.blue,
 										};
@@ -221,8 +221,8 @@ public class Module_Rockery_Bishop : RTab
 									{
 										q = new RLine()
 										{
-											p0 = new V3(c.x, c.y, -0.2),
-											p1 = new V3(b.SliceFailure.x, b.SliceFailure.y, -0.2),
+											p0 = new V3(c.x, c.y, -0.2f),
+											p1 = new V3(b.SliceFailure.x, b.SliceFailure.y, -0.2f),
 											r = 0.06f,
 											color = Color.blue,
 										};
@@ -399,7 +399,7 @@ public class Module_Rockery_Bishop : RTab
 		if(showSliceLines)
 		foreach(RLine line in lines)
 		{
-			line.gameObject = Pkg.DrawLine(line.gameObject, transform, line.p0, line.p1, line.r, line.color);
+			line.gameObject = Pkg.DrawLine(line.gameObject, transform, line.p0, line.p1, line.r, line.color, 0);
 			line.gameObject.Active(IsSelected());
 		}
 
@@ -444,7 +444,7 @@ public class Module_Rockery_Bishop : RTab
 			
 			foreach(RLine line in circles)
 			{
-				line.gameObject = Pkg.DrawLine(line.gameObject, transform, line.p0, line.p1, line.r, line.color);
+				line.gameObject = Pkg.DrawLine(line.gameObject, transform, line.p0, line.p1, line.r, line.color, 0);
 				line.gameObject.Active(IsSelected());
 			}
 
@@ -583,7 +583,7 @@ public class Module_Rockery_Bishop : RTab
 			r_++;
 		}
 		if(r_ == 1 && q1.IsEmpty)
-			Swap(ref q1, ref q2);
+			RBase.Swap(ref q1, ref q2);
 
 		return r_;
 	}
@@ -924,10 +924,10 @@ public class Module_Rockery_Bishop : RTab
 			RText3D text = new RText3D(gameObject, TextAnchor.MiddleRight);
 			texts.Add(text);
 			string str = "" + i;
-			V3 v = new V3(8.5, 8 - 3 * fsColorScale.w.GetNormal(i), -0.2f);
+			V3 v = new V3(8.5f, 8 - 3 * fsColorScale.w.GetNormal(i), -0.2f);
 			text.BuildText(v, str, 24);
 
-			fsScaleLines.Add(Pkg.DrawLine(null, transform, v + V3.XAxis * 0.25f, v + V3.XAxis * 0.5f, 0.05f, Color.green));
+			fsScaleLines.Add(Pkg.DrawLine(null, transform, v + V3.XAxis * 0.25f, v + V3.XAxis * 0.5f, 0.05f, Color.green, 0));
 		}
 	}
 	#endregion

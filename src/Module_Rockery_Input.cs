@@ -12,39 +12,39 @@ public class Module_Rockery_Input: RTab{
 	
 	///////////////////////////////// Parameters ///////////////////////////////////
 
-	[RAtt( Name, "Geometry",
-		   Description, "Rockery Wall Geometry",
-		   CanAddItems, false
+	[RAtt( ERAtt.Name, "Geometry",
+		   ERAtt.Description, "Rockery Wall Geometry",
+		   ERAtt.CanAddItems, false
 		   )]
 	public REntryList GeometryList = null;
 	
-	[RAtt( Name, "Soil",
-		   Description, "Soil Parameters",
-		   CanAddItems, false
+	[RAtt( ERAtt.Name, "Soil",
+		   ERAtt.Description, "Soil Parameters",
+		   ERAtt.CanAddItems, false
 		   )]
 	public REntryList                   SoilList = null;
 	
-	[RAtt( Name, "Seismics",
-		   Description, "Seismic Parameters",
-		   CanAddItems, false
+	[RAtt( ERAtt.Name, "Seismics",
+		   ERAtt.Description, "Seismic Parameters",
+		   ERAtt.CanAddItems, false
 		   )]
 	public REntryList                SeismicsList = null;
 	
-	[RAtt( Name, "Coefficients",
-		   Description, "Rockery Wall Output Coefficients",
-		   CanAddItems, false
+	[RAtt( ERAtt.Name, "Coefficients",
+		   ERAtt.Description, "Rockery Wall Output Coefficients",
+		   ERAtt.CanAddItems, false
 		   )]
 	public REntryList           CoefficientsList = null;
 
-	[RAtt( Name, "More Coefficients",
-		   Description, "Rockery Wall Output Coefficients",
-		   CanAddItems, false
+	[RAtt( ERAtt.Name, "More Coefficients",
+		   ERAtt.Description, "Rockery Wall Output Coefficients",
+		   ERAtt.CanAddItems, false
 		   )]
 	public REntryList          Coefficients2List = null;
 
-	[RAtt( Name, "Factors of Safety",
-		   Description, "Rockery Wall Factors of Safety",
-		   CanAddItems, false
+	[RAtt( ERAtt.Name, "Factors of Safety",
+		   ERAtt.Description, "Rockery Wall Factors of Safety",
+		   ERAtt.CanAddItems, false
 		   )]
 	public REntryList                   SafetyList = null;
 	

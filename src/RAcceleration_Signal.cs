@@ -102,7 +102,7 @@ public class RAcceleration_Signal : RTab
 			{
 				lines.Add(null);
 			}
-			lines[j] = Pkg.DrawLine(lines[j], transform, w1, w2, lw, RColor.Brown);
+			lines[j] = Pkg.DrawLine(lines[j], transform, w1, w2, lw, RColor.Brown, 0);
 			j ++;
 		}
 		// Removes leftover lines from a longer previous signal, walking backwards so RemoveAt does

@@ -95,13 +95,12 @@ public class RChronograph : RTab
 		
 	public IEnumerator Collect_Coroutine()
 	{
-		#if UNITY_ANDROID
+		// Free version: one shot every 24 hours, on every platform (DrawGui2 names the Actions list).
 		if (RTab.Pkg.Package == ERPackage.Android_Chronograph_Free &&
 			!Actions.Name.Contains("shot allowed"))
 		{
 			yield break;
 		}
-		#endif
 		AudioSource audio = RTab.Pkg.GetComponent<AudioSource>();
 
 		int delay = settings.delay.Round();
@@ -601,9 +600,9 @@ public class RChronograph : RTab
 		Axes.Calc_XYAxis(this);
 		#endregion
 
-		SignalPlane.transform.localScale = (new V3(Axes.maxw.x - Axes.minw.x, 10, Axes.maxw.y - Axes.minw.y) / 10).ToV3;
+		SignalPlane.transform.localScale = (new V3(Axes.maxw.x - Axes.minw.x, 10, Axes.maxw.y - Axes.minw.y) / 10);
 
-		SignalPlane.transform.position = ((Axes.maxw + Axes.minw) / 2).ToV3;
+		SignalPlane.transform.position = ((Axes.maxw + Axes.minw) / 2);
 		DrawSignal();
 	}
 
@@ -639,7 +638,6 @@ public class RChronograph : RTab
 			}
 		}
 
-		#if UNITY_ANDROID
 		if (RTab.Pkg.Package == ERPackage.Android_Chronograph_Free)
 		{
 			System.DateTime lastShotTime = actions.LastShotTime.ToDateTime();
@@ -656,7 +654,6 @@ public class RChronograph : RTab
 				Actions.SetName("Free version - next shot in " + timeTilNextShot.ToString_s());
 			}
 		}
-		#endif
 	}
 
 	public override void SelectionChanged(bool selected)

@@ -9,11 +9,10 @@ public class RChronograph_Actions : RTab
 {
 	public bool ShowLastShotTime;
 	// RChronograph_Actions
-	#if UNITY_ANDROID
+	// Declared on every platform, so the Free version's one shot a day holds off Android too.
 	[RAtt(ERAtt.Name, "Last Shot Time", ERAtt.ShowIf, "ShowLastShotTime", true)]
 	[HideInInspector]
 	public REntryString LastShotTime;
-	#endif
 
 	public bool ShowShoot;
 	public const string shootName = "   Shoot   ";

@@ -129,7 +129,7 @@ public class REntry {
 				
 				// A module condition returns true when a tab of that module exists and the package
 				// upgrade level is in the allowed list.
-				if(condition.Module != ERModule.None) {
+				if(condition.Module != ERModule.Null) {
 					// legacy method - check module level
 					if(RPackage.This.tabs != null) {
 						foreach(RTab tab in RPackage.This.tabs) {
@@ -242,7 +242,7 @@ public class REntry {
 					}
 				}
 				
-				if(condition.Module != ERModule.None) {
+				if(condition.Module != ERModule.Null) {
 					// legacy method - check module level
 					if(RPackage.This.tabs != null) {
 						foreach(RTab tab in RPackage.This.tabs) {

@@ -72,7 +72,7 @@ public class REntryV2 : REntryUnitFormat {
 		// With swapped units the factors are exchanged too, so each printed value stays next to
 		// its matching unit label.
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 			conv.Swap (ref convUS);
 		}
 		return Name + "\t" + Description + "\t" + (v * convUS).ToString (format) + "\t" + unit + "\t" + (v * conv).ToString (format) + "\t" + unitUS;
@@ -83,7 +83,7 @@ public class REntryV2 : REntryUnitFormat {
 		string unit = this.unit;
 		string unitUS = unit.SwapUnits ( );
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 		}
 		// A second column is added only when both unit labels differ and are not empty, which
 		// keeps unitless entries in a single column.
@@ -101,7 +101,7 @@ public class REntryV2 : REntryUnitFormat {
 		string unit = this.unit;
 		string unitUS = unit.SwapUnits ( );
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 		}
 		if (unit.IsEmpty ( )) {
 			return "<th align=\"center\" bgcolor=\"#F0F0F0\"><font size = \"2\">" + Name.GetHtml ( ) + "</font></th>";
@@ -119,7 +119,7 @@ public class REntryV2 : REntryUnitFormat {
 		string unitUS = unit.SwapUnits ( );
 		float convUS = unit.ConversionFactor ( );
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 			// With swapped units the second column uses the inverse factor: a factor of 2 prints
 			// v*0.5.
 			convUS = 1 / convUS;
@@ -136,7 +136,7 @@ public class REntryV2 : REntryUnitFormat {
 		string unitUS = unit.SwapUnits ( );
 		float convUS = unit.ConversionFactor ( );
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 			convUS = 1 / convUS;
 		}
 		string s = "<td align=\"center\" bgcolor=\"" + color + "\"><font size = \"2\">" + GetVString ( ) + "</font></td>";

@@ -67,7 +67,7 @@ public class REntryV3 : REntryUnitFormat {
 		float conv = unit.ConversionFactor ( );
 		float convUS = 1;
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 			conv.Swap (ref convUS);
 		}
 		// Swapping exchanges both the labels and the factors, so each number prints beside its own
@@ -80,7 +80,7 @@ public class REntryV3 : REntryUnitFormat {
 		string unit = this.unit;
 		string unitUS = unit.SwapUnits ( );
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 		}
 		if (bothUnits && unit != unitUS && unit.IsNotEmpty ( )) {
 			return Name + ", " + unit + "\t" + Name + ", " + unitUS;
@@ -96,7 +96,7 @@ public class REntryV3 : REntryUnitFormat {
 		string unit = this.unit;
 		string unitUS = unit.SwapUnits ( );
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 		}
 		if (unit.IsEmpty ( )) {
 			return "<th align=\"center\" bgcolor=\"#F0F0F0\"><font size = \"2\">" + Name.GetHtml ( ) + "</font></th>";
@@ -114,7 +114,7 @@ public class REntryV3 : REntryUnitFormat {
 		string unitUS = unit.SwapUnits ( );
 		float convUS = unit.ConversionFactor ( );
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 			convUS = 1 / convUS;
 		}
 		if (bothUnits && unit != unitUS && unit.IsNotEmpty ( )) {
@@ -129,7 +129,7 @@ public class REntryV3 : REntryUnitFormat {
 		string unitUS = unit.SwapUnits ( );
 		float convUS = unit.ConversionFactor ( );
 		if (swapUnits) {
-			unit.Swap (ref unitUS);
+			RBase.Swap (ref unit, ref unitUS);
 			convUS = 1 / convUS;
 		}
 		string s = "<td align=\"center\" bgcolor=\"" + color + "\"><font size = \"2\">" + GetVString ( ) + "</font></td>";

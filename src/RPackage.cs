@@ -548,11 +548,11 @@ public class RPackage : RTab
 
   public override void StartGui() {
     GetNameAndDescription();
-    for(int i = 0; i < tabs.Count; ) {
+    for(int i = 0; i < tabs.Count; i++) {
       RTab tab = tabs[i];
       if (tab != null) {
         tab.enabled = true;
-        tab.tabIndex = i++;
+        tab.tabIndex = i;
         tab.StartGui();
       }
     }
@@ -880,7 +880,7 @@ public static void RotateMainCamera(float x, float y, float a) {
   }
   public void PlayChirp(int volume=100) {
     if (chirpSignal == null) {
-      chirpSignal = Chirp(4410, 8f).Reverse();
+      chirpSignal = RArrayExtensions.Reverse(Chirp(4410, 8f));
     }
     GetComponent<AudioSource>().clip = AudioClip.Create("Chirp", chirpSignal.Length, 1, 44100, false, true, OnAudioRead, OnAudioSetPosition);
     GetComponent<AudioSource>().volume = volume / 100f;

@@ -214,7 +214,7 @@ public class RProject_Select : RTab
     public void GetLicenseInfo_Callback(string upgrade, int instances, int licenses, string expires, string currentDate, string latestVersion, string updateUrl)
     {
         login.LicenseUpgrade.v = upgrade;
-        login.Licenses.v = Empty + instances + "/" + licenses;
+        login.Licenses.v = string.Empty + instances + "/" + licenses;
         if (instances > licenses)
             login.Licenses.Description = "[Error] Licenses exceeded.";
         else
@@ -249,7 +249,7 @@ public class RProject_Select : RTab
     public void GetLicenseUpdateInfo_Callback(string upgrade, int instances, int licenses, string expires, string currentDate, string latestVersion, string updateUrl)
     {
         login.LicenseUpgrade.v = upgrade;
-        login.Licenses.v = Empty + instances + "/" + licenses;
+        login.Licenses.v = string.Empty + instances + "/" + licenses;
         if (instances > licenses)
             login.Licenses.Description = "[Error] Licenses exceeded.";
         else
@@ -297,7 +297,7 @@ public class RProject_Select : RTab
     public void Help()
     {
         if (Pkg.Package == ERPackage.SNAP_2013)
-            LorriMex.RPackage.OpenWebPage("http://www.vendor.example/snap-tutorials", true);
+            RPackage.OpenWebPage("http://www.vendor.example/snap-tutorials", true);
         else
         RPackage.OpenWebPage("http://help.vendor.example/" + packageStr + "/" + packageStr + "_Help.html", true);
     }
@@ -324,7 +324,7 @@ public class RProject_Select : RTab
         }
         else if (Pkg.Package == ERPackage.SNAP_2013)
         {
-            LorriMex.RPackage.OpenWebPage("http://www.vendor.example/snap-tutorials", true);
+            RPackage.OpenWebPage("http://www.vendor.example/snap-tutorials", true);
         }
         else
         {
@@ -868,7 +868,7 @@ public class RProject_Select : RTab
             Pkg.SetToSI();
 
         RPackage.IsLoading = false;
-        RBase.Status(Empty, 0);
+        RBase.Status(string.Empty, 0);
     }
 
     public override void DownloadFile_Callback(string filename, byte[] bytes)

@@ -122,7 +122,7 @@ public class RSignal_FreqAmp : RTab
 			// The list only grows when more segments are needed than already exist.
 			if (lineN == lines.Count)
 				lines.Add(null);
-			lines[lineN] = Pkg.DrawLine(lines[lineN], transform, a1, a2, lineWidthMM, Color.green);
+			lines[lineN] = Pkg.DrawLine(lines[lineN], transform, a1, a2, lineWidthMM, Color.green, 0);
 			lineN ++;
 		}
 

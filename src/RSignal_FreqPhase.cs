@@ -48,10 +48,10 @@ public class RSignal_FreqPhase : RTab
     	if(Samples != null && Samples.Items != null)
     		Samples.Items.Clear();
 
-    	string[] ss = s.Split("\r\n");
+    	string[] ss = RStringExtensions.Split(s, "\r\n");
     	for (int i = 0; i < ss.Length; i++)
     	{
-    		string[] vs = ss[i].Split("\t ");
+    		string[] vs = RStringExtensions.Split(ss[i], "\t ");
     		// Lines with fewer than two fields, such as a trailing empty line, are skipped.
     		if (vs.Length >= 2)
     		{
@@ -121,7 +121,7 @@ public class RSignal_FreqPhase : RTab
 
 			if (lineN == lines.Count)
 				lines.Add(null);
-			lines[lineN] = Pkg.DrawLine(lines[lineN], transform, a1, a2, lineWidthMM, Color.blue);
+			lines[lineN] = Pkg.DrawLine(lines[lineN], transform, a1, a2, lineWidthMM, Color.blue, 0);
 			lineN ++;
 		}
 

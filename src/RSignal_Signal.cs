@@ -77,7 +77,7 @@ public class RSignal_Signal : RTab
 
 			if (lineN == lines.Count)
 				lines.Add(null);
-			lines[lineN] = Pkg.DrawLine(lines[lineN], transform, a1, a2, lineWidthMM, RColor.Brown);
+			lines[lineN] = Pkg.DrawLine(lines[lineN], transform, a1, a2, lineWidthMM, RColor.Brown, 0);
 			lineN ++;
 		}
 

@@ -94,7 +94,7 @@ public class RSignal_TimeAmp : RTab
 			if(l==lines.Count) lines.Add(null);
 			// Segments are reused by index so redrawing the graph does not recreate objects; a new
 			// slot is appended only when more segments are needed than last time.
-			lines[l]=Pkg.DrawLine(lines[l],transform,p1,p2,u,RColor.Brown);
+			lines[l]=Pkg.DrawLine(lines[l],transform,p1,p2,u,RColor.Brown, 0);
 			l++;
 		}
 		// Segments left over from a previous, longer signal are destroyed from the end, so the

@@ -311,7 +311,7 @@ public class SNProof_CreepMovement: RTab
                     {
                         linePnts.Add( null );
                     }
-                    linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, ( pos + pos2 ) / 2.0f, radius, c1 );
+                    linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, ( pos + pos2 ) / 2.0f, radius, c1, 10 );
                     curPnt++;
 
 
@@ -350,19 +350,19 @@ public class SNProof_CreepMovement: RTab
                         {
                             linePnts.Add( null );
                         }
-                        linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, ( pos + pos2 ) / 2.0f, radius, c1 );
+                        linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, ( pos + pos2 ) / 2.0f, radius, c1, 10 );
                         curPnt++;
 
 
                         // Titles are taken in order of labelled shown rows, and gauge-2 entries
                         // subtract numLines to start over at the first title.
-                        legendTexts.Add( new RText3D( axes.gameObject, pos2 + V3.XAxis * 0.1f, titles[ t == 0 ? y : y - numLines ] + ( t == 0 ? ", D1" : ", D2" ), textSize ) );
+                        legendTexts.Add( new RText3D( axes.gameObject, pos2 + V3.XAxis * 0.1f, titles[ t == 0 ? y : y - numLines ] + ( t == 0 ? ", D1" : ", D2" ), textSize, TextAnchor.MiddleLeft ) );
                         y++;
                         if( curPnt == linePnts.Count )
                         {
                             linePnts.Add( null );
                         }
-                        linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, nextPos, radius, c1 );
+                        linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, nextPos, radius, c1, 10 );
                         curPnt++;
                     }
 
@@ -389,7 +389,7 @@ public class SNProof_CreepMovement: RTab
                                 {
                                     linePnts.Add( null );
                                 }
-                                linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, prevPnt, radius, c1 );
+                                linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, prevPnt, radius, c1, 10 );
                                 curPnt++;
                             }
 
@@ -397,7 +397,7 @@ public class SNProof_CreepMovement: RTab
                             {
                                 linePnts.Add( null );
                             }
-                            linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, pnt, radius, c1 );
+                            linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, pnt, radius, c1, 10 );
                             curPnt++;
                         }
                         else
@@ -425,18 +425,18 @@ public class SNProof_CreepMovement: RTab
                             {
                                 linePnts.Add( null );
                             }
-                            linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, ( pos + pos2 ) / 2.0f, radius, c1 );
+                            linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, ( pos + pos2 ) / 2.0f, radius, c1, 10 );
                             curPnt++;
 
                             //Legend
-                            legendTexts.Add( new RText3D( axes.gameObject, pos2 + V3.XAxis * 0.1f, titles[ t == 0 ? y : y - numLines ] + ( t == 0 ? ", D1" : ", D2" ), textSize ) );
+                            legendTexts.Add( new RText3D( axes.gameObject, pos2 + V3.XAxis * 0.1f, titles[ t == 0 ? y : y - numLines ] + ( t == 0 ? ", D1" : ", D2" ), textSize, TextAnchor.MiddleLeft ) );
                             y++;
 
                             if( curPnt == linePnts.Count )
                             {
                                 linePnts.Add( null );
                             }
-                            linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, pnt, radius, c1 );
+                            linePnts[ curPnt ] = Pkg.DrawSphere( linePnts[ curPnt ], this.transform, pnt, radius, c1, 10 );
                             curPnt++;
                         }
                     }

@@ -372,7 +372,7 @@ public class SNProof_CreepRate : RTab
                     string status = LorriMex.U.IsSI ? lp.x + " mm/min, " + lp.y + " mm, " + lp.x / 25.4f + " in/min, " + lp.y / 25.4f + " in" : lp.x + " kip, " + lp.y + " in/min, " + lp.x * 25.4f + " kN, " + lp.y * 25.4f + " mm/min";
                     LorriMex.RBase.Status(status);
                 }
-                else { LorriMex.RBase.Status(); }
+                else { LorriMex.RBase.Status(string.Empty); }
             }
         }
     }

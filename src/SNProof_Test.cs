@@ -90,11 +90,11 @@ public class SNProof_Test : RTab
 				var s = U.IsSI
 					? p.x + " kN, " + p.y + " mm, " + p.x / 4.44822f + " kip, " + p.y / 25.4f + " in"
 					: p.x + " kip, " + p.y + " in, " + p.x * 4.44822f + " kN, " + p.y * 25.4f + " mm";
-				Status(s);
+				RBase.Status(s);
 			}
 			else
 			{
-				Status("");
+				RBase.Status("");
 			}
 		}
 	}
@@ -158,7 +158,7 @@ public class SNProof_Test : RTab
 				var b = SNProof.Axes.ToGlobalXY(pm1[i]).ToV3XY - V3.ZAxis * 0.05f;
 				if (lineCount == lines.Count)
 					lines.Add(null);
-				lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, a, b, thick, lineColor);
+				lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, a, b, thick, lineColor, 0);
 				lineCount++;
 			}
 
@@ -169,7 +169,7 @@ public class SNProof_Test : RTab
 				var b = SNProof.Axes.ToGlobalXY(pm2[i]).ToV3XY - V3.ZAxis * 0.05f;
 				if (lineCount == lines.Count)
 					lines.Add(null);
-				lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, a, b, thick, lineColor);
+				lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, a, b, thick, lineColor, 0);
 				lineCount++;
 			}
 
@@ -187,7 +187,7 @@ public class SNProof_Test : RTab
 
 				if (pntCount == linePnts.Count)
 					linePnts.Add(null);
-				linePnts[pntCount] = Pkg.DrawSphere(linePnts[pntCount], transform, p, thick, RColor.Brown);
+				linePnts[pntCount] = Pkg.DrawSphere(linePnts[pntCount], transform, p, thick, RColor.Brown, 10);
 				pntCount++;
 			}
 
@@ -197,7 +197,7 @@ public class SNProof_Test : RTab
 
 				if (pntCount == linePnts.Count)
 					linePnts.Add(null);
-				linePnts[pntCount] = Pkg.DrawSphere(linePnts[pntCount], transform, p, thick, Color.green);
+				linePnts[pntCount] = Pkg.DrawSphere(linePnts[pntCount], transform, p, thick, Color.green, 10);
 				pntCount++;
 			}
 
@@ -218,7 +218,7 @@ public class SNProof_Test : RTab
 					var b = SNProof.Axes.ToGlobalXY(PL_AE[i]).ToV3XY - V3.ZAxis * 0.05f;
 					if (lineCount == lines2.Count)
 						lines2.Add(null);
-					lines2[lineCount] = Pkg.DrawLine(lines2[lineCount], transform, a, b, thick, lineColor);
+					lines2[lineCount] = Pkg.DrawLine(lines2[lineCount], transform, a, b, thick, lineColor, 0);
 					lineCount++;
 				}
 
@@ -236,7 +236,7 @@ public class SNProof_Test : RTab
 
 					if (pntCount == linePnts2.Count)
 						linePnts2.Add(null);
-					linePnts2[pntCount] = Pkg.DrawSphere(linePnts2[pntCount], transform, p, thick, lineColor);
+					linePnts2[pntCount] = Pkg.DrawSphere(linePnts2[pntCount], transform, p, thick, lineColor, 10);
 					pntCount++;
 				}
 
@@ -257,8 +257,8 @@ public class SNProof_Test : RTab
 			var p4 = p3 + V3.XAxis * 1;
 			var th = Pkg.panelTextHeight * 0.75f;
 
-			legend[0] = Pkg.DrawLine(legend[0], transform, p3, p4, thick, RColor.Brown);
-			legend[1] = Pkg.DrawSphere(legend[1], transform, (p3 + p4) / 2, thick, RColor.Brown);
+			legend[0] = Pkg.DrawLine(legend[0], transform, p3, p4, thick, RColor.Brown, 0);
+			legend[1] = Pkg.DrawSphere(legend[1], transform, (p3 + p4) / 2, thick, RColor.Brown, 10);
 			foreach (var t in legendTexts)
 			{
 				Destroy(t.gameObject);
@@ -272,16 +272,16 @@ public class SNProof_Test : RTab
 			{
 				p3.v.y -= 0.5f;
 				p4.v.y -= 0.5f;
-				legend[2] = Pkg.DrawLine(legend[2], transform, p3, p4, thick, Color.green);
-				legend[3] = Pkg.DrawSphere(legend[3], transform, (p3 + p4) / 2, thick, Color.green);
+				legend[2] = Pkg.DrawLine(legend[2], transform, p3, p4, thick, Color.green, 0);
+				legend[3] = Pkg.DrawSphere(legend[3], transform, (p3 + p4) / 2, thick, Color.green, 10);
 				legendTexts.Add(new RText3D(SNProof.Axes.gameObject, p4 + V3.XAxis * 0.1f, "Dial gauge 2", th,
 					TextAnchor.MiddleLeft));
 			}
 
 			p3.v.y -= 0.5f;
 			p4.v.y -= 0.5f;
-			legend[4] = Pkg.DrawLine(legend[4], transform, p3, p4, thick, RColor.LightBlue);
-			legend[5] = Pkg.DrawSphere(legend[5], transform, (p3 + p4) / 2, thick, RColor.LightBlue);
+			legend[4] = Pkg.DrawLine(legend[4], transform, p3, p4, thick, RColor.LightBlue, 0);
+			legend[5] = Pkg.DrawSphere(legend[5], transform, (p3 + p4) / 2, thick, RColor.LightBlue, 10);
 			legendTexts.Add(new RText3D(SNProof.Axes.gameObject, p4 + V3.XAxis * 0.1f,
 				U.IsUS ? "0.8 PL/AE" : "0.14 PL/AE", th, TextAnchor.MiddleLeft));
 
@@ -501,7 +501,7 @@ public class SNProof_Test : RTab
 					(U.IsUS ? "0.08 inches" : "2 mm") + " - Not OK");
 			}
 
-			data(0).LI.Warning(true, "Creep test - hold for 60-minute minimum");
+			data(0).LI.Warning(true, "Creep test - hold for 60-minute minimum", string.Empty);
 		}
 
 		pm1 = new V2s();
@@ -592,7 +592,7 @@ public class SNProof_Test : RTab
 		var mm = GetMinMax();
 		a.minv = mm.Min;
 		a.maxv = mm.Max;
-		Swap(ref a.minv.v.y, ref a.maxv.v.y);
+		RBase.Swap(ref a.minv.v.y, ref a.maxv.v.y);
 		a.xTitle = "Test Load P";
 		a.xUnit = "kN";
 		a.yTitle = "Movement";

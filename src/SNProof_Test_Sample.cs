@@ -100,7 +100,7 @@ public class SNProof_Test_Sample : RTab
 		string v = RPackage.Clipboard;
 		// The split is on CRLF, matching what CopyReadings writes. Text with bare LF line ends
 		// arrives as a single line.
-		string[] lines = v.Split("\r\n");
+		string[] lines = RStringExtensions.Split(v, "\r\n");
 		// Starts at 1 to skip the heading row.
 		for (int i = 1; i < lines.Length; i++)
 		{

@@ -112,7 +112,7 @@ public class Server_Accounts : RTab
 			Account(i).OnDestroy();
 		if (Accounts != null && Accounts.Items != null)
 			Accounts.Items.Clear();
-		string[] lines = v.Split("\r\n");
+		string[] lines = RStringExtensions.Split(v, "\r\n");
 		for (int i = 0; i < lines.Length; i++)
 		{
 			string[] fields = lines[i].Split('\t');

@@ -184,8 +184,8 @@ public class Server_Log : RTab
         string user = name + "|" + email + "|" + location + "|" + app;
         foreach (Server_Users_Item desktop in Users.Items) {
             if (desktop.Connected && desktop.updateUsers) {
-                desktop.w.Write ("UserConnected");
-                desktop.w.Write (user);
+                desktop.w += "UserConnected";
+                desktop.w += user;
                 desktop.w.Flush ();
             }
         }

@@ -122,7 +122,7 @@ public partial class Server_Users : RTab
         if (Users != null && Users.Items != null) {
             Users.Items.Clear ();
         }
-        string[] lines = t.Split ("\r\n");
+        string[] lines = RStringExtensions.Split (t, "\r\n");
         for (int i = 0; i < lines.Length; i++) {
             string[] s = lines [i].Split ('\t');
             // Needs at least 7 columns and skips the header row; Duration, the eighth, is

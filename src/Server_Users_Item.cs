@@ -861,7 +861,7 @@ public class Server_Users_Item : RTab
         for (int i = 0; i < filenames.Length; i++)
             filenames[i] = filenames[i].After(path).BeforeLast("/").BeforeLast("/");
         if (filenames.Length > 0)
-            RunMethodNoWait("SetProjects", filenames);
+            RunMethodNoWait("SetProjects", (object)filenames); // one argument: the array
     }
 
     public void GetAllProjects(string path, string filename)
@@ -875,7 +875,7 @@ public class Server_Users_Item : RTab
             filenames[i] = filenames[i].ReplaceAll("\\", "/").After(path).BeforeLast("/");
 
         if (filenames.Length > 0)
-            RunMethodNoWait("GetAllProjects_Callback", filenames);
+            RunMethodNoWait("GetAllProjects_Callback", (object)filenames);
     }
 
 

@@ -239,7 +239,7 @@ public class SnapTest_CreepRate : RTab
       }
       legendTexts.Clear();
 
-      var p = V3.Zero;
+      var p = V3.zero;
       V2[] pnts;
       var legendItemI = 0;
 
@@ -296,13 +296,13 @@ public class SnapTest_CreepRate : RTab
 
           // This line and sphere use the colour before v01 is advanced, so they form an extra
           // swatch with no label text.
-          lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p, pEnd, weight, color);
+          lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p, pEnd, weight, color, 0);
 
           if (lineJ == linePnts.Count)
           {
             linePnts.Add(null);
           }
-          linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, (p + pEnd) / 2, weight, color);
+          linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, (p + pEnd) / 2, weight, color, 10);
           lineJ++;
 
           var lables = DataList.Items.Where(a => a.CanShow && (a as SnapTest_CreepRate_Data).LI.v.IsNotEmpty()).Select(a => (a as SnapTest_CreepRate_Data).LI.v)
@@ -332,13 +332,13 @@ public class SnapTest_CreepRate : RTab
             {
               lines.Add(null);
             }
-            lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p, pEnd, weight, color);
+            lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p, pEnd, weight, color, 0);
 
             if (lineJ == linePnts.Count)
             {
               linePnts.Add(null);
             }
-            linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, (p + pEnd) / 2, weight, color);
+            linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, (p + pEnd) / 2, weight, color, 10);
             lineJ++;
 
             // For D2, subtracting count maps the running legend index back to the first label.
@@ -351,7 +351,7 @@ public class SnapTest_CreepRate : RTab
               linePnts.Add(null);
             }
 
-            linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, lp, weight, color);
+            linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, lp, weight, color, 10);
             lineJ++;
           }
 
@@ -368,7 +368,7 @@ public class SnapTest_CreepRate : RTab
               {
                 lines.Add(null);
               }
-              lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p0, p1, weight, color);
+              lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p0, p1, weight, color, 0);
 
               if (i == 1)
               {
@@ -376,14 +376,14 @@ public class SnapTest_CreepRate : RTab
                 {
                   linePnts.Add(null);
                 }
-                linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, p0, weight, color);
+                linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, p0, weight, color, 10);
                 lineJ++;
               }
               if (lineJ == linePnts.Count)
               {
                 linePnts.Add(null);
               }
-              linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, p1, weight, color);
+              linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, p1, weight, color, 10);
               lineJ++;
             }
             else
@@ -405,13 +405,13 @@ public class SnapTest_CreepRate : RTab
               {
                 lines.Add(null);
               }
-              lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p, pEnd, weight, color);
+              lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p, pEnd, weight, color, 0);
 
               if (lineJ == linePnts.Count)
               {
                 linePnts.Add(null);
               }
-              linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, (p + pEnd) / 2, weight, color);
+              linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, (p + pEnd) / 2, weight, color, 10);
               lineJ++;
 
               // The label index is the running legend count, so labels must appear in the same
@@ -423,7 +423,7 @@ public class SnapTest_CreepRate : RTab
               {
                 linePnts.Add(null);
               }
-              linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, p1, weight, color);
+              linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, p1, weight, color, 10);
               lineJ++;
             }
           }

@@ -119,7 +119,7 @@ public class SnapTest_Design : RTab
         if (entry == Bolt_Bar_No)
         {
             U.RoundBarNumber(Bolt_Bar_No);
-            A_S.w = U.BarNo2Area((float)Bolt_Bar_No.v.Round());
+            A_S.w = U.BarNo2Area(Bolt_Bar_No.v.Round());
         }
         else
         if (entry == A_S)

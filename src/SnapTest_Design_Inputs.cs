@@ -58,7 +58,7 @@ public class SnapTest_Design_Inputs : RTab
         {
             // The bar number is rounded before it is used to look up the area.
             U.RoundBarNumber(Bolt_Bar_No);
-            A_S.w = U.BarNo2Area((float)Bolt_Bar_No.v.Round());
+            A_S.w = U.BarNo2Area(Bolt_Bar_No.v.Round());
         }
         else
         if (entry == A_S) // area

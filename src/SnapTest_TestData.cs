@@ -142,7 +142,7 @@ public class SnapTest_TestData : RTab
 				V3 p1 = Axes.ToGlobalXY(pmAvg[i - 1]).ToV3XY - V3.ZAxis * 0.05f; V3 p2 = Axes.ToGlobalXY(pmAvg[i]).ToV3XY - V3.ZAxis * 0.05f;
 				// Existing line objects are reused by index, and any extras left after the loop
 				// are destroyed below.
-				if (k == lines.Count) lines.Add(null); lines[k] = Pkg.DrawLine(lines[k], transform, p1, p2, h, RColor.Brown); k++;
+				if (k == lines.Count) lines.Add(null); lines[k] = Pkg.DrawLine(lines[k], transform, p1, p2, h, RColor.Brown, 0); k++;
 			}
 			for (int i = lines.Count - 1; i >= k; i--) { Destroy(lines[i]); lines.RemoveAt(i); }
 
@@ -150,7 +150,7 @@ public class SnapTest_TestData : RTab
 			for (int i = 0; i < (pmAvg.Count); i++)
 			{
 				V3 p1 = Axes.ToGlobalXY(pmAvg[i]).ToV3XY - V3.ZAxis * 0.05f;
-				if (j == linePnts.Count) linePnts.Add(null); linePnts[j] = Pkg.DrawSphere(linePnts[j], transform, p1, h, RColor.Brown); j++;
+				if (j == linePnts.Count) linePnts.Add(null); linePnts[j] = Pkg.DrawSphere(linePnts[j], transform, p1, h, RColor.Brown, 10); j++;
 			}
 			for (int i = linePnts.Count - 1; i >= j; i--) { Destroy(linePnts[i]); linePnts.RemoveAt(i); }
 
@@ -163,7 +163,7 @@ public class SnapTest_TestData : RTab
 				for (int i = 1; i < (PL_AE.Count); i++)
 				{
 					V3 p1 = Axes.ToGlobalXY(PL_AE[i - 1]).ToV3XY - V3.ZAxis * 0.05f; V3 p2 = Axes.ToGlobalXY(PL_AE[i]).ToV3XY - V3.ZAxis * 0.05f;
-					if (k2 == lines2.Count) lines2.Add(null); lines2[k2] = Pkg.DrawLine(lines2[k2], transform, p1, p2, h, c); k2++;
+					if (k2 == lines2.Count) lines2.Add(null); lines2[k2] = Pkg.DrawLine(lines2[k2], transform, p1, p2, h, c, 0); k2++;
 				}
 				for (int i = lines2.Count - 1; i >= k2; i--) { Destroy(lines2[i]); lines2.RemoveAt(i); }
 
@@ -171,7 +171,7 @@ public class SnapTest_TestData : RTab
 				for (int i = 0; i < (PL_AE.Count); i++)
 				{
 					V3 p1 = Axes.ToGlobalXY(PL_AE[i]).ToV3XY - V3.ZAxis * 0.05f;
-					if (j2 == linePnts2.Count) linePnts2.Add(null); linePnts2[j2] = Pkg.DrawSphere(linePnts2[j2], transform, p1, h, c); j2++;
+					if (j2 == linePnts2.Count) linePnts2.Add(null); linePnts2[j2] = Pkg.DrawSphere(linePnts2[j2], transform, p1, h, c, 10); j2++;
 				}
 				for (int i = linePnts2.Count - 1; i >= j2; i--) { Destroy(linePnts2[i]); linePnts2.RemoveAt(i); }
 			}
@@ -181,7 +181,7 @@ public class SnapTest_TestData : RTab
 			for (int i = legend.Count; i < 6; i++) legend.Add(null);
 			V3 p3 = new V3((Axes.minw.x + Axes.maxw.x) / 2 - 2, Axes.minw.y - 1.5f, -0.2f); V3 p4 = p3 + V3.XAxis * 1f; float fo = Pkg.panelTextHeight * 0.75f;
 
-			legend[0] = Pkg.DrawLine(legend[0], transform, p3, p4, h, RColor.Brown); legend[1] = Pkg.DrawSphere(legend[1], transform, (p3 + p4) / 2, h, RColor.Brown);
+			legend[0] = Pkg.DrawLine(legend[0], transform, p3, p4, h, RColor.Brown, 0); legend[1] = Pkg.DrawSphere(legend[1], transform, (p3 + p4) / 2, h, RColor.Brown, 10);
 			// Legend texts are recreated on every call, so the old ones are destroyed first to
 			// avoid duplicates.
 			foreach (RText3D r in legendTexts) { Destroy(r.gameObject); }
@@ -189,7 +189,7 @@ public class SnapTest_TestData : RTab
 			legendTexts.Add(new RText3D(Axes.gameObject, p4 + V3.XAxis * 0.1f, "Avg Dial gauge", fo, TextAnchor.MiddleLeft));
 
 			p3.v.y -= 0.5f; p4.v.y -= 0.5f;
-			legend[4] = Pkg.DrawLine(legend[4], transform, p3, p4, h, RColor.LightBlue); legend[5] = Pkg.DrawSphere(legend[5], transform, (p3 + p4) / 2, h, RColor.LightBlue);
+			legend[4] = Pkg.DrawLine(legend[4], transform, p3, p4, h, RColor.LightBlue, 0); legend[5] = Pkg.DrawSphere(legend[5], transform, (p3 + p4) / 2, h, RColor.LightBlue, 10);
 			legendTexts.Add(new RText3D(Axes.gameObject, p4 + V3.XAxis * 0.1f, "0.8 PL/AE", fo, TextAnchor.MiddleLeft));
 
 			p3 = new V3((Axes.minw.x + Axes.maxw.x) / 2, Axes.maxw.y + 0.1f, -0.2f);

@@ -109,7 +109,7 @@ public class USnap_Soil_Point: RTab, IV2
 			// whose sphere sits at the origin.
 			if (pnt.IsNotZero ())
 			if (visible || sphere != null) {
-				sphere = Pkg.DrawSphere (sphere, transform, new V3 (XY.w.x, XY.w.y, -1), r, c);
+				sphere = Pkg.DrawSphere (sphere, transform, new V3 (XY.w.x, XY.w.y, -1), r, c, 10);
 				sphere.gameObject.Active (visible);
 			}
 			int i = ParentEntryList.Items.IndexOf (this);
@@ -120,7 +120,7 @@ public class USnap_Soil_Point: RTab, IV2
 				USnap_Soil_Point p = (USnap_Soil_Point)ParentEntryList [i + 1];
 				if (p != null && p.sphere != null) {
 					Vector3 p2 = p.sphere.transform.position;
-					line = Pkg.DrawLine (line, transform, p1, p2, r2, Soil.GetColor ());
+					line = Pkg.DrawLine (line, transform, p1, p2, r2, Soil.GetColor (), 0);
 					line.gameObject.Active (visible);
 				}
 			} else if (line != null)
@@ -235,7 +235,7 @@ public class USnap_Soil_Point: RTab, IV2
 		InValueChanged = false;
 		if (save && Slope != null) {
 			if (LSnap != null)
-				LSnap.CalcSliceLines ();
+				LSnap.CalcSliceLines (false);
 			LSnap.Scene.CenterDrawing ();
 		}
 	}

@@ -407,7 +407,7 @@ public partial class Module_DEM_Membrane : RTab {
         element.Ball.Parent = element.Ball.Spring.Parent = element.Ball.Dem.Parent = element;
 
         if (ShowElements) {
-            element.Ball.Sphere = Pkg.DrawSphere(element.Ball.Sphere, transform, position, ElementRadius, Color.yellow);
+            element.Ball.Sphere = Pkg.DrawSphere(element.Ball.Sphere, transform, position, ElementRadius, Color.yellow, 0);
             element.Ball.Sphere.Active(ShowElements);
         }
 

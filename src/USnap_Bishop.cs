@@ -481,7 +481,7 @@ public partial class USnap_Bishop : RTab
         {
             foreach (RLine line in lines)
             {
-                line.gameObject = Pkg.DrawLine(line.gameObject, this.transform, line.p0, line.p1, line.r, line.color);
+                line.gameObject = Pkg.DrawLine(line.gameObject, this.transform, line.p0, line.p1, line.r, line.color, 0);
                 line.gameObject.Active(selected);
             }
         }
@@ -520,7 +520,7 @@ public partial class USnap_Bishop : RTab
                 for (int i = 0; i < circles.Count; i++)
                 {
                     RLine circle = circles[i];
-                    circle.gameObject = Pkg.DrawLine(circle.gameObject, this.transform, circle.p0, circle.p1, circle.r, circle.color);
+                    circle.gameObject = Pkg.DrawLine(circle.gameObject, this.transform, circle.p0, circle.p1, circle.r, circle.color, 0);
                     circle.gameObject.Active(selected);
                 }
                 if (circleText != null) GameObject.Destroy(circleText.gameObject);
@@ -722,7 +722,7 @@ public partial class USnap_Bishop : RTab
         // If only the t2 root was on the segment, swap it into q1 so callers can read q1 alone.
         if (numQ == 1 && q1.IsEmpty)
         {
-            LorriMex.RBase.Swap<LorriMex.V2>(ref q1, ref q2);
+            LorriMex.RBase.Swap(ref q1, ref q2);
         }
         return numQ;
     }
@@ -1247,7 +1247,7 @@ public partial class USnap_Bishop : RTab
                 text.gameObject.transform.parent = this.transform;
 
 
-                fsScaleLines.Add(Pkg.DrawLine(null, this.transform, location + LorriMex.V3.XAxis * .25f, location + LorriMex.V3.XAxis * .5f, fsScaleW / 4f, Color.gray));
+                fsScaleLines.Add(Pkg.DrawLine(null, this.transform, location + LorriMex.V3.XAxis * .25f, location + LorriMex.V3.XAxis * .5f, fsScaleW / 4f, Color.gray, 0));
             }
         }
     }

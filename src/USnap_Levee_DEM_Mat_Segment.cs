@@ -143,7 +143,7 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
         e.Ball.Dem.Parent = e.Ball.Spring.Parent = e.Ball.Parent = e;
 
         if ( ShowElements ) {
-            e.Ball.Sphere = Pkg.DrawSphere( e.Ball.Sphere, transform, position, ElementRadius, Color.yellow );
+            e.Ball.Sphere = Pkg.DrawSphere( e.Ball.Sphere, transform, position, ElementRadius, Color.yellow, 0 );
             e.Ball.Sphere.Active( ShowElements );
         }
 

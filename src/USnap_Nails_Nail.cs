@@ -232,7 +232,7 @@ public class USnap_Nails_Nail : RTab
             // minFactor falls as lenRatio rises and is the factor applied to a nail head right at
             // the wall base.
             float minFactor = (lenRatio - 1.8f) * -0.23529412f + 0.1f;
-            float DistBelowTop = (nailHead.y - SnWall.WallBase.w.y) / 0.3048f; // height of nail head above wall base, in feet
+            float DistBelowTop = (nailHead.y - SnWall.WallBase.y) / 0.3048f; // height of nail head above wall base, in feet
             float factor;
             // Heads in the upper half of the wall keep the full length; below that the factor runs
             // linearly from minFactor at the base to 1 at mid-height, so a head at H/4 gets
@@ -242,7 +242,7 @@ public class USnap_Nails_Nail : RTab
             else
                 factor = (DistBelowTop / (H / 2)) * (1f - minFactor) + minFactor;
             // Shortening only applies when the wall's ShortenTForces switch is on.
-            if (Nails.SnWall != null && !Nails.SnWall.TabNails.ShortenTForces.w)
+            if (Nails.SnWall != null && !Nails.SnWall.TabNails.ShortenTForces.v)
                 factor = 1f;
             // The length used for the force profile is never below zero or longer than the
             // geometric nail, and it is scaled by factor for nails in the lower half of the wall.

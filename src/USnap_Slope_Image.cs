@@ -37,16 +37,16 @@ public class USnap_Slope_Image : RTab
         // being hidden.
         float r = (sel ? .01f : 0) * RTab.Pkg.panelTextHeight;
         sphereCenter = RTab.Pkg.DrawSphere(sphereCenter, this.transform, Offset.w.ToV3XY, r,
-            Point == sphereCenter ? Color.magenta : Color.yellow);
+            Point == sphereCenter ? Color.magenta : Color.yellow, 10);
         sphereCenter.Active(sel);
         if (texture2D != null)
         {
             // Corner handles sit half the picture size from the center: with 200 px width and
             // Scale 2.25, that is 2.25 units either side.
             sphere00 = RTab.Pkg.DrawSphere(sphere00, this.transform, (Offset.w - new V2(texture2D.width, texture2D.height) / 200f * (float)Scale).ToV3XY, r,
-                Point == sphere00 ? Color.magenta : Color.yellow);
+                Point == sphere00 ? Color.magenta : Color.yellow, 10);
             sphere11 = RTab.Pkg.DrawSphere(sphere11, this.transform, (Offset.w + new V2(texture2D.width, texture2D.height) / 200f * (float)Scale).ToV3XY, r,
-                Point == sphere11 ? Color.magenta : Color.yellow);
+                Point == sphere11 ? Color.magenta : Color.yellow, 10);
 
             sphere00.Active(sel);
             sphere11.Active(sel);

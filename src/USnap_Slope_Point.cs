@@ -115,7 +115,7 @@ public class USnap_Slope_Point : RTab, IV2
         if (ParentEntryList != null)
         {
             Color color = (sel && RowSelected) ? Color.magenta :  Color.yellow;
-            sphere = RTab.Pkg.DrawSphere(sphere, this.transform, new V3(XY.w.x, XY.w.y, 0), r, color);
+            sphere = RTab.Pkg.DrawSphere(sphere, this.transform, new V3(XY.w.x, XY.w.y, 0), r, color, 10);
             sphere.Active(sel);
 
             int indx = ParentEntryList.Items.IndexOf(this);
@@ -131,7 +131,7 @@ public class USnap_Slope_Point : RTab, IV2
                 {
                     Vector3 p1 = ptab.sphere.transform.position; ;
                     Color color1 = Color.yellow;
-                    line = RTab.Pkg.DrawLine(line, this.transform, p0, p1, lw, color1);
+                    line = RTab.Pkg.DrawLine(line, this.transform, p0, p1, lw, color1, 0);
                     line.Active(sel);
                 }
 
@@ -246,7 +246,7 @@ public class USnap_Slope_Point : RTab, IV2
             }
         }
 
-        Points.Points.RebuildGui = true;
+        Points.RebuildGui = true;
         RebuildGui = true;
         base.ValueChanged(entry, prevVal, save);
         // The flag is cleared before the save branch, so rebuilding there can trigger further
@@ -255,7 +255,7 @@ public class USnap_Slope_Point : RTab, IV2
         if (save && Slope != null)
         {
             Points.BuildSpheres();
-            LSnap.CalcSliceLines();
+            LSnap.CalcSliceLines(false);
             LSnap.Scene.CenterDrawing();
         }
     }

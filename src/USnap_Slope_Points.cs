@@ -131,10 +131,10 @@ public class USnap_Slope_Points : RTab
 		// empty.
 		if (RTab.Pkg.tcp.ProjectSelected && Points.Length == 0)
 		{
-			USnap_Slope_Point pnt2a = Points.AppendNewRowItem(this, lastPreview: true) as USnap_Slope_Point;
+			USnap_Slope_Point pnt2a = Points.AppendNewRowItem(this, true) as USnap_Slope_Point;
 			pnt2a.XY.w = (new V2(-18.8976f, 0));
 
-			USnap_Slope_Point pnt2b = Points.AppendNewRowItem(this, lastPreview: true) as USnap_Slope_Point;
+			USnap_Slope_Point pnt2b = Points.AppendNewRowItem(this, true) as USnap_Slope_Point;
 			pnt2b.XY.w = (new V2(15.24f, 12.192f));
 
 			LSnap.CalcSliceLines_Thread(false);

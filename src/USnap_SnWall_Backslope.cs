@@ -87,7 +87,7 @@ public class USnap_SnWall_Backslope : RTab, IV2
 			if (ParentEntryList != null && this != ParentEntryList.RowItem)
 			{
 				Color c = selected && RowSelected ? Color.magenta : Color.yellow;
-				sphere = RTab.Pkg.DrawSphere(sphere, transform, new V3(XY.w.x, XY.w.y, 0), r, c);
+				sphere = RTab.Pkg.DrawSphere(sphere, transform, new V3(XY.w.x, XY.w.y, 0), r, c, 10);
 				sphere.Active(selected);
 
 				int i = ParentEntryList.Items.IndexOf(this);
@@ -100,7 +100,7 @@ public class USnap_SnWall_Backslope : RTab, IV2
 					V2 point2 = point1.XY.w;
 
 					Color c2 = Color.yellow;
-					line = RTab.Pkg.DrawLine(line, transform, point0.ToV3XY, point2.ToV3XY, r2, c2);
+					line = RTab.Pkg.DrawLine(line, transform, point0.ToV3XY, point2.ToV3XY, r2, c2, 0);
 					line.Active(selected);
 				}
 				else if (line != null) Destroy(line);
@@ -177,7 +177,7 @@ public class USnap_SnWall_Backslope : RTab, IV2
 				point.HLen.w = current_prev.x;
 				point.VLen.w = current_prev.y;	
 			}
-			if (LSnap != null && !SnWall.InStartGui) LSnap.CalcSliceLines();		
+			if (LSnap != null && !SnWall.InStartGui) LSnap.CalcSliceLines(false);		
 		}
 		else //iterate again through list
 		{
@@ -215,7 +215,7 @@ public class USnap_SnWall_Backslope : RTab, IV2
 					point.VLen.w = Mathf.Sqrt( Mathf.Pow((float)point.Len.w, 2) - Mathf.Pow((float)point.HLen.w, 2));
 				}
 			}
-			if (LSnap != null && !SnWall.InStartGui) LSnap.CalcSliceLines();		
+			if (LSnap != null && !SnWall.InStartGui) LSnap.CalcSliceLines(false);		
 		}
 
 		// Both this row and its parent list are flagged because derived fields on other rows may
@@ -226,7 +226,7 @@ public class USnap_SnWall_Backslope : RTab, IV2
 		InValueChanged = false;
 		// With save set, slice lines are recalculated a further time after the base handler has
 		// run.
-		if (save && SnWall != null && LSnap != null && !SnWall.InStartGui) LSnap.CalcSliceLines();
+		if (save && SnWall != null && LSnap != null && !SnWall.InStartGui) LSnap.CalcSliceLines(false);
 	}
 
 

@@ -82,11 +82,11 @@ public class USnap_SnWall_Design_Search_Snap : RTab
     }
     /// <summary>
     /// Design variables are hidden unless the package is SNAP3, or SNAP_2013 with the
-    /// SnapGEODesignEx2019 upgrade or later; cost, safety factors and counts are not gated by this.
+    /// Standard upgrade or later; cost, safety factors and counts are not gated by this.
     /// </summary>
     public bool Show_SnapVars
     {
-        get { return search == null ? true : Pkg.Package == ERPackage.SNAP3 || (Pkg.Package == ERPackage.SNAP_2013 && Pkg.Upgrade >= EUpgrade.SnapGEODesignEx2019); }
+        get { return search == null ? true : Pkg.Package == ERPackage.SNAP3 || (Pkg.Package == ERPackage.SNAP_2013 && Pkg.Upgrade >= ERUpgrade.Standard); }
     }
     public bool Show_H { get { return (search == null) ? true : ((bool)search.options.H && Show_SnapVars); } }
     public bool Show_theta { get { return (search == null) ? true : ((bool)search.options.theta && Show_SnapVars); } }

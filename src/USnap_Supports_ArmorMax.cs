@@ -49,14 +49,14 @@ public class USnap_ArmorMax : USnap_WallBase
     {
         get
         {
-            return Facing.Length == 0 ? null : ((REntry)Facing.Items[0]) as USnap_ArmorMax_Segment;
+            return Facing.Length == 0 ? null : Facing.Items[0] as USnap_ArmorMax_Segment;
         }
     }
     public USnap_ArmorMax_Construction construction
     {
         get
         {
-            return Construction.Length == 0 ? null : ((REntry)Construction[0]) as USnap_ArmorMax_Construction;
+            return Construction.Length == 0 ? null : Construction[0] as USnap_ArmorMax_Construction;
         }
     }
     public override int constructionNumber
@@ -78,7 +78,7 @@ public class USnap_ArmorMax : USnap_WallBase
     {
         get
         {
-            return Nails.Length == 0 ? null : ((REntry)Nails[0]) as USnap_Nails;
+            return Nails.Length == 0 ? null : Nails[0] as USnap_Nails;
         }
     }
 
@@ -231,7 +231,7 @@ public class USnap_ArmorMax : USnap_WallBase
             // branch is not reached from this path.
             nail.isInstalled = nailNum < totalNails;
             Color c = nail.isInstalled ? Color.black : Color.gray;
-            nail.nailLine = RTab.Pkg.DrawLine(nail.nailLine, transform, pG.ToV3XY, pF.ToV3XY, r, c);
+            nail.nailLine = RTab.Pkg.DrawLine(nail.nailLine, transform, pG.ToV3XY, pF.ToV3XY, r, c, 0);
             nail.StartPoint.w = pG;
             nail.EndPoint.w = pF;
             nail.delta.w = (float)nails.delta;
@@ -252,7 +252,7 @@ public class USnap_ArmorMax : USnap_WallBase
                     if (nail.tForceLines.Count == i)
                         nail.tForceLines.Add(null);
 
-                    nail.tForceLines[i] = RTab.Pkg.DrawLine(nail.tForceLines[i], transform, nail.tForcePnts[i].ToV3XY, nail.tForcePnts[i + 1].ToV3XY, r / 2, c);
+                    nail.tForceLines[i] = RTab.Pkg.DrawLine(nail.tForceLines[i], transform, nail.tForcePnts[i].ToV3XY, nail.tForcePnts[i + 1].ToV3XY, r / 2, c, 0);
                 }
                 for (int i = nail.tForcePnts.Length - 1; i < nail.tForceLines.Count; i++)
                 {
@@ -346,7 +346,7 @@ public class USnap_ArmorMax : USnap_WallBase
                         }
                         else if (Point == sphereNailTail)
                         {
-                            V2 v1 = Point.transform.localPosition.ToV2XY - sphereNailHead.transform.localPosition.ToV2XY;
+                            V2 v1 = Point.transform.localPosition.ToV2XY() - sphereNailHead.transform.localPosition.ToV2XY();
                             nails.L.w = v1.Mag;
                             // Angle measured with Y negated to match the -delta rotation used when
                             // drawing.
@@ -369,7 +369,7 @@ public class USnap_ArmorMax : USnap_WallBase
                             Point = hit.collider.gameObject;
                             Point.GetComponent<Renderer>().material.color = Color.magenta;
                             // Stores handle position minus hit point for use as the drag offset.
-                            clickP = Point.transform.localPosition.ToV2XY - p;
+                            clickP = Point.transform.localPosition.ToV2XY() - p;
                         }
                         else
                         {
@@ -440,7 +440,7 @@ public class USnap_ArmorMax : USnap_WallBase
                 ps.AppendToPolyline(p);
                 if (count == surfaceLines.Count)
                     surfaceLines.Add(null);
-                surfaceLines[count] = RTab.Pkg.DrawLine(surfaceLines[count], transform, p.ToV3XY, b.Top.ToV3XY, r, Color.yellow);
+                surfaceLines[count] = RTab.Pkg.DrawLine(surfaceLines[count], transform, p.ToV3XY, b.Top.ToV3XY, r, Color.yellow, 0);
                 count++;
             }
             else if (a.x < wall.X.w.y && b.x > wall.X.w.y)
@@ -449,7 +449,7 @@ public class USnap_ArmorMax : USnap_WallBase
                 ps.AppendToPolyline(p);
                 if (count == surfaceLines.Count)
                     surfaceLines.Add(null);
-                surfaceLines[count] = RTab.Pkg.DrawLine(surfaceLines[count], transform, a.Top.ToV3XY, p.ToV3XY, r, Color.yellow);
+                surfaceLines[count] = RTab.Pkg.DrawLine(surfaceLines[count], transform, a.Top.ToV3XY, p.ToV3XY, r, Color.yellow, 0);
                 count++;
             }
             else if (a.x > wall.X.w.x && b.x < wall.X.w.y)
@@ -457,7 +457,7 @@ public class USnap_ArmorMax : USnap_WallBase
                 ps.AppendToPolyline(a.Top);
                 if (count == surfaceLines.Count)
                     surfaceLines.Add(null);
-                surfaceLines[count] = RTab.Pkg.DrawLine(surfaceLines[count], transform, a.Top.ToV3XY, b.Top.ToV3XY, r, Color.yellow);
+                surfaceLines[count] = RTab.Pkg.DrawLine(surfaceLines[count], transform, a.Top.ToV3XY, b.Top.ToV3XY, r, Color.yellow, 0);
                 count++;
             }
         }
@@ -612,7 +612,7 @@ public class USnap_ArmorMax : USnap_WallBase
                     // Show the nail inside the surcharge
                     V3 st = an + (dir * 0.1f); // back up the surcharge a little
 
-                    nailObjs[n][1] = RPackage.DrawLinePrefab(nailObjs[n][1], RPackage.This.SoilNail, "SoilNail " + n, wall.transform, bn, st, scale, Color.white);
+                    nailObjs[n][1] = RPackage.DrawLinePrefab(nailObjs[n][1], RPackage.This.SoilNail, "SoilNail " + n, wall.transform, bn, st, scale, Color.white, 0);
 
                     n++;
                 }

@@ -216,7 +216,7 @@ public class USnap_Surcharge_Item : RTab
 					else if (!RPackage.This.mouseOverControl)
 					{
 						Point = null;
-						Status();
+						Status(string.Empty);
 					}
 
 				if (Point)

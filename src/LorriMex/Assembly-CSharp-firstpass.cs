@@ -1,3 +1,4 @@
+global using static LorriMex.RBase;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -194,7 +195,7 @@ namespace LorriMex
 				city = page.Between("<li>City : ", "</li>");
 				location = country + ", " + state + ", " + city;
 			}
-			return RBase.ReplaceAll(location, LocationFormatStrings);
+			return location.ReplaceAll(LocationFormatStrings);
 		}
 		
 		public static string GetSystemRunTime()

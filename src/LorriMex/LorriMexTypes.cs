@@ -90,7 +90,11 @@ namespace LorriMex
         Intersects = 1,
         SamePlane = 2,
         Degenerate = 3,
-        SegmentDoesNotIntersect = 4
+        SegmentDoesNotIntersect = 4,
+        Intersect = Intersects,
+        Overlap = SamePlane,
+        InPlane = SamePlane,
+        Extended = SegmentDoesNotIntersect
     }
 
     public enum ERType

@@ -51,10 +51,9 @@ namespace LorriMex
 					long total = stream.Length;
 					stream.Position = 0;
 					while(total > 0) {
-						// Copies in chunks: any remainder under 1024 is copied whole, anything
-						// larger in blockSize pieces, so the shared bytes buffer must hold at
-						// least blockSize.
-						int size = total < 1024 ? (int)total : blockSize;
+						// Copies in chunks of at most blockSize, the size of the shared bytes
+						// buffer.
+						int size = (int)Math.Min(total, blockSize);
 						stream.Read(bytes, 0, size);
 						saveStream.Write(bytes, 0, size);
 						total -= size;

@@ -355,6 +355,7 @@ namespace LorriMex {
 		public static V2 operator / (V2i a, V2i b) 	{ return new V2(b.x == 0 ? 0 : a.v.x / b.x, b.y == 0 ? 0 : a.v.y / b.y); }
 		public static V2 operator / (Vector2 a, V2i b) { return new V2(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y); }
 		public static V2i operator / (int a, V2i b)	{ return new V2i(b.v.x == 0 ? 0 : a / b.v.x, b.v.y == 0 ? 0 : a / b.v.y); }
+		public static explicit operator V2 (V2i a)	{ return new V2(a.v.x, a.v.y); }
 
 		/// <summary>
 		/// Compares the stored floats, so a fractional value set through the indexer is unequal to

@@ -358,6 +358,7 @@ public struct V3 : IComparable {
 	public V3 PutInside(V3 min, V3 max) { return ClampMin(max).ClampMax(min); }
 	
 	public static void InitMinMax(ref V3 minMaxStep) { minMaxStep.v.x = float.PositiveInfinity; minMaxStep.v.y = float.NegativeInfinity; }
+	public static void InitMinMax(out V3 min, out V3 max) { min = new V3(float.PositiveInfinity); max = new V3(float.NegativeInfinity); }
 
 	public static V3 InitMin { get { return new V3(float.PositiveInfinity); } }
 	public static V3 InitMax { get { return new V3(float.NegativeInfinity); } }

@@ -196,7 +196,7 @@ public class Module_Rockery_Plot : RTab
 	/// </summary>
 	public void SetSphereLocations()
 	{
-		if ( Wall == null )
+		if ( Wall == null || BaseSphere == null )
 			return;
 
 		BaseSphere.transform.localPosition = new V3(Wall.Geometry.B, 0, 0);

@@ -501,6 +501,7 @@ public class RPackage : RTab
       case ERPackage.USnap:
       case ERPackage.ArmorMax_Design_Tool:
       case ERPackage.SNAP_2013:
+      case ERPackage.SNAP3:
         if (tabs == null) { tabs = new List<RTab>(); }
         AddTab(obj.GetComponentInChildren<RProject>());
         LSnap = GameObject.Find("USnap").GetComponentInChildren<USnap>();
@@ -526,6 +527,19 @@ public class RPackage : RTab
         if (Package == ERPackage.SNAP_2 || Package == ERPackage.SNAP_2013 || Package == ERPackage.USnap) {
           AddTab(GameObject.Find("SnapTest").GetComponentInChildren<SnapTest>());
         }
+        if (Package == ERPackage.SNAP3) { gpu = AddTab("GPU", typeof(GPU)) as GPU; }
+        break;
+      case ERPackage.Rockery:
+        AddTab("Rockery", typeof(Module_Rockery));
+        break;
+      case ERPackage.BookReader:
+        AddTab("BookReader", typeof(Module_BookReader));
+        break;
+      case ERPackage.Chat:
+        AddTab("Chat", typeof(Module_Chat));
+        break;
+      case ERPackage.StartUp:
+        AddTab("StartUp", typeof(Module_StartUp));
         break;
       case ERPackage.Server:
         if (tabs == null) { tabs = new List<RTab>(); }

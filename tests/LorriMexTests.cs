@@ -77,7 +77,8 @@ public class LorriMexTests
 		Assert.Equal(3, o[1]);
 		Assert.Equal(7L, o[2]);
 		Assert.Equal(new byte[] { 1, 2, 3 }, (byte[])o[3]);
-		Assert.Equal(new[] { "x", "" }, (string[])o[4]);
+		// A string[] goes out as an object[] (array covariance), as SetProjects(object[]) expects.
+		Assert.Equal(new object[] { "x", null }, (object[])o[4]);
 		Assert.True(r.IsEof);
 
 		// A length prefix beyond the data is refused; a float read of a non-number gives 0.
@@ -138,8 +139,8 @@ public class LorriMexTests
 		var search = new RAnnealIterationSearch();
 		search.Search(new float[] { -1, 0 }, new float[] { 1, 2 }, 100, 1, 0.9f,
 			x => 100 * ((x[0] - 0.25f) * (x[0] - 0.25f) + (2 - x[1])));
-		Assert.InRange(search.BestVals[0], 0.2f, 0.3f);
-		Assert.InRange(search.BestVals[1], 1.95f, 2f);
+		Assert.InRange(search.BestVals[0], 0.22f, 0.28f);
+		Assert.InRange(search.BestVals[1], 1.99f, 2f);
 		Assert.InRange(search.BestIterationCount, 10, 500);
 	}
 

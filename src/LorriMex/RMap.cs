@@ -340,7 +340,7 @@ namespace LorriMex
         public RMap WithOutput(params float[] outputs)
         {
             MapPoint.Y = outputs.Copy();
-            if (AddMapSpace(MapPoint))
+            if (AddMapSpaceWithUpdate(MapPoint))
                 MapPoints.Add(MapPoint);
             return this;
         }

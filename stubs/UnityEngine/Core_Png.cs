@@ -31,13 +31,13 @@ namespace UnityEngine
       BE(s, Crc(td, 0, td.Length));
     }
 
-    internal static byte[] Encode(int w, int h, Color[] px)
+    internal static byte[] Encode(int w, int h, Color[] px, bool opaque)
     {
       var raw = new MemoryStream();
       for (int y = h - 1; y >= 0; y--)
       {
         raw.WriteByte(0);
-        for (int x = 0; x < w; x++) { Color32 c = px[y * w + x]; raw.WriteByte(c.r); raw.WriteByte(c.g); raw.WriteByte(c.b); raw.WriteByte(c.a); }
+        for (int x = 0; x < w; x++) { Color32 c = px[y * w + x]; raw.WriteByte(c.r); raw.WriteByte(c.g); raw.WriteByte(c.b); raw.WriteByte(opaque ? (byte)255 : c.a); }
       }
       var z = new MemoryStream();
       using (var zs = new ZLibStream(z, CompressionLevel.Optimal, true)) raw.WriteTo(zs);

@@ -155,7 +155,7 @@ namespace UnityEngine
       if (Time.frameCount > 0) Time.time += Time.deltaTime;
       Time.frameCount++;
       RunStarts(); ProcessDestroys();
-      while (fixedTime + Time.fixedDeltaTime <= Time.time) { fixedTime += Time.fixedDeltaTime; SendAll("FixedUpdate"); }
+      for (; fixedTime <= Time.time; fixedTime += Time.fixedDeltaTime) SendAll("FixedUpdate");
       ProcessDestroys();
       SendAll("Update");
       StepCoroutines(false);

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -50,8 +49,7 @@ namespace UnityEngine
       if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed.");
       if (t == typeof(Transform)) return null;
       foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-        foreach (Type r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-          if (r != null && GetComponent(r) == null) AddComponent(r);
+        if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
       Component c = AttachRaw(t);
       if (t.Assembly != typeof(Object).Assembly) Cloner.Fill(c, 0);
       if (c is MonoBehaviour mb && activeInHierarchy) Engine.Activate(mb);
@@ -62,28 +60,29 @@ namespace UnityEngine
     public T GetComponent<T>() { foreach (Component c in components) if (c is T t && !c.destroyed) return t; return default(T); }
     public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
-    internal void CollectInChildren<T>(Func<Component, bool> match, bool includeInactive, List<T> list, bool firstOnly) where T : class
+    // Depth first from this object; inactive objects only when asked for.
+    void CollectInChildren(Type type, bool includeInactive, List<Component> list, bool firstOnly)
     {
       if (!includeInactive && !activeInHierarchy) return;
       foreach (Component c in components)
-        if (!c.destroyed && match(c)) { list.Add(c as T); if (firstOnly) return; }
+        if (!c.destroyed && type.IsInstanceOfType(c)) { list.Add(c); if (firstOnly) return; }
       foreach (Transform child in tr.children.ToArray())
       {
-        child.gameObject.CollectInChildren(match, includeInactive, list, firstOnly);
+        child.go.CollectInChildren(type, includeInactive, list, firstOnly);
         if (firstOnly && list.Count > 0) return;
       }
     }
     public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
     public Component GetComponentInChildren(Type type, bool includeInactive)
     {
-      var l = new List<Component>(); CollectInChildren(c => type.IsInstanceOfType(c), includeInactive, l, true); return l.FirstOrDefault();
+      var l = new List<Component>(); CollectInChildren(type, includeInactive, l, true); return l.FirstOrDefault();
     }
     public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
     public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
     public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
     public Component[] GetComponentsInChildren(Type type, bool includeInactive)
     {
-      var l = new List<Component>(); CollectInChildren(c => type.IsInstanceOfType(c), includeInactive, l, false); return l.ToArray();
+      var l = new List<Component>(); CollectInChildren(type, includeInactive, l, false); return l.ToArray();
     }
     public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
     public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }

@@ -50,7 +50,7 @@ namespace UnityEngine
         for (int x = 0; x < (int)source.width; x++)
           if (destX + x >= 0 && destY + y >= 0 && destX + x < w && destY + y < h) pixels[(destY + y) * w + destX + x] = Color.black;
     }
-    public byte[] EncodeToPNG() { return Png.Encode(w, h, pixels); }
+    public byte[] EncodeToPNG() { return Png.Encode(w, h, pixels, format == TextureFormat.RGB24); }
     public bool LoadImage(byte[] data)
     {
       Color[] px = Png.Decode(data, out int pw, out int ph);
@@ -189,8 +189,6 @@ namespace UnityEngine
     public string text = "";
     public Font font;
     public int fontSize;
-    public TextAnchor anchor = TextAnchor.UpperLeft;
-    public Color color = Color.white;
   }
 
   public class Light : Behaviour

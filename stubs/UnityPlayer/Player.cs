@@ -49,7 +49,7 @@ namespace UnityPlayer
       "USnap_Soils_Settings.SoilExcavation=USnap_Soils_Excavation USnap_Supports_Segments.Walls=USnap_Supports_Segment USnap_Supports_Settings.Walls=USnap_Supports_Support " +
       "USnap_Surcharge.Points=USnap_Surcharge_Item USnap_Tubes.GenerateTubes=USnap_Tubes_Generate";
     // Components that call GetComponent<AudioSource>() on their own GameObject.
-    static readonly string[] WithAudio = { "RPackage", "RMic_Settings", "RSpk" };
+    static readonly string[] WithAudio = { "RPackage", "RMic_Settings", "RSpk", "RSignal_Signal_Settings" };
 
     public RPackage Pkg { get; private set; }
     public bool QuitRequested => quit || Engine.QuitRequested;
@@ -57,7 +57,9 @@ namespace UnityPlayer
     public readonly List<string> Notes = new List<string>();   // what the player could not build
     readonly Dictionary<string, Type> tabTypes;
     readonly Dictionary<string, string> rows = RowTable.Split(' ').Select(s => s.Split('=')).ToDictionary(a => a[0], a => a[1]);
-    readonly List<Component> built = new List<Component>();
+    readonly List<Component> built = new List<Component>();   // the scene's components, row prototypes left out
+    readonly List<(Component, FieldInfo)> late = new List<(Component, FieldInfo)>();
+    int inRow;
     readonly List<GameObject> roots = new List<GameObject>();
     bool quit;
 
@@ -92,6 +94,11 @@ namespace UnityPlayer
       Pkg = pg.AddComponent<RPackage>();
       Pkg.Package = pkg;
       Wire(Pkg, new List<Component> { Pkg });
+      // References to other scene objects: RPackage's tabs by type, general MonoBehaviour fields by the class their
+      // name gives (RChronograph.Wind -> RChronograph_Wind, RChronograph_Arrow_Tab.Chronograph_Arrow_Item -> RChronograph_Arrow_Item).
+      foreach (var (c, f) in late)
+        f.SetValue(c, built.FirstOrDefault(b => f.FieldType.IsInstanceOfType(b) &&
+          (b.GetType() == f.FieldType || b.GetType().Name == c.GetType().Name + "_" + f.Name || b.GetType().Name == "R" + f.Name)));
       foreach (GameObject g in roots) g.SetActive(true);   // Awake/OnEnable as the scene loads; Start in the first frame
       foreach (string n in Notes) Console.WriteLine("player: " + n);
       Frame(3);
@@ -114,7 +121,7 @@ namespace UnityPlayer
     Component Build(GameObject go, Type type, List<Component> chain)
     {
       Component c = go.AddComponent(type);
-      built.Add(c);
+      if (inRow == 0) built.Add(c);
       if (WithAudio.Contains(type.Name)) go.AddComponent<AudioSource>();
       Wire(c, new List<Component>(chain) { c });
       return c;
@@ -129,8 +136,9 @@ namespace UnityPlayer
       {
         if (f.IsDefined(typeof(HideInInspector), true) || f.IsNotSerialized || f.IsInitOnly || f.GetValue(c) != null) continue;
         Type t = f.FieldType;
-        if (!typeof(RTab).IsAssignableFrom(t)) { object p = Placeholder(t, f.Name, go); if (p != null) f.SetValue(c, p); continue; }
-        if (c is RPackage) { f.SetValue(c, built.FirstOrDefault(b => b.GetType() == t && b.gameObject.activeSelf)); continue; }
+        if (!typeof(MonoBehaviour).IsAssignableFrom(t)) { object p = Placeholder(t, f.Name, go); if (p != null) f.SetValue(c, p); continue; }
+        if (c is RPackage || t.Assembly != c.GetType().Assembly) { if (inRow == 0) late.Add((c, f)); continue; }
+        if (!typeof(RTab).IsAssignableFrom(t)) { if (!t.IsAbstract) f.SetValue(c, Build(Child(go, f.Name), t, chain)); continue; }   // each tab's RAxes
         Component anc = chain.Take(chain.Count - 1).LastOrDefault(a => t.IsInstanceOfType(a));
         if (anc != null) f.SetValue(c, anc);
         else if (!t.IsAbstract && !t.IsInstanceOfType(c) && chain.Count < 24) f.SetValue(c, Build(Child(go, f.Name), t, chain));
@@ -143,7 +151,9 @@ namespace UnityPlayer
         if (chain.Any(a => a.GetType() == row) || chain.Count >= 24) continue;
         GameObject g = Child(go, row.Name);
         g.SetActive(false);   // the prototype: CloneItem recycles it as the first row, then clones it
+        inRow++;
         list.RowItem = (RTab)Build(g, row, chain);
+        inRow--;
       }
       if (Templates.TryGetValue(c.GetType().Name, out string names))
         foreach (string n in names.Split(' '))
@@ -187,15 +197,15 @@ namespace UnityPlayer
         else
         {
           g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name };
-          g.AddComponent<MeshRenderer>();
-          g.AddComponent<BoxCollider>();
+          g.AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = name };
+          g.AddComponent<MeshCollider>();
         }
         return g;
       }
       if (t == typeof(Material)) return new Material((Shader)null) { name = name };
-      if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(16, 16) { name = name };
+      if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(16, 16, TextureFormat.RGBA32, false) { name = name };
       if (t == typeof(Font)) return new Font { name = name };
-      if (t == typeof(GUISkin)) return ScriptableObject.CreateInstance<GUISkin>();
+      if (t == typeof(GUISkin)) return new GUISkin();
       if (t == typeof(GUIStyle)) return new GUIStyle();
       if (t == typeof(Mesh)) return new Mesh { name = name };
       if (typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly && !t.IsAbstract) return Child(parent, name).AddComponent(t);

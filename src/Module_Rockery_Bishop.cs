@@ -67,8 +67,10 @@ public class Module_Rockery_Bishop : RTab
 		IsCalculating = true;
 		// Runs on a background thread; results only mark build flags, and UpdateGui creates the
 		// Unity meshes on the main thread, since Unity objects cannot be built from other threads.
-		new Thread(Calc_Thread) { IsBackground = true, Priority = System.Threading.ThreadPriority.Highest }.Start();
+		// One run at a time: the runs share SliceLines and Elements.
+		new Thread(() => { lock (calcLock) Calc_Thread(); }) { IsBackground = true, Priority = System.Threading.ThreadPriority.Highest }.Start();
 	}
+	readonly object calcLock = new object();
 	public bool IsCalculating { get; set; }
 	void Calc_Thread()
 	{

@@ -370,7 +370,7 @@ public class Module_Rockery_Plot : RTab
     }
     public void UpdateText()
     {
-        if ( Wall == null || Wall.Geometry == null )
+        if ( Wall == null || Wall.Geometry == null || BaseText3D == null )
             return;
 
 		string text = Wall.Geometry.B.Name + " = " + Wall.Geometry.B.GetVString() + " " + Wall.Geometry.B.Unit;

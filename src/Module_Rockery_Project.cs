@@ -134,7 +134,7 @@ public class Module_Rockery_Project : RTab
                 string email = Email.v;
                 string package = RPackage.This.Package.ToString();
                 SetParameter("Email", email, "App", package);
-                serverThread = new Thread(new ThreadStart(Listen_Thread));
+                serverThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { } });   // a read on the closed socket ends the thread
 				serverThread.IsBackground = true;
 				serverThread.Priority = ThreadPriority.Highest;
                 serverThread.Start();
@@ -348,11 +348,7 @@ public class Module_Rockery_Project : RTab
 			Thread.Sleep(1000);
             TcpServer.Close();
             TcpServer = null;
-            if (serverThread != null)
-            {
-                serverThread.Abort();
-                serverThread = null;
-            }
+            serverThread = null;   // the closed socket ended it (.NET has no Thread.Abort)
             Method_Connect.Name = "Connect";
             Method_Connect.Description = "Connect to server, to save and download projects";
         }

@@ -154,7 +154,7 @@ public class RProject_Select : RTab
     {
         get            
         {
-            return false;
+            return testing;   // a local test connects by hand, with Remote off
         }
     }
 
@@ -182,7 +182,7 @@ public class RProject_Select : RTab
                 string version = Pkg.currentVersion;
                 SetParameter("Upgrade", key, "Email", email, "App", product, "Version", version);
                 
-                serverThread = new Thread(new ThreadStart(Listen_Thread));
+                serverThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { } });   // a read on the closed socket ends the thread
                 serverThread.IsBackground = true;
                 serverThread.Priority = System.Threading.ThreadPriority.Highest;
                 serverThread.Start();
@@ -506,11 +506,7 @@ public class RProject_Select : RTab
                 Thread.Sleep(1000);
                 TcpServer.Close();
                 TcpServer = null;
-                if (serverThread != null)
-                {
-                    serverThread.Abort();
-                    serverThread = null;
-                }
+                serverThread = null;   // the closed socket ended it (.NET has no Thread.Abort)
                 Method_Connect.Name = "Connect";
                 Method_Connect.Description = "Connect to server, to save and download projects";
             }

@@ -38,7 +38,10 @@ public class Server : RTab
 		base.StartGui();
 		Pkg.Project.Tcp.ProjectCombo.v = "RSE";
 		Pkg.Project.Tcp.ValueChanged(Pkg.Project.Tcp.ProjectCombo, null, true);
-		Pkg.Project.Tcp.ComboItemSelected(Pkg.Project.Tcp.ProjectCombo, 1);
+		// A new work folder has no RSE project yet: it is added, as typing its name would, and selected by its place.
+		if (Array.IndexOf(Pkg.Project.Tcp.ProjectCombo.List.itemNames, "RSE") < 0)
+			Pkg.Project.Tcp.ProjectCombo.AddItem("RSE", string.Empty);
+		Pkg.Project.Tcp.ComboItemSelected(Pkg.Project.Tcp.ProjectCombo, Array.IndexOf(Pkg.Project.Tcp.ProjectCombo.List.itemNames, "RSE"));
 		Pkg.selectedTabI = 0;
 		tabIndex = 0;
 		// Hides the Project tab and stops this tab, the package and the project from being

@@ -264,7 +264,7 @@ public class Server_Users_Item : RTab
             startTime = DateTime.Now;
             StartTime.v = startTime.ToString("yyyy/MM/dd - HH:mm:ss");
 
-            clientThread = new Thread(Listen_Thread);
+            clientThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { } });   // a read on the closed socket ends the thread
             clientThread.Priority = System.Threading.ThreadPriority.Highest;
             clientThread.IsBackground = true;
             clientThread.Start();
@@ -740,8 +740,7 @@ public class Server_Users_Item : RTab
         {
             Log.UserDisconnected(this);
 
-            clientThread.Abort();
-            client.Close();
+            client.Close();   // ends the listening thread (.NET has no Thread.Abort)
             client = null;
         }
     }
@@ -921,7 +920,6 @@ public class Server_Users_Item : RTab
             r.Close();
             w.Close();
             client.Close();
-            clientThread.Abort();
         }
         base.EndGui();
     }

@@ -363,8 +363,14 @@ namespace LorriMex
 		}
 		
 
+		/// <summary>host:port of a mail server to send through instead of the outside one (plain SMTP, no login); from SMTP_SERVER.</summary>
+		public static string SmtpServer = Environment.GetEnvironmentVariable("SMTP_SERVER");
+
 		public static void SendEmail(string To, string Subject, string Body)
 		{
+			if (SmtpServer.IsNotEmpty())
+				SendEmail("\"Example Sender\" <sender@mail.example>", To, Subject, Body, SmtpServer.Before(":"), SmtpServer.After(":").ToInt(), string.Empty, string.Empty, false);
+			else
 			SendGEmail("\"Example Sender\" <sender@mail.example>", To, Subject, Body, "smtp.gmail.com", 587,
 			           "YOUR_SMTP_USERNAME","YOUR_SMTP_PASSWORD",true);
 		}

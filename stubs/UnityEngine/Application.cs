@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Application, Time and Debug.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -35,7 +36,8 @@ namespace UnityEngine
     {
       ErrorCount++;
       Engine.Errors.Add(exception.ToString());
-      Console.WriteLine(exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
+      var trace = (exception.StackTrace ?? "").Split('\n').Where(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_"));
+      Console.WriteLine(exception.GetType().Name + ": " + exception.Message + Environment.NewLine + string.Join("\n", trace).TrimEnd());
     }
   }
 }

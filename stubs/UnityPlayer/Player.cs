@@ -93,6 +93,14 @@ namespace UnityPlayer
       pg.SetActive(false); roots.Add(pg);
       Pkg = pg.AddComponent<RPackage>();
       Pkg.Package = pkg;
+      // The camera rig the code reaches through RPackage: characterController.GetComponent<RSE_CameraWalker>(), whose Awake
+      // finds "Main Camera"; mainCamera.GetComponent<RSE_CameraRotator/SmoothMouse>(), the rotator's Awake reads its parent's walker.
+      GameObject walker = Child(pg, "First Person Controller"), cam = Child(walker, "Main Camera");
+      walker.AddComponent<RSE_CameraWalker>();
+      cam.tag = "MainCamera";
+      cam.AddComponent<Camera>(); cam.AddComponent<AudioSource>(); cam.AddComponent<SmoothMouse>();
+      Wire(cam.AddComponent<RSE_CameraRotator>(), new List<Component>());
+      Pkg.characterController = walker; Pkg.mainCamera = cam;
       Wire(Pkg, new List<Component> { Pkg });
       // References to other scene objects: RPackage's tabs by type, general MonoBehaviour fields by the class their
       // name gives (RChronograph.Wind -> RChronograph_Wind, RChronograph_Arrow_Tab.Chronograph_Arrow_Item -> RChronograph_Arrow_Item).
@@ -208,7 +216,7 @@ namespace UnityPlayer
       if (t == typeof(GUISkin)) return new GUISkin();
       if (t == typeof(GUIStyle)) return new GUIStyle();
       if (t == typeof(Mesh)) return new Mesh { name = name };
-      if (typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly && !t.IsAbstract) return Child(parent, name).AddComponent(t);
+      if (typeof(Behaviour).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly && !t.IsAbstract) return Child(parent, name).AddComponent(t);   // Terrain, Camera, Light
       return null;
     }
 

@@ -188,7 +188,7 @@ public class Module_Chat_Tcp : RTab
 
                 string chatName = ChatName.v;
                 string email = Email.v;
-                string ipAddress = RBase.GetIPAddress();
+                string ipAddress = testing && !(bool)Remote ? "127.0.0.1" : RBase.GetIPAddress();   // a local test asks no outside service
                 string location = RBase.GetLocationFromIP(ipAddress);
                 string app = RPackage.This.Package.ToString();
                 SetParameter("Name", chatName,
@@ -198,7 +198,7 @@ public class Module_Chat_Tcp : RTab
                     "App", app);
 
                 RunMethodNoWait("UserConnected", chatName, email, location, app);
-                serverThread = new Thread(Listen_Thread);
+                serverThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { } });   // a read on the closed socket ends the thread
                 serverThread.IsBackground = true;
                 serverThread.Priority = System.Threading.ThreadPriority.Highest;
                 serverThread.Start();
@@ -458,11 +458,7 @@ public class Module_Chat_Tcp : RTab
             Thread.Sleep(1000);
             TcpServer.Close();
             TcpServer = null;
-            if (serverThread != null)
-            {
-                serverThread.Abort();
-                serverThread = null;
-            }
+            serverThread = null;   // closing the socket ended it (.NET has no Thread.Abort)
             Method_Connect.Name = "Connect";
             Users.Items.Clear();
         }
@@ -500,10 +496,6 @@ public class Module_Chat_Tcp : RTab
             r.Close();
             w.Close();
             TcpServer.Close();
-            if (serverThread != null)
-            {
-                serverThread.Abort();
-            }
         }
         base.EndGui();
     }
@@ -552,7 +544,7 @@ public class Module_Chat_Tcp : RTab
         userString = userString.BeforeLast("|");
         if (userString.IsNotEmpty())
         {
-            RunMethodNoWait("RunClientMethod", userString, "Chat", ChatName.v, TextToSend.vStr);
+            RunMethodNoWait("RunClientMethod", userString, "Chat", new object[] { ChatName.v, TextToSend.vStr });   // the last argument is the params array
             ChatText.v += "\n" + ChatName + ": " + TextToSend.vStr;
             TextToSend.v = string.Empty;
         }

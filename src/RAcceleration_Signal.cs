@@ -81,7 +81,7 @@ public class RAcceleration_Signal : RTab
 	public void CalcGraph() 
 	{
 		int sampleN = (int) settings.SmpN;
-		V2[] timeIQ = Signal.timeIQ;
+		V2[] timeIQ = Signal == null ? null : Signal.timeIQ;
 		// Skips drawing until the signal length matches SmpN, e.g. right after SmpN changed and
 		// before Generate resized timeIQ.
 		if (timeIQ == null || timeIQ.Length != sampleN)

@@ -216,7 +216,7 @@ public class RChronograph : RTab
 
 		float sMin = 0;
 
-		float[] vals = settings.UseSecondDerivative.v ? samples_dval : samples_dval2;
+		float[] vals = settings.UseSecondDerivative.v ? samples_dval2 : samples_dval;
 
 		for (int i=0; i<=9; i++)
 		{

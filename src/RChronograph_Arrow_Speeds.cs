@@ -88,6 +88,7 @@ public class RChronograph_Arrow_Speeds : RTab
 			if (pt1.x == pt2.x) {
 				numSame++;
 				pt1.y = (pt1.y + pt2.y * numSame) / (numSame + 1);
+				orderedPoints [count] = pt1;
 				orderedPoints.RemoveAt (count + 1);
 			} else {
 				numSame = 0;
@@ -152,7 +153,7 @@ public class RChronograph_Arrow_Speeds : RTab
 					// The values at 0 m are copied back to the arrow as its launch speed and drag.
 					if(dist == 0){
 						arrow.InitialVelocity.w = speed.Velocity;
-						arrow.Drag = speed.Drag;
+						arrow.Drag.w = speed.Drag;
 					}
 
 				}

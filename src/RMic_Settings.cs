@@ -113,7 +113,7 @@ public class RMic_Settings : RTab
     float waveK = l / (float)texW;
     // Spectrum bins per texture column: bin count over sample count, times duration squared.
     float freqK = Mic.ft_amp.Length / (float)Mic.samples.Length * box.duration * box.duration;
-    for (int i = 1; i < n; i++) {
+    for (int i = 1; i <= texW; i++) {
       int pFrom = (int)((i - 1) * waveK);
       int pTo = (int)(i * waveK);
 

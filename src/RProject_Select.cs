@@ -637,6 +637,7 @@ public class RProject_Select : RTab
                 }
                 catch (System.Exception e)
                 {
+                    which = null;   // the socket was closed: the thread ends
                 }
             }
         }

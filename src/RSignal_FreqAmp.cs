@@ -56,7 +56,7 @@ public class RSignal_FreqAmp : RTab
 
 		Axes.minw = new V3(-7, -11, -0.2f);
 		Axes.maxw = new V3(8, 0, -0.2f);
-		float smpIntmS = (float)Settings.Duration;
+		float smpIntmS = 1 / (float)Settings.Duration;
 		float y0 = 0;
 		float y1 = 1;
 
@@ -76,8 +76,8 @@ public class RSignal_FreqAmp : RTab
 		}
 
 		Axes.minv = new V3(0, y0, -0.2f);
-		// The x span covers SmpN/2 bins; with SmpN 32 and Duration 1.024 it ends at 15 * 1.024 =
-		// 15.36.
+		// The x span covers SmpN/2 bins 1/Duration apart; with SmpN 32 and Duration 0.032 s it ends
+		// at 15 / 0.032 = 468.75 Hz.
 		Axes.maxv = new V3(((int)Settings.SmpN / 2 - 1) * smpIntmS, y1, -0.2f);
 		Axes.minv2 = Axes.maxv2 = V3.zero;
 
@@ -106,7 +106,7 @@ public class RSignal_FreqAmp : RTab
 		if (freqAmp == null)
 			return;
 
-		float smpIntmS = (float)Settings.Duration;
+		float smpIntmS = 1 / (float)Settings.Duration;
 		int lineN = 0;
 		float lineWidthMM = 0.1f;
 

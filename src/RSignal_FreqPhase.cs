@@ -29,7 +29,7 @@ public class RSignal_FreqPhase : RTab
 		string s = string.Empty;
 		foreach (RSignal_FreqPhase_Sample s2 in Samples.Items)
 		{
-			s = s	.Append(s2.I.v.ToString("0.000000", "\t"), "\r\n");
+			s = s	.Append(new V2(s2.Freq.v, s2.PhaseSin.v).v.ToString("0.000000", "\t"), "\r\n");
 		}
 
 		RPackage.Clipboard = s;
@@ -57,11 +57,12 @@ public class RSignal_FreqPhase : RTab
     		{
     			var sample = Samples.AppendNewRowItem(this) as RSignal_FreqPhase_Sample;
 				sample.I.v = new V2(vs[0], vs[1]);
+				sample.Freq.v = sample.I.x; sample.PhaseSin.v = sample.I.y;
     		}
     	}
 
     	// Rows are sorted by their first column so pasted points can arrive in any order.
-    	Samples.Items = Samples.Items.OrderBy(a => ((IV2)a).V2.x).ToList();
+    	Samples.Items = Samples.Items.OrderBy(a => ((RSignal_FreqPhase_Sample)a).Freq.v).ToList();
     }
 
 	List<GameObject> lines = new List<GameObject>();
@@ -75,7 +76,7 @@ public class RSignal_FreqPhase : RTab
 
 		Axes.minw = new V3(-7, -11, -0.2f);
 		Axes.maxw = new V3(8, 0, -0.2f);
-		float smpIntmS = (float)Settings.Duration;
+		float smpIntmS = 1 / (float)Settings.Duration;
 		// Phase is in degrees, so the axis is fixed at ±180.
 		float y0 = -180;
 		float y1 = 180;
@@ -106,7 +107,7 @@ public class RSignal_FreqPhase : RTab
 		if (freqAmp == null)
 			return;
 
-		float smpIntmS = (float)Settings.Duration;
+		float smpIntmS = 1 / (float)Settings.Duration;
 		int lineN = 0;
 		float lineWidthMM = 0.1f;
 

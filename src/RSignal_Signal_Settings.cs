@@ -197,7 +197,7 @@ public partial class RSignal_Signal_Settings : RTab
 		for (int i = 0; i < sampleN2; i++)
 		{
 			var rec = FreqAmp.Samples.AppendNewRowItem(Signal) as RSignal_FreqAmp_Sample;
-			rec.Freq.w = i * (float)Duration / sampleN2;
+			rec.Freq.w = i / (float)Duration;
 			rec.Amp.w = rSignal.freqAmpPhase[i].x;
 		}
 
@@ -206,7 +206,7 @@ public partial class RSignal_Signal_Settings : RTab
 		for (int i = 0; i < sampleN2; i++)
 		{
 			var rec = FreqPhase.Samples.AppendNewRowItem(Signal) as RSignal_FreqPhase_Sample;
-			rec.Freq.w = i * (float)Duration;
+			rec.Freq.w = i / (float)Duration;
 			rec.PhaseSin.w = rSignal.freqAmpPhase[i].y;
 		}
 

@@ -12,9 +12,9 @@ public class RVibrate : RTab
   [RAtt(ERAtt.Name, "Test", ERAtt.Description, "Test vibration")]
   public REntryMethod Method_Test;
   /// <summary>
-  /// Vibrates the device once; devices without a vibration motor do nothing.
+  /// Vibrates the device once; on devices without a vibration motor Unity does nothing.
   /// </summary>
   public void Test() {
-    if (SystemInfo.supportsVibration) Handheld.Vibrate();
+    Handheld.Vibrate();
   }
 }

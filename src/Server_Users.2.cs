@@ -1,14 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using LorriMex;
 
 public partial class Server_Users
 {
     /// <summary>
-    /// Finds the location of each user whose Location is "?" or empty, one lookup per frame so the
-    /// GUI stays live; users sharing an IP share one lookup. A failed lookup is logged and leaves
-    /// "?", so a later Locate tries again.
+    /// Finds the location of each user whose Location is "?" or empty; users sharing an IP share one
+    /// lookup. The lookup asks an outside service, so it runs off the GUI thread while the coroutine
+    /// waits a frame at a time; a failed lookup is logged and leaves the Location as it was.
     /// </summary>
     IEnumerator LocateIP_Coroutine ()
     {
@@ -21,22 +22,24 @@ public partial class Server_Users
             }
             string location;
             if (!found.TryGetValue (user.IP.v, out location)) {
-                try {
-                    location = RBase.GetLocationFromIP (user.IP.v);
-                } catch (Exception e) {
-                    location = "?";
-                    if (server != null) {
-                        server.Log.LogText ("Locate IP " + user.IP.v + " Error " + e.Message);
-                    }
+                string ip = user.IP.v;
+                Task<string> lookup = Task.Run (() => RBase.GetLocationFromIP (ip));
+                while (!lookup.IsCompleted) {
+                    yield return null;
                 }
-                found [user.IP.v] = location;
-                yield return null;
+                location = lookup.Status == TaskStatus.RanToCompletion ? lookup.Result : null;
+                if (location == null && server != null) {
+                    server.Log.LogText ("Locate IP " + ip + " Error " + lookup.Exception.GetBaseException ().Message);
+                }
+                found [ip] = location;
                 if (i >= Users.Length || User (i) != user) {
                     i = -1;
                     continue;
                 }
             }
-            user.Location.v = location;
+            if (location != null) {
+                user.Location.v = location;
+            }
         }
         // New locations change the Location filter's items.
         if (showFilters) {

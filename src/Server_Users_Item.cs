@@ -261,7 +261,7 @@ public class Server_Users_Item : RTab
             w = new RSaveStream(client.GetStream());
             Connected.v = true;
 
-            startTime = DateTime.Now;
+            startTime = time = DateTime.Now;   // the silence timer starts at the connection, not at the row's creation
             StartTime.v = startTime.ToString("yyyy/MM/dd - HH:mm:ss");
 
             clientThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { } });   // a read on the closed socket ends the thread

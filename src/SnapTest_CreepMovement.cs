@@ -88,6 +88,8 @@ public partial class SnapTest_CreepMovement
     /// Value changed
     public override void ValueChanged(REntry entry = null, System.Object prevVal = null, bool save = false)
     {
+        // A tick box reports its change without the save flag; it takes effect as a saved change.
+        save |= entry is REntryBool;
         if (save == true)
         {
             // Show only items of the selected loads

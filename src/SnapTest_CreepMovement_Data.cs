@@ -27,7 +27,7 @@ public class SnapTest_CreepMovement_Data : RTab {
     {
         get
         {
-            return ParentTab as SnapTest_TestBase;
+            return (ParentTab == null ? null : ParentTab.ParentTab) as SnapTest_TestBase;
         }
     }
 

@@ -17,10 +17,10 @@ public class SnapTest_CreepRate_Data : RTab
     public REntryFloat Creep2;
 
     /// <summary>
-    /// Resolves only when this row sits under a SnapTest_TestBase; otherwise it and the two
-    /// properties below are null.
+    /// The row's parent is the Creep Rate tab; resolves when that tab sits under a
+    /// SnapTest_TestBase, otherwise it and the two properties below are null.
     /// </summary>
-    public SnapTest_TestBase TestBase { get { return ParentTab as SnapTest_TestBase; } }
+    public SnapTest_TestBase TestBase { get { return (ParentTab == null ? null : ParentTab.ParentTab) as SnapTest_TestBase; } }
     public SnapTest_CreepMovement CreepMovement { get { return TestBase == null ? null : TestBase.CreepMovement; } }
     public SnapTest_CreepRate CreepRate { get { return TestBase == null ? null : TestBase.CreepRate; } }
 

@@ -60,8 +60,8 @@ using UnityEngine;
         return name + suffix;
     }
 
-    public USnap_FacingBase GetPacket() => GetPacket(ID);
-    public USnap_FacingBase GetPacket(string id) => Test.tabs.Where(a =>a.Name == id).FirstOrDefault(a=>a) as USnap_FacingBase;
+    public SnapTest_TestBase GetPacket() => GetPacket(ID);
+    public SnapTest_TestBase GetPacket(string id) => Test.tabs.Where(a =>a.Name == id).FirstOrDefault(a=>a) as SnapTest_TestBase;
 
     public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false) {
         if (save && entry == ID) {

@@ -282,9 +282,9 @@ public class SnapTest_TestData : RTab
 							else
 							{
 								ducr.Creep1.w = float.NaN;
-								// Neighbour rows for Dial 1 must also have a hold time that does
-								// not start with ">". Dial 2 neighbours below need only a reading.
-								SnapTest_TestData_Data pd = (i + j - 1) >= 0 && data(i + j - 1).Dial1.vStr.IsNotEmpty() && data(i + j - 1).HT.v.IsNotEmpty() && !data(i + j - 1).HT.v.StartsWith(">") ? data(i + j - 1) : null;
+								// A neighbour row above must also have a hold time that does not
+								// start with "<" (a loading step, not this hold), for either dial.
+								SnapTest_TestData_Data pd = (i + j - 1) >= 0 && data(i + j - 1).Dial1.vStr.IsNotEmpty() && data(i + j - 1).HT.v.IsNotEmpty() && !data(i + j - 1).HT.v.StartsWith("<") ? data(i + j - 1) : null;
 								SnapTest_TestData_Data nd = (i + j + 1) < DataList.Length && data(i + j + 1).Dial1.vStr.IsNotEmpty() ? data(i + j + 1) : null;
 								if (pd != null && nd != null)
 								{
@@ -302,7 +302,7 @@ public class SnapTest_TestData : RTab
 							else
 							{
 								ducr.Creep2.w = float.NaN;
-								SnapTest_TestData_Data pd = (i + j - 1) >= 0 && data(i + j - 1).Dial2.vStr.IsNotEmpty() ? data(i + j - 1) : null;
+								SnapTest_TestData_Data pd = (i + j - 1) >= 0 && data(i + j - 1).Dial2.vStr.IsNotEmpty() && data(i + j - 1).HT.v.IsNotEmpty() && !data(i + j - 1).HT.v.StartsWith("<") ? data(i + j - 1) : null;
 								SnapTest_TestData_Data nd = (i + j + 1) < DataList.Length && data(i + j + 1).Dial2.vStr.IsNotEmpty() ? data(i + j + 1) : null;
 								if (pd != null && nd != null)
 								{
@@ -319,15 +319,15 @@ public class SnapTest_TestData : RTab
 		}
 
 		/// Calculate Creep:
-		/// Proof test: @17 - @12, or @11 - @8 without a 60 min reading
+		/// Proof test: @16 - @12, or @11 - @8 without a 60 min reading
 		/// Verification test: if (@16 != 0) @16 - @12 else @17 - @12
 		if (DataList.Length > 17)
 		{
 			if (Design.isProofTest)
 			{
-				if (data(17).Dial1.vStr.IsNotEmpty())
+				if (data(16).Dial1.vStr.IsNotEmpty())
 				{
-					Creep.w = (float)data(17).Dial1 - (float)data(12).Dial1; Creep.OriginalDescription = "Creep acceptance, 60 min - 10 min reading";
+					Creep.w = (float)data(16).Dial1 - (float)data(12).Dial1; Creep.OriginalDescription = "Creep acceptance, 60 min - 10 min reading";
 					Creep.Warning(U.IsUS ? Creep.v < 0.08f : Creep.v < 2f, "Creep acceptance must be less than " + (U.IsUS ? "0.08 inches" : "2 mm") + " - OK", "Creep acceptance must be less than " + (U.IsUS ? "0.08 inches" : "2 mm") + " - Not OK");
 				}
 				else

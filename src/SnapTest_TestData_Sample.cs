@@ -87,12 +87,13 @@ public class SnapTest_TestData_Sample : RTab
 	}
 
 	/// <summary>
-	/// An empty cell on a float entry becomes NaN, so blank readings stay blank.
+	/// An empty cell on a float entry becomes NaN, so blank readings stay blank; text goes to v
+	/// (vStr is only the edit buffer, and Calc and Save read LI and HT from v).
 	/// </summary>
 	public void SetValue(REntryUnitFormat entry, string v)
 	{
 		if (entry is REntryFloat) ((REntryFloat)entry).v = v.IsEmpty() ? float.NaN : v.ToFloat();
-		else entry.vStr = v;
+		else ((REntryString)entry).v = v;
 	}
 
 	/// <summary>

@@ -26,10 +26,10 @@ public class USnap_Levee_Lab_Tests : RTab
 
 	// convenience method for access to measurement list
 	public USnap_Levee_Lab_Tests_Item Facing(int i) { return i >= 0 && i  < Measurement.Length ? (USnap_Levee_Lab_Tests_Item) Measurement[i] : null; }
-	public USnap LSnap { get { return Tests==null ? null : Tests.ParentTab as USnap; } }
+	public USnap LSnap { get { return Tests==null || Tests.Levee==null ? null : Tests.Levee.LSnap; } }
 	
-	// testsview
-	public USnap_Levee_Lab_Tests Tests { get { return ParentTab as USnap_Levee_Lab_Tests; } }
+	// testsview: the Lab tab, whose tab list holds this table and one test tab per row after it
+	public USnap_Levee_Lab Tests { get { return ParentTab as USnap_Levee_Lab; } }
 	public IEnumerator GetEnumerator() { return Measurement.GetEnumerator(); }
 
 	// convenience method for access to measurement list
@@ -73,7 +73,7 @@ public class USnap_Levee_Lab_Tests : RTab
 	{
 		// Existing test tabs are pulled out first and reused by name, so a tab whose test still
 		// exists keeps its state; any left in usnaps at the end are destroyed.
-		List<RTab> usnaps = (from a in Tests.tabs where a.IsType(typeof(USnap_Levee_Lab_Tests_Item)) select a).ToList();
+		List<RTab> usnaps = (from a in Tests.tabs where a.IsType(typeof(USnap_Levee_Lab_Test)) select a).ToList();
 		foreach (RTab t in usnaps)
 			Tests.tabs.Remove(t);
 

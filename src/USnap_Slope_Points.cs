@@ -390,20 +390,20 @@ public class USnap_Slope_Points : RTab
 		// Pasting replaces all points; old ones are destroyed from the end so indices stay valid.
 		for (int i = Points.Length - 1; i >= 0; i--) Point(i).OnDestroy();
 		if (Points != null && Points.Items != null) Points.Items.Clear();
-		string[] lines = s.Split("\r\n");
+		string[] lines = RStringExtensions.Split(s, "\r\n");
 		for (int i = 0; i < lines.Length; i++)
 		{
 			// Tabs or spaces separate columns; lines with fewer than two fields, such as the
 			// trailing empty line, are skipped.
-			string[] two = lines[i].Split("\t ");
+			string[] two = RStringExtensions.Split(lines[i], "\t ");
 			if (two.Length >= 2)
 			{
 				USnap_Slope_Point pnt = Points.AppendNewRowItem(this, true) as USnap_Slope_Point;
 				pnt.XY.v = new rv(two[0], two[1]);
 			}
 		}
-		// Sort by x because pasted rows may arrive unordered.
-		Points.Items = Points.Items.OrderBy(a => ((IV2)a).V2.x).ToList();
+		// Sorts by x (pasted rows may arrive unordered) and refreshes each row's X and Y from XY.
+		BuildSpheres();
 
 		CalcSlopePoints();
 		LSnap.CalcSliceLines(true);

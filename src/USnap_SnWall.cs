@@ -76,11 +76,17 @@ public class USnap_SnWall : USnap_WallBase
 		}
 	}
 
-	// The global stability results (set by the Bishop search) are shown in the checks.
+	// The global stability results (set by the Bishop search) are shown in the checks, the factor
+	// of safety marked against 1.5 (1.1 seismic).
 	public override float circle_fs
 	{
 		get { return checks == null ? 0 : (float)checks.FoS; }
-		set { if (checks != null) checks.FoS.w = value; }
+		set
+		{
+			if (checks == null) return;
+			checks.FoS.w = value;
+			MarkFS(checks.FoS, value, LSnap != null && LSnap.Seismics.UseSeismics ? 1.1f : 1.5f);
+		}
 	}
 	public override V2 circle_center
 	{
@@ -229,17 +235,115 @@ public class USnap_SnWall : USnap_WallBase
 	#endregion
 
 	#region Calc
+	// Retained (weakest) soil, backslope and surcharge behind the wall, and the Coulomb active
+	// coefficient of the battered face; shared by the checks below.
+	float gam, phi, del, beta, qs, KA;
+	bool seis;
+
 	/// <summary>
-	/// Fills the checks, displacement and vars panels. Nail tendon strength comes first, since the
-	/// nail T-force diagrams start from it and from the nail head strength.
+	/// Fills the checks, displacement and vars panels (FHWA soil nail wall design: facing flexure
+	/// and punching, headed studs, nail tendon, external stability, LRFD ratios). Forces are in N
+	/// (per m of wall where the unit says so), lengths of facing parts in mm, strengths in MPa.
 	/// </summary>
 	public override void Calc()
 	{
-		if (wall == null || nails == null || LSnap == null || checks == null)
+		if (wall == null || nails == null || LSnap == null || checks == null || TabVars == null)
 			return;
+		USnap_Soils_Settings_Soil s = LSnap.Soils.Settings.Soils.Length == 0 ? null : LSnap.Soils.Settings.GetMinPhiSoil();
+		if (s == null)
+			return;
+		seis = LSnap.Seismics.UseSeismics;
+		gam = s.GammaS;
+		phi = s.Phi;
+		del = s.Delta > 0 ? (float)s.Delta : phi * 2 / 3f;
+		V2 top = WallTop;
+		float H = Mathf.Abs((float)wall.H), x1 = top.x + Mathf.Max(H, 1);
+		beta = Mathf.Min(RMath.ATanDeg(LSnap.Supports.GetSurfaceY(x1) - top.y, x1 - top.x), phi - 1);
+		qs = LSnap.Surcharge.GetQ(top.x + H / 2).y;
+		KA = Ka(phi, del, beta, -(float)wall.theta, 0);
 		CalcNailTendon();
-		CalcNailHead();
+		CalcFacing(H);
+		CalcExternal(H);
+		if (!isASD)
+			CalcLRFD(H);
 		CalcDisplacement();
+	}
+
+	/// <summary>
+	/// Coulomb (psi = 0) or Mononobe-Okabe active coefficient; theta is the back face from vertical,
+	/// positive when it leans away from the soil, psi = atan(kh / (1 - kv)).
+	/// </summary>
+	static float Ka(float phi, float del, float beta, float theta, float psi)
+	{
+		float c = RMath.CosDeg(del + theta + psi);
+		float r = Mathf.Sqrt(Mathf.Max(0, RMath.SinDeg(phi + del) * RMath.SinDeg(phi - beta - psi)) / (c * RMath.CosDeg(beta - theta)));
+		return RMath.CosDeg(phi - theta - psi).Sqr() / (RMath.CosDeg(psi) * RMath.CosDeg(theta).Sqr() * c * (1 + r).Sqr());
+	}
+
+	/// <summary>
+	/// Nominal unit moment (N-m/m) of a section whose steel yields T (N per m) at depth d (mm).
+	/// </summary>
+	static float Moment(float T, float d, float fc)
+	{
+		return T * (d - T / (1.7f * fc * 1000f)) / 1000f;
+	}
+
+	static void Mark(REntry e, int level, string rule)
+	{
+		e.Description = (level == 0 ? "[Check] " : level == 1 ? "[Warning] " : "[Error] ") + e.OriginalDescription + ", " + rule;
+	}
+
+	/// <summary>
+	/// Marks a factor of safety: OK at min, a warning between 1 and min, an error below 1.
+	/// </summary>
+	static void MarkFS(REntry e, float fs, float min)
+	{
+		Mark(e, fs >= min ? 0 : fs >= 1 ? 1 : 2, "minimum " + min.ToString("0.0#") + (fs >= min ? ", OK" : ", not OK"));
+	}
+
+	/// <summary>
+	/// Steel area (mm^2 per m) and yield force (N per m) of a facing in one direction, at midspan
+	/// (m) and at the nail head (n): the mesh, the bars of a cast-in-place facing at their spacing,
+	/// and a shotcrete facing's bearing or waler bars at each nail head over the nail spacing.
+	/// </summary>
+	void Steel(USnap_Facing_mesh mesh, USnap_Facing_bars bars, bool vertical, out float am, out float an, out float Tm, out float Tn)
+	{
+		am = Tm = 0;
+		float sw = mesh == null ? 0 : vertical ? mesh.S_vw : mesh.S_hw;
+		if (sw > 0)
+		{
+			am = mesh.A_wire * 1000f / sw;
+			Tm = am * mesh.Mesh_Fy;
+		}
+		an = am;
+		Tn = Tm;
+		if (bars == null)
+			return;
+		float d = vertical ? bars.dB : bars.dW, fy = vertical ? bars.ReBar_Fy : bars.Waler_Fy, Ab = Mathf.PI * d * d / 4;
+		float a = bars.IsCIP ? Ab * 1000f / (vertical ? bars.vr : bars.hr)
+			: (vertical ? bars.Has_V_Bars ? bars.V_Bars : 0 : bars.Has_H_Bars ? bars.H_Bars : 0) * Ab / (vertical ? (float)nails.S_H : (float)nails.S_V);
+		if (float.IsNaN(a) || float.IsInfinity(a))
+			return;
+		an += a;
+		Tn += a * fy;
+		if (bars.IsCIP)
+		{
+			am += a;
+			Tm += a * fy;
+		}
+	}
+
+	/// <summary>
+	/// Nail head strength in punching of a cone of effective diameter DCp, base diameter DC and
+	/// depth hC (mm): V_N = 0.33 sqrt(f'c) pi D'c hc, less the soil pressure on the cone base.
+	/// </summary>
+	float Punching(float fc, float DCp, float DC, float hC, float CS, out float VN, out float AC, out float AGC)
+	{
+		VN = 0.33f * Mathf.Sqrt(fc) * Mathf.PI * DCp * hC;
+		AC = Mathf.PI * DC * DC / 4;
+		AGC = nails.bar == null ? 0 : Mathf.PI * nails.bar.D * nails.bar.D / 4;
+		float k = CS * (AC - AGC) / ((float)nails.S_V * (float)nails.S_H * 1e6f - AGC);
+		return k < 1 ? VN / (1 - k) : VN;
 	}
 
 	/// <summary>
@@ -250,7 +354,7 @@ public class USnap_SnWall : USnap_WallBase
 		USnap_Bars_Bar bar = nails.bar;
 		float AN = bar == null ? 0 : bar.BarArea();
 		float TNN = bar == null ? 0 : AN * (float)bar.Bar_Fy;
-		float fos = bar == null ? 1 : (float)(LSnap.Seismics.UseSeismics ? bar.Bar_Fys_FoS : bar.Bar_Fy_FoS);
+		float fos = bar == null ? 1 : (float)(seis ? bar.Bar_Fys_FoS : bar.Bar_Fy_FoS);
 		float TN = fos > 0 ? TNN / fos : TNN;
 		if (sc_vars3 != null)
 		{
@@ -263,25 +367,402 @@ public class USnap_SnWall : USnap_WallBase
 	}
 
 	/// <summary>
-	/// T_F is the lowest allowable nail head strength of the facing (flexure, punching, headed
-	/// studs) that has been found, and the tendon strength where none has.
+	/// Allowable nail head strengths of the temporary shotcrete facing (flexure, punching through
+	/// the bearing plate) and of the permanent cast-in-place facing (flexure, punching through the
+	/// headed studs, stud tension); T_F is the lowest, against the service load
+	/// t_F = F_F K_A gamma H S_H S_V. The shotcrete's upper cantilever above the top nail row is
+	/// checked in one-way shear and moment, and the cast-in-place one for crack control (AASHTO
+	/// 8.16.8). Development and splice lengths follow AASHTO 8.25, 8.30 and 8.32.
 	/// </summary>
-	void CalcNailHead()
+	void CalcFacing(float H)
 	{
-		float tn = IsCIP ? (cip_vars3 == null ? 0 : (float)cip_vars3.TN) : (sc_vars3 == null ? 0 : (float)sc_vars3.TN);
-		float tf = float.PositiveInfinity;
-		if (IsSC && sc_vars2 != null)
+		float Sv = nails.S_V, Sh = nails.S_H, Cd = nails.C_d, KLC = KA * RMath.CosDeg(del);
+		// Upper cantilever service shear (N/m) and moment (N-m/m) at the top nail row.
+		float v = KLC * (gam * Cd * Cd / 2 + qs * Cd) * 1000f, mS = KLC * (gam * Cd * Cd * Cd / 6 + qs * Cd * Cd / 2) * 1000f;
+		float TN = sc_vars3 != null ? (float)sc_vars3.TN : cip_vars3 != null ? (float)cip_vars3.TN : 0, TF = TN;
+		USnap_Facing_sc sc = IsCIP ? wall.cip.sc : wall.sc;
+		if (sc != null && sc.shotcrete != null && sc.plate != null)
 		{
-			if (sc_vars2.TF_F > 0) tf = Mathf.Min(tf, sc_vars2.TF_F);
-			if (sc_vars2.TF_P > 0) tf = Mathf.Min(tf, sc_vars2.TF_P);
+			float fc = sc.shotcrete.f_cp / 1000f, h = sc.shotcrete.hc_sc, bPL = sc.plate.b_PL;
+			float fos = seis ? sc.shotcrete.TFs_FoS : sc.shotcrete.TF_FoS;
+			float am, an, Tm, Tn;
+			Steel(sc.HasMesh ? sc.mesh : null, sc.HasBars ? sc.bars : null, true, out am, out an, out Tm, out Tn);
+			float mNeg = Moment(Tn, h / 2, fc), mPos = Moment(Tm, h / 2, fc);
+			float TFN_F = sc.shotcrete.CF_sc * (mNeg + mPos) * 8 * Sh / Sv;
+			float VN, AC, AGC;
+			float TFN_P = Punching(fc, bPL + h, bPL + 2 * h, h, sc.shotcrete.CS_sc, out VN, out AC, out AGC);
+			TF = Mathf.Min(TF, Mathf.Min(TFN_F, TFN_P) / fos);
+			if (sc_vars1 != null)
+			{
+				sc_vars1.AS_NEG.w = an;
+				sc_vars1.AS_POS.w = am;
+				sc_vars1.mV_NEG.w = mNeg;
+				sc_vars1.mV_POS.w = mPos;
+				sc_vars1.DCp.w = bPL + h;
+				sc_vars1.DC.w = bPL + 2 * h;
+				sc_vars1.VN.w = VN;
+				sc_vars1.AC.w = AC;
+				sc_vars1.AGC.w = AGC;
+			}
+			USnap_Facing_bars bars = sc.HasBars ? sc.bars : null;
+			float dB = bars == null ? 0 : bars.dB, dW = bars == null ? 0 : bars.dW;
+			float devLen = bars == null ? h / 2 : Mathf.Max(bars.Lc_vb * 1000f / 20, 15 * dB, h / 2);
+			// Waler bar development (AASHTO 8.25.1: 0.02 Ab fy / sqrt(f'c), at least 0.06 db fy, and
+			// 300 mm) and its class B splice, 1.3 L_D.
+			float LDB = bars == null ? 0 : Mathf.Max(0.02f * Mathf.PI * dW * dW / 4 * bars.Waler_Fy / Mathf.Sqrt(fc), 0.06f * dW * bars.Waler_Fy);
+			float LDw = bars == null ? 0 : Mathf.Max(LDB, 300);
+			// Welded smooth wire mesh (AASHTO 8.30.2: 3.3 Aw fy / (sw sqrt(f'c)), at least 150 mm);
+			// its splice is 1.5 L_D, one cross wire spacing plus 50 mm, and 150 mm at least.
+			USnap_Facing_mesh mesh = sc.HasMesh ? sc.mesh : null;
+			float LD = mesh == null || mesh.S_vw <= 0 ? 0 : Mathf.Max(3.3f * mesh.A_wire * mesh.Mesh_Fy / (mesh.S_vw * Mathf.Sqrt(fc)), 150);
+			if (sc_vars2 != null)
+			{
+				sc_vars2.TFN_F.w = TFN_F;
+				sc_vars2.TF_F.w = TFN_F / fos;
+				sc_vars2.TFN_P.w = TFN_P;
+				sc_vars2.TF_P.w = TFN_P / fos;
+				sc_vars2.Max_Dev_Len.w = devLen;
+				sc_vars2.CVB.w = Tn > 0 ? 100 * (Tn - Tm) / Tn : 0;
+				sc_vars2.LDBwb.w = LDB;
+				sc_vars2.LDwb.w = LDw;
+				sc_vars2.LD.w = LD;
+				sc_vars2.Max_Dev_Len_Mesh.w = mesh == null ? 0 : Mathf.Max(1.5f * LD, mesh.S_hw + 50, 150);
+			}
+			// Bearing bars cross the punching cone and are developed on both sides of it.
+			float LVB = (bPL + h + 2 * devLen) / 1000f;
+			float VNS = 0.17f * Mathf.Sqrt(fc) * 1000f * h / 2;
+			checks.V.w = VNS / fos;
+			checks.M.w = mNeg / fos;
+			checks.LVB.w = LVB;
+			checks.LS.w = 1.3f * LDw;
+			Mark(checks.V, v <= checks.V.w ? 0 : 2, "v = " + v.ToString("0") + " N/m" + (v <= checks.V.w ? " <= V, OK" : " > V, not OK"));
+			Mark(checks.M, mS <= checks.M.w ? 0 : 2, "m_S^ = " + mS.ToString("0") + " N-m/m" + (mS <= checks.M.w ? " <= M, OK" : " > M, not OK"));
+			if (bars != null && bars.Has_V_Bars)
+				Mark(checks.LVB, bars.Lc_vb >= LVB ? 0 : 2, "L_c_vb^^ = " + bars.Lc_vb.vStr + (bars.Lc_vb >= LVB ? " >= L_VB^, OK" : " < L_VB^, not OK"));
+			else
+				checks.LVB.Description = checks.LVB.OriginalDescription;
+			if (sc_vars3 != null)
+			{
+				sc_vars3.KA.w = KA;
+				sc_vars3.KA_LC.w = KLC;
+				sc_vars3.v.w = v;
+				sc_vars3.VNS.w = VNS;
+				sc_vars3.mS.w = mS;
+			}
 		}
-		if (IsCIP && cip_vars3 != null)
+
+		USnap_Facing_cip cip = IsCIP ? wall.cip : null;
+		if (cip != null && cip.concrete != null)
 		{
-			if (cip_vars3.TF_F > 0) tf = Mathf.Min(tf, cip_vars3.TF_F);
-			if (cip_vars3.TF_P > 0) tf = Mathf.Min(tf, cip_vars3.TF_P);
-			if (cip_vars3.TF_HST > 0) tf = Mathf.Min(tf, cip_vars3.TF_HST);
+			float fc = cip.concrete.f_cp / 1000f, h = cip.concrete.hc_cip, d = h / 2;
+			float fos = seis ? cip.concrete.PFs_FoS : cip.concrete.PF_FoS;
+			float am, an, Tm, Tn;
+			USnap_Facing_bars bars = cip.HasBars ? cip.bars : null;
+			Steel(cip.HasMesh ? cip.mesh : null, bars, true, out am, out an, out Tm, out Tn);
+			float mNeg = Moment(Tn, d, fc), mPos = Moment(Tm, d, fc);
+			float TFN_F = cip.concrete.CF_cip * (mNeg + mPos) * 8 * Sh / Sv;
+			// Punching through the headed studs (cone depth L_S - t_H + t_P, effective diameter the
+			// lesser of S_HS + hc and 2 hc), else through the temporary facing's bearing plate.
+			USnap_Facing_cip_stud stud = cip.HasStuds ? cip.stud : null;
+			float hC = stud != null ? stud.Lh_stud - stud.th_stud + stud.PThick_stud : h;
+			float DCp = stud != null ? Mathf.Min(stud.Shs_stud + hC, 2 * hC) : (sc != null && sc.plate != null ? (float)sc.plate.b_PL : 0) + hC;
+			float VN, AC, AGC;
+			float TFN_P = Punching(fc, DCp, DCp + hC, hC, cip.concrete.CS_cip, out VN, out AC, out AGC);
+			float TFN_HST = stud == null ? 0 : stud.N_H * Mathf.PI * stud.dhs_stud * stud.dhs_stud / 4 * stud.Fy_stud;
+			float TF_HST = stud == null ? 0 : TFN_HST / (seis ? stud.HTs_FoS : stud.HT_FoS);
+			TF = Mathf.Min(TF, Mathf.Min(TFN_F, TFN_P) / fos);
+			if (stud != null)
+				TF = Mathf.Min(TF, TF_HST);
+			if (cip_vars2 != null)
+			{
+				cip_vars2.AS_NEG.w = an;
+				cip_vars2.AS_POS.w = am;
+				cip_vars2.mV_NEG.w = mNeg;
+				cip_vars2.mV_POS.w = mPos;
+				cip_vars2.hc_pl.w = hC;
+				cip_vars2.DCp.w = DCp;
+				cip_vars2.DC.w = DCp + hC;
+			}
+			if (cip_vars3 != null)
+			{
+				cip_vars3.VN.w = VN;
+				cip_vars3.AC.w = AC;
+				cip_vars3.AGC.w = AGC;
+				cip_vars3.TFN_F.w = TFN_F;
+				cip_vars3.TF_F.w = TFN_F / fos;
+				cip_vars3.TFN_P.w = TFN_P;
+				cip_vars3.TF_P.w = TFN_P / fos;
+				cip_vars3.TFN_HST.w = TFN_HST;
+				cip_vars3.TF_HST.w = TF_HST;
+				cip_vars3.KA_LC.w = KLC;
+			}
+			// Crack control at service load (AASHTO 8.16.8): F_s = z / (d_c A)^(1/3), at most
+			// 0.6 fy, for severe exposure (z = 23000 N/mm) and d_c = 50 mm; the service stress of the
+			// cracked section is f_s = m_S / (A_s j d).
+			float fy = am > 0 ? Tm / am : 414, sp = bars != null ? (float)bars.vr : cip.HasMesh && cip.mesh != null ? (float)cip.mesh.S_vw : 0;
+			float AE = 2 * 50 * sp, rho = am / (1000f * d), n = 200000f / (4700f * Mathf.Sqrt(fc));
+			float k = Mathf.Sqrt(2 * rho * n + (rho * n).Sqr()) - rho * n, j = 1 - k / 3;
+			checks.Fs_cip.w = AE > 0 ? Mathf.Min(23000f / Mathf.Pow(50 * AE, 1 / 3f), 0.6f * fy) : 0.6f * fy;
+			checks.fs_cip.w = am > 0 ? mS * 1000f / (am * j * d) : 0;
+			Mark(checks.fs_cip, checks.fs_cip.w <= checks.Fs_cip.w ? 0 : 2, checks.fs_cip.w <= checks.Fs_cip.w ? "f_s^ <= F_s^, OK" : "f_s^ > F_s^, not OK");
+			if (cip_vars1 != null)
+			{
+				cip_vars1.ALB_cip.w = am;
+				cip_vars1.AE_cip.w = AE;
+				cip_vars1.rho_cip.w = rho;
+				cip_vars1.ncip.w = n;
+				cip_vars1.kcip.w = k;
+				cip_vars1.jcip.w = j;
+			}
 		}
-		checks.TF.w = float.IsInfinity(tf) ? tn : tf;
+		checks.TF.w = TF;
+		// Service load at the nail head; F_F of the bearing plate, 1 without a temporary facing.
+		float FF = sc != null && sc.plate != null ? (float)sc.plate.F_F : 1;
+		checks.tF.w = FF * KA * gam * H * Sh * Sv * 1000f;
+		bool ok = checks.tF.w <= TF;
+		Mark(checks.tF, ok ? 0 : 2, "t_F^ " + (ok ? "<=" : ">") + " T_F^ = " + TF.ToString("0") + " N" + (ok ? ", OK" : ", not OK"));
+	}
+
+	/// <summary>
+	/// External stability of the nailed block, from the toe to a vertical back through the top
+	/// nail's tail (width B = L cos(delta) + H tan(batter)): weights V1 (block), V2 (backslope
+	/// wedge above it) and the surcharge F2 on it, the active thrust F_T on the back of effective
+	/// height h with the interface friction taken as the backslope angle, and with seismic loading
+	/// the Mononobe-Okabe thrust P_AE and the block inertia P_IR (AASHTO A_m, H2). Sliding on the
+	/// foundation soil, the eccentricity of the resultant about the toe (B/6, B/4 seismic) and the
+	/// bearing of the foundation soil (Terzaghi with the effective width B - 2e).
+	/// </summary>
+	void CalcExternal(float H)
+	{
+		USnap_Soils_Settings_Soil f = LSnap.Soils.Settings.GetSoilLayerAt(WallBase - 0.01f * V2.YAxis);
+		if (f == null)
+			return;
+		USnap_Nails_Nail last = nails.NailList.Length == 0 ? null : nails.nail(nails.NailList.Length - 1);
+		float L = last != null ? (float)last.L : (float)nails.L, dl = last != null ? (float)last.delta : (float)nails.delta;
+		float t = RMath.TanDeg((float)wall.theta), tb = Mathf.Max(0, RMath.TanDeg(beta));
+		float B = L * RMath.CosDeg(dl) + H * t, w2 = B - H * t;
+		float h = H + w2 * tb, H2 = H + 0.5f * H * tb / (1 - 0.5f * tb);
+		float kh = LSnap.Seismics.Kh, kv = LSnap.Seismics.Kv, psi = RMath.ATanDeg(kh / (1 - kv));
+		float Kas = Ka(phi, beta, beta, 0, 0), KAE = Ka(phi, beta, beta, 0, psi);
+		float V1 = gam * (H * B - H * H * t / 2) * 1000f, Vw = gam * w2 * w2 * tb / 2 * 1000f, F2 = qs * w2 * 1000f;
+		float FTs = gam * h * h * Kas / 2 * 1000f, FTq = qs * Kas * h * 1000f, FT = FTs + FTq;
+		float cb = RMath.CosDeg(beta), sb = RMath.SinDeg(beta);
+		float A = LSnap.Seismics.A, Am = (1.45f - A) * A;
+		float PIR = 0.5f * Am * gam * H2 * H * 1000f, PAE = gam * (1 - kv) * h * h * KAE / 2 * 1000f + FTq;
+		// Moments about the toe of the weights and of the thrust.
+		float x1 = (H * B * B / 2 - H * H * H * t * t / 6) / (H * B - H * H * t / 2);
+		float W = V1 + Vw + F2, MR = V1 * x1 + Vw * (H * t + 2 * w2 / 3) + F2 * (H * t + w2 / 2);
+		float FH = seis ? PAE * cb + PIR : FT * cb, FV = (seis ? PAE : FT) * sb;
+		float MO = seis ? PAE * cb * h / 2 + PIR * H2 / 2 : (FTs * h / 3 + FTq * h / 2) * cb;
+		float e = B / 2 - (MR + FV * B - MO) / (W + FV), Bp = Mathf.Max(B - 2 * Mathf.Abs(e), 0.001f);
+		float sigma = (W + FV) / Bp / 1000f;
+		float qult = (float)f.cohesion * f.Nc + 0.5f * f.GammaS * Bp * f.Ngamma + f.GammaS * Mathf.Max(0, (float)wall.Embedment) * f.Nq;
+		float fsBC = seis ? 2.3f : 2.5f;
+		checks.FSsl.w = FH > 0 ? ((float)f.cohesion * B * 1000f + (W + FV) * RMath.TanDeg(f.Phi)) / FH : 99;
+		checks.ecc.w = e;
+		checks.FSbc.w = sigma > 0 ? qult / sigma : 99;
+		MarkFS(checks.FSsl, checks.FSsl.w, seis ? 1.1f : 1.5f);
+		MarkFS(checks.FSbc, checks.FSbc.w, fsBC);
+		float eMax = B / (seis ? 4 : 6);
+		Mark(checks.ecc, Mathf.Abs(e) <= eMax ? 0 : 2, "|e| " + (Mathf.Abs(e) <= eMax ? "<=" : ">") + " B/" + (seis ? 4 : 6) + " = " + eMax.ToString("0.00") + " m");
+
+		USnap_SnWall_ExStability_Vars1 v1 = TabVars.exVars;
+		USnap_SnWall_ExStability_Vars2 v2 = TabVars.exVars2;
+		USnap_SnWall_ExStability_Vars3 v3 = TabVars.exVars3;
+		USnap_SnWall_ExStability_Vars4 v4 = TabVars.exVars4;
+		if (v1 == null || v2 == null || v3 == null || v4 == null)
+			return;
+		v1.theta.w = 0;
+		v1.beta.w = beta;
+		v1.qs.w = qs;
+		v1.phi.w = phi;
+		v1.phi_f.w = f.Phi;
+		v1.gamma1.w = gam;
+		v1.gamma2.w = f.GammaS;
+		v1.c.w = f.cohesion;
+		v1.delta.w = beta;
+		v2.B.w = B;
+		v2.h.w = h;
+		v2.Ngamma.w = f.Ngamma;
+		v2.Nc.w = f.Nc;
+		v2.Nq.w = f.Nq;
+		v2.H2.w = H2;
+		v2.Ka.w = Kas;
+		v2.S.w = psi;
+		v3.KAE.w = KAE;
+		v3.FT.w = FT;
+		v3.FH.w = FT * cb;
+		v3.FV.w = FT * sb;
+		v3.V2.w = Vw;
+		v3.V1.w = V1;
+		v3.F2.w = F2;
+		v3.PAE.w = PAE;
+		v3.PAEH.w = PAE * cb;
+		v4.PAEV.w = PAE * sb;
+		v4.A.w = A;
+		v4.Am.w = Am;
+		v4.PIR.w = PIR;
+		v4.YIR.w = H2 / 2;
+		v4.sigmaV.w = sigma;
+		v4.q_ult.w = qult;
+		v4.q_allow.w = qult / fsBC;
+	}
+
+	/// <summary>
+	/// LRFD (FHWA GEC 7, 2015): the nail load T_max = K_A (gamma H + q_s) S_H S_V and the load at
+	/// the nail head T_o = T_max (0.6 + 0.2 (S_max - 1)); the factored resistances of the facing
+	/// in flexure (both directions), punching and headed-stud tension over T_o, of each nail in
+	/// pullout behind the slip surface and in tension over T_max, and the facing's reinforcement
+	/// ratios against their limits. LRFD_all also checks a cast-in-place wall's temporary facing.
+	/// </summary>
+	void CalcLRFD(float H)
+	{
+		RProject_Settings set = Pkg.Project.Settings;
+		if (set.facing == null || set.pullout == null || set.nailTension == null)
+			return;
+		float Sv = nails.S_V, Sh = nails.S_H, Smax = Mathf.Max(Sv, Sh);
+		float Tmax = KA * (gam * H + qs) * Sh * Sv, To = Tmax * (0.6f + 0.2f * (Smax - 1));
+		USnap_Facing_sc sc = IsSC ? wall.sc : IsCIP && set.isLRFD_all ? wall.cip.sc : null;
+		USnap_Facing_cip cip = IsCIP ? wall.cip : null;
+		float RFF = float.PositiveInfinity, RFP = float.PositiveInfinity, RFH = float.NaN;
+		USnap_SnWall_LRFD_Vars1 l1 = TabVars.lrfd_Vars_1;
+		USnap_SnWall_LRFD_Vars2 l2 = TabVars.lrfd_Vars_2;
+		USnap_SnWall_LRFD_Vars3 l3 = TabVars.lrfd_Vars_3;
+		USnap_SnWall_LRFD_Vars4 l4 = TabVars.lrfd_Vars_4;
+		USnap_SnWall_LRFD_Vars5 l5 = TabVars.lrfd_Vars_5;
+		// The temporary facing first; the permanent facing's values are the ones shown.
+		for (int k = 0; k < 2; k++)
+		{
+			bool temp = k == 0;
+			if (temp ? sc == null || sc.shotcrete == null || sc.plate == null : cip == null || cip.concrete == null)
+				continue;
+			float fc = temp ? sc.shotcrete.f_cp / 1000f : cip.concrete.f_cp / 1000f, h = temp ? sc.shotcrete.hc_sc : cip.concrete.hc_cip;
+			float CF = temp ? sc.shotcrete.CF_sc : cip.concrete.CF_cip, CP = temp ? (float)sc.shotcrete.C_P : 1;
+			USnap_Facing_mesh mesh = temp ? (sc.HasMesh ? sc.mesh : null) : (cip.HasMesh ? cip.mesh : null);
+			USnap_Facing_bars bars = temp ? (sc.HasBars ? sc.bars : null) : (cip.HasBars ? cip.bars : null);
+			float avm, avn, ahm, ahn, Tvm, Tvn, Thm, Thn;
+			Steel(mesh, bars, true, out avm, out avn, out Tvm, out Tvn);
+			Steel(mesh, bars, false, out ahm, out ahn, out Thm, out Thn);
+			float rff = CF * Mathf.Min((Moment(Tvn, h / 2, fc) + Moment(Tvm, h / 2, fc)) * 8 * Sh / Sv, (Moment(Thn, h / 2, fc) + Moment(Thm, h / 2, fc)) * 8 * Sv / Sh) / 1000f;
+			USnap_Facing_cip_stud stud = !temp && cip.HasStuds ? cip.stud : null;
+			float hC = stud != null ? stud.Lh_stud - stud.th_stud + stud.PThick_stud : h;
+			float DCp = stud != null ? Mathf.Min(stud.Shs_stud + hC, 2 * hC) : (sc != null && sc.plate != null ? (float)sc.plate.b_PL : 0) + hC;
+			float VF = 0.33f * Mathf.Sqrt(fc) * Mathf.PI * DCp * hC / 1000f;
+			RFF = Mathf.Min(RFF, rff);
+			RFP = Mathf.Min(RFP, CP * VF);
+			if (IsSC == temp)
+			{
+				float fy = avm > 0 ? Tvm / avm : bars != null ? (float)bars.ReBar_Fy : 414;
+				float[] rho = new float[] { avn, avm, ahn, ahm }.Select(a => a / (1000f * h / 2) * 100).ToArray();
+				float rmin = 20 * Mathf.Sqrt(fc) / fy, rmax = 50 * fc / fy * 600 / (600 + fy);
+				if (l1 != null && l2 != null && l3 != null)
+				{
+					l1.phi_FF.w = set.facing.Phi_FF;
+					l1.R_FF.w = rff;
+					l1.T_o.w = To;
+					l1.C_F.w = CF;
+					l1.h.w = h;
+					l1.a_vn.w = avn;
+					l1.a_vm.w = avm;
+					l1.a_hn.w = ahn;
+					l1.a_hm.w = ahm;
+					l2.f_yf.w = fy;
+					l2.T_max.w = Tmax;
+					l2.S_max.w = Smax;
+					l2.A_VH.w = (avn - avm) * Sh;
+					l2.A_HH.w = (ahn - ahm) * Sv;
+					l2.rho_min.w = rmin;
+					l2.rho_max.w = rmax;
+					l2.f_cp.w = fc * 1000f;
+					l3.rho_vn.w = rho[0];
+					l3.rho_vm.w = rho[1];
+					l3.rho_hn.w = rho[2];
+					l3.rho_hm.w = rho[3];
+					l3.phi_FP.w = set.facing.Phi_FP;
+					l3.R_FP.w = CP * VF;
+					l3.V_F.w = VF;
+					l3.C_P.w = CP;
+					l3.D_Cp.w = DCp / 1000f;
+					l3.h_C.w = hC / 1000f;
+				}
+				checks.rho.w = new V2(rho.Min(), rho.Max());
+				bool ok = rho.Min() >= rmin && rho.Max() <= rmax;
+				Mark(checks.rho, ok ? 0 : 2, "{r}_min^ = " + rmin.ToString("0.00") + "% to {r}_max^ = " + rmax.ToString("0.00") + "%" + (ok ? ", OK" : ", not OK"));
+			}
+			if (l4 != null)
+			{
+				l4.L_BP.w = sc != null && sc.plate != null ? sc.plate.b_PL / 1000f : 0;
+				l4.h_t.w = sc != null && sc.shotcrete != null ? sc.shotcrete.hc_sc / 1000f : 0;
+			}
+			if (stud != null)
+			{
+				float AS = Mathf.PI * stud.dhs_stud * stud.dhs_stud / 4;
+				RFH = stud.N_H * AS * stud.Fy_stud / 1000f;
+				if (l4 != null && l5 != null)
+				{
+					l4.S_HS.w = stud.Shs_stud / 1000f;
+					l4.L_S.w = stud.Lh_stud / 1000f;
+					l4.t_H.w = stud.th_stud / 1000f;
+					l4.t_P.w = stud.PThick_stud / 1000f;
+					l5.phi_FH.w = set.facing.Phi_FH;
+					l5.R_FH.w = RFH;
+					l5.N_H.v = stud.N_H;
+					l5.A_S.w = AS;
+					l5.f_yhs.w = stud.Fy_stud;
+				}
+				USnap_SnWall_LRFD_Vars6 l6 = TabVars.lrfd_Vars_6;
+				if (l6 != null)
+				{
+					l6.A_E.w = Mathf.PI / 4 * (l6.D_E - 0.9743f / l6.n_t).Sqr();
+					l6.A_H.w = Mathf.PI * stud.dh_stud * stud.dh_stud / 4;
+					l6.t_H.w = stud.th_stud;
+					l6.D_H.w = stud.dh_stud;
+					l6.D_S.w = stud.dhs_stud;
+				}
+			}
+		}
+		MarkRatio(checks.FlexureRatio, set.facing.Phi_FF * RFF / To);
+		MarkRatio(checks.PunchingRatio, set.facing.Phi_FP * RFP / To);
+		if (float.IsNaN(RFH))
+		{
+			checks.StudRatio.w = 0;
+			checks.StudRatio.Description = checks.StudRatio.OriginalDescription;
+		}
+		else
+			MarkRatio(checks.StudRatio, set.facing.Phi_FH * RFH / To);
+
+		// Each nail: pullout over its length behind the slip surface (L_fail from the global
+		// stability), and tension of its bar (grade 150 bars take the high-strength factors).
+		float ratio = float.PositiveInfinity;
+		foreach (USnap_Nails_Nail n in nails.NailList.Items)
+		{
+			USnap_Bars_Bar bar = n.bar ?? nails.bar;
+			if (bar == null)
+				continue;
+			bool high = bar.Bar_Fy >= 800;
+			n.phi_T.w = seis ? (high ? set.nailTension.Phi_T_seis_high : set.nailTension.Phi_T_seis_mild) : (high ? set.nailTension.Phi_T_static_high : set.nailTension.Phi_T_static_mild);
+			n.R_T.w = bar.BarArea() * bar.Bar_Fy / 1000f;
+			float lf = float.IsNaN(n.L_fail.w) ? 0 : Mathf.Max(0, (float)n.L_fail), len = Mathf.Max(0, (float)n.L - lf), rpo = 0, fpo = 1;
+			V2 dir = (n.EndPoint.w - n.StartPoint.w).Normalize;
+			for (int i = 0; i < 20 && len > 0; i++)
+			{
+				USnap_Soils_Settings_Soil soil = LSnap.Soils.Settings.GetSoilLayerAt(n.StartPoint.w + dir * (lf + (i + 0.5f) * len / 20));
+				rpo += Mathf.PI * bar.D / 1000f * soil.qu * len / 20;
+				fpo = Mathf.Min(fpo, soil.Phi_PO > 0 ? (float)soil.Phi_PO : (float)set.pullout.Phi_PO_all);
+			}
+			n.phi_PO.w = fpo;
+			n.R_PO.w = rpo;
+			if (n.isInstalled || nailN == 0)
+				ratio = Mathf.Min(ratio, Mathf.Min(fpo * rpo, n.phi_T * n.R_T) / Tmax);
+		}
+		if (!float.IsInfinity(ratio))
+			MarkRatio(checks.NailRatio, ratio);
+	}
+
+	static void MarkRatio(REntryFloat e, float ratio)
+	{
+		e.w = ratio;
+		Mark(e, ratio >= 1 ? 0 : 2, ratio >= 1 ? "resistance >= load, OK" : "resistance < load, not OK");
 	}
 
 	/// <summary>

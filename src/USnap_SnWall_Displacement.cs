@@ -9,9 +9,9 @@ public class USnap_SnWall_Displacement : RTab
     /// Typical values are 0.001 for weathered rock or stiff soil, 0.002 for sandy soil and 0.003
     /// for fine-grained soil.
     /// </summary>
-    [RAtt(ERAtt.Name, "{d}_h / H^", ERAtt.Description, "Displacement ratio: (weathered rock/stiff soil: 0.001) (sandy soil: 0.002) (fine-grained soil: 0.003)", ERAtt.Format, "0.000")]
+    [RAtt(ERAtt.Name, "{d}_h / H^", ERAtt.Description, "Displacement ratio: (weathered rock/stiff soil: 0.001) (sandy soil: 0.002) (fine-grained soil: 0.003)", ERAtt.Format, "0.000", ERAtt.Val, 0.002f)]
     public REntryFloat dh_H;
-    [RAtt(ERAtt.Name, "{k}", ERAtt.Description, "Damping coefficient used to estimate wall displacement: (weathered rock/stiff soil: 0.8) (sandy soil: 1.25) (fine-grained soil: 1.5)", ERAtt.Format, "0.00")]
+    [RAtt(ERAtt.Name, "{k}", ERAtt.Description, "Damping coefficient used to estimate wall displacement: (weathered rock/stiff soil: 0.8) (sandy soil: 1.25) (fine-grained soil: 1.5)", ERAtt.Format, "0.00", ERAtt.Val, 1.25f)]
     public REntryFloat C;
     [RAtt(ERAtt.Name, "{d}", ERAtt.Description, "Estimated displacement at the top of soil nail wall", ERAtt.Unit, "mm", ERAtt.Format, "0.0", ERAtt.ReadOnly)]
     public REntryFloat d;

@@ -37,7 +37,9 @@ public class USnap_SnWall_ExStability_Vars2 : RTab
   {
     get
     {
-      return ParentTab as USnap;
+      // This tab is an item of the wall's Vars tab, so USnap is above the wall.
+      USnap_SnWall w = ParentTab == null ? null : ParentTab.ParentTab as USnap_SnWall;
+      return w == null ? null : w.LSnap;
     }
   }
 

@@ -38,4 +38,13 @@ public class USnap_SnWall_ExStability_Vars3 : RTab
   [RAtt(ERAtt.Name, "P_AE_H^^", ERAtt.Description, "Horizontal lateral earth pressure with seismic", ERAtt.Unit, "N/m", ERAtt.Format, "0.0",
   ERAtt.ShowIf, "UseSeismic", true, ERAtt.ReadOnly)]
   public REntryFloat PAEH;
+
+  public bool UseSeismic
+  {
+    get
+    {
+      USnap_SnWall w = ParentTab == null ? null : ParentTab.ParentTab as USnap_SnWall;
+      return w != null && w.LSnap != null && (bool)w.LSnap.Seismics.UseSeismics;
+    }
+  }
 }

@@ -34,4 +34,13 @@ public class USnap_SnWall_ExStability_Vars4 : RTab
   /// </summary>
   [RAtt(ERAtt.Name, "q_allow^", ERAtt.ReadOnly, ERAtt.Description, "Terzaghi bearing capacity q_allow^ = q_ult^/FOS", ERAtt.Unit, "kPa", ERAtt.Format, "0")]
   public REntryFloat q_allow;
+
+  public bool UseSeismic
+  {
+    get
+    {
+      USnap_SnWall w = ParentTab == null ? null : ParentTab.ParentTab as USnap_SnWall;
+      return w != null && w.LSnap != null && (bool)w.LSnap.Seismics.UseSeismics;
+    }
+  }
 }

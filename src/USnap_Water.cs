@@ -118,18 +118,19 @@ public class USnap_Water : RTab
             Point(i).OnDestroy();
         if (Points != null && Points.Items != null)
             Points.Items.Clear();
-        string[] ss = s.Split("\r\n");
+        string[] ss = RStringExtensions.Split(s, "\r\n");
         for (int i = 0; i < ss.Length; i++)
         {
-            string[] xy = ss[i].Split("\t ");
+            string[] xy = RStringExtensions.Split(ss[i], "\t ");
             if (xy.Length >= 2)
             {
                 USnap_Water_Point pnt = Points.AppendNewRowItem(this) as USnap_Water_Point;
                 pnt.XY.v = new V2(xy[0], xy[1]);
             }
         }
-        // Pasted rows may be in any order. GetY and the slice lines need points ascending in X.
-        Points.Items = Points.Items.OrderBy(a => ((IV2)a).V2.x).ToList();
+        // Pasted rows may be in any order. GetY and the slice lines need points ascending in X;
+        // BuildSpheres sorts them and refreshes each row's X and Y from XY.
+        BuildSpheres();
         LSnap.RecalcSliceLines();
     }
 

@@ -175,6 +175,7 @@ namespace LorriMex
             if (o is DateTime) return (DateTime)o;
             string s = Text(o);
             DateTime d;
+            if (string.IsNullOrEmpty(s)) return DateTime.MinValue;   // no date yet, as ToFloat reads "" as 0
             if (format != null && DateTime.TryParseExact(s, format, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out d)) return d;
             if (DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces, out d)) return d;
             return DateTime.Parse(s, CultureInfo.InvariantCulture);

@@ -26,8 +26,9 @@ namespace UnityPlayer
       ["Android_Chronograph_Free"] = Chrono, ["Android_Chronograph_Pro"] = Chrono,
       ["Android_01"] = "System:RSystem;Compass:RCompass;Acceleration:RAcceleration;Gyro:RGyro;Proximity:RProximity;GPS:RGps;Barometer:RBarometer;" +
         "Vibrate:RVibrate;Mic:RMic;Spk:RSpk;Camera:RCamera;Video:RVideo;RGB Light:RRgbLight;S Pin:RSPin;Battery:RBattery",
-      ["SNAP_2"] = SnapWithTest, ["SNAP_2013"] = SnapWithTest, ["USnap"] = SnapWithTest, ["LSnap"] = Snap, ["ArmorMax_Design_Tool"] = Snap,
-      ["Server"] = "RProject:RProject;Server:Server",
+      ["SNAP_2"] = SnapWithTest, ["SNAP_2013"] = SnapWithTest, ["USnap"] = SnapWithTest, ["LSnap"] = Snap, ["ArmorMax_Design_Tool"] = Snap, ["SNAP3"] = Snap + ";GPU:GPU",
+      ["Server"] = "RProject:RProject;Server:Server", ["Rockery"] = "Rockery:Module_Rockery", ["BookReader"] = "BookReader:Module_BookReader",
+      ["Chat"] = "Chat:Module_Chat", ["StartUp"] = "StartUp:Module_StartUp",
     };
     // Templates the code clones with owner.GetComponentInChildren<T>() (USnap_Supports/Facings/Levee_Lab_Tests, SnapTest).
     static readonly Dictionary<string, string> Templates = new Dictionary<string, string>
@@ -47,9 +48,12 @@ namespace UnityPlayer
       "USnap_SnWall_TabVars.LRFD_Vars_1=USnap_SnWall_LRFD_Vars1 USnap_SnWall_TabVars.LRFD_Vars_2=USnap_SnWall_LRFD_Vars2 USnap_SnWall_TabVars.LRFD_Vars_3=USnap_SnWall_LRFD_Vars3 " +
       "USnap_SnWall_TabVars.LRFD_Vars_4=USnap_SnWall_LRFD_Vars4 USnap_SnWall_TabVars.LRFD_Vars_5=USnap_SnWall_LRFD_Vars5 USnap_SnWall_TabVars.LRFD_Vars_6=USnap_SnWall_LRFD_Vars6 " +
       "USnap_Soils_Settings.SoilExcavation=USnap_Soils_Excavation USnap_Supports_Segments.Walls=USnap_Supports_Segment USnap_Supports_Settings.Walls=USnap_Supports_Support " +
-      "USnap_Surcharge.Points=USnap_Surcharge_Item USnap_Tubes.GenerateTubes=USnap_Tubes_Generate";
-    // Components that call GetComponent<AudioSource>() on their own GameObject.
-    static readonly string[] WithAudio = { "RPackage", "RMic_Settings", "RSpk", "RSignal_Signal_Settings" };
+      "USnap_Surcharge.Points=USnap_Surcharge_Item USnap_Tubes.GenerateTubes=USnap_Tubes_Generate Module_Rockery_Project.Projects=Module_Rockery_Project_Item";
+    // Class each REntryLink's Link_Packet (set in the inspector) names, from the code's casts of its Link.
+    const string LinkTable = "USnap_Nails.Bars=USnap_Bars_Bar USnap_Nails.Tubes=USnap_Tubes_Tube USnap_Nails_Nail.Bars=USnap_Bars_Bar " +
+      "USnap_Nails_Nail.Tubes=USnap_Tubes_Tube USnap_Tubes_Tube.Bars=USnap_Bars_Bar";
+    // Tabs that call GetComponent<AudioSource>() on their own GameObject (RPackage gets one below).
+    static readonly string[] WithAudio = { "RMic_Settings", "RSpk", "RSignal_Signal_Settings" };
 
     public RPackage Pkg { get; private set; }
     public bool QuitRequested => quit || Engine.QuitRequested;
@@ -57,6 +61,7 @@ namespace UnityPlayer
     public readonly List<string> Notes = new List<string>();   // what the player could not build
     readonly Dictionary<string, Type> tabTypes;
     readonly Dictionary<string, string> rows = RowTable.Split(' ').Select(s => s.Split('=')).ToDictionary(a => a[0], a => a[1]);
+    readonly Dictionary<string, string> links = LinkTable.Split(' ').Select(s => s.Split('=')).ToDictionary(a => a[0], a => a[1]);
     readonly List<Component> built = new List<Component>();   // the scene's components, row prototypes left out
     readonly List<(Component, FieldInfo)> late = new List<(Component, FieldInfo)>();
     int inRow;
@@ -79,6 +84,11 @@ namespace UnityPlayer
       if (testing) RPackage.testing = true;
       Engine.QuitRequested = false;
       Input.location.isEnabledByUser = true;
+      if (pkg.ToString().StartsWith("Android_"))   // a phone: its sensors are there, their readings come from the commands
+      {
+        SystemInfo.supportsLocationService = SystemInfo.supportsAccelerometer = SystemInfo.supportsGyroscope = true;
+        WebCamTexture.devices = new[] { new WebCamDevice("Back Camera", false), new WebCamDevice("Front Camera", true) };
+      }
       tabTypes = typeof(RTab).Assembly.GetTypes().Where(t => typeof(RTab).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition)
         .GroupBy(t => t.Name, StringComparer.OrdinalIgnoreCase).ToDictionary(g => g.Key, g => g.First(), StringComparer.OrdinalIgnoreCase);
       foreach (string[] e in scene.Split(';').Select(s => s.Split(':')))
@@ -91,16 +101,18 @@ namespace UnityPlayer
       }
       var pg = new GameObject("RPackage");
       pg.SetActive(false); roots.Add(pg);
-      Pkg = pg.AddComponent<RPackage>();
+      Pkg = pg.AddComponent<RPackage>(); pg.AddComponent<AudioSource>();   // PlayChirp, the chronograph's recording
       Pkg.Package = pkg;
       // The camera rig the code reaches through RPackage: characterController.GetComponent<RSE_CameraWalker>(), whose Awake
-      // finds "Main Camera"; mainCamera.GetComponent<RSE_CameraRotator/SmoothMouse>(), the rotator's Awake reads its parent's walker.
+      // finds "Main Camera"; mainCamera.GetComponent<RSE_CameraRotator/SmoothMouse>(), the rotator reads its parent's walker and Animation.
       GameObject walker = Child(pg, "First Person Controller"), cam = Child(walker, "Main Camera");
-      walker.AddComponent<RSE_CameraWalker>();
+      walker.AddComponent<RSE_CameraWalker>(); walker.AddComponent<Animation>();
       cam.tag = "MainCamera";
       cam.AddComponent<Camera>(); cam.AddComponent<AudioSource>(); cam.AddComponent<SmoothMouse>();
       Wire(cam.AddComponent<RSE_CameraRotator>(), new List<Component>());
       Pkg.characterController = walker; Pkg.mainCamera = cam;
+      // A prefab, not a scene tab: USnap_Soils.RebuildTabs destroys its own soilPoints tab and clones this one per soil layer.
+      if (scene.Contains(":USnap")) Pkg.SoilPoints = (USnap_Soil_Points)Build(Child(pg, "SoilPoints"), typeof(USnap_Soil_Points), new List<Component>());
       Wire(Pkg, new List<Component> { Pkg });
       // References to other scene objects: RPackage's tabs by type, general MonoBehaviour fields by the class their
       // name gives (RChronograph.Wind -> RChronograph_Wind, RChronograph_Arrow_Tab.Chronograph_Arrow_Item -> RChronograph_Arrow_Item).
@@ -147,12 +159,20 @@ namespace UnityPlayer
         if (!typeof(MonoBehaviour).IsAssignableFrom(t)) { object p = Placeholder(t, f.Name, go); if (p != null) f.SetValue(c, p); continue; }
         if (c is RPackage || t.Assembly != c.GetType().Assembly) { if (inRow == 0) late.Add((c, f)); continue; }
         if (!typeof(RTab).IsAssignableFrom(t)) { if (!t.IsAbstract) f.SetValue(c, Build(Child(go, f.Name), t, chain)); continue; }   // each tab's RAxes
-        Component anc = chain.Take(chain.Count - 1).LastOrDefault(a => t.IsInstanceOfType(a));
-        if (anc != null) f.SetValue(c, anc);
-        else if (!t.IsAbstract && !t.IsInstanceOfType(c) && chain.Count < 24) f.SetValue(c, Build(Child(go, f.Name), t, chain));
+        // A field typed as an ancestor (or itself) refers back to it: left null, as RTab.StartGui would take it for a
+        // child tab; the code finds the ancestor through ParentTab.
+        if (!t.IsAbstract && !chain.Any(a => t.IsInstanceOfType(a)) && chain.Count < 24) f.SetValue(c, Build(Child(go, f.Name), t, chain));
       }
       foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
       {
+        if (f.GetValue(c) is REntryLink link && link.Link_Packet == null && links.TryGetValue(c.GetType().Name + "." + f.Name, out string lt))
+        {
+          GameObject lg = Child(go, lt);   // a blank of the linked class, as the inspector's reference to a prefab
+          lg.SetActive(false);
+          inRow++;
+          link.Link_Packet = (RTab)Build(lg, TabType(lt, f.Name), chain);
+          inRow--;
+        }
         if (!(f.GetValue(c) is REntryList list) || list.RowItem != null) continue;
         Type row = RowType(c.GetType(), f);
         if (row == null) { Notes.Add("no row class for " + c.GetType().Name + "." + f.Name); continue; }
@@ -200,7 +220,7 @@ namespace UnityPlayer
         if (name.IndexOf("camera", StringComparison.OrdinalIgnoreCase) >= 0)
         {
           g.AddComponent<Camera>();
-          if (name == "mainCamera") g.tag = "MainCamera";
+          if (name == "mainCamera") { g.tag = "MainCamera"; g.AddComponent<RSE_CameraRotator>().enabled = false; }   // the wind tabs make it Pkg.cameraRotator
         }
         else
         {
@@ -216,6 +236,7 @@ namespace UnityPlayer
       if (t == typeof(GUISkin)) return new GUISkin();
       if (t == typeof(GUIStyle)) return new GUIStyle();
       if (t == typeof(Mesh)) return new Mesh { name = name };
+      if (t == typeof(AnimationClip)) return new AnimationClip { name = name };
       if (typeof(Behaviour).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly && !t.IsAbstract) return Child(parent, name).AddComponent(t);   // Terrain, Camera, Light
       return null;
     }
@@ -284,7 +305,7 @@ namespace UnityPlayer
 
     public const string Help = "screen | click TEXT [N] | type LABEL = VALUE (LABEL #N: N-th text field) | slide LABEL = VALUE | key [ctrl+|shift+|alt+]KEYNAME\n" +
       "scroll PIXELS | frames N | compass DEG | gravity X Y Z | accel X Y Z | location LAT LON [ALT] | touch X Y | drag X1 Y1 X2 Y2\n" +
-      "mic FILE.wav | clipboard [TEXT] | log | help | quit\n";
+      "mic FILE.wav | clipboard [TEXT with \\t \\n] | log | help | quit\n";
 
     /// <summary>Runs one typed command; returns what it prints.</summary>
     public string Execute(string line)
@@ -313,7 +334,7 @@ namespace UnityPlayer
           case "compass":
             float deg = Floats(arg, 1)[0];
             Input.compass.trueHeading = Input.compass.magneticHeading = deg;
-            Input.compass.timestamp = Time.time;
+            Input.compass.timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;   // seconds since 1970, as Unity gives it
             return Settle();
           case "gravity": { float[] v = Floats(arg, 3); Input.gyro.gravity = new Vector3(v[0], v[1], v[2]); return Settle(); }
           case "accel":
@@ -346,7 +367,7 @@ namespace UnityPlayer
             return string.Empty;
           case "clipboard":
             if (arg.Length == 0) return GUIRecorder.Clipboard + "\n";
-            GUIRecorder.Clipboard = arg;
+            GUIRecorder.Clipboard = arg.Replace("\\t", "\t").Replace("\\n", "\r\n");   // typed \t and \n: a table as a spreadsheet copies it
             return string.Empty;
           case "log": return Engine.Errors.Count == 0 ? "(no errors)\n" : string.Join("\n", Engine.Errors) + "\n";
           case "help": return Help;
@@ -364,9 +385,12 @@ namespace UnityPlayer
       Engine.Quit();
     }
 
-    /// <summary>Tears the scene down without OnApplicationQuit, so a test can start again in the same process.</summary>
+    /// <summary>Ends the scene without ending the process (RPackage.OnApplicationQuit would), so a test can start again:
+    /// the tabs' EndGui saves them as quitting does, then every GameObject is destroyed.</summary>
     public void Close()
     {
+      if (Pkg != null && Pkg.tabs != null)
+        foreach (RTab t in Pkg.tabs.ToArray()) try { t.EndGui(); } catch (Exception e) { Debug.LogException(e); }
       foreach (GameObject g in roots.Concat(Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)).Distinct().ToArray())
         Object.DestroyImmediate(g);
       Engine.QuitRequested = false;

@@ -1,0 +1,20 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityPlayer;
+
+/// <summary>Starts a package through the player's own code. One work folder per test process (RFile keeps the first one),
+/// and the previous scene is closed first (quitting would end the process).</summary>
+public static class Run
+{
+  public static readonly string Data = Path.Combine(Path.GetTempPath(), "player-tests-" + Environment.ProcessId);
+  static Player current;
+
+  public static Player Start(string package, bool testing = false)
+  {
+    current?.Close();
+    Engine.Errors.Clear();
+    current = Player.Start(package, Data, testing);
+    return current;
+  }
+}

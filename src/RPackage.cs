@@ -529,6 +529,17 @@ public class RPackage : RTab
         }
         if (Package == ERPackage.SNAP3) { gpu = AddTab("GPU", typeof(GPU)) as GPU; }
         break;
+      case ERPackage.GSE:
+        AddTab(obj.GetComponentInChildren<RProject>());
+        AddTab("Materials", typeof(Module_Materials));
+        AddTab("SlopeSection", typeof(Module_SlopeSection));
+        AddTab("Subsurface", typeof(Module_Subsurface));
+        AddTab("Briririx", typeof(Module_Briririx));
+        AddTab("Truck", typeof(Module_Truck));
+        AddTab("DEM", typeof(Module_DEM));
+        surface = AddTab("Surface", typeof(RSurface)) as RSurface;
+        AddTab("SNProof", typeof(SNProof));
+        break;
       case ERPackage.Rockery:
         AddTab("Rockery", typeof(Module_Rockery));
         break;

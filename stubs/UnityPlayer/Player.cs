@@ -29,6 +29,8 @@ namespace UnityPlayer
       ["SNAP_2"] = SnapWithTest, ["SNAP_2013"] = SnapWithTest, ["USnap"] = SnapWithTest, ["LSnap"] = Snap, ["ArmorMax_Design_Tool"] = Snap, ["SNAP3"] = Snap + ";GPU:GPU",
       ["Server"] = "RProject:RProject;Server:Server", ["Rockery"] = "Rockery:Module_Rockery", ["BookReader"] = "BookReader:Module_BookReader",
       ["Chat"] = "Chat:Module_Chat", ["StartUp"] = "StartUp:Module_StartUp",
+      ["GSE"] = "RProject:RProject;Materials:Module_Materials;SlopeSection:Module_SlopeSection;Subsurface:Module_Subsurface;Briririx:Module_Briririx;" +
+        "Truck:Module_Truck;DEM:Module_DEM;Surface:RSurface;SNProof:SNProof",
     };
     // Templates the code clones with owner.GetComponentInChildren<T>() (USnap_Supports/Facings/Levee_Lab_Tests, SnapTest).
     static readonly Dictionary<string, string> Templates = new Dictionary<string, string>

@@ -67,10 +67,12 @@ public class Module_Rockery_Bishop : RTab
 		IsCalculating = true;
 		// Runs on a background thread; results only mark build flags, and UpdateGui creates the
 		// Unity meshes on the main thread, since Unity objects cannot be built from other threads.
-		// One run at a time: the runs share SliceLines and Elements.
+		// One run at a time: the runs share SliceLines and Elements; IsCalculating stays set until the last one ends.
+		Interlocked.Increment(ref calcRuns);
 		new Thread(() => { lock (calcLock) Calc_Thread(); }) { IsBackground = true, Priority = System.Threading.ThreadPriority.Highest }.Start();
 	}
 	readonly object calcLock = new object();
+	int calcRuns;
 	public bool IsCalculating { get; set; }
 	void Calc_Thread()
 	{
@@ -353,7 +355,7 @@ public class Module_Rockery_Bishop : RTab
 
 		Set_FoS_Checks();
 
-		IsCalculating = false;
+		IsCalculating = Interlocked.Decrement(ref calcRuns) > 0;
 	}
 
 	public void Set_FoS_Checks()
@@ -412,7 +414,8 @@ public class Module_Rockery_Bishop : RTab
 			oldElements = null;
 		}
 
-		if(Elements_BuildMesh2D)
+		// Built once no run is left, so a queued run never refills the lists being drawn.
+		if(Elements_BuildMesh2D && !IsCalculating)
 		{
 			Elements.BuildMesh2D_GameObject(transform, palette, true);
 
@@ -427,7 +430,7 @@ public class Module_Rockery_Bishop : RTab
 			old_fsMeshObj = null;
 		}
 
-		if(fsMeshObj_BuildMesh2D)
+		if(fsMeshObj_BuildMesh2D && !IsCalculating)
 		{
 			fsMesh = new Mesh();
 			fsMesh.vertices = fsMesh_vertices;

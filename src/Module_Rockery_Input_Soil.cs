@@ -49,9 +49,9 @@ public class Module_Rockery_Input_Soil : RTab
 	
 #region Properties
 	/// <summary>
-	/// Assumes the parent tab is a Module_Rockery; any other parent type makes this cast throw.
+	/// Through Input while this tab is a row of Input's list; a loaded project makes the module its parent tab.
 	/// </summary>
-	public Module_Rockery Rockery{ get{return (ParentTab!=null)?(Module_Rockery)ParentTab:null;} }
+	public Module_Rockery Rockery{ get{return (Input!=null)?Input.Rockery:ParentTab as Module_Rockery;} }
 	public Module_Rockery_Project Project{ get{return (Rockery==null)?null:Rockery.Project;} }
 	public Module_Rockery_Input Input{ get{return (ParentEntryList==null)?null:ParentEntryList.parentTab as Module_Rockery_Input;} }
 	/// <summary>

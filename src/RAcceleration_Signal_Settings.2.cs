@@ -33,10 +33,10 @@ public partial class RAcceleration_Signal_Settings
 		// IFFT rebuilds the Nyquist bin from bins N/2-2..N/2+2, so at least 8 samples are needed.
 		if (sampleN < 8) yield break;
 		freq0 = 1; freq1 = sampleN / 2 - 1; nn = freq1 - freq0 + 1;
-		ft = new V2[sampleN];
-		for (int f = freq0; f <= freq1; f++) ft[f] = new V2(1, RRandom.Float() * 2 * RMath.PI).ToIQ();
-		float cost = CrestFactor(ft), bestCost = cost, t = 0.05f;
-		best_ft = ft.Copy();
+		V2[] cur = new V2[sampleN];   // not ft, which CalcFt overwrites with the shown signal's transform
+		for (int f = freq0; f <= freq1; f++) cur[f] = new V2(1, RRandom.Float() * 2 * RMath.PI).ToIQ();
+		float cost = CrestFactor(cur), bestCost = cost, t = 0.05f;
+		best_ft = cur.Copy();
 		freqShift = RMath.PI;
 		for (int step = 0; step < 100; step++)
 		{
@@ -44,12 +44,12 @@ public partial class RAcceleration_Signal_Settings
 			for (int k = 0; k < 10 * nn; k++)
 			{
 				int f = RRandom.Int(freq0, freq1);
-				ft2 = ft.Copy();
-				ft2[f] = new V2(1, ft[f].ToAmpPhase().y + (2 * RRandom.Float() - 1) * freqShift).ToIQ();
+				ft2 = cur.Copy();
+				ft2[f] = new V2(1, cur[f].ToAmpPhase().y + (2 * RRandom.Float() - 1) * freqShift).ToIQ();
 				float cost2 = CrestFactor(ft2);
 				if (!accept(cost2 - cost, t)) continue;
-				nsucc++; ft = ft2; cost = cost2;
-				if (cost < bestCost) { bestCost = cost; best_ft = ft.Copy(); }
+				nsucc++; cur = ft2; cost = cost2;
+				if (cost < bestCost) { bestCost = cost; best_ft = cur.Copy(); }
 			}
 			V2[] s = best_ft.Copy();
 			s.IFFT();

@@ -254,7 +254,7 @@ public class RChronograph : RTab
 
 					sMax = 0;
 
-					for (int j=i + ((t_arrow + t_bow) * freq * duration / n_w).Round(); j<w; j++)
+					for (int j=i + ((t_arrow + t_bow) * freq / n_w).Round(); j<w; j++)
 					{
 						vals[j].SetMax(ref sMax);
 					}

@@ -107,6 +107,8 @@ public class RChronograph_Arrow_Speeds : RTab
 				slopes [i].y = (ptsByDist[i].x - ptsByDist[i-1].x) / ( ptsByDist[i].y - ptsByDist[i-1].y); // Backward difference
 			}else if(i > 0 && i < slopes.Length-1) {
 				slopes [i].y = (ptsByDist[i+1].x - ptsByDist[i-1].x) / (ptsByDist[i+1].y - ptsByDist[i-1].y); // central difference
+			}else {
+				slopes [i].y = ptsByDist[i].x / ptsByDist[i].y; // a single distance: its average speed
 			}
 		}
 

@@ -86,7 +86,7 @@ public class REntryString : REntryUnitFormat
 		// Writes the backing field so the setter does not rewrite vStr from the field being
 		// committed.
 		_v = vStr;
-		parentTab.ValueChanged (this, cashed);
+		parentTab.ValueChanged (this, cashed, true);
 	}
 	#endregion
 	

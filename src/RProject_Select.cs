@@ -228,7 +228,8 @@ public class RProject_Select : RTab
         login.ShowTrial = licenses == 0;
         SetParameter("Name", upgrade);
 
-        Pkg.Upgrade = (ERUpgrade)Enum.Parse(typeof(ERUpgrade), upgrade);
+        ERUpgrade level;   // the server sends "?" for an account with no upgrade level: no upgrade, and the rest of the answer still shows
+        Pkg.Upgrade = Enum.TryParse(upgrade, out level) ? level : ERUpgrade.Demo;
 
         login.latestVersion.v = latestVersion;
         login.currentVersion.v = Pkg.currentVersion;
@@ -263,7 +264,8 @@ public class RProject_Select : RTab
         login.ShowTrial = licenses == 0;
         SetParameter("Name", upgrade);
 
-        Pkg.Upgrade = (ERUpgrade) Enum.Parse(typeof(ERUpgrade), upgrade);
+        ERUpgrade level;   // the server sends "?" for an account with no upgrade level: no upgrade, and the rest of the answer still shows
+        Pkg.Upgrade = Enum.TryParse(upgrade, out level) ? level : ERUpgrade.Demo;
 
         login.latestVersion.v = latestVersion;
         login.currentVersion.v = Pkg.currentVersion;

@@ -15,14 +15,14 @@ public class RProject_Select_Language: RTab {
   public REntryBool Chinese;
 
   /// <summary>
-  /// Only a saved change refreshes the disclaimer, the tab menu and the names. The order keeps the
-  /// disclaimer current before the menus are rebuilt.
+  /// A change of language (a toggle, which reports no save; not StartGui's pass) refreshes the
+  /// disclaimer, the tab menu and the names, the disclaimer first.
   /// </summary>
   public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false) {
-    if(save) {
+    if(!InStartGui && (entry == English || entry == Chinese)) {
       Pkg.tcp.Disclaimer.SetDisclaimer();
       Pkg.ResetTabMenu();
-      Pkg.SetNameDescription();
+      foreach(RTab tab in Pkg.tabs) { tab.SetNameDescription(); }   // RPackage has no entry fields of its own
     }
     base.ValueChanged(entry, prevVal, save);
   }

@@ -7,7 +7,7 @@ using ZaldeZa.Demo;
 /// </summary>
 public class RSpring
 {
-    public RDemSpring Dem;
+    public RDemSpring Dem = new RDemSpring();
     public RTetraElement Element;
     public RTetraElement BackElement;
 }

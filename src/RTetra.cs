@@ -28,8 +28,8 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
     /// The default box is 0 to 10 on every axis until SetMinMaxResolution replaces it.
     /// </summary>
     protected RMinMax MinMax = new RMinMax() { Min = V3.zero, Max = new V3(10) };
-    public V3 Min { get { return MinMax.Min; } }
-    public V3 Max { get { return MinMax.Max; } }
+    public V3 Min { get { return MinMax.Min; } set { MinMax.Min = value; } }
+    public V3 Max { get { return MinMax.Max; } set { MinMax.Max = value; } }
     public V3 Extent() { return MinMax.Extent(); }
     public float Resolution = 1f;
     /// <summary>

@@ -130,11 +130,11 @@ public class Server_Log : RTab
         while (ServerRunning) {
             // Polls Pending every 100 ms rather than blocking in AcceptTcpClient, so clearing
             // ServerRunning ends the loop.
-            if (!server.Pending ()) {
+            if (acceptingClient || !server.Pending ()) {
                 Thread.Sleep (100);
             } else {
-                // Only one pending client is held; a second accept before UpdateGui runs replaces
-                // the first.
+                // One client is held at a time: the next waits in the listener's queue until
+                // UpdateGui has taken this one.
                 userClient = server.AcceptTcpClient ();
                 userClient.SendBufferSize = RPackage.TcpBufferSize;
                 userClient.ReceiveBufferSize = RPackage.TcpBufferSize;

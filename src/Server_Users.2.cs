@@ -27,8 +27,8 @@ public partial class Server_Users
                 while (!lookup.IsCompleted) {
                     yield return null;
                 }
-                location = lookup.Status == TaskStatus.RanToCompletion ? lookup.Result : null;
-                if (location == null && server != null) {
+                location = lookup.IsFaulted ? null : lookup.Result;
+                if (lookup.IsFaulted && server != null) {
                     server.Log.LogText ("Locate IP " + ip + " Error " + lookup.Exception.GetBaseException ().Message);
                 }
                 found [ip] = location;

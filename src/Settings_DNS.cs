@@ -105,9 +105,7 @@ public class Module_StartUp_Settings : RTab
         while (DateTime.Now - t0 < System.TimeSpan.FromSeconds(sleepTime_s))
         {
             Thread.Sleep(1000);
-            // TimeSpan.Seconds is only the seconds component, so waits of 60 seconds or more show
-            // a wrong countdown.
-            RBase.Status("Set IP in " + (sleepTime_s - (DateTime.Now - t0).Seconds).Round() + " seconds", 0);
+            RBase.Status("Set IP in " + (sleepTime_s - (float)(DateTime.Now - t0).TotalSeconds).Round() + " seconds", 0);
         }
 
         Run();
@@ -118,7 +116,7 @@ public class Module_StartUp_Settings : RTab
         while (DateTime.Now - t0 < System.TimeSpan.FromSeconds(sleepTime_s))
         {
             Thread.Sleep(1000);
-            RBase.Status("Starting Google Chrome in " + (sleepTime_s - (DateTime.Now - t0).Seconds).Round() + " seconds", 0);
+            RBase.Status("Starting Google Chrome in " + (sleepTime_s - (float)(DateTime.Now - t0).TotalSeconds).Round() + " seconds", 0);
         }
 
         RBase.Status("Running Google Chrome", 0);

@@ -89,7 +89,7 @@ public partial class SnapTest_CreepMovement
     public override void ValueChanged(REntry entry = null, System.Object prevVal = null, bool save = false)
     {
         // A tick box reports its change without the save flag; it takes effect as a saved change.
-        save |= entry is REntryBool;
+        save |= !InStartGui && entry is REntryBool;
         if (save == true)
         {
             // Show only items of the selected loads

@@ -114,7 +114,7 @@ public class SnapTest_CreepRate : RTab
   public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false)
   {
     // A tick box reports its change without the save flag; it takes effect as a saved change.
-    save |= entry is REntryBool;
+    save |= !InStartGui && entry is REntryBool;
     if (save)
     {
       // Rows with an empty LI stay visible. A labelled row is visible only when its level is

@@ -4,9 +4,9 @@ using SimpleJSON;
 
 /// <summary>
 /// Declares no members; all behaviour comes from SnapTest_TestBase, and Design tells the test type
-/// apart by this class.
+/// apart by this class. NameAssigned: each test tab keeps its settings under its own test ID.
 /// </summary>
-[RAtt(ERAtt.Name, "Verification", ERAtt.Description, "Verification test")]
+[RAtt(ERAtt.Name, "Verification", ERAtt.Description, "Verification test", ERAtt.NameAssigned)]
 [Serializable]
 public class SnapTest_Proof : SnapTest_TestBase
 {

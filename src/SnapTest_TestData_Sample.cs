@@ -29,12 +29,12 @@ public class SnapTest_TestData_Sample : RTab
 	static readonly string[] holdTimes = { "0 min", "1 min", " 2  min", " 3  min", " 5  min", " 6  min", "10  min", "20  min", "30  min", "50  min", "60  min" };
 
 	/// <summary>
-	/// Appends one row to the data list, loads in kips, gauge in psi and dials in inches,
-	/// stored in kN, kPa and mm. NaN stays NaN, so those cells are left blank.
+	/// Appends one row, loads in kips, gauge in psi and dials in inches, stored in kN, kPa and mm.
+	/// NaN stays NaN, so those cells are left blank. Unsaved: the caller saves the filled table.
 	/// </summary>
 	private void AddNewItem(string LI, float P, float gauge, string HT, float ADG, float ADG2)
 	{
-		SnapTest_TestData_Data data = TestData.DataList.AppendNewRowItem(TestData, true) as SnapTest_TestData_Data;
+		SnapTest_TestData_Data data = TestData.DataList.AppendNewRowItem(TestData, false) as SnapTest_TestData_Data;
 		data.LI.v = LI;
 		data.P.w = P * 4.44822f;
 		data.HydraulicJackPressure.w = gauge * 6.89476f;
@@ -59,7 +59,7 @@ public class SnapTest_TestData_Sample : RTab
 		for (int i = 0; i < holds.Length; i++)
 			for (int h = 0; h < holdTimes.Length; h++, row++)
 				AddNewItem(h == 0 ? holds[i] : string.Empty, h == 0 ? At(P, steps.Length + i) : float.NaN, h == 0 ? At(gauge, steps.Length + i) : float.NaN, holdTimes[h], At(dial1, row), float.NaN);
-		TestData.SnapTest.Save();
+		TestData.Save();
 		TestData.Calc();
 		TestData.CalcAxis();
 		TestData.CalcGraph();
@@ -119,7 +119,7 @@ public class SnapTest_TestData_Sample : RTab
 			SetValue(data.Dial1, fields[j++]);
 			SetValue(data.Dial2, fields[j++]);
 		}
-		TestData.SnapTest.Save();
+		TestData.Save();
 		TestData.Calc();
 		TestData.CenterDrawing();
 	}

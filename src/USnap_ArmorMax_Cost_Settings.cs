@@ -30,7 +30,7 @@ public class USnap_ArmorMax_Cost_Settings : RTab
 
     //Access
 
-    public USnap_SnWall_Design Design => ParentTab as USnap_SnWall_Design;
+    public USnap_ArmorMax_Cost Design => ParentTab as USnap_ArmorMax_Cost;
 
 
     /// <summary>

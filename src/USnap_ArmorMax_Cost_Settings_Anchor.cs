@@ -15,7 +15,7 @@ public class USnap_ArmorMax_Cost_Settings_Anchor : RTab
     /// <summary>
     /// This tab sits two levels below the design, so it goes up through two parent tabs.
     /// </summary>
-    public USnap_SnWall_Design Design => ParentTab.ParentTab as USnap_SnWall_Design;
+    public USnap_ArmorMax_Cost Design => ParentTab.ParentTab as USnap_ArmorMax_Cost;
 
 
     /// <summary>

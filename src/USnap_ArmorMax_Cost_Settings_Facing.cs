@@ -16,11 +16,11 @@ public class USnap_ArmorMax_Cost_Settings_Facing : RTab {
 
 	public USnap_ArmorMax_Cost_Settings_Facing() : base() {}
 
-	public USnap_SnWall_Design Design { get { return ParentTab.ParentTab as USnap_SnWall_Design; } }
+	public USnap_ArmorMax_Cost Design { get { return ParentTab.ParentTab as USnap_ArmorMax_Cost; } }
 	
 	/// <summary>
 	/// Only a saved change recomputes the design, so values changed without saving do not trigger
-	/// Compute. Design must resolve to a USnap_SnWall_Design or this throws.
+	/// Compute. Design must resolve to a USnap_ArmorMax_Cost or this throws.
 	/// </summary>
 	public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false) {
 		base.ValueChanged(entry, prevVal, save);

@@ -29,11 +29,11 @@ public class USnap_ArmorMax_Cost_Settings_Materials : RTab {
 
 	public USnap_ArmorMax_Cost_Settings_Materials() : base() { }
 	
-	public USnap_SnWall_Design Design { get { return ParentTab.ParentTab as USnap_SnWall_Design; } }
+	public USnap_ArmorMax_Cost Design { get { return ParentTab.ParentTab as USnap_ArmorMax_Cost; } }
 
 	/// <summary>
 	/// Any saved edit, including one to a read-only total, reruns Compute on the owning design.
-	/// ParentTab.ParentTab must be a USnap_SnWall_Design, or Design is null and the call throws.
+	/// ParentTab.ParentTab must be a USnap_ArmorMax_Cost, or Design is null and the call throws.
 	/// </summary>
 	public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false) {
 		base.ValueChanged(entry, prevVal, save);

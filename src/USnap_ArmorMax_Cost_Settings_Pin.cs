@@ -16,7 +16,7 @@ public class USnap_ArmorMax_Cost_Settings_Pin : RTab {
 
 	public USnap_ArmorMax_Cost_Settings_Pin() : base() {}
 
-	public USnap_SnWall_Design Design { get { return ParentTab.ParentTab as USnap_SnWall_Design; } }
+	public USnap_ArmorMax_Cost Design { get { return ParentTab.ParentTab as USnap_ArmorMax_Cost; } }
 
 	/// <summary>
 	/// Recompute only on save; the grandparent tab must be the wall design or Design.Compute()

@@ -16,6 +16,8 @@ public class USnap_ArmorMax_Segment : RTab {
 	[RAtt(ERAtt.Name, "Width", ERAtt.Description, "Width of support, extending along Z-Axis", ERAtt.Val, 100, ERAtt.Unit, "m", ERAtt.Format, "0.0", ERAtt.FormatUS, "0")]
 	public REntryFloat Width;
 
+	public float HeightMiddle = 1f; // reach factor of the DEM mat's anchor search (USnap_Levee_DEM_Mat2D)
+
 	public USnap_ArmorMax_Segment() : base() { }
 
 	public USnap LSnap { get { return Supports == null ? null : Supports.ParentTab as USnap; }}

@@ -118,6 +118,9 @@ public partial class USnap_Bishop
 
         // Results: the overall minimum for this tab, and each wall's own minimum with the nail
         // forces along its circle.
+        Converge(ref best);
+        for (int k = 0; k < wallBest.Length; k++)
+            Converge(ref wallBest[k]);
         List<RLine> lines = best.found ? CircleLines(best, Color.red) : new List<RLine>();
         FoS.w = best.fs;
         fs_center.w = best.found ? best.center : V2.zero;
@@ -140,6 +143,7 @@ public partial class USnap_Bishop
             {
                 wall.circles.AddRange(CircleLines(t, Color.blue));
                 SetNailResults(wall);
+                wall.Calc();   // the wall's checks that read the nails' slip-surface results
             }
         }
 
@@ -155,6 +159,9 @@ public partial class USnap_Bishop
     {
         float fs;
         int i0, i1;
+        // Every trial starts from the same value: the damped iteration stops once a step is below
+        // 0.03, so a seed far below a circle's factor (another circle's) would stop short of it.
+        startFs = 5f;
         if (r <= 0 || !CalcSafetyFactor(c, r, layer, out fs, out i0, out i1))
             return;
         RTrialCircle t = new RTrialCircle { center = c, r = r, soilLayerI = layer, fs = fs, found = true };
@@ -165,6 +172,26 @@ public partial class USnap_Bishop
         for (int k = 0; k < wallBest.Length; k++)
             if (!wallX[k].IsEmpty && xa <= wallX[k].y && xb >= wallX[k].x && fs < wallBest[k].fs)
                 wallBest[k] = t;
+    }
+
+    /// <summary>
+    /// The search compares circles by a factor that the damped iteration leaves up to about 0.1
+    /// high; a reported circle's iteration is carried on (one more step a call) until it settles.
+    /// </summary>
+    void Converge(ref RTrialCircle t)
+    {
+        int i0, i1;
+        for (int k = 0; k < 200 && t.found; k++)
+        {
+            float fs;
+            startFs = t.fs;
+            if (!CalcSafetyFactor(t.center, t.r, t.soilLayerI, out fs, out i0, out i1))
+                return;
+            bool done = Mathf.Abs(fs - t.fs) < 1e-4f;
+            t.fs = fs;
+            if (done)
+                return;
+        }
     }
 
     /// <summary>

@@ -1175,9 +1175,10 @@ public partial class USnap_Bishop : RTab
 
                 if (fs < fsMin) break;
             }
-            // Only a run that converged before the iteration cap is stored in startFs and seeds
-            // the next circle. A run that hit the cap still returns true if fs stayed above fsMin.
-            if (iteration < maxIterations && fs > fsMin)
+            // Only a run that converged before the iteration cap, within (fsMin, maxFS], is stored
+            // in startFs and seeds the next circle (a seed above maxFS would stop every later
+            // iteration at once). Other runs still return true if fs stayed above fsMin.
+            if (iteration < maxIterations && fs > fsMin && fs <= maxFS)
             {
                 startFs = fs;
                 return true;

@@ -146,4 +146,12 @@ public class USnap_Flex_Segment : RTab
 			}
 		}
 	}
+
+	public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false)
+	{
+		// Moving the facing ends lays the nails out again, as on the ArmorMax segment.
+		if (save && entry == X && Flex != null)
+			Flex.CalcTForces();
+		base.ValueChanged(entry, prevVal, save);
+	}
 }

@@ -11,6 +11,7 @@ public class USnap_Levee_DEM : RTab
 	/// Each simulation kind is held as its own sub-tab.
 	/// </summary>
 	public USnap_Levee_DEM_Mat Mat;
+	public USnap_Levee_DEM_Mat2D Mat2D;
 	public USnap_Levee_DEM_Anchor2D Anchor2D;
 	public USnap_Levee_DEM_Anchor3D Anchor3D;
 }

@@ -55,6 +55,8 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 		return r.ToArray();
 	}
 	public USnap_ArmorMax armorMaxSupport { get { return Supports.tabs.Find(a=>a.Name==ArmorMaxSupport.GetVString()) as USnap_ArmorMax; } }
+	// The segment of a support row's wall tab (GetPacket) when that wall is an ArmorMax support: the first row of its Facing list.
+	static USnap_ArmorMax_Segment ArmorMaxSegment(USnap_Supports_Support w) { USnap_ArmorMax a = w.GetPacket() as USnap_ArmorMax; return a == null ? null : a.wall; }
 
     public override void DrawGui2()
 	{
@@ -72,6 +74,14 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 	[DebuggerHidden]
 	private IEnumerator BuildElements_Coroutine()
 	{
+		if (Elements != null) {
+			foreach (RTetraElement e in Elements) {
+				Destroy(e.Ball.Sphere);
+				foreach (RSpring s in e.Ball.Spring.Springs) Destroy(s.Dem.Arrow);
+			}
+			Destroy(Elements.tetraMesh);
+		}
+		Elements = new RElements(); // a fresh lattice: the last build's size must not outlive its elements
 		if (Elements.Count > 0) Elements.Clear();
 		
 		float dr = 0f;
@@ -79,11 +89,11 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 			foreach (USnap_Supports_Support w in Supports.Settings.Walls) // Supports.Settings.Walls may change inside for(i)
 			{
 				if (w == null) continue;
-				USnap_ArmorMax_Segment armorMaxSeg = w.Poly.GetTab(0, "USnap_ArmorMax_Segment") as USnap_ArmorMax_Segment;
+				USnap_ArmorMax_Segment armorMaxSeg = ArmorMaxSegment(w);
 				if (armorMaxSeg == null) continue;
 				if (armorMaxSupport == null) continue;
-				if (armorMaxSeg.Parent != armorMaxSupport) continue;
-				dr += (float)armorMaxSeg.DistanceBetweenAnchors;
+				if (armorMaxSeg.ArmorMax != armorMaxSupport) continue;
+				dr += (float)armorMaxSeg.ArmorMax.nails.S_H; // horizontal anchor spacing
 			}
 			// The sum covers only matching segments but is divided by all walls, so non-matching
 			// walls lower the mean. With zero walls this divides by zero.
@@ -96,7 +106,7 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 		Elements.Resolution = 2f * dr;
 		V3 distribution = new V3(dr,dr,dr);
 		// Spacing smaller than 0.1 m is raised to 0.1 m on all three axes.
-		if (RMath.SetMax(ref distribution.x, 0.1f)) distribution.z = distribution.y = distribution.x;
+		if (RMath.SetMax(ref distribution.v.x, 0.1f)) distribution.z = distribution.y = distribution.x;
 		
 		// This mass value is never used below; each element's mass is set in AddNewElement.
 		float m = dr / 2f * (float)UnitWeight * 3.1415f / 4f;
@@ -107,12 +117,28 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 		List<USnap_ArmorMax_Segment> segments = new List<USnap_ArmorMax_Segment>();
 		
 		foreach (USnap_Supports_Support w in Supports.Settings.Walls) {
-			if (w == null || !w.Poly) continue;
-			USnap_ArmorMax_Segment armorMaxSeg = w.Poly.GetTab(0, "USnap_ArmorMax_Segment") as USnap_ArmorMax_Segment;
+			if (w == null || !w.GetPacket()) continue;
+			USnap_ArmorMax_Segment armorMaxSeg = ArmorMaxSegment(w);
 			if (armorMaxSeg == null) continue;
 			if (armorMaxSupport == null) continue;
-			if (armorMaxSeg.Parent != armorMaxSupport) continue;
+			if (armorMaxSeg.ArmorMax != armorMaxSupport) continue;
 			segments.Add(armorMaxSeg);
+		}
+		// The mat: a lattice over the segments, x along their X range and z across their Width, each element
+		// draped onto the ground surface and owned by the segment whose X range holds it.
+		foreach (USnap_ArmorMax_Segment seg in segments) {
+			Elements.Min = Elements.Min.ClampMin(new V3(seg.X.w.x, 0, 0));
+			Elements.Max = Elements.Max.ClampMax(new V3(seg.X.w.y, 0, (float)seg.Width));
+		}
+		if (segments.Count > 0) {
+			Elements.SetMinMaxResolution(Elements.Min, Elements.Max, Elements.Resolution);
+			for (int i = 0; i < Elements.ElementN; i++) {
+				V3 p = Elements.IndexToPosition(i);
+				p.y = LSnap.SliceLines.GetSurfaceElevation(p.x);
+				AddNewElement(p);
+				Elements[i].Ball.Dem.Location0 = p;
+				Elements[i].Parent_1 = segments.Find(a => p.x >= a.X.w.x && p.x <= a.X.w.y);
+			}
 		}
 		if (Supports != null)
 		for (int z = 0; z < Supports.Settings.Walls.Length; z++) // ref any outside influences to walls
@@ -120,56 +146,57 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 			if (z >= Supports.Settings.Walls.Length) break;
 			USnap_Supports_Support wall = Supports.Settings.Wall(z);
 			if (!(wall is USnap_Supports_Support)) continue;
-			if (!wall.IsActive) continue;
+			if (!wall.GetPacket() || !wall.GetPacket().isWallActive) continue;
 			
-			if (wall == null || !wall.Poly) continue;
-			USnap_ArmorMax_Segment armorMaxSeg = wall.Poly.GetTab(0, "USnap_ArmorMax_Segment") as USnap_ArmorMax_Segment;
+			if (wall == null || !wall.GetPacket()) continue;
+			USnap_ArmorMax_Segment armorMaxSeg = ArmorMaxSegment(wall);
 			if (armorMaxSeg == null) continue;
 			if (armorMaxSupport == null) continue;
-			if (armorMaxSeg.Parent != armorMaxSupport) continue;
-			FaultEventArgs faultEventArgs = new FaultEventArgs();
-			USnap_Nails nails = (USnap_Nails)armorMaxSupport.Anim.Nail2D_Method.Invoke(armorMaxSupport.Anim, faultEventArgs);
-			for (int b = 0; b < nails.Anim.DNodes.Count; b++) {
-				USnap_Nails_Nail nail = nails.Anim.DNodes[b] as USnap_Nails_Nail;
+			if (armorMaxSeg.ArmorMax != armorMaxSupport) continue;
+			USnap_Nails nails = armorMaxSupport.nails;
+			for (int b = 0; b < nails.NailList.Length; b++) {
+				USnap_Nails_Nail nail = nails.nail(b);
 				if (nail == null) continue; // error
 
-				float Azimuth1 = nail.FlongValue.GetLastAs<float>() / 180f * RFunctions.PI;
-				V3 v = armorMaxSupport.currentDemBoundsBack.min;
+				float Azimuth1 = (float)nail.delta / 180f * RMath.PI;
+				V3 v = nail.StartPoint.w.ToV3XY; // the anchor head, on the back edge (z = 0) of the mat
 				bool found = false;
 				for (int a = 0; !found && a < Elements.Count; a++) {
 					RTetraElement e = Elements[a];
 					if (e == null) continue;
 					if (e.Parent_1 == null) continue;
-					if (!(e.Parent_1.Parent_1 is USnap_ArmorMax_Segment)) continue;
-					USnap_ArmorMax_Segment eSeg = (USnap_ArmorMax_Segment)e.Parent_1.Parent_1;
+					if (!(e.Parent_1 is USnap_ArmorMax_Segment)) continue;
+					USnap_ArmorMax_Segment eSeg = (USnap_ArmorMax_Segment)e.Parent_1;
 					if (eSeg != armorMaxSeg) continue;
 					V3 ev = e.Ball.Location - v;
 					float m1 = ev.Mag;
-					float m0 = armorMaxSeg.ElementClosestTooLongMax; // typical closest element to nail no farther than x
+					float m0 = Elements.Resolution; // typical closest element to nail no farther than x: the element spacing
 					if (m1 > m0) continue;
 					float Rotation0 = RMath.Atan2F(ev.z, ev.x);
 					// The angle in degrees between the element direction and the nail azimuth,
 					// folded around π. The azimuth is subtracted only when m0·HeightMiddle/m1 is
 					// 0.5 or less.
-					float angle = RMath.Abs(360f - RMath.Abs(((m0 * armorMaxSeg.HeightMiddle / m1 > 0.5f) ? Rotation0 : Rotation0 - Azimuth1) - RFunctions.PI) / RFunctions.PI * 180f);
+					float angle = RMath.Abs(360f - RMath.Abs(((m0 * armorMaxSeg.HeightMiddle / m1 > 0.5f) ? Rotation0 : Rotation0 - Azimuth1) - RMath.PI) / RMath.PI * 180f);
 					// The allowed reach narrows with angle: the full m0·HeightMiddle above 120°, a
 					// linear blend between 30° and 120°, and m0/0.05 below 30°.
 					if (m1 > ((angle > 120f) ? m0 * armorMaxSeg.HeightMiddle : (angle > 30f) ? m0 / ((angle - 30f) / 30f * armorMaxSeg.HeightMiddle + 0.05f) : m0 / 0.05f)) continue;
 					bool badAzimuth = false;
 					if (armorMaxSupport.badAnchorAngleMax > 0) {
-						RHingeElement h = armorMaxSeg.bank.DNodes[(int)armorMaxSeg.numA.v] as RHingeElement;
-						RHingeElement j = armorMaxSeg.bank.DNodes[(int)armorMaxSeg.numB.v] as RHingeElement;
-						V3 t = h.Location - j.Location;
+						V2[] bank = armorMaxSupport.wallPs; // the ground line under the mat, top end first
+						V3 t = bank[0].ToV3XY - bank[bank.Length - 1].ToV3XY;
 						float At1 = RMath.Atan2F(t.z, t.x);
-						float angle1 = (Rotation0 - At1) / 2f / RFunctions.PI * 360f;
+						float angle1 = (Rotation0 - At1) / 2f / RMath.PI * 360f;
 						// Elements whose direction is within badAnchorAngleMax degrees of
-						// perpendicular to the numA–numB bank line are rejected as anchor points.
+						// perpendicular to the bank line are rejected as anchor points.
 						if (RMath.Abs(((angle1 %= 180f) - 90f)) < armorMaxSupport.badAnchorAngleMax) badAzimuth = true;
 					}
 					if (badAzimuth) continue;
-					// The nail node is replaced by the first element that passes every test. found
-					// then stops the search for this nail.
-					nails.Anim.DNodes[b] = e;
+					// The first element that passes every test takes the anchor: it is held in place and
+					// takes the mat/anchor connection's modulus and strength. found then stops the search for this nail.
+					e.Ball.Dem.VelocityConstraint = new V3i(0);
+					e.Ball.Dem.Stiffness = (float)AnchorModulus * Mathf.PI * e.Ball.Radius / 4f;
+					e.Ball.Dem.TensionStrength = (float)AnchorTensileStrength * Mathf.PI * RMathExtensions.Sqr(e.Ball.Radius);
+					e.Ball.Color = Color.red;
 					found = true;
 				}
 			}
@@ -179,15 +206,15 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 			RTetraElement ei = Elements[i];
 			if (ei == null) continue;
 			if (ei.Parent_1 == null) continue;
-			if (!(ei.Parent_1.Parent_1 is USnap_ArmorMax_Segment)) continue;
-			USnap_ArmorMax_Segment iseg = (USnap_ArmorMax_Segment)ei.Parent_1.Parent_1;
+			if (!(ei.Parent_1 is USnap_ArmorMax_Segment)) continue;
+			USnap_ArmorMax_Segment iseg = (USnap_ArmorMax_Segment)ei.Parent_1;
 			for (int j = 0; j < Elements.ElementN; j++) {
 				if (i == j) continue;
 				RTetraElement ej = Elements[j];
 				if (ej == null) continue;
 				if (ej.Parent_1 == null) continue;
-				if (!(ej.Parent_1.Parent_1 is USnap_ArmorMax_Segment)) continue;
-				USnap_ArmorMax_Segment jseg = (USnap_ArmorMax_Segment)ej.Parent_1.Parent_1;
+				if (!(ej.Parent_1 is USnap_ArmorMax_Segment)) continue;
+				USnap_ArmorMax_Segment jseg = (USnap_ArmorMax_Segment)ej.Parent_1;
 				float mag = (ej.Ball.Location - ei.Ball.Location).Mag;
 				// The link reach depends on the display radius: 0.02 m extra inside one segment
 				// and 0.2 m across segments. With elements hidden, everything within 100 m is
@@ -214,6 +241,49 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 		Reset();
 		IsBuilt = true;
 		yield break;
+	}
+
+	/// <summary>
+	/// Puts the built model at rest: each element at its built location with no velocity, each link whole with
+	/// the mean stiffness, damping and strength of its two elements, the links' arrows and the mesh drawn, and
+	/// the time step set to 1/32 of the shortest natural period.
+	/// </summary>
+	void Reset()
+	{
+		foreach (RTetraElement e in Elements) {
+			e.Ball.Location = e.Ball.Dem.Location1 = e.Ball.Dem.CollisionPosition = e.Ball.Dem.Location0;
+			e.Ball.Dem.Velocity = e.Ball.Dem.Force = e.Ball.Dem.Acceleration = V3.zero;
+			foreach (RSprings springs in new RSprings[] { e.Ball.Spring.Springs, e.Ball.Spring.BackSprings })
+				foreach (RSpring s in springs) {
+					RDemElement a = e.Ball.Dem, b = s.Element.Ball.Dem;
+					s.Dem.IsBroken = false;
+					s.Dem.Force = s.Dem.Displacement = 0f;
+					s.Dem.Stiffness = (a.Stiffness + b.Stiffness) / 2f;
+					s.Dem.Damping = (a.Damping + b.Damping) / 2f;
+					s.Dem.TensionStrength = (a.TensionStrength + b.TensionStrength) / 2f;
+				}
+			if ((bool)ShowArrows)
+				foreach (RSpring s in e.Ball.Spring.Springs) {
+					s.Dem.Arrow = RPackage.DrawArrow(s.Dem.Arrow, transform, e.Ball.Location, s.Element.Ball.Location);
+					s.Dem.Arrow.Active(ShowArrows && IsSelected());
+				}
+		}
+		if (Elements.Count > 0) {
+			// Mesh vertices are kept relative to Elements.Max, as RunDemStep_Coroutine writes them.
+			Elements.BuildMesh2D(transform, palette, true);
+			Vector3[] v3s = Elements.mesh.vertices;
+			for (int i = 0; i < Elements.Count && i < v3s.Length; i++) v3s[i] = Elements[i].Ball.Location - Elements.Max;
+			Elements.mesh.vertices = v3s;
+			Elements.tetraMesh.Active(ShowMesh && IsSelected());
+			Elements.TimeStep = 1f / RMath.Sqrt(Elements.GetMaxStiffness() / Elements.GetMinMass()) / 32f;
+		} else {
+			Elements.mesh = new Mesh();
+		}
+		Elements.Gravity = 9.81f;
+		Elements.UseGravity = true;
+		UpdateTime.w = Elements.TimeStep * (int)Iterations * 1e6f;
+		currentRunTime = totalRunTime = maxForce = 0f;
+		CurrentRunTime.w = TotalRunTime.w = 0f;
 	}
 
 	public void ResetElements()

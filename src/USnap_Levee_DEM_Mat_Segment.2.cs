@@ -11,10 +11,12 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
     /// Drapes a lattice of mat elements over the slope surface across Location (x range by width
     /// range), with the mat properties of the first ArmorMax support's facing, links neighbours
     /// with springs and fixes the elements at installed anchor heads. Waits until UpdateGui has
-    /// found the supports; DrawGui2 retries until IsBuilt is set.
+    /// found the supports and Location spans at least one element spacing each way (the mesh needs two rows);
+    /// DrawGui2 retries until IsBuilt is set.
     /// </summary>
     IEnumerator BuildElements_Coroutine() {
-        if ( InBuildElements || supports == null || supports.Count == 0 || LSnap == null || LSnap.SliceLines.Count == 0 ) {
+        float res = Mathf.Max( (float)Resolution, 0.01f );
+        if ( InBuildElements || supports == null || supports.Count == 0 || LSnap == null || LSnap.SliceLines.Count == 0 || Location.Extent.x < res || Location.Extent.y < res ) {
             yield break;
         }
         USnap_Facing_ArmorMax facing = supports[ 0 ].wall == null ? null : supports[ 0 ].wall.facingArmorMax;
@@ -34,18 +36,35 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
             if ( Elements.tetraMesh != null ) Destroy( Elements.tetraMesh );
         }
         Elements = new RElements();
-        Elements.SetMinMaxResolution( new V3( Location.vx.x, 0, Location.vy.x ), new V3( Location.vx.y, 0, Location.vy.y ), Mathf.Max( (float)Resolution, 0.01f ) );
+        Elements.SetMinMaxResolution( new V3( Location.vx.x, 0, Location.vy.x ), new V3( Location.vx.y, 0, Location.vy.y ), res );
 
         var mesh = facing.mesh;
         for ( int i = 0; i < Elements.ElementN; i++ ) {
             AddNewElement( Elements.IndexToPosition( i ), mesh.MatModulus, mesh.MatTensileStrength, mesh.UnitWeight, mesh.Restitution );
         }
-        // Each element is lifted onto the ground surface at its x.
+        // Forward links only, so each pair gets one spring; made on the flat lattice, where
+        // neighbours touch, before the elements are draped.
+        foreach ( var e in Elements ) {
+            int[] forward = Elements.GetForwardLinkIndexes( e.Index );
+            for ( int i = 0; i < forward.Length; i++ ) {
+                if ( forward[ i ] >= 0 ) e.Ball.Spring.ConnectTo( Elements.GetElementAt( forward[ i ] ) );
+            }
+        }
+        // Each element is lifted onto the ground surface at its x; each link's rest length follows.
         foreach ( var e in Elements ) {
             e.Ball.Location = new V3( e.Ball.Location.x, LSnap.SliceLines.GetSurfaceElevation( e.Ball.Location.x ), e.Ball.Location.z );
             e.Ball.Dem.Location0 = e.Ball.Dem.Location1 = e.Ball.Dem.CollisionPosition = e.Ball.Location;
             if ( e.Ball.Sphere != null ) {
                 e.Ball.Sphere.transform.localPosition = e.Ball.Location;
+            }
+        }
+        foreach ( var e in Elements ) {
+            foreach ( var spring in e.Ball.Spring.Springs ) {
+                spring.Dem.Length = e.Ball.Location.Distance( spring.Element.Ball.Location );
+                if ( ShowArrows ) {
+                    spring.Dem.Arrow = RPackage.DrawArrow( spring.Dem.Arrow, transform, e.Ball.Location, spring.Element.Ball.Location );
+                    spring.Dem.Arrow.Active( ShowArrows && IsSelected() );
+                }
             }
         }
         yield return null;
@@ -67,20 +86,6 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
                         e.Ball.Dem.VelocityConstraint = new V3i( 0 );
                         e.Ball.Color = Color.red;
                     }
-                }
-            }
-        }
-
-        // Forward links only, so each pair gets one spring.
-        foreach ( var e in Elements ) {
-            int[] forward = Elements.GetForwardLinkIndexes( e.Index );
-            for ( int i = 0; i < forward.Length; i++ ) {
-                if ( forward[ i ] < 0 ) continue;
-                var other = Elements.GetElementAt( forward[ i ] );
-                var spring = e.Ball.Spring.ConnectTo( other );
-                if ( spring != null && ShowArrows ) {
-                    spring.Dem.Arrow = RPackage.DrawArrow( spring.Dem.Arrow, transform, e.Ball.Location, other.Ball.Location );
-                    spring.Dem.Arrow.Active( ShowArrows && IsSelected() );
                 }
             }
         }

@@ -96,6 +96,8 @@ public class USnap_Nails_Nail : RTab
         }
     }
 
+    public USnap_ArmorMax ArmorMax { get { return Nails == null || Nails.ParentEntryList == null ? null : Nails.ParentEntryList.parentTab as USnap_ArmorMax; } }
+
     public bool ShowBars { get { return SnWall != null && !IsUniform; } }
     public USnap_Bars_Bar bar { get { return Bars.Link as USnap_Bars_Bar; } }
     public USnap_Bars_Bar _bar { get; set; }
@@ -672,6 +674,40 @@ public class USnap_Nails_Nail : RTab
                 tForcePs[tForcePs.Length - 1] = tForcePs[tForcePs.Length - 2] + 0.1f * V2.XAxis;
             else
                 tForcePs[tForcePs.Length - 1] = V2.zero;
+        }
+        else if (ArmorMax != null)
+        {
+            // An ArmorMax anchor holds the mat at its head and bears on the soil with its
+            // termination plate at its tail, so it carries one tension along its length: the least
+            // of the plate's bearing capacity at its depth (c Nc + gamma z Nq + gamma B Ngamma / 2
+            // over the plate), the anchor-to-mat connection over the bearing plate and the mat over
+            // one anchor spacing.
+            USnap_Facing_ArmorMax f = ArmorMax.wall == null ? null : ArmorMax.wall.facingArmorMax;
+            soil = Soils.Settings.GetSoilLayerAt(nailTail);
+            if (f == null || f.anchor == null || f.mesh == null || soil == null)
+                return;
+            V3 pl = f.anchor.A_plate.w / 1000f;
+            float z = Mathf.Max(0, LSnap.SliceLines.GetSurfaceElevation(nailTail.x) - nailTail.y);
+            float plate = ((float)soil.cohesion * soil.Nc + soil.GammaS * z * soil.Nq + 0.5f * soil.GammaS * pl.y * soil.Ngamma) * pl.x * pl.y;
+            float con = f.anchor.AnchorTensileStrength * Mathf.PI * RMathExtensions.Sqr(f.anchor.b_PL / 1000f) / 4;
+            float t = RMath.Min(plate, con, f.mesh.Str_x * Nails.S_H);
+            string mode = t == plate ? "Anchor Pullout" : t == con ? "Connection Failure" : "Mesh Failure";
+            TForces.Items.Clear();
+            tForcePnts = new V2[3];
+            tForcePs = new V2[3];
+            tForcePnts[0] = nailHead;
+            for (int i = 0; i < 2; i++)
+            {
+                USnap_Nails_Nail_TForce f2 = TForces.AppendNewRowItem(this, true) as USnap_Nails_Nail_TForce;
+                f2.TForce.w = t;
+                f2.NailDist.w = i * nailLen;
+                f2.Soil.Link_Packet = LSnap.Soils.Settings.Soil(0);
+                f2.Soil.SetValue(i == 0 ? Soils.Settings.GetSoilLayerAt(nailHead).SoilName : soil.SoilName);
+                f2.FailureMode.v = mode;
+                tForcePnts[i + 1] = nailHead + new V2(i * nailLen, 0.9f * Nails.S_V).RotateDeg(-delta);
+                tForcePs[i] = new V2(i * nailLen, t);
+            }
+            tForcePs[2] = tForcePs[1] + 0.1f * V2.XAxis;
         }
     }
 

@@ -37,32 +37,25 @@ public class USnap_Report : RTab
 		string[] s = ReportTitle(Pkg.Package.Name() + " Report");
 		Pkg.Project.Settings.Settings.ReportHtmlTable_EntryString(s);
 
-		// Each section selects its tab for the screenshot, then adds the tab's entries as a table.
-		RTab[] sections = { LSnap.Slope, LSnap.Soils, LSnap.Water, LSnap.Surcharge, LSnap.Seismics, LSnap.Facings, LSnap.Supports };
+		// Global stability first, so that each wall's checks carry the factor of safety of its slip
+		// surface; its section comes last.
+		USnap_Bishop bishop = LSnap.Bishop != null && LSnap.Bishop.CanShow ? LSnap.Bishop : null;
+		if (bishop != null)
+		{
+			bishop.Calc();
+			yield return null;
+			while (bishop.IsCalculating) yield return null;
+		}
+
+		// Each section selects its tab for the screenshot, then adds the tab's entries as a table,
+		// and those of its sub-tabs (each wall's geometry, nails, checks and vars) after it.
+		RTab[] sections = { LSnap.Slope, LSnap.Soils, LSnap.Water, LSnap.Surcharge, LSnap.Seismics, LSnap.Facings, LSnap.Supports, bishop };
 		foreach (RTab tab in sections)
 		{
 			if (tab == null || !tab.CanShow) continue;
 			ReportHeaderText(s, tab.Name);
 			yield return StartCoroutine(tab.SaveScreenshot_Coroutine(s, path, string.Empty, false));
-			tab.ReportHtmlTable_Entry(s, both);
-			if (tab.tabs != null)
-				foreach (RTab sub in tab.tabs)
-					if (sub != null && sub.CanShow)
-					{
-						ReportHeaderText(s, tab.Name + " - " + sub.Name);
-						sub.ReportHtmlTable_Entry(s, both);
-					}
-		}
-
-		// Global stability last, after the walls have been recalculated for the report.
-		if (LSnap.Bishop != null && LSnap.Bishop.CanShow)
-		{
-			ReportHeaderText(s, LSnap.Bishop.Name);
-			LSnap.Bishop.Calc();
-			yield return null;
-			while (LSnap.Bishop.IsCalculating) yield return null;
-			yield return StartCoroutine(LSnap.Bishop.SaveScreenshot_Coroutine(s, path, string.Empty, false));
-			LSnap.Bishop.ReportHtmlTable_Entry(s, both);
+			Section(s, tab, tab.Name, both);
 		}
 
 		s[0] += "\r\n</BODY>\r\n</HTML>";
@@ -74,5 +67,17 @@ public class USnap_Report : RTab
 		yield return StartCoroutine(LSnap.SelectTab_Coroutine(this));
 		Pkg.Expanded = true;
 		isBuildingReport = false;
+	}
+
+	void Section(string[] s, RTab tab, string title, bool both)
+	{
+		tab.ReportHtmlTable_Entry(s, both);
+		if (tab.tabs != null)
+			foreach (RTab sub in tab.tabs)
+				if (sub != null && sub.CanShow)
+				{
+					ReportHeaderText(s, title + " - " + sub.Name);
+					Section(s, sub, title + " - " + sub.Name, both);
+				}
 	}
 }

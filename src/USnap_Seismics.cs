@@ -34,7 +34,7 @@ using LorriMex;
 		
 		public override void ValueChanged (REntry entry = null, object prevVal = null, bool save = false)
 		{
-			if (entry == A || entry == CalcKh)
+			if (entry == A || entry == d || entry == CalcKh)
 			{
 				// A_m = A (1.45 - A), e.g. A = 0.25 gives 0.3.
 				Am.v = A * (1.45f - A);

@@ -327,9 +327,10 @@ public class USnap_Soils_Settings_Soil : RTab
                     Phi_PO.w = Pkg.Project.Settings.pullout.Phi_PO_all;
                     break;
             }
-            LSnap.RecalcSliceLines();
         }
         else CalcBearingCapacityFactors();
+        // The slice lines hold the layers' weights, so a saved change recalculates them.
+        if (save) LSnap.RecalcSliceLines();
 
 
         base.ValueChanged(entry, prevVal, save);

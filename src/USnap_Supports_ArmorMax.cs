@@ -38,6 +38,7 @@ public class USnap_ArmorMax : USnap_WallBase
 
     public GameObject bearingPlate = null;
     public Texture2D texture_ArmorMax = null;
+    public float badAnchorAngleMax = 0f; // DEM mat (USnap_Levee_DEM_Mat2D): anchors this near square to the bank line are refused, degrees; 0: none
     
     List<GameObjects> nailObjs = new List<GameObjects>();
 

@@ -100,6 +100,8 @@ public class USnap_Surcharge_Item : RTab
 				ValueChanged(X, null, false);
 			}
 
+			// The slice lines hold the surcharge loads (and draw the arrows).
+			if (!InStartGui) LSnap.RecalcSliceLines();
 			Surcharge.BuildSurchargeArrows();
 		}
 		base.ValueChanged(entry, prevVal, save);

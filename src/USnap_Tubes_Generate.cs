@@ -78,6 +78,7 @@ public class USnap_Tubes_Generate : RTab
 				bar.ID.v = bar.Name;
 				bar.Bar_Fv.w = Bar_Fv * 6.89476f;
 				bar.D_out.w = D_out * 25.4f;
+				bar.ValueChanged(bar.D_out, null, true);   // the bar number follows the diameter
         		// The bar must be fully registered under its final name before the tube links to
         		// it by that name string.
         		yield return null;

@@ -368,6 +368,7 @@ namespace LorriMex
 
 		public static void SendEmail(string To, string Subject, string Body)
 		{
+			Subject = Subject.Replace("\r", string.Empty).Replace('\n', ' ');   // one line: .NET's MailMessage refuses a subject with line breaks
 			if (SmtpServer.IsNotEmpty())
 				SendEmail("\"Example Sender\" <sender@mail.example>", To, Subject, Body, SmtpServer.Before(":"), SmtpServer.After(":").ToInt(), string.Empty, string.Empty, false);
 			else

@@ -195,6 +195,15 @@ namespace UnityEngine
       return true;
     }
 
+    /// <summary>A mouse drag with the left button between two GUI points: the mouse moves to from, MouseDown, steps moves, MouseUp.</summary>
+    public static void MouseDrag(Vector2 from, Vector2 to, int steps = 5)
+    {
+      Enqueue(new Pending { type = EventType.Repaint, pos = from });
+      Enqueue(new Pending { type = EventType.MouseDown, pos = from });
+      for (int i = 1; i <= steps; i++) Enqueue(new Pending { type = EventType.Repaint, pos = Vector2.Lerp(from, to, i / (float)steps) });
+      Enqueue(new Pending { type = EventType.MouseUp, pos = to });
+    }
+
     static GUIControlRecord After(string label, Func<GUIControlRecord, bool> kind)
     {
       int i = controls.FindIndex(r => r.Visible && !r.Merged && Match(r.Shown, label));

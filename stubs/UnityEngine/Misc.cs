@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: attributes, physics stand-ins (no physics engine), terrain, WWW, Resources, legacy networking.
+// Stand-in for the Unity engine: attributes, physics stand-ins (ray tests, no physics engine), terrain, WWW, Resources, legacy networking.
 using System;
 using System.IO;
 using System.Linq;
@@ -28,22 +28,62 @@ namespace UnityEngine
     public Transform transform { get { return collider == null ? null : collider.transform; } }
   }
 
-  // No physics engine: nothing is hit.
+  // No physics engine: a ray meets the enabled sphere and box colliders of active objects on the mask's layers, the
+  // nearest first (as in Unity, a ray starting inside a collider does not hit it; mesh colliders are not tested).
   public static class Physics
   {
     public const int DefaultRaycastLayers = -5;
     public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-    { hitInfo = default(RaycastHit); return false; }
+    { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
     public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-    { hitInfo = default(RaycastHit); return false; }
+    {
+      hitInfo = default(RaycastHit);
+      Vector3 d = direction.normalized;
+      foreach (GameObject g in Engine.gameObjects.ToArray())
+        if (!g.destroyed && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
+          foreach (Collider c in g.GetComponents<Collider>())
+          {
+            float t = c.enabled ? c.Hit(origin, d) : -1;
+            if (t >= 0 && t <= maxDistance) { maxDistance = t; hitInfo = new RaycastHit { point = origin + d * t, collider = c }; }
+          }
+      return hitInfo.collider != null;
+    }
     public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
   }
 
   public class Collider : Component
   {
     public bool enabled = true;
+    internal virtual float Hit(Vector3 o, Vector3 d) { return -1; }   // distance along the unit ray d, or -1
   }
-  public class SphereCollider : Collider { }
+  public class SphereCollider : Collider
+  {
+    public Vector3 center; public float radius = 0.5f;
+    internal override float Hit(Vector3 o, Vector3 d)
+    {
+      Vector3 s = transform.lossyScale, m = transform.TransformPoint(center) - o;
+      float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)), b = Vector3.Dot(m, d), q = b * b - m.sqrMagnitude + r * r;
+      return q < 0 || b - Mathf.Sqrt(q) < 0 ? -1 : b - Mathf.Sqrt(q);
+    }
+  }
+  public class BoxCollider : Collider
+  {
+    public Vector3 center, size = Vector3.one;
+    internal override float Hit(Vector3 o, Vector3 d)
+    {
+      // Slabs in the box's own space; the ray keeps its parameter through the affine map.
+      Vector3 a = transform.InverseTransformPoint(o) - center, v = transform.InverseTransformPoint(o + d) - center - a;
+      float t0 = 0, t1 = float.PositiveInfinity;
+      for (int i = 0; i < 3; i++)
+      {
+        float h = size[i] / 2;
+        if (Mathf.Abs(v[i]) < 1e-9f) { if (Mathf.Abs(a[i]) > h) return -1; continue; }
+        float u0 = (-h - a[i]) / v[i], u1 = (h - a[i]) / v[i];
+        t0 = Mathf.Max(t0, Mathf.Min(u0, u1)); t1 = Mathf.Min(t1, Mathf.Max(u0, u1));
+      }
+      return t0 > 0 && t0 <= t1 ? t0 : -1;
+    }
+  }
   public class MeshCollider : Collider { public Mesh sharedMesh; }
 
   public class Rigidbody : Component

@@ -37,7 +37,10 @@ namespace UnityPlayer
     {
       ["USnap"] = "USnap_SnWall USnap_Rockery USnap_Flex USnap_ArmorMax USnap_TiebackWall USnap_Facing_cip USnap_Facing_sc USnap_Facing_Flexible USnap_Facing_ArmorMax USnap_Levee_Lab_Test",
       ["SnapTest"] = "SnapTest_Verification SnapTest_Proof",
+      ["RChronograph_Arrow_Tab"] = "RChronograph_Arrow_Item",   // RebuildTabs clones it per arrow (Chronograph_Arrow_Item)
     };
+    // Tab fields the scene left empty (a tab there would be taken for a child tab): RebuildTabs then uses the template.
+    static readonly string[] LeftNull = { "RChronograph_Arrow_Tab.ArrowItem" };
     // Row class of each REntryList whose rows the naming rule (RowType) does not find, from the code's casts of its Items.
     const string RowTable = "RAcceleration_Signal.Settings=RSignal_Signal_Settings RChronograph_Arrow_List.Arrows=RChronograph_Arrow_List_Item " +
       "Server_Accounts.ShowFilters=Server_Accounts_FilterFields Server_Apps.Apps=Server_Apps_List_Item Server_Apps_List_Item.AppVersions=Server_Apps_Item " +
@@ -50,10 +53,20 @@ namespace UnityPlayer
       "USnap_SnWall_TabVars.LRFD_Vars_1=USnap_SnWall_LRFD_Vars1 USnap_SnWall_TabVars.LRFD_Vars_2=USnap_SnWall_LRFD_Vars2 USnap_SnWall_TabVars.LRFD_Vars_3=USnap_SnWall_LRFD_Vars3 " +
       "USnap_SnWall_TabVars.LRFD_Vars_4=USnap_SnWall_LRFD_Vars4 USnap_SnWall_TabVars.LRFD_Vars_5=USnap_SnWall_LRFD_Vars5 USnap_SnWall_TabVars.LRFD_Vars_6=USnap_SnWall_LRFD_Vars6 " +
       "USnap_Soils_Settings.SoilExcavation=USnap_Soils_Excavation USnap_Supports_Segments.Walls=USnap_Supports_Segment USnap_Supports_Settings.Walls=USnap_Supports_Support " +
-      "USnap_Surcharge.Points=USnap_Surcharge_Item USnap_Tubes.GenerateTubes=USnap_Tubes_Generate Module_Rockery_Project.Projects=Module_Rockery_Project_Item";
+      "USnap_Surcharge.Points=USnap_Surcharge_Item USnap_Tubes.GenerateTubes=USnap_Tubes_Generate Module_Rockery_Project.Projects=Module_Rockery_Project_Item " +
+      "RMaterials.Materials=RMaterial Module_SlopeSection_ExistingSlope.Points=Module_SlopeSection_ExistingSlope_Item Module_SlopeSection_SoilLayers.Points=Module_SlopeSection_SoilLayerPoints " +
+      "Module_SlopeSection_SoilLayerPoints.Points=Module_SlopeSection_SoilLayerPoint Module_SlopeSection_GroundWater.Points=Module_SlopeSection_GroundWater_Item " +
+      "Module_Subsurface_Layers.LithologySections=Module_Subsurface_LayerProperties Module_Subsurface_LayerProperties.Properties=Module_Subsurface_LayerProperty " +
+      "Module_Subsurface_Boreholes.Boreholes=Module_Subsurface_BoreholeProperties Module_Subsurface_BoreholeProperties.Points=Module_Subsurface_BoreholePoint " +
+      "Module_Briririx_TR_Registers.FreqProfiles=Module_Briririx_TR_Registers_Freq_Profile Module_Briririx_TrUnits.Trs=RBriririxTr Module_Briririx_TapeMeasure.MovingAvg=Module_Briririx_TapeMeasure_Dist_Pow";
     // Class each REntryLink's Link_Packet (set in the inspector) names, from the code's casts of its Link.
     const string LinkTable = "USnap_Nails.Bars=USnap_Bars_Bar USnap_Nails.Tubes=USnap_Tubes_Tube USnap_Nails_Nail.Bars=USnap_Bars_Bar " +
-      "USnap_Nails_Nail.Tubes=USnap_Tubes_Tube USnap_Tubes_Tube.Bars=USnap_Bars_Bar";
+      "USnap_Nails_Nail.Tubes=USnap_Tubes_Tube USnap_Tubes_Tube.Bars=USnap_Bars_Bar RChronograph_Settings.ArrowLink=RChronograph_Arrow_List_Item";
+    // Named parts of a model the scene held, found by transform.FindChild (the tractor's wheels and blade).
+    static readonly Dictionary<string, string> Parts = new Dictionary<string, string>
+    {
+      ["USnap_Levee_Tractor.Tractor"] = "Left Rear Tire,Right Rear Tire,Left Front Tire,Right Front Tire,Rear Tire,Blade",
+    };
     // Tabs that call GetComponent<AudioSource>() on their own GameObject (RPackage gets one below).
     static readonly string[] WithAudio = { "RMic_Settings", "RSpk", "RSignal_Signal_Settings" };
 
@@ -113,6 +126,8 @@ namespace UnityPlayer
       cam.AddComponent<Camera>(); cam.AddComponent<AudioSource>(); cam.AddComponent<SmoothMouse>();
       Wire(cam.AddComponent<RSE_CameraRotator>(), new List<Component>());
       Pkg.characterController = walker; Pkg.mainCamera = cam;
+      // The backdrop Module_Rockery_Plot picks on (Physics.Raycast on layer 9): the z = 0 plane of its diagram.
+      if (pkg == ERPackage.Rockery) { var panel = Child(pg, "Panel"); panel.layer = 9; panel.AddComponent<BoxCollider>().size = new Vector3(1000, 1000, 0); }
       // A prefab, not a scene tab: USnap_Soils.RebuildTabs destroys its own soilPoints tab and clones this one per soil layer.
       if (scene.Contains(":USnap")) Pkg.SoilPoints = (USnap_Soil_Points)Build(Child(pg, "SoilPoints"), typeof(USnap_Soil_Points), new List<Component>());
       Wire(Pkg, new List<Component> { Pkg });
@@ -156,9 +171,16 @@ namespace UnityPlayer
       GameObject go = c.gameObject;
       foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
       {
-        if (f.IsDefined(typeof(HideInInspector), true) || f.IsNotSerialized || f.IsInitOnly || f.GetValue(c) != null) continue;
+        if (f.IsDefined(typeof(HideInInspector), true) || f.IsNotSerialized || f.IsInitOnly || f.GetValue(c) != null || LeftNull.Contains(c.GetType().Name + "." + f.Name)) continue;
         Type t = f.FieldType;
-        if (!typeof(MonoBehaviour).IsAssignableFrom(t)) { object p = Placeholder(t, f.Name, go); if (p != null) f.SetValue(c, p); continue; }
+        if (!typeof(MonoBehaviour).IsAssignableFrom(t))
+        {
+          object p = Placeholder(t, f.Name, go);
+          if (p != null) f.SetValue(c, p);
+          if (p is GameObject model && Parts.TryGetValue(c.GetType().Name + "." + f.Name, out string parts))
+            foreach (string n in parts.Split(',')) Child(model, n);
+          continue;
+        }
         if (c is RPackage || t.Assembly != c.GetType().Assembly) { if (inRow == 0) late.Add((c, f)); continue; }
         if (!typeof(RTab).IsAssignableFrom(t)) { if (!t.IsAbstract) f.SetValue(c, Build(Child(go, f.Name), t, chain)); continue; }   // each tab's RAxes
         // A field typed as an ancestor (or itself) refers back to it: left null, as RTab.StartGui would take it for a
@@ -228,7 +250,7 @@ namespace UnityPlayer
         {
           g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name };
           g.AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = name };
-          g.AddComponent<MeshCollider>();
+          if (name.EndsWith("Sphere")) g.AddComponent<SphereCollider>(); else g.AddComponent<MeshCollider>();   // Unity's sphere: radius 0.5
         }
         return g;
       }
@@ -239,6 +261,7 @@ namespace UnityPlayer
       if (t == typeof(GUIStyle)) return new GUIStyle();
       if (t == typeof(Mesh)) return new Mesh { name = name };
       if (t == typeof(AnimationClip)) return new AnimationClip { name = name };
+      if (t == typeof(Terrain)) { var tr = Child(parent, name).AddComponent<Terrain>(); tr.terrainData = new TerrainData { name = name }; return tr; }   // with its data asset
       if (typeof(Behaviour).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly && !t.IsAbstract) return Child(parent, name).AddComponent(t);   // Terrain, Camera, Light
       return null;
     }
@@ -307,6 +330,7 @@ namespace UnityPlayer
 
     public const string Help = "screen | click TEXT [N] | type LABEL = VALUE (LABEL #N: N-th text field) | slide LABEL = VALUE | key [ctrl+|shift+|alt+]KEYNAME\n" +
       "scroll PIXELS | frames N | compass DEG | gravity X Y Z | accel X Y Z | location LAT LON [ALT] | touch X Y | drag X1 Y1 X2 Y2\n" +
+      "mousedrag X1 Y1 X2 Y2 (screen pixels from the bottom left, left button) | " +
       "mic FILE.wav | clipboard [TEXT with \\t \\n] | log | help | quit\n";
 
     /// <summary>Runs one typed command; returns what it prints.</summary>
@@ -354,6 +378,12 @@ namespace UnityPlayer
             return Settle();
           }
           case "touch": { float[] v = Floats(arg, 2); Touches(T(TouchPhase.Began, v[0], v[1]), T(TouchPhase.Ended, v[0], v[1])); return string.Empty; }
+          case "mousedrag":
+          {
+            float[] v = Floats(arg, 4);
+            GUIRecorder.MouseDrag(new Vector2(v[0], UnityEngine.Screen.height - v[1]), new Vector2(v[2], UnityEngine.Screen.height - v[3]));
+            return Settle();
+          }
           case "drag":
           {
             float[] v = Floats(arg, 4);

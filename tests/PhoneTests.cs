@@ -1,0 +1,206 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using LorriMex;
+using UnityEngine;
+using UnityPlayer;
+using Xunit;
+
+/// <summary>The phone programs run through the player, their sensors and microphone set by its commands.</summary>
+public class PhoneTests
+{
+	/// <summary>A 44.1 kHz 16-bit mono WAV of the samples, written beside the test's work folder.</summary>
+	internal static string Wav(string name, float[] x)
+	{
+		Directory.CreateDirectory(Run.Data);
+		string path = Path.Combine(Run.Data, name);
+		using (var w = new BinaryWriter(File.Create(path)))
+		{
+			w.Write("RIFF"u8); w.Write(36 + x.Length * 2); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
+			w.Write(44100); w.Write(88200); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(x.Length * 2);
+			foreach (float v in x) w.Write((short)(Math.Clamp(v, -1f, 1f) * 32767));
+		}
+		return path;
+	}
+
+	// Two seconds with a 10 ms click of 3 kHz at each time, in light noise.
+	static float[] Clicks(params double[] times)
+	{
+		var r = new System.Random(1);
+		float[] x = Enumerable.Range(0, 88200).Select(i => (float)(r.NextDouble() - 0.5) * 0.02f).ToArray();
+		foreach (double t in times)
+			for (int k = 0; k < 441; k++) x[(int)(t * 44100) + k] += (float)(0.8 * Math.Exp(-k / 88.2) * Math.Sin(2 * Math.PI * 3000 * k / 44100));
+		return x;
+	}
+
+	static string Line(Player p, string label, int next = 1)
+	{
+		var lines = p.Screen().Split('\n').ToList();
+		return lines[lines.IndexOf(label) + next];
+	}
+	static float Speed(Player p) => float.Parse(p.Screen().Split('\n').Last(l => l.EndsWith(" fps") || l.EndsWith(" m/s")).Split(' ')[1], CultureInfo.InvariantCulture);
+
+	// Speed of sound in ft/s at a temperature in F, and the arrow speed a shooter at 60 ft hears.
+	static double Sound(double f) => 1051 + 1.1325504 * f;
+	static Player Shoot(string package, double arrowFps)
+	{
+		var p = Run.Start(package);
+		p.Execute("mic " + Wav("shot.wav", Clicks(0.5, 0.5 + 60 / arrowFps + 60 / Sound(60))));
+		foreach (string c in new[] { "click Temp", "click 60", "click Dist", "click 20", "click Shoot", "click v 2", "click 0", "click Start", "frames 120" }) p.Execute(c);
+		return p;
+	}
+
+	[Fact]
+	public void CompassNeedleFollowsTheHeadingAndTheLevelFollowsGravity()
+	{
+		var p = Run.Start("Android_Compass");
+		p.Execute("compass 90");
+		p.Execute("gravity 0.5 -0.866 0");
+		p.Execute("frames 100");   // the needle and the bubble are smoothed over 20 frames
+		var brunton = (RCompass_Brunton)p.Pkg.tabs[0];
+		Assert.Equal(270, brunton.compass_Needle.transform.localEulerAngles.y, 1);
+		Assert.Equal("[TextField] 30", Line(p, "[Label] q"));
+		Vector3 bubble = brunton.compass_Bubble.transform.localPosition;
+		Assert.Equal(2, new Vector2(bubble.x, bubble.z).magnitude, 2);   // 0.5 g pins the bubble at radius 2
+		// A phone without a compass (the player's phones have one): the needle turns on its own, against the clock.
+		typeof(RCompass_Brunton).GetField("supportsCompass", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(brunton, false);
+		p.Execute("frames 200");
+		float a = brunton.compass_Needle.transform.localEulerAngles.y;
+		p.Execute("frames 10");
+		Assert.InRange(Mathf.DeltaAngle(a, brunton.compass_Needle.transform.localEulerAngles.y), -20f, -1f);
+	}
+
+	[Fact]
+	public void BowSightWindSetsSpeedZoomAndVideoAndMicWritesToDebug()
+	{
+		var p = Run.Start("Android_BowSight");
+		p.Execute("click Wind");
+		p.Execute("click 20");
+		p.Execute("slide Zoom = 2");
+		var wind = p.Pkg.tabs.OfType<RBowSight_Wind>().First();
+		Assert.Equal(20, wind.WindSpeed.v);
+		Assert.Equal(-15, Mathf.DeltaAngle(0, wind.Sock.transform.localEulerAngles.z), 1);
+		Material back = wind.BackPlane.GetComponent<Renderer>().material;
+		Assert.Equal(0.5f, back.mainTextureScale.x, 3);
+		var video = back.mainTexture as WebCamTexture;
+		Assert.True(video.isPlaying);
+		Assert.Equal("Back Camera", video.deviceName);
+		p.Execute("click Mic");
+		p.Execute("click Sight");
+		Assert.False(video.isPlaying);
+		p.Execute("click Debug");
+		Assert.Equal("[Label] DebugN = 1 (0, 44100)", Line(p, "[Button] Clear"));
+		p.Execute("click Clear");
+		Assert.Equal("", p.Pkg.tabs.OfType<RDebug>().First().Text.v);
+	}
+
+	[Fact]
+	public void ChronographGivesTheSpeedThatDistanceAndSoundImplyAndRecalcFollowsTheTemperature()
+	{
+		var p = Shoot("Android_Chronograph_Pro", 300);
+		float v60 = Speed(p);
+		Assert.InRange(v60, 297, 303);
+		// The heard interval stays; at 100 F sound returns sooner, so the flight took longer.
+		double heard = 60 / v60 + 60 / Sound(60);
+		p.Execute("click Temp");
+		p.Execute("click 100");
+		p.Execute("click Shoot");
+		p.Execute("click Recalc");
+		Assert.Equal(60 / (heard - 60 / Sound(100)), Speed(p), 0);
+		p.Execute("click Replay");
+		Assert.True(p.Pkg.GetComponent<AudioSource>().isPlaying);
+		p.Execute("click v");
+		p.Execute("click SI");
+		Assert.Equal(60 / (heard - 60 / Sound(100)) * 0.3048, Speed(p), 0);
+		p.Execute("click v");
+		p.Execute("click US");
+	}
+
+	[Fact]
+	public void SavedShotsAtOneDistanceAreAveragedIntoTheArrowSpeeds()
+	{
+		var p = Shoot("Android_Chronograph_Pro", 300);
+		var c = p.Pkg.chronograph;
+		// The Arrows toggle has no caption the player can click: set as the GUI sets it.
+		c.settings.AdvancedSettings.v = true;
+		c.settings.ValueChanged(c.settings.AdvancedSettings, false, true);
+		p.Execute("frames 2");
+		p.Execute("click Arrows");
+		p.Execute("click +");
+		p.Execute("type #2 = 400");
+		p.Execute("click Shoot");
+		p.Execute("click Save");
+		float t1 = c.currentArrowTime;
+		p.Execute("click Temp");
+		p.Execute("click 100");
+		p.Execute("click Shoot");
+		p.Execute("click Recalc");
+		p.Execute("click Save");
+		float t2 = c.currentArrowTime;
+		p.Execute("click Arrows");
+		p.Execute("click A-1");
+		p.Execute("click Speeds");
+		var speeds = ((RChronograph_Arrow_Item)c.arrowTab.tabs[1]).ArrowSpeeds;
+		Assert.Equal(2, speeds.ArrowItem.ArrowShots.Shots.Length);
+		// 20 yd over the mean flight time, at 0 and at 20 yd alike with one distance; 400 gr at v ft/s has 400 v^2 / 450240 ft-lbf.
+		double v = 60 / ((t1 + t2) / 2);
+		Assert.Equal(v, speeds.Speed(1).Velocity.v, 0);   // v: the shown (US) value, w: SI
+		Assert.Equal(400 * v * v / 450240, speeds.Speed(1).KE.v, 0);
+		Assert.Equal(v, speeds.GetParentArrow().InitialVelocity.v, 0);
+	}
+
+	[Fact]
+	public void FreeChronographRefusesASecondShotWithin24Hours()
+	{
+		var p = Shoot("Android_Chronograph_Free", 300);
+		Assert.InRange(Speed(p), 297, 303);
+		Assert.StartsWith("[Label] Free version - next shot in 23:59", Line(p, "[Toggle  ]"));
+		p.Execute("mic " + Wav("shot2.wav", Clicks(0.5, 0.75)));
+		p.Execute("click Start");
+		p.Execute("frames 120");
+		Assert.InRange(Speed(p), 297, 303);
+		Assert.Equal("   Start   ", p.Pkg.chronograph.actions.Method_Collect.Name);
+	}
+
+	[Fact]
+	public void Android01ShowsTheDeviceSensorsAndDrivesItsOutputs()
+	{
+		var p = Run.Start("Android_01");
+		Assert.Equal("[Label] " + SystemInfo.deviceModel, Line(p, "[Button] Mem, MB"));
+		p.Execute("click Acc");
+		p.Execute("accel 0 0 -21000");
+		Assert.Equal("[Label] 1.0", Line(p, "[Label] Events"));
+		p.Execute("click Gyro");
+		p.Execute("gravity 0 -1 0");
+		Assert.Equal("[Label] 0.00,-180.00,0.00", Line(p, "[Label] down"));
+		p.Execute("click Proximity");
+		p.Execute("location 47.6 -122.3 50");
+		Assert.Equal("[Label] 47.600000", Line(p, "[Label] latitude"));
+		p.Execute("click Vibrate");
+		int n = Handheld.Vibrations;
+		p.Execute("click Test");
+		Assert.Equal(n + 1, Handheld.Vibrations);
+		p.Execute("click Video");
+		p.Execute("click Test");
+		Assert.Equal("[Label] Back Camera", Line(p, "[Label] Camera"));
+	}
+
+	[Fact]
+	public void MicCollectRecordsTheWavAndItsSpectrumPeaksAtTheTone()
+	{
+		var p = Run.Start("Android_01");
+		p.Execute("mic " + Wav("tone.wav", Enumerable.Range(0, 88200).Select(i => 0.5f * Mathf.Sin(2 * Mathf.PI * 1000 * i / 44100f)).ToArray()));
+		p.Execute("click Mic");
+		p.Execute("click Collect");
+		p.Execute("frames 120");
+		RMic mic = p.Pkg.tabs.OfType<RMic>().First();
+		Assert.Equal(0.5f * Mathf.Sin(2 * Mathf.PI * 1000 * 100 / 44100f), mic.samples[100], 3);
+		// realft bins are 44100 / 65536 Hz apart.
+		int peak = Array.IndexOf(mic.ft_amp, mic.ft_amp.Max());
+		Assert.Equal(1000 * 65536 / 44100, peak);
+		p.Execute("click Play");
+		Assert.True(mic.Settings.GetComponent<AudioSource>().isPlaying);
+	}
+}

@@ -215,6 +215,10 @@ public class Module_Briririx_BaseStation: RTab {
 	       ERAtt.Description,"IP Address of Base Station, eg. 10.0.1.150 (Assigned by Base Station firmware)",
 	       ERAtt.Val,"10.0.1.150")]
 	public REntryString EvalAddr;
+	[RAtt (ERAtt.Name,"Eval Port",
+	       ERAtt.Description,"Port Number of Base Station, eg. 58351",
+	       ERAtt.Val,58351)]
+	public REntryInt EvalPort;
 	[RAtt (ERAtt.Name,"Eval MAC Addr",
 	       ERAtt.Description,"MAC Address of Base Station, eg. 00-0a-35-02-4B-6A (Set in Base Station hardware)",
 	       ERAtt.Val,"00-0a-35-02-4B-6A")]
@@ -570,12 +574,12 @@ public class Module_Briririx_BaseStation: RTab {
 	private UdpClient Udp_Client{
 		get{
 			if(_Udp_Client==null){
-				// The client binds to the same local port it sends to, and it is made only once.
-				// After a change to Port or EvalAddr, ResetUdp must be called so they take effect.
+				// The client is made only once. After a change to Port, EvalAddr or EvalPort,
+				// ResetUdp must be called so they take effect.
 				_Udp_Client = new UdpClient( Port ) ;
 				
 				try{
-					_Udp_Client.Connect( new IPEndPoint( IPAddress.Parse( (string)EvalAddr ) , Port ) ) ;
+					_Udp_Client.Connect( new IPEndPoint( IPAddress.Parse( (string)EvalAddr ) , EvalPort ) ) ;
 				}catch( Exception e ){
 					System.Console.WriteLine( e.ToString() ) ;
 				}

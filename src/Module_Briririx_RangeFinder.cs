@@ -112,7 +112,7 @@ public class Module_Briririx_RangeFinder : RTab
             // PhaseN is floored first so the shift can then be snapped to an exact divisor of the
             // bin length.
             PhaseN.v = (c * AirLightSpeed_ft_per_sec / (float)PhaseShift).Floor();
-            PhaseShift.v = (c * AirLightSpeed_ft_per_sec / PhaseN);
+            PhaseShift.w = (c * AirLightSpeed_ft_per_sec / PhaseN);
 
             // Both entries show the same feet-and-inches text, computed once after the shift is
             // snapped.
@@ -123,7 +123,7 @@ public class Module_Briririx_RangeFinder : RTab
         else if (entry == PhaseN)
         {
             float c = TimeBin_ns / 1e9f;
-            PhaseShift.v = (float)(c * AirLightSpeed_ft_per_sec / PhaseN);
+            PhaseShift.w = (float)(c * AirLightSpeed_ft_per_sec / PhaseN);
 
             string ft_in = ToFtInch(PhaseShift);
             AppendFtInch(PhaseN, ",  {D}Phase = ", ft_in);
@@ -143,7 +143,7 @@ public class Module_Briririx_RangeFinder : RTab
             // Min <= Max always holds.
             if ((float)MinDist > (float)MaxDist)
             {
-                MaxDist.v = (float)MinDist;
+                MaxDist.w = (float)MinDist;
             }
             AppendFtInch(MinDist, " = ");
         }
@@ -151,7 +151,7 @@ public class Module_Briririx_RangeFinder : RTab
         {
             if ((float)MinDist > (float)MaxDist)
             {
-                MinDist.v = (float)MaxDist;
+                MinDist.w = (float)MaxDist;
             }
             AppendFtInch(MaxDist, " = ");
         }
@@ -164,7 +164,7 @@ public class Module_Briririx_RangeFinder : RTab
         if (f == null) return string.Empty;
         // Whole feet then the fraction times 12 as inches, e.g. 0.75 ft gives 0',9.0". For
         // negative values Floor gives the next lower foot.
-        return string.Empty.Append(f.v.Floor().ToString("#0"), "',", (f.v.Frac() * 12).ToString("#0.0##"), "\"");
+        return string.Empty.Append(f.w.Floor().ToString("#0"), "',", (f.w.Frac() * 12).ToString("#0.0##"), "\"");
     }
     protected void AppendFtInch(REntry f, string separationStr = " = ", string ft_in = "")
     {

@@ -1285,11 +1285,14 @@ public void WriteAll()
 {
 	foreach(System.Reflection.FieldInfo field in EntryFields){
 		// Address0000 is skipped because it carries the command flags, such as soft reset and the
-		// SPI sends, and including it would fire them during a bulk write. The profile pairs are
-		// not fields of this class, so they are not written here.
+		// SPI sends, and including it would fire them during a bulk write.
 		if(field.Name.StartsWith("Address") && field.Name != "Address0000"){
 			Write((REntryString)field.GetValue(this));
 		}
+	}
+	foreach(Module_Briririx_TR_Registers_Freq_Profile item in FreqProfiles.Items){
+		Write(item.Address0);
+		Write(item.Address1);
 	}
 }
 

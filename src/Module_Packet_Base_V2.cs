@@ -6,6 +6,7 @@ using LorriMex;
 /// </summary>
 public class Module_Packet_Base_V2 : RTab {
 
+    [RAtt(ERAtt.Name, "Points", ERAtt.Description, "Points")]
     public REntryList Points;
 
     public Module_Packet_Base_V2() { }

@@ -61,6 +61,17 @@ public class RCar
 [Serializable][RAtt(ERAtt.Name, "Surface", ERAtt.Description, "Surface Module", ERAtt.NameChinese, "表面", ERAtt.DescriptionChinese, "表面模块")]
 public class RSurface : RTab
 {
+	public Surface_Elevations Elevations;
+	public Surface_Lidar Lidar;
+	public Surface_Map_Data Map;
+	public Surface_Materials Materials;
+	public Surface_Partitions Partitions;
+	public Surface_Points Points;
+	public Surface_Structures Structures;
+	public Surface_RockZones Rocks;
+	public Surface_SnowZones Snow;
+	public Surface_TreeZones Trees;
+	public Surface_View View;
 }
 
 [Serializable]

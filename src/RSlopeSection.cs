@@ -97,9 +97,7 @@ public class Module_SlopeSection : RTab
         {
             for (int iSoil = 0; iSoil < SoilLayers.Length; iSoil++)
             {
-                // The index stride here is 6 per segment and Length per layer, not the per-column
-                // vertex count used above.
-                int iPnt1 = (iSeg * 6) + (iSoil * SoilLayers.Length);
+                int iPnt1 = (iSeg * (SoilLayers.Length + 1)) + iSoil;
                 int iPnt2 = iPnt1 + SoilLayers.Length + 1;
 
                 slopeSection.triangles[j++] = iPnt1;
@@ -301,13 +299,13 @@ public class Module_SlopeSection_ExistingSlope_Item : RTab, IV2
                 }
                 else if (entry == Len)
                 {
-                    item0.HLen.v = item0.Len.v / item0.Angle.v.CosDeg();
+                    item0.HLen.v = item0.Len.v * item0.Angle.v.CosDeg();
                     item0.OnListChange();
                 }
 
                 // L is used as the magnitude and the angle in radians as the phase. ToIQ turns
                 // that into the x,y offset to the next point.
-                V2 subv = new V2(item0.Len, item0.Angle.v.ToRad());
+                V2 subv = new V2(item0.Len.v, item0.Angle.v.ToRad());
                 V2 xy = subv.ToIQ();
                 item1.XY.v = item0.XY.v + xy;
                 item1.OnListChange();
@@ -453,11 +451,11 @@ public class Module_SlopeSection_GroundWater_Item : RTab
                 }
                 else if (entry == Len)
                 {
-                    item0.HLen.v = item0.Len.v / item0.Angle.v.CosDeg();
+                    item0.HLen.v = item0.Len.v * item0.Angle.v.CosDeg();
                     item0.OnListChange();
                 }
 
-                V2 subv = new V2(item0.Len, item0.Angle.v.ToRad());
+                V2 subv = new V2(item0.Len.v, item0.Angle.v.ToRad());
                 V2 xy = subv.ToIQ();
                 item1.XY.v = item0.XY.v + xy;
                 item1.OnListChange();

@@ -229,6 +229,7 @@ public class USnap_SnWall : USnap_WallBase
 	public override void CalcTForces()
 	{
 		CalcCuts();
+		// The nails' T-force diagrams start from T_F, so the checks come first (and again after).
 		Calc();
 		base.CalcTForces();
 	}
@@ -347,6 +348,17 @@ public class USnap_SnWall : USnap_WallBase
 	}
 
 	/// <summary>
+	/// Punching cone depth and effective diameter (mm) of a cast-in-place facing h thick: through
+	/// the headed studs (L_S - t_H + t_P, the lesser of S_HS + hc and 2 hc), else under the temporary
+	/// facing's bearing plate (hc = h, b_PL + hc).
+	/// </summary>
+	static void Cone(USnap_Facing_cip_stud stud, USnap_Facing_sc sc, float h, out float hC, out float DCp)
+	{
+		hC = stud != null ? stud.Lh_stud - stud.th_stud + stud.PThick_stud : h;
+		DCp = stud != null ? Mathf.Min(stud.Shs_stud + hC, 2 * hC) : (sc != null && sc.plate != null ? (float)sc.plate.b_PL : 0) + hC;
+	}
+
+	/// <summary>
 	/// Tendon area, nominal and allowable tensile load (N) of the wall's bar.
 	/// </summary>
 	void CalcNailTendon()
@@ -461,11 +473,9 @@ public class USnap_SnWall : USnap_WallBase
 			Steel(cip.HasMesh ? cip.mesh : null, bars, true, out am, out an, out Tm, out Tn);
 			float mNeg = Moment(Tn, d, fc), mPos = Moment(Tm, d, fc);
 			float TFN_F = cip.concrete.CF_cip * (mNeg + mPos) * 8 * Sh / Sv;
-			// Punching through the headed studs (cone depth L_S - t_H + t_P, effective diameter the
-			// lesser of S_HS + hc and 2 hc), else through the temporary facing's bearing plate.
 			USnap_Facing_cip_stud stud = cip.HasStuds ? cip.stud : null;
-			float hC = stud != null ? stud.Lh_stud - stud.th_stud + stud.PThick_stud : h;
-			float DCp = stud != null ? Mathf.Min(stud.Shs_stud + hC, 2 * hC) : (sc != null && sc.plate != null ? (float)sc.plate.b_PL : 0) + hC;
+			float hC, DCp;
+			Cone(stud, sc, h, out hC, out DCp);
 			float VN, AC, AGC;
 			float TFN_P = Punching(fc, DCp, DCp + hC, hC, cip.concrete.CS_cip, out VN, out AC, out AGC);
 			float TFN_HST = stud == null ? 0 : stud.N_H * Mathf.PI * stud.dhs_stud * stud.dhs_stud / 4 * stud.Fy_stud;
@@ -645,8 +655,8 @@ public class USnap_SnWall : USnap_WallBase
 			Steel(mesh, bars, false, out ahm, out ahn, out Thm, out Thn);
 			float rff = CF * Mathf.Min((Moment(Tvn, h / 2, fc) + Moment(Tvm, h / 2, fc)) * 8 * Sh / Sv, (Moment(Thn, h / 2, fc) + Moment(Thm, h / 2, fc)) * 8 * Sv / Sh) / 1000f;
 			USnap_Facing_cip_stud stud = !temp && cip.HasStuds ? cip.stud : null;
-			float hC = stud != null ? stud.Lh_stud - stud.th_stud + stud.PThick_stud : h;
-			float DCp = stud != null ? Mathf.Min(stud.Shs_stud + hC, 2 * hC) : (sc != null && sc.plate != null ? (float)sc.plate.b_PL : 0) + hC;
+			float hC, DCp;
+			Cone(stud, sc, h, out hC, out DCp);
 			float VF = 0.33f * Mathf.Sqrt(fc) * Mathf.PI * DCp * hC / 1000f;
 			RFF = Mathf.Min(RFF, rff);
 			RFP = Mathf.Min(RFP, CP * VF);

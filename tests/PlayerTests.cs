@@ -41,6 +41,7 @@ public class PlayerTests
 
     player = Run.Start("SNAP_2");
     player.Execute("click v");
+    for (int i = 0; i < 30 && !player.Screen().Contains("[Button] Restart1\n"); i++) player.Execute("scroll 100");
     player.Execute("click Restart1");
     player.Execute("click SNAP");
     var lines = player.Screen().Split('\n').ToList();

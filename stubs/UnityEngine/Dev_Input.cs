@@ -57,7 +57,9 @@ namespace UnityEngine
       (k == KeyCode.LeftShift || k == KeyCode.RightShift) && (mods & EventModifiers.Shift) != 0 ||
       (k == KeyCode.LeftControl || k == KeyCode.RightControl) && (mods & EventModifiers.Control) != 0 ||
       (k == KeyCode.LeftAlt || k == KeyCode.RightAlt) && (mods & EventModifiers.Alt) != 0;
-    public static bool GetKey(KeyCode key) => keysHeld.Contains(key) || Mod(key);
+    public static bool GetKey(KeyCode key) => keysHeld.Contains(key) || Held.Contains(key) || Mod(key);
+    /// <summary>Keys the player holds down over the frames until it releases them.</summary>
+    public static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
     public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
     public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
 

@@ -93,15 +93,23 @@ namespace UnityEngine
   }
 
   [Flags] public enum CollisionFlags { None = 0, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
-  // No colliders to meet: Move goes the whole way.
+  // Move stops on the first collider under the capsule (its feet rest there, as Unity's does); nothing else is met.
   public class CharacterController : Collider
   {
+    public float height = 2f;
+    public Vector3 center;
     public Vector3 velocity { get; private set; }
     public CollisionFlags Move(Vector3 motion)
     {
+      var flags = CollisionFlags.None;
+      if (motion.y <= 0 && Physics.Raycast(transform.position + center, Vector3.down, out RaycastHit hit, height / 2 - motion.y))
+      {
+        motion.y = hit.point.y + height / 2 - center.y - transform.position.y;
+        flags = CollisionFlags.CollidedBelow;
+      }
       transform.position += motion;
       velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
-      return CollisionFlags.None;
+      return flags;
     }
   }
 

@@ -58,17 +58,23 @@ namespace UnityPlayer
       "Module_SlopeSection_SoilLayerPoints.Points=Module_SlopeSection_SoilLayerPoint Module_SlopeSection_GroundWater.Points=Module_SlopeSection_GroundWater_Item " +
       "Module_Subsurface_Layers.LithologySections=Module_Subsurface_LayerProperties Module_Subsurface_LayerProperties.Properties=Module_Subsurface_LayerProperty " +
       "Module_Subsurface_Boreholes.Boreholes=Module_Subsurface_BoreholeProperties Module_Subsurface_BoreholeProperties.Points=Module_Subsurface_BoreholePoint " +
-      "Module_Briririx_TR_Registers.FreqProfiles=Module_Briririx_TR_Registers_Freq_Profile Module_Briririx_TrUnits.Trs=RBriririxTr Module_Briririx_TapeMeasure.MovingAvg=Module_Briririx_TapeMeasure_Dist_Pow";
+      "Module_Briririx_TR_Registers.FreqProfiles=Module_Briririx_TR_Registers_Freq_Profile Module_Briririx_TrUnits.Trs=RBriririxTr Module_Briririx_TapeMeasure.MovingAvg=Module_Briririx_TapeMeasure_Dist_Pow " +
+      "Surface_Materials.Points=Surface_MaterialPoints Surface_MaterialPoints.Points=Surface_MaterialPoint Surface_Partitions.Partitions=Surface_Partition " +
+      "Surface_RockZones.Rocks=Surface_RockZoneProperties Surface_SnowZones.Snows=Surface_SnowZoneProperty Surface_TreeZones.Trees=Surface_TreeZoneProperty";
     // Class each REntryLink's Link_Packet (set in the inspector) names, from the code's casts of its Link.
     const string LinkTable = "USnap_Nails.Bars=USnap_Bars_Bar USnap_Nails.Tubes=USnap_Tubes_Tube USnap_Nails_Nail.Bars=USnap_Bars_Bar " +
-      "USnap_Nails_Nail.Tubes=USnap_Tubes_Tube USnap_Tubes_Tube.Bars=USnap_Bars_Bar RChronograph_Settings.ArrowLink=RChronograph_Arrow_List_Item";
-    // Named parts of a model the scene held, found by transform.FindChild (the tractor's wheels and blade).
+      "USnap_Nails_Nail.Tubes=USnap_Tubes_Tube USnap_Tubes_Tube.Bars=USnap_Bars_Bar RChronograph_Settings.ArrowLink=RChronograph_Arrow_List_Item " +
+      "Module_SlopeSection_SoilLayerPoints.Material=RMaterial Module_Subsurface_LayerProperty.Material=RMaterial " +
+      "Module_DEM_Membrane.MaterialLink=RMaterial Module_DEM_3D.MaterialLink=RMaterial";
+    // Named parts of a model the scene held, found by transform.FindChild (the tractor's wheels and blade); for a
+    // List<GameObject>, the prefabs it held (the house models, picked by index).
     static readonly Dictionary<string, string> Parts = new Dictionary<string, string>
     {
       ["USnap_Levee_Tractor.Tractor"] = "Left Rear Tire,Right Rear Tire,Left Front Tire,Right Front Tire,Rear Tire,Blade",
+      ["Surface_Structures_House.houseList"] = "House_1,House_2,House_3,House_4,House_6",
     };
-    // Tabs that call GetComponent<AudioSource>() on their own GameObject (RPackage gets one below).
-    static readonly string[] WithAudio = { "RMic_Settings", "RSpk", "RSignal_Signal_Settings" };
+    // Tabs that call GetComponent<AudioSource>() on their own GameObject (RPackage gets one below), and "Tab.field" models with a sound.
+    static readonly string[] WithAudio = { "RMic_Settings", "RSpk", "RSignal_Signal_Settings", "Module_Truck.truck" };
 
     public RPackage Pkg { get; private set; }
     public bool QuitRequested => quit || Engine.QuitRequested;
@@ -81,6 +87,7 @@ namespace UnityPlayer
     readonly List<(Component, FieldInfo)> late = new List<(Component, FieldInfo)>();
     int inRow;
     readonly List<GameObject> roots = new List<GameObject>();
+    GameObject assets;
     bool quit;
 
     /// <summary>Sets the work folder (before any project class reads it), builds the package's scene and runs its first frames.</summary>
@@ -96,7 +103,7 @@ namespace UnityPlayer
     {
       var pkg = (ERPackage)Enum.Parse(typeof(ERPackage), package, true);
       if (!Scenes.TryGetValue(pkg.ToString(), out string scene)) throw new ArgumentException("RPackage.Start has no case for " + pkg);
-      if (testing) RPackage.testing = true;
+      RPackage.testing = testing; RPackage.isFree = false;   // a new process: set by Start for the free packages only
       Engine.QuitRequested = false;
       Input.location.isEnabledByUser = true;
       if (pkg.ToString().StartsWith("Android_"))   // a phone: its sensors are there, their readings come from the commands
@@ -121,22 +128,29 @@ namespace UnityPlayer
       // The camera rig the code reaches through RPackage: characterController.GetComponent<RSE_CameraWalker>(), whose Awake
       // finds "Main Camera"; mainCamera.GetComponent<RSE_CameraRotator/SmoothMouse>(), the rotator reads its parent's walker and Animation.
       GameObject walker = Child(pg, "First Person Controller"), cam = Child(walker, "Main Camera");
-      walker.AddComponent<RSE_CameraWalker>(); walker.AddComponent<Animation>();
+      walker.AddComponent<RSE_CameraWalker>(); walker.AddComponent<Animation>(); walker.AddComponent<AudioSource>();   // its footsteps, which 3D tabs mute
       cam.tag = "MainCamera";
       cam.AddComponent<Camera>(); cam.AddComponent<AudioSource>(); cam.AddComponent<SmoothMouse>();
       Wire(cam.AddComponent<RSE_CameraRotator>(), new List<Component>());
       Pkg.characterController = walker; Pkg.mainCamera = cam;
       // The backdrop Module_Rockery_Plot picks on (Physics.Raycast on layer 9): the z = 0 plane of its diagram.
       if (pkg == ERPackage.Rockery) { var panel = Child(pg, "Panel"); panel.layer = 9; panel.AddComponent<BoxCollider>().size = new Vector3(1000, 1000, 0); }
+      if (pkg == ERPackage.GSE) Child(pg, "Point light").AddComponent<Light>();   // the scene's light that Module_Truck_View flashes with TR1 and TR2
       // A prefab, not a scene tab: USnap_Soils.RebuildTabs destroys its own soilPoints tab and clones this one per soil layer.
       if (scene.Contains(":USnap")) Pkg.SoilPoints = (USnap_Soil_Points)Build(Child(pg, "SoilPoints"), typeof(USnap_Soil_Points), new List<Component>());
       Wire(Pkg, new List<Component> { Pkg });
+      if (pkg == ERPackage.GSE)   // the terrain about the origin, with its collider on the layer Surface_Structures picks the ground on (flat, as the stand-in's terrain is)
+      {
+        var ground = Pkg.terrain.gameObject.AddComponent<BoxCollider>();
+        Pkg.terrain.gameObject.layer = 8; ground.size = Vector3.Scale(Pkg.terrain.terrainData.size, new Vector3(1, 0, 1)); ground.center = ground.size / 2;
+        Pkg.terrain.transform.position = -ground.center;
+      }
       // References to other scene objects: RPackage's tabs by type, general MonoBehaviour fields by the class their
       // name gives (RChronograph.Wind -> RChronograph_Wind, RChronograph_Arrow_Tab.Chronograph_Arrow_Item -> RChronograph_Arrow_Item).
       foreach (var (c, f) in late)
         f.SetValue(c, built.FirstOrDefault(b => f.FieldType.IsInstanceOfType(b) &&
           (b.GetType() == f.FieldType || b.GetType().Name == c.GetType().Name + "_" + f.Name || b.GetType().Name == "R" + f.Name)));
-      foreach (GameObject g in roots) g.SetActive(true);   // Awake/OnEnable as the scene loads; Start in the first frame
+      foreach (GameObject g in roots) g.SetActive(g != assets);   // Awake/OnEnable as the scene loads; Start in the first frame
       foreach (string n in Notes) Console.WriteLine("player: " + n);
       Frame(3);
     }
@@ -171,6 +185,11 @@ namespace UnityPlayer
       GameObject go = c.gameObject;
       foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
       {
+        if (f.GetValue(c) is List<GameObject> prefabs && prefabs.Count == 0 && Parts.TryGetValue(c.GetType().Name + "." + f.Name, out string models))
+        {
+          if (assets == null) { assets = new GameObject("Prefabs"); assets.SetActive(false); roots.Add(assets); }   // assets, not in the scene
+          foreach (string n in models.Split(',')) prefabs.Add((GameObject)Placeholder(typeof(GameObject), n, assets));
+        }
         if (f.IsDefined(typeof(HideInInspector), true) || f.IsNotSerialized || f.IsInitOnly || f.GetValue(c) != null || LeftNull.Contains(c.GetType().Name + "." + f.Name)) continue;
         Type t = f.FieldType;
         if (!typeof(MonoBehaviour).IsAssignableFrom(t))
@@ -179,6 +198,7 @@ namespace UnityPlayer
           if (p != null) f.SetValue(c, p);
           if (p is GameObject model && Parts.TryGetValue(c.GetType().Name + "." + f.Name, out string parts))
             foreach (string n in parts.Split(',')) Child(model, n);
+          if (p is GameObject sounding && WithAudio.Contains(c.GetType().Name + "." + f.Name)) sounding.AddComponent<AudioSource>();
           continue;
         }
         if (c is RPackage || t.Assembly != c.GetType().Assembly) { if (inRow == 0) late.Add((c, f)); continue; }
@@ -250,7 +270,9 @@ namespace UnityPlayer
         {
           g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name };
           g.AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = name };
-          if (name.EndsWith("Sphere")) g.AddComponent<SphereCollider>(); else g.AddComponent<MeshCollider>();   // Unity's sphere: radius 0.5
+          if (name.EndsWith("Sphere")) g.AddComponent<SphereCollider>();   // Unity's sphere: radius 0.5
+          else if (name.IndexOf("terrain", StringComparison.OrdinalIgnoreCase) >= 0) g.AddComponent<BoxCollider>().size = new Vector3(1000, 0, 1000);   // flat ground
+          else g.AddComponent<MeshCollider>();
         }
         return g;
       }
@@ -329,7 +351,7 @@ namespace UnityPlayer
     }
 
     public const string Help = "screen | click TEXT [N] | type LABEL = VALUE (LABEL #N: N-th text field) | slide LABEL = VALUE | key [ctrl+|shift+|alt+]KEYNAME\n" +
-      "scroll PIXELS | frames N | compass DEG | gravity X Y Z | accel X Y Z | location LAT LON [ALT] | touch X Y | drag X1 Y1 X2 Y2\n" +
+      "hold KEYNAME | release KEYNAME | scroll PIXELS | frames N | compass DEG | gravity X Y Z | accel X Y Z | location LAT LON [ALT] | touch X Y | drag X1 Y1 X2 Y2\n" +
       "mousedrag X1 Y1 X2 Y2 (screen pixels from the bottom left, left button) | " +
       "mic FILE.wav | clipboard [TEXT with \\t \\n] | log | help | quit\n";
 
@@ -355,6 +377,10 @@ namespace UnityPlayer
           case "type": return eq < 0 ? "usage: type LABEL = VALUE\n" : Type(left, right) ? string.Empty : "no text field after: " + left + "\n";
           case "slide": return eq >= 0 && GUIRecorder.SetSlider(left, Floats(right, 1)[0]) ? Settle() : "no slider after: " + left + "\n";
           case "key": return Key(arg) ? string.Empty : "unknown key: " + arg + "\n";
+          case "hold": case "release":
+            if (!Enum.TryParse(arg, true, out KeyCode held)) return "unknown key: " + arg + "\n";
+            if (cmd == "hold") Input.Held.Add(held); else Input.Held.Remove(held);
+            return Settle();
           case "scroll": return GUIRecorder.Scroll(Floats(arg, 1)[0]) ? Settle() : "no scroll view\n";
           case "frames": Frame(arg.Length == 0 ? 1 : int.Parse(arg, CultureInfo.InvariantCulture)); return string.Empty;
           case "compass":

@@ -162,6 +162,13 @@ namespace UnityEngine
     static int Find(string text, int occurrence, out Vector2 point)
     {
       point = Vector2.zero;
+      if (text.Length > 1 && text[0] == '#' && int.TryParse(text.Substring(1), out int line) && line > 0)   // #N: the N-th line of ScreenText
+      {
+        int j = Enumerable.Range(0, controls.Count).Where(n => controls[n].Visible && !controls[n].Merged
+          && !(controls[n].Kind == "Label" && Blank(Esc(controls[n].Shown)))).Skip(line - 1).DefaultIfEmpty(-1).First();
+        if (j >= 0) point = Centre(controls[j].Rect, controls[j].Clip);
+        return j;
+      }
       for (int i = 0, k = 0; i < controls.Count; i++)
       {
         GUIControlRecord r = controls[i];

@@ -70,6 +70,28 @@ using UnityEngine;
 
 		public USnap_Nails_Nail nail(int i) { return NailList.Items[i] as USnap_Nails_Nail; }
 
+		/// <summary>Each nail's line (black once installed) and its tension diagram in blue, under the wall's transform.</summary>
+		public void DrawNailLines(Transform parent, float r)
+		{
+			for (int k = 0; k < NailList.Length; k++)
+			{
+				USnap_Nails_Nail n = nail(k);
+				n.nailLine = RTab.Pkg.DrawLine(n.nailLine, parent, n.StartPoint.w.ToV3XY, n.EndPoint.w.ToV3XY, r, n.isInstalled ? Color.black : Color.gray, 0);
+				int lines = n.isInstalled && n.tForcePnts != null ? n.tForcePnts.Length - 1 : 0;
+				for (int i = 0; i < lines; i++)
+				{
+					if (n.tForceLines.Count == i)
+						n.tForceLines.Add(null);
+					n.tForceLines[i] = RTab.Pkg.DrawLine(n.tForceLines[i], parent, n.tForcePnts[i].ToV3XY, n.tForcePnts[i + 1].ToV3XY, r / 2, Color.blue, 0);
+				}
+				for (int i = n.tForceLines.Count - 1; i >= lines; i--)
+				{
+					Destroy(n.tForceLines[i]);
+					n.tForceLines.RemoveAt(i);
+				}
+			}
+		}
+
 		public USnap uSnap;
 
 		public USnap LSnap

@@ -818,24 +818,7 @@ public class USnap_SnWall : USnap_WallBase
 
 		if (nails == null)
 			return;
-		for (int k = 0; k < nails.NailList.Length; k++)
-		{
-			USnap_Nails_Nail nail = nails.nail(k);
-			Color c = nail.isInstalled ? Color.black : Color.gray;
-			nail.nailLine = RTab.Pkg.DrawLine(nail.nailLine, transform, nail.StartPoint.w.ToV3XY, nail.EndPoint.w.ToV3XY, r, c, 0);
-			int lines = nail.isInstalled && nail.tForcePnts != null ? nail.tForcePnts.Length - 1 : 0;
-			for (int i = 0; i < lines; i++)
-			{
-				if (nail.tForceLines.Count == i)
-					nail.tForceLines.Add(null);
-				nail.tForceLines[i] = RTab.Pkg.DrawLine(nail.tForceLines[i], transform, nail.tForcePnts[i].ToV3XY, nail.tForcePnts[i + 1].ToV3XY, r / 2, Color.blue, 0);
-			}
-			for (int i = nail.tForceLines.Count - 1; i >= lines; i--)
-			{
-				Destroy(nail.tForceLines[i]);
-				nail.tForceLines.RemoveAt(i);
-			}
-		}
+		nails.DrawNailLines(transform, r);
 	}
 
 	/// <summary>

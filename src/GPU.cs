@@ -12,6 +12,7 @@ using LorriMex;
 [RAtt(ERAtt.Name, "GPU", ERAtt.Description, "GPU programming module")]
 public class GPU : RTab
 {
+	public GPU_Mandelbrot Mandelbrot;
 	public GPU_Blur Blur;
 
 	[HideInInspector]

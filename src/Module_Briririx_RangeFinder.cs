@@ -98,10 +98,9 @@ public class Module_Briririx_RangeFinder : RTab
         }
         else if (entry == FreqN)
         {
-            // Here the count drives and the step follows; recomputing the count from that step can
-            // land one below after float rounding, since it is floored.
+            // Here the count drives and the step follows.
             FreqStep.v = (MaxFreq - MinFreq) / FreqN;
-            FreqN.v = ((MaxFreq - MinFreq) / (float)FreqStep).Floor();
+            FreqN.v = ((MaxFreq - MinFreq) / (float)FreqStep).Round();
         }
         else if (entry == PhaseShift)
         {
@@ -129,9 +128,8 @@ public class Module_Briririx_RangeFinder : RTab
             AppendFtInch(PhaseN, ",  {D}Phase = ", ft_in);
             AppendFtInch(PhaseShift, " = ", ft_in);
 
-            // Rederives the count from the snapped shift to keep the pair consistent; flooring may
-            // drop it by one when the division rounds low.
-            PhaseN.v = (c * AirLightSpeed_ft_per_sec / (float)PhaseShift).Floor();
+            // Rederives the count from the snapped shift to keep the pair consistent.
+            PhaseN.v = (c * AirLightSpeed_ft_per_sec / (float)PhaseShift).Round();
         }
         else if (entry == TrSeparation)
         {

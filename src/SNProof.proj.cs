@@ -145,7 +145,7 @@ public class SNProof_Design:RTab
     public override void Calc()
     {
         // eqn 4.3.2.4 (iv-a)
-        C.w = (float)fy <= 517.1f ? 0.9f : 0.8f;
+        C.w = (float)fy <= 517.1075f ? 0.9f : 0.8f;   // 75 ksi
         if (U.IsUS) C.Description = "Nail yield strength constant, 90% when F_y^ <= 75, 80% otherwise";
         else C.Description = "Nail yield strength constant, 90% when F_y^ <= 517.1, 80% otherwise";
 

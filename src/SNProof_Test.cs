@@ -400,7 +400,7 @@ public class SNProof_Test : RTab
 									else
 									{
 										nd2.Creep1.w = float.NaN;
-										var prev = (i + j - 1 >= 0 && !string.IsNullOrEmpty(data(i + j - 1).Dial1.vStr) && !string.IsNullOrEmpty(data(i + j - 1).HT.v) && !data(i + j - 1).HT.v.StartsWith(">"))
+										var prev = (i + j - 1 >= 0 && !string.IsNullOrEmpty(data(i + j - 1).Dial1.vStr) && !string.IsNullOrEmpty(data(i + j - 1).HT.v) && !data(i + j - 1).HT.v.StartsWith("<"))
 											? data(i + j - 1)
 											: null;
 										var next = (i + j + 1 < DataList.Length && !string.IsNullOrEmpty(data(i + j + 1).Dial1.vStr))
@@ -466,9 +466,9 @@ public class SNProof_Test : RTab
 		{
 			if (Design.ProofTest)
 			{
-				if (!string.IsNullOrEmpty(data(17).Dial1.vStr))
+				if (!string.IsNullOrEmpty(data(16).Dial1.vStr))
 				{
-					Creep.w = data(17).Dial1 - data(12).Dial1;
+					Creep.w = data(16).Dial1 - data(12).Dial1;
 					Creep.OriginalDescription = "Creep acceptance, 60 min - 10 min reading";
 					Creep.Warning(U.IsUS ? Creep.v < 0.08f : Creep.v < 2,
 						"Creep acceptance must be less than " + (U.IsUS ? "0.08 inches" : "2 mm") + " - OK",

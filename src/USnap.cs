@@ -89,8 +89,8 @@ public Material RightLeftArrowMaterial;
 
         SliceLines.Init(mm.Min.x, mm.Max.x, 0.1f);
 
-        // Floor of the model sits one full profile height below the lowest slope point; with y
-        // from 2 to 12 m the bottom is at -8 m.
+        // Floor of the model sits one full profile height below the lowest surface point (slope or
+        // wall cut); with y from 2 to 12 m the bottom is at -8 m.
         SliceLines.bottomY = mm.Min.y - mm.Extent().y;
 
         var prevY = 0f.Empty();

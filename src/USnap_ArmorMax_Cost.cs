@@ -24,6 +24,25 @@ public class USnap_ArmorMax_Cost : RTab
 
     public USnap_SnWall SnWall => ParentTab as USnap_SnWall;
 
+    /// <summary>
+    /// Shown in the packages that offer ArmorMax (USnap_Supports_Settings.GetWallTypes).
+    /// </summary>
+    public override bool CanShow
+    {
+        get => Pkg.Package == ERPackage.SNAP3 || Pkg.Package == ERPackage.USnap || Pkg.Package == ERPackage.ArmorMax_Design_Tool;
+        set => base.CanShow = value;
+    }
+
+    /// <summary>
+    /// Recomputed each time the tab is shown, so the breakdown follows the wall as it is now.
+    /// </summary>
+    public override void SelectionChanged(bool selected)
+    {
+        base.SelectionChanged(selected);
+        if (selected && SnWall != null && SnWall.nails != null && SnWall.nails.NailList.Length > 0)
+            Compute();
+    }
+
 
     /// <summary>
     /// These shortcuts read through Breakdown's tab lists and return null if the Wall, Anchors,

@@ -938,15 +938,13 @@ public partial class USnap_Bishop : RTab
                 USnap_Nails_Nail nail = wall.nails.nail(i);
                 if (nail.isInstalled)
                 {
-                    // Only slices inside the sliding mass and within the nail's horizontal extent
-                    // are tested.
+                    // Only slices inside the sliding mass (those summed below, i < sliceLineI1)
+                    // and within the nail's horizontal extent are tested.
                     int firstNailIndex = Mathf.Max(sliceLineI0, this.SliceLines.GetSegmentIndex(nail.StartPoint.w.x));
-                    int lastNailIndex = Mathf.Min(sliceLineI1, this.SliceLines.GetSegmentIndex(nail.EndPoint.w.x));
+                    int lastNailIndex = Mathf.Min(sliceLineI1 - 1, this.SliceLines.GetSegmentIndex(nail.EndPoint.w.x));
                     for (int j = firstNailIndex; j <= lastNailIndex; j++)
                     {
                         RSliceLine sliceLine0 = this.SliceLines[j];
-                        // Reads j + 1. This stays in range only while lastNailIndex is below
-                        // SliceLines.Count - 1.
                         RSliceLine sliceLine1 = this.SliceLines[j + 1];
                         LorriMex.V2 pointC = sliceLine0.SliceFailure;
                         LorriMex.V2 pointD = sliceLine1.SliceFailure;
@@ -994,7 +992,7 @@ public partial class USnap_Bishop : RTab
 
                                 float K = FyTubeWAFoS * S1 + FyBarWAFoS * S2;
 
-                                float Z = sliceLine0.SliceTop.y + sliceLine0.SliceFailure.y;
+                                float Z = sliceLine0.SliceTop.y - sliceLine0.SliceFailure.y;
 
                                 float gammaS = (float)sliceLine0.FailureSoil.GammaS * 1000;
                                 float Q = gammaS * Z * LorriMex.RMathExtensions.CosDeg(delta);
@@ -1025,8 +1023,8 @@ public partial class USnap_Bishop : RTab
                                 nail._sForce = 0;
                             }
 
-                            sliceLine0.SCos += sForce * LorriMex.RMathExtensions.CosDeg(sliceLine0.SliceFailureAngle + delta);
-                            sliceLine0.SSin += sForce * deltaSin;
+                            sliceLine0.SCos += nail._sForce / S_maxH * LorriMex.RMathExtensions.CosDeg(sliceLine0.SliceFailureAngle + delta);
+                            sliceLine0.SSin += nail._sForce / S_maxH * deltaSin;
 
                             // A nail is counted once, at the first slice where it crosses the slip
                             // surface.

@@ -21,6 +21,7 @@ public class USnap_SnWall : USnap_WallBase
 	public USnap_SnWall_TabChecks TabChecks;
 	public USnap_SnWall_TabVars TabVars;
 	public USnap_SnWall_Design Design;
+	public USnap_ArmorMax_Cost ArmorMaxCost;
 
 	public Material shotcreteMaterial;
 	public Material concreteMaterial;

@@ -120,7 +120,7 @@ namespace UnityEngine
     {
       var go = new GameObject(type.ToString());
       go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
-      go.AddComponent<MeshRenderer>();
+      go.AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = "Default-Material" };   // as Unity gives a primitive
       if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>(); else go.AddComponent<MeshCollider>();
       return go;
     }

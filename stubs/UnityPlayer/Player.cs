@@ -96,6 +96,7 @@ namespace UnityPlayer
       dataDir = Path.GetFullPath(string.IsNullOrEmpty(dataDir) ? "PlayerData" : dataDir);
       Directory.CreateDirectory(Path.Combine(dataDir, "Data"));
       Engine.SetDataPath(Path.Combine(dataDir, "Data"), dataDir);
+      Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);   // Unity's Mono has the code-page encodings (RStream's GB2312)
       return new Player(package, testing);
     }
 
@@ -135,16 +136,14 @@ namespace UnityPlayer
       Pkg.characterController = walker; Pkg.mainCamera = cam;
       // The backdrop Module_Rockery_Plot picks on (Physics.Raycast on layer 9): the z = 0 plane of its diagram.
       if (pkg == ERPackage.Rockery) { var panel = Child(pg, "Panel"); panel.layer = 9; panel.AddComponent<BoxCollider>().size = new Vector3(1000, 1000, 0); }
-      if (pkg == ERPackage.GSE) Child(pg, "Point light").AddComponent<Light>();   // the scene's light that Module_Truck_View flashes with TR1 and TR2
+      if (pkg == ERPackage.GSE)   // the ground (flat, on layer 8 where Surface_Structures picks it), and the light Module_Truck_View flashes with TR1 and TR2
+      {
+        GameObject ground = Child(pg, "Ground"); ground.layer = 8; ground.AddComponent<BoxCollider>().size = new Vector3(1000, 0, 1000);
+        Child(pg, "Point light").AddComponent<Light>();
+      }
       // A prefab, not a scene tab: USnap_Soils.RebuildTabs destroys its own soilPoints tab and clones this one per soil layer.
       if (scene.Contains(":USnap")) Pkg.SoilPoints = (USnap_Soil_Points)Build(Child(pg, "SoilPoints"), typeof(USnap_Soil_Points), new List<Component>());
       Wire(Pkg, new List<Component> { Pkg });
-      if (pkg == ERPackage.GSE)   // the terrain about the origin, with its collider on the layer Surface_Structures picks the ground on (flat, as the stand-in's terrain is)
-      {
-        var ground = Pkg.terrain.gameObject.AddComponent<BoxCollider>();
-        Pkg.terrain.gameObject.layer = 8; ground.size = Vector3.Scale(Pkg.terrain.terrainData.size, new Vector3(1, 0, 1)); ground.center = ground.size / 2;
-        Pkg.terrain.transform.position = -ground.center;
-      }
       // References to other scene objects: RPackage's tabs by type, general MonoBehaviour fields by the class their
       // name gives (RChronograph.Wind -> RChronograph_Wind, RChronograph_Arrow_Tab.Chronograph_Arrow_Item -> RChronograph_Arrow_Item).
       foreach (var (c, f) in late)
@@ -270,9 +269,7 @@ namespace UnityPlayer
         {
           g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name };
           g.AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = name };
-          if (name.EndsWith("Sphere")) g.AddComponent<SphereCollider>();   // Unity's sphere: radius 0.5
-          else if (name.IndexOf("terrain", StringComparison.OrdinalIgnoreCase) >= 0) g.AddComponent<BoxCollider>().size = new Vector3(1000, 0, 1000);   // flat ground
-          else g.AddComponent<MeshCollider>();
+          if (name.EndsWith("Sphere")) g.AddComponent<SphereCollider>(); else g.AddComponent<MeshCollider>();   // Unity's sphere: radius 0.5
         }
         return g;
       }

@@ -531,13 +531,13 @@ public class RPackage : RTab
         break;
       case ERPackage.GSE:
         AddTab(obj.GetComponentInChildren<RProject>());
-        AddTab("Materials", typeof(Module_Materials));
         AddTab("SlopeSection", typeof(Module_SlopeSection));
         AddTab("Subsurface", typeof(Module_Subsurface));
         AddTab("Briririx", typeof(Module_Briririx));
         AddTab("Truck", typeof(Module_Truck));
         AddTab("DEM", typeof(Module_DEM));
         surface = AddTab("Surface", typeof(RSurface)) as RSurface;
+        AddTab("Materials", typeof(Module_Materials));
         AddTab("SNProof", typeof(SNProof));
         break;
       case ERPackage.Rockery:

@@ -91,6 +91,7 @@ public Material RightLeftArrowMaterial;
 
         // Floor of the model sits one full profile height below the lowest surface point (slope or
         // wall cut); with y from 2 to 12 m the bottom is at -8 m.
+        mm.Min.y = Mathf.Min(mm.Min.y, SliceLines.Min(a => Supports.GetSurfaceY(a.x)));
         SliceLines.bottomY = mm.Min.y - mm.Extent().y;
 
         var prevY = 0f.Empty();

@@ -54,8 +54,8 @@ public partial class USnap_Bishop
         float resolution = Mathf.Max((float)BishopResolution, 0.01f);
         float spacing = Mathf.Max(resolution, extent / 30f);
         // Centres run over the slice range, from the lowest ground point to one profile height
-        // (at least one spacing, so the mesh has two rows) above the highest.
-        V2 min = new V2(sls.x0, minTopY), max = new V2(sls.x1, sls.topY + height);
+        // (at least two spacings, so the lattice keeps rows for the mesh) above the highest.
+        V2 min = new V2(sls.x0, minTopY), max = new V2(sls.x1, sls.topY + Mathf.Max(height, 2f * spacing));
 
         RTrialCircle best = new RTrialCircle { fs = noCircleFs };
         RTrialCircle[] wallBest = new RTrialCircle[walls.Count];

@@ -448,7 +448,7 @@ namespace UnityPlayer
         foreach (RTab t in Pkg.tabs.ToArray()) try { t.EndGui(); } catch (Exception e) { Debug.LogException(e); }
       foreach (GameObject g in roots.Concat(Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)).Distinct().ToArray())
         Object.DestroyImmediate(g);
-      Engine.QuitRequested = false;
+      Engine.QuitRequested = false; Input.Held.Clear();
     }
   }
 }

@@ -154,30 +154,7 @@ public class USnap_Flex : USnap_WallBase
 	/// </summary>
 	public void Draw3DSupport()
 	{
-		int n = 0;
-		if (wall != null && nails != null && RPackage.This.SoilNail != null)
-		{
-			float sh = (float)nails.S_H, width = (float)wall.Width;
-			for (int k = 0; k < nails.NailList.Length; k++)
-			{
-				USnap_Nails_Nail nail = nails.nail(k);
-				if (!nail.isInstalled)
-					continue;
-				float stag = (bool)nails.IsOffset && k % 2 == 1 ? sh / 2 : 0;
-				for (float z = stag; z < width && sh > 0; z += sh, n++)
-				{
-					if (n == nailObjs3D.Count)
-						nailObjs3D.Add(null);
-					nailObjs3D[n] = RPackage.DrawLinePrefab(nailObjs3D[n], RPackage.This.SoilNail, "SoilNail " + n, transform,
-						nail.EndPoint.w.ToV3XY + V3.ZAxis * z, nail.StartPoint.w.ToV3XY + V3.ZAxis * z, 0.0254f, Color.white, 0);
-				}
-			}
-		}
-		for (int i = nailObjs3D.Count - 1; i >= n; i--)
-		{
-			Destroy(nailObjs3D[i]);
-			nailObjs3D.RemoveAt(i);
-		}
+		USnap_Nails.DrawNails3D(wall != null ? nails : null, nailObjs3D, transform, wall != null ? (float)wall.Width : 0);
 	}
 
 	public override void SelectionChanged(bool selected)

@@ -70,6 +70,35 @@ using UnityEngine;
 
 		public USnap_Nails_Nail nail(int i) { return NailList.Items[i] as USnap_Nails_Nail; }
 
+		/// <summary>3D view: every installed nail repeated across the wall's width every S_H, staggered on offset rows; objs keeps them.</summary>
+		public static void DrawNails3D(USnap_Nails nails, List<GameObject> objs, Transform parent, float width)
+		{
+			int n = 0;
+			if (nails != null && RPackage.This.SoilNail != null)
+			{
+				float sh = (float)nails.S_H;
+				for (int k = 0; k < nails.NailList.Length; k++)
+				{
+					USnap_Nails_Nail nail = nails.nail(k);
+					if (!nail.isInstalled)
+						continue;
+					float stag = (bool)nails.IsOffset && k % 2 == 1 ? sh / 2 : 0;
+					for (float z = stag; z < width && sh > 0; z += sh, n++)
+					{
+						if (n == objs.Count)
+							objs.Add(null);
+						objs[n] = RPackage.DrawLinePrefab(objs[n], RPackage.This.SoilNail, "SoilNail " + n, parent,
+							nail.EndPoint.w.ToV3XY + V3.ZAxis * z, nail.StartPoint.w.ToV3XY + V3.ZAxis * z, 0.0254f, Color.white, 0);
+					}
+				}
+			}
+			for (int i = objs.Count - 1; i >= n; i--)
+			{
+				Destroy(objs[i]);
+				objs.RemoveAt(i);
+			}
+		}
+
 		/// <summary>Each nail's line (black once installed) and its tension diagram in blue, under the wall's transform.</summary>
 		public void DrawNailLines(Transform parent, float r)
 		{

@@ -857,30 +857,7 @@ public class USnap_SnWall : USnap_WallBase
 		wall_sc = DrawFace(wall_sc, "Shotcrete Facing", face, top, width, shotcreteMaterial, cutI >= 0);
 		wall_cip = DrawFace(wall_cip, "CIP Facing", bas, top, width, concreteMaterial, IsCIP && allIn);
 
-		int n = 0;
-		if (nails != null && RPackage.This.SoilNail != null)
-		{
-			float sh = (float)nails.S_H;
-			for (int k = 0; k < nails.NailList.Length; k++)
-			{
-				USnap_Nails_Nail nail = nails.nail(k);
-				if (!nail.isInstalled)
-					continue;
-				float stag = (bool)nails.IsOffset && k % 2 == 1 ? sh / 2 : 0;
-				for (float z = stag; z < width && sh > 0; z += sh, n++)
-				{
-					if (n == nailObjs3D.Count)
-						nailObjs3D.Add(null);
-					nailObjs3D[n] = RPackage.DrawLinePrefab(nailObjs3D[n], RPackage.This.SoilNail, "SoilNail " + n, transform,
-						nail.EndPoint.w.ToV3XY + V3.ZAxis * z, nail.StartPoint.w.ToV3XY + V3.ZAxis * z, 0.0254f, Color.white, 0);
-				}
-			}
-		}
-		for (int i = nailObjs3D.Count - 1; i >= n; i--)
-		{
-			Destroy(nailObjs3D[i]);
-			nailObjs3D.RemoveAt(i);
-		}
+		USnap_Nails.DrawNails3D(nails, nailObjs3D, transform, width);
 	}
 
 	GameObject DrawFace(GameObject obj, string name, V2 a, V2 b, float width, Material material, bool show)

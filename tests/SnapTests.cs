@@ -56,7 +56,7 @@ public class SnapTests
 		Exec("click x " + (x + 1));
 		Assert.True(File.Exists(dir + "~Pkg_Project.settings"));
 		Assert.DoesNotContain("[Button] CoreProj\n", P.Screen());
-		Exec("scroll -100000", "click v");   // the list may have scrolled the drop-down button out of view
+		Pick("v");   // the archive's drop-down, below the open project list
 		Pick("CoreProj");
 		Assert.True(File.Exists(dir + "Pkg_Project.settings"));
 	}

@@ -120,7 +120,7 @@ public class RChronograph_Arrow_Speeds : RTab
 		slopes = slopesIncl.ToArray ();
 
 		int distSpeedSaved = 0;
-		// Rows are written for 0, 20, 30, 40, 50, 60, 80 and 100 m, which is 8 rows. 10, 70 and 90
+		// Rows are written for 0, 20, 30, 40, 50, 60, 80 and 100 of the shown unit (m or yd), which is 8 rows. 10, 70 and 90
 		// are skipped. Existing rows are reused in order, and missing ones are appended.
 		for (int dist = 0; dist <=100; dist+=10) {
 			if (dist != 10 && dist != 70 && dist != 90) {
@@ -129,11 +129,11 @@ public class RChronograph_Arrow_Speeds : RTab
 				speed.Distance.v = dist;
 				// The speed is clamped to at least 1, so the flight-time division below never
 				// divides by zero.
-				speed.Velocity.w = slopes.GetY (dist).Max (1);
+				speed.Velocity.w = slopes.GetY (speed.Distance.w).Max (1);
 				speed.FlightTime.w = speed.Distance / speed.Velocity;
 				// Drag is the speed lost over the next metre, taken as the difference of two
 				// lookups 1 m apart.
-				speed.Drag.w = speed.Velocity - slopes.GetY (dist + 1f).Max (1f);
+				speed.Drag.w = speed.Velocity - slopes.GetY (speed.Distance.w + 1f).Max (1f);
 				RChronograph_Arrow_List_Item arrow = GetParentArrow ();
 				if (arrow != null) {
 					// ArrowWeight is divided by 1,000,000, which gives kg if it is stored in

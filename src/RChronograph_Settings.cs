@@ -165,14 +165,13 @@ public class RChronograph_Settings : RTab
     {
         base.Loaded();
         // After loading, US mode applies the same scaling as switching to US. This means the
-        // loaded values are treated as metric.
+        // loaded values are treated as metric; the arrow speed is kept with its unit ("fps").
         if ((string)UnitType == "US")
         {
             Pkg.ConvertToUS();
             Chronograph.temperature.SetTemperature((Chronograph.temperature.Temperature.v * 1.8f + 32f).Round(10));
             Chronograph.wind.SetWindSpeed(Chronograph.wind.WindSpeed.v.Round(5));
             Chronograph.distance.SetDistance(Chronograph.distance.Distance.v.Round(10));
-            actions.arrowSpeed /= 0.3048f;
         }
     }
 }

@@ -108,10 +108,10 @@ public class REntryBool : REntry
 			bool cashed = v;
 			v = GUILayout.Toggle (v, string.Empty);
 			MouseOverControl ();
-			// The old value is passed on so the parent tab can record the change; it is not
-			// reported when the value did not change.
+			// The old value is passed on so the parent tab can record the change; a click is a
+			// finished change, so it is saved. It is not reported when the value did not change.
 			if (GUI.changed && v != cashed)
-				parentTab.ValueChanged (this, cashed);
+				parentTab.ValueChanged (this, cashed, true);
 		}
 		GUILayout.EndHorizontal ();
 		if (GUILayoutUtility.GetLastRect ().Contains (Event.current.mousePosition))
@@ -135,7 +135,7 @@ public class REntryBool : REntry
 			v = GUILayout.Toggle (v, string.Empty);
 			MouseOverControl ();
 			if (GUI.changed && v != cashed)
-				parentTab.ValueChanged (this, cashed);
+				parentTab.ValueChanged (this, cashed, true);
 		}
 		GUILayout.EndVertical ();
 		if (GUILayoutUtility.GetLastRect ().Contains (Event.current.mousePosition))

@@ -469,8 +469,8 @@ public class RTab : MonoBehaviour
     }
 
     // The root tab is never loaded here. A child loads its own settings only when a project is
-    // selected.
-    if (parentTab != null && Pkg != null && Pkg.tcp != null && Pkg.tcp.ProjectSelected)
+    // selected, or when the package has no project.
+    if (parentTab != null && Pkg != null && (Pkg.tcp == null || Pkg.tcp.ProjectSelected))
       Load();
 
     // Add a rowitem with blank data to replace the rowitem prefab which is used to set the type of row item in the REntryList
@@ -863,13 +863,13 @@ public class RTab : MonoBehaviour
     b += (String)null;
   }
   /// <summary>
-  /// Saves only when a project is selected, no support design search is running, and the tab's path
+  /// Saves only when a project is selected (or the package has no project), no support design search is running, and the tab's path
   /// name begins with "Pkg_".
   /// </summary>
   public virtual void Save()
   {
     // Don't save if not savable
-    if (Pkg == null || Pkg.tcp == null || !Pkg.tcp.ProjectSelected || Pkg.isRunningSupportDesignSearch)
+    if (Pkg == null || (Pkg.tcp != null && !Pkg.tcp.ProjectSelected) || Pkg.isRunningSupportDesignSearch)
       return;
     if (!tabName.StartsWith("Pkg_"))
       return;

@@ -98,6 +98,7 @@ public class BookChatTests
     public Child(string package, string name)
     {
       Dir = Path.Combine(Run.Data, name);
+      if (Directory.Exists(Path.Combine(Dir, "data"))) Directory.Delete(Path.Combine(Dir, "data"), true);   // a new user's tabs
       Directory.CreateDirectory(Dir);
       var psi = new ProcessStartInfo("dotnet") { WorkingDirectory = Dir, RedirectStandardInput = true, RedirectStandardOutput = true };
       foreach (string a in new[] { typeof(Player).Assembly.Location, package, "--data", Path.Combine(Dir, "data"), "--testing" }) psi.ArgumentList.Add(a);

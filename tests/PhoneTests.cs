@@ -118,37 +118,40 @@ public class PhoneTests
 		p.Execute("click US");
 	}
 
+	// A shot through the player's microphone: the arrow at arrowFps over the distance chosen on the Dist tab (yd).
+	static float Shot(Player p, string wav, int yd, double arrowFps)
+	{
+		p.Execute("mic " + Wav(wav, Clicks(0.5, 0.5 + 3 * yd / arrowFps + 3 * yd / Sound(60))));
+		foreach (string c in new[] { "click Dist", "click " + yd, "click Shoot", "click Start", "frames 120" }) p.Execute(c);
+		return p.Pkg.chronograph.currentArrowTime;
+	}
+
 	[Fact]
-	public void SavedShotsAtOneDistanceAreAveragedIntoTheArrowSpeeds()
+	public void AdvancedSettingsShowTheArrowsWhoseSpeedsAreLookedUpInTheShownUnit()
 	{
 		var p = Shoot("Android_Chronograph_Pro", 300);
 		var c = p.Pkg.chronograph;
-		// The Arrows toggle has no caption the player can click: set as the GUI sets it.
-		c.settings.AdvancedSettings.v = true;
-		c.settings.ValueChanged(c.settings.AdvancedSettings, false, true);
-		p.Execute("frames 2");
+		var lines = p.Screen().Split('\n').ToList();
+		p.Execute("click #" + (lines.IndexOf("[Toggle  ]") + 1));   // Advanced Settings, as a user ticks it
+		Assert.Contains("| Arrows", p.Screen());
 		p.Execute("click Arrows");
 		p.Execute("click +");
 		p.Execute("type #2 = 400");
 		p.Execute("click Shoot");
 		p.Execute("click Save");
 		float t1 = c.currentArrowTime;
-		p.Execute("click Temp");
-		p.Execute("click 100");
-		p.Execute("click Shoot");
-		p.Execute("click Recalc");
+		float t2 = Shot(p, "shot40.wav", 40, 250);
 		p.Execute("click Save");
-		float t2 = c.currentArrowTime;
 		p.Execute("click Arrows");
 		p.Execute("click A-1");
 		p.Execute("click Speeds");
 		var speeds = ((RChronograph_Arrow_Item)c.arrowTab.tabs[1]).ArrowSpeeds;
 		Assert.Equal(2, speeds.ArrowItem.ArrowShots.Shots.Length);
-		// 20 yd over the mean flight time, at 0 and at 20 yd alike with one distance; 400 gr at v ft/s has 400 v^2 / 450240 ft-lbf.
-		double v = 60 / ((t1 + t2) / 2);
-		Assert.Equal(v, speeds.Speed(1).Velocity.v, 0);   // v: the shown (US) value, w: SI
-		Assert.Equal(400 * v * v / 450240, speeds.Speed(1).KE.v, 0);
-		Assert.Equal(v, speeds.GetParentArrow().InitialVelocity.v, 0);
+		// The 20 yd row: the slope from the start to the 40 yd shot (ft/s); the 40 yd row: between the two shots.
+		Assert.Equal(20, speeds.Speed(1).Distance.v);
+		Assert.Equal(120 / t2, speeds.Speed(1).Velocity.v, 0);
+		Assert.Equal(60 / (t2 - t1), speeds.Speed(3).Velocity.v, 0);
+		Assert.Equal(400 * Math.Pow(120 / t2, 2) / 450240, speeds.Speed(1).KE.v, 0);   // 400 gr at v ft/s: 400 v^2 / 450240 ft-lbf
 	}
 
 	[Fact]
@@ -162,6 +165,15 @@ public class PhoneTests
 		p.Execute("frames 120");
 		Assert.InRange(Speed(p), 297, 303);
 		Assert.Equal("   Start   ", p.Pkg.chronograph.actions.Method_Collect.Name);
+		// A restart with the same data keeps the shot's time and speed: still no second shot.
+		p = Run.Start("Android_Chronograph_Free", restart: true);
+		p.Execute("click Shoot");
+		Assert.StartsWith("[Label] Free version - next shot in 23:59", Line(p, "[Toggle  ]"));
+		Assert.InRange(Speed(p), 297, 303);
+		p.Execute("mic " + Wav("shot2.wav", Clicks(0.5, 0.75)));
+		p.Execute("click Start");
+		p.Execute("frames 120");
+		Assert.InRange(Speed(p), 297, 303);
 	}
 
 	[Fact]

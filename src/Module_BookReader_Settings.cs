@@ -10,7 +10,7 @@ using LorriMex;
 public class Module_BookReader_Settings : RTab
 {
     public int voice_nb;
-    [RAtt(ERAtt.Name, "Voice", ERAtt.Description, "Select from available computer voices", ERAtt.DropDownListItems, "GetVoices")]
+    [RAtt(ERAtt.Name, "Voice", ERAtt.Description, "Select from available computer voices", ERAtt.Val, 0, ERAtt.DropDownListItems, "GetVoices")]
     public REntryDropDownList Voice;
     [RAtt(ERAtt.Name, "Volume", ERAtt.Description, "Loudness of talking voice", ERAtt.Format, "##0",
         ERAtt.Slider, ERAtt.Val, 100, ERAtt.MinMax, 0, 100)]
@@ -21,7 +21,7 @@ public class Module_BookReader_Settings : RTab
     [RAtt(ERAtt.Name, "Size", ERAtt.Description, "Font Size", ERAtt.Format, "##0",
         ERAtt.Slider, ERAtt.Val, 24, ERAtt.MinMax, 10, 72)]
     public REntryInt FontSize;
-    [RAtt(ERAtt.Name, "Text File", ERAtt.Description, "Name of text file to read, in (BookReader.exe)/Projects/(project)/(module)/(*.txt)", ERAtt.DropDownListItems, "GetTextFileItems")]
+    [RAtt(ERAtt.Name, "Text File", ERAtt.Description, "Name of text file to read, in (BookReader.exe)/Projects/(project)/(module)/(*.txt)", ERAtt.Val, 0, ERAtt.DropDownListItems, "GetTextFileItems")]
     public REntryDropDownList TextFile;
     [RAtt(ERAtt.Name, "Clear", ERAtt.Description, "Delete all text in textbox, before pasting new text.")]
     public REntryMethod Method_ClearText;

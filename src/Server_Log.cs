@@ -102,9 +102,9 @@ public class Server_Log : RTab
         // Runs on the GUI thread because it builds the list rows.
         Server_Users_Item newUser = Users.AppendNewRowItem (Server.Users, true) as Server_Users_Item;
         newUser.ParentEntryList = Users;
-        newUser.Client = userClient;
         newUser.Location.v = location;
         newUser.IP.v = ipAddress;
+        newUser.Client = userClient;
         // Clears every account's cached app list so the next read rebuilds it.
         for (int i = 0; i < Server.Accounts.Accounts.Length; i++) {
             Server.Accounts.Account (i).applications = null;

@@ -53,10 +53,9 @@ public class BookChatTests
     var p = Run.Start("BookReader");
     Directory.CreateDirectory(RFile.ProjectPath + "BookReader");
     File.WriteAllText(RFile.ProjectPath + "BookReader/book.txt", Book);
-    var settings = BookSettings(p);
-    // What picking the file in the Text File list does (the list draws nothing while no item is set).
-    Assert.True(settings.TextFile.SetVString("book.txt"));
-    settings.ValueChanged(settings.TextFile, 0, true);
+    p.Execute("click v 2");   // the Text File list
+    p.Execute("click book.txt");
+    Assert.Equal("book.txt", (string)BookSettings(p).TextFile);
     ReadAloud(p);
     Assert.Contains("Remaining Reading Time", p.Screen());   // the text area's one line gives no statistics
   }
@@ -67,9 +66,9 @@ public class BookChatTests
     byte[] ReadWith(string voice, int volume, int rate)
     {
       var p = Run.Start("BookReader");
-      var settings = BookSettings(p);
-      Assert.True(settings.Voice.SetVString(voice));   // what picking it in the Voice list does
-      settings.ValueChanged(settings.Voice, 0, true);
+      p.Execute("click v");   // the Voice list
+      p.Execute("click " + voice);
+      Assert.Equal(voice, (string)BookSettings(p).Voice);
       p.Execute("type Text = Guten Tag");
       p.Execute("type Volume = " + volume);
       p.Execute("type Rate = " + rate);
@@ -134,7 +133,7 @@ public class BookChatTests
   }
 
   [Fact]
-  public void Chat_MessageGoesFromOneClientToTheOtherAndIsReadAloud()
+  public void Chat_MessagesGoBothWaysBetweenTwoClientsAndAreReadAloud()
   {
     using var server = Server();
     using var alice = new Child("Chat", "alice");
@@ -155,6 +154,12 @@ public class BookChatTests
     Until(() => alice.Output.Contains("bob: Hello Alice, it is Bob."), () => { frames(); alice.Send("screen"); }, "the message at alice");
     Until(() => File.Exists(Path.Combine(alice.Dir, "Voice_speaker.wav")) && new FileInfo(Path.Combine(alice.Dir, "Voice_speaker.wav")).Length > 44,
       () => alice.Send("frames 5"), "alice's speech");
+    // The other way: alice ticks the Chat box of bob's row (the control before his name) and sends.
+    Until(() => alice.Output.Contains("[Label] bob\n"), () => { frames(); alice.Send("screen"); }, "bob in alice's list");
+    string o = alice.Output;
+    int at = o.LastIndexOf("[Label] bob\n"), from = o.LastIndexOf("> screen\n", at) + "> screen\n".Length;
+    alice.Send("click #" + (o.Substring(from, at - from).Split('\n').Length - 1), "type Text to send = Hello Bob, it is Alice.", "click Send");
+    Until(() => bob.ChatText.v.Contains("alice: Hello Bob, it is Alice."), frames, "the message at bob");
     p.Execute("click Clear");
     Assert.Equal(string.Empty, bob.ChatText.v);
   }

@@ -88,7 +88,7 @@ public class SNProof_Test_Sample : RTab
 			f.v = v.IsEmpty() ? float.NaN : v.ToFloat();
 		}
 		else
-			entry.vStr = v;
+			((REntryString)entry).v = v;
 	}
 	/// <summary>
 	/// Replaces all readings with the clipboard table. The existing rows are cleared before the

@@ -300,7 +300,10 @@ using UnityEngine;
 			// Geometry must be rebuilt before forces are recalculated, since forces use the
 			// updated nail list.
 			UpdateNails();
-			CalcTForces();
+			if (SnWall != null)
+				SnWall.CalcTForces();   // the cuts and checks first: the nails' T-forces start from T_F
+			else
+				CalcTForces();
 			if (SnWall != null)
 				SnWall.Draw2DWall();
 			base.ValueChanged(entry, prevVal, save);

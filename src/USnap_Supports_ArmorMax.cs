@@ -233,6 +233,8 @@ public class USnap_ArmorMax : USnap_WallBase
             nail.isInstalled = nailNum < totalNails;
             Color c = nail.isInstalled ? Color.black : Color.gray;
             nail.nailLine = RTab.Pkg.DrawLine(nail.nailLine, transform, pG.ToV3XY, pF.ToV3XY, r, c, 0);
+            // A typed value moves the anchor here, after its forces were taken from the old place.
+            bool moved = nail.StartPoint.w != pG || nail.EndPoint.w != pF;
             nail.StartPoint.w = pG;
             nail.EndPoint.w = pF;
             nail.delta.w = (float)nails.delta;
@@ -241,7 +243,7 @@ public class USnap_ArmorMax : USnap_WallBase
             nail.C_dH.w = WallTop.y - pG.y;
 
             c = nail.isInstalled ? Color.blue : Color.gray;
-            if (nail.tForcePnts == null)
+            if (nail.tForcePnts == null || moved)
                 nail.CalcTForces();
 
             if (nail.tForcePnts != null)

@@ -156,6 +156,9 @@ public class Gse2Tests
 		Near(0.127, sp.Test.Creep.w);
 		Assert.EndsWith("6 min - 2 min reading, Creep acceptance must be less than 1 mm - OK", sp.Test.Creep.Description);
 		Near(0.033 * 25.4, ((SNProof_CreepRate_Data)sp.CreepRate.DataList.Items[0]).Creep1.w);
+		Func<string> rates = () => string.Join(";", sp.CreepRate.DataList.Items.Cast<SNProof_CreepRate_Data>().Select(r => r.LI.v + "@" + r.Time.w));
+		string sampled = rates();
+		Assert.Contains("@6", sampled);
 		sample.CopyReadings();
 		string copied = RPackage.Clipboard;
 		sample.SampleClear();
@@ -163,6 +166,7 @@ public class Gse2Tests
 		sample.PasteReadings();
 		sample.CopyReadings();
 		Assert.Equal(copied, RPackage.Clipboard);
+		Assert.Equal(sampled, rates());   // the creep rate rows keep their load steps and hold times
 		Near(0.127, sp.Test.Creep.w);
 		sp.Report.HtmlReport();
 		P.Frame(20);

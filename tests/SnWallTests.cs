@@ -212,6 +212,31 @@ public class SnWallTests
 		Assert.Equal(2, rows.Count);
 		Near(38.68, rows[1].TForce.w, 0.005);
 		Assert.Equal("Anchor Pullout", rows[0].FailureMode.v);
+		// A typed anchor length moves the tails; the forces follow at once, as reselecting the tab gives them.
+		float before = a.nails.nail(0).tForce(0).TForce.w;
+		Assert.Equal("", p.Execute("type #5 = 4"));
+		Assert.Equal("", p.Execute("key Return"));
+		float typed = a.nails.nail(0).tForce(0).TForce.w;
+		Assert.True(typed < before - 1);   // a shorter anchor's tail is shallower: less plate bearing
+		p.Execute("click List");
+		p.Execute("click ArmorMax 1");
+		Assert.Equal(a.nails.nail(0).tForce(0).TForce.w, typed);
+	}
+
+	// A typed nail spacing gives at once the head force that reselecting the tab gives (the checks' T_F
+	// follows S_H S_V, so the nails' diagrams are recomputed after the checks).
+	[Fact]
+	public void TypedNailSpacingGivesTheForcesAtOnce()
+	{
+		USnap_SnWall w = Wall("SnStale");
+		Assert.Equal("", P.Execute("type #2 = 1.2"));
+		Assert.Equal("", P.Execute("key Return"));
+		float typed = w.nails.nail(0).tForce(0).TForce.w, tF = w.checks.TF.w;
+		Near(61380 * 1.5 / 1.2, tF);
+		P.Execute("click Checks");
+		P.Execute("click Nails 2");
+		Assert.Equal(w.nails.nail(0).tForce(0).TForce.w, typed);
+		Assert.Equal(w.checks.TF.w, tF);
 	}
 
 	// Job 6: the report walks every tab shown, down to each wall's checks, with their marks

@@ -218,7 +218,7 @@ public class TravelingSalesman : RTab {
 		for (int i = 0; i < 6; i++) {
 			xx[i] = cities[iorder[n[i]]];
 		}
-		var de = -xx[1].Distance(xx[5]);
+		var de = -xx[1].Distance(xx[5]) - GetRiverPenalty(xx[1], xx[5]);
 		de -= xx[0].Distance(xx[4]) + GetRiverPenalty(xx[0], xx[4]);
 		de -= xx[2].Distance(xx[3]) + GetRiverPenalty(xx[2], xx[3]);
 		de += xx[0].Distance(xx[2]) + GetRiverPenalty(xx[0], xx[2]);
@@ -240,8 +240,8 @@ public class TravelingSalesman : RTab {
 		float retVal = 0;
 		if (RiverPenalty != 0) {
 			int n = cities.Length;
-			for (int i = 1; i < n; i++) {
-				retVal += GetRiverPenalty(cities[i - 1], cities[i]);
+			for (int i = 0; i < n; i++) {
+				retVal += GetRiverPenalty(cities[iorder[i]], cities[iorder[(i + 1) % n]]);
 			}
 		}
 		return retVal;
@@ -279,7 +279,7 @@ public class TravelingSalesman : RTab {
 	
 	/// <summary>
 	/// Length change from reversing segment n[0]..n[1]. The edges into n[0] and out of n[1] are
-	/// swapped for the crossed pair.
+	/// swapped for the crossed pair, each with its river penalty.
 	/// </summary>
 	private float revcst() {
 		V2[] xx = new V2[4];
@@ -289,10 +289,10 @@ public class TravelingSalesman : RTab {
 		for (int i = 0; i < 4; i++) {
 			xx[i] = cities[iorder[n[i]]];
 		}
-		float de = - xx[0].Distance(xx[2]);
-		de -= xx[1].Distance(xx[3]);
-		de += xx[0].Distance(xx[3]);
-		de += xx[1].Distance(xx[2]);
+		float de = - xx[0].Distance(xx[2]) - GetRiverPenalty(xx[0], xx[2]);
+		de -= xx[1].Distance(xx[3]) + GetRiverPenalty(xx[1], xx[3]);
+		de += xx[0].Distance(xx[3]) + GetRiverPenalty(xx[0], xx[3]);
+		de += xx[1].Distance(xx[2]) + GetRiverPenalty(xx[1], xx[2]);
 		return de;
 	}
 	

@@ -109,19 +109,24 @@ public class SignalTests
 	}
 
 	[Fact]
-	public void AnnealingEndsWithATourNoLongerThanTheStartAndShowsItsLength()
+	public void AnnealingEndsWithATourNoLongerThanTheStartAndShowsItsLengthWithItsRiverCrossings()
 	{
 		var p = Run.Start("Signal");
 		p.Execute("click Annealing");
 		p.Execute("type City # = 30");
+		p.Execute("type River Penalty = 0.5");
+		p.Execute("key Return");
 		p.Execute("click Run");
 		p.Execute("frames 150");
 		var ts = UnityEngine.Object.FindObjectOfType<TravelingSalesman>();
 		var cities = (V2[])typeof(TravelingSalesman).GetField("cities", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ts);
 		var order = (int[])typeof(TravelingSalesman).GetField("iorder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ts);
-		Func<Func<int, int>, float> length = at => Enumerable.Range(0, 30).Sum(i => cities[at(i)].Distance(cities[at((i + 1) % 30)]));
+		// Each edge's length, plus 0.5 where it crosses the river at x = 0.5.
+		Func<Func<int, int>, float> length = at => Enumerable.Range(0, 30).Sum(i => cities[at(i)].Distance(cities[at((i + 1) % 30)]) +
+			((cities[at(i)].x - 0.5f) * (cities[at((i + 1) % 30)].x - 0.5f) < 0 ? 0.5f : 0));
 		// The path summed from each move's change matches the tour's own length, and beats the starting order.
 		Assert.Equal(length(i => order[i]), ts.PathLength.w, 3);
+		Assert.Contains("[Label] " + ts.PathLength.w.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), p.Screen());
 		Assert.True(ts.PathLength.w < length(i => i));
 		Assert.Equal(Enumerable.Range(0, 30), order.OrderBy(i => i));
 	}

@@ -69,9 +69,11 @@ public class Module_Rockery_Bishop : RTab
 		// Unity meshes on the main thread, since Unity objects cannot be built from other threads.
 		// One run at a time: the runs share SliceLines and Elements; IsCalculating stays set until the last one ends.
 		Interlocked.Increment(ref calcRuns);
-		new Thread(() => { lock (calcLock) Calc_Thread(); }) { IsBackground = true, Priority = System.Threading.ThreadPriority.Highest }.Start();
+		new Thread(() => { lock (calcLock) try { Calc_Thread(); } catch (Exception e) { RBase.Write("Bishop ", e); IsCalculating = Interlocked.Decrement(ref calcRuns) > 0; } })
+			{ IsBackground = true, Priority = System.Threading.ThreadPriority.Highest }.Start();
 	}
-	readonly object calcLock = new object();
+	// Held by each run, and by a project load while it replaces the geometry the runs read.
+	public readonly object calcLock = new object();
 	int calcRuns;
 	public bool IsCalculating { get; set; }
 	void Calc_Thread()

@@ -547,12 +547,15 @@ public class Module_Rockery_Project : RTab
             Calc();
             Plot.ResetView();
         }
+        lock (Rockery.Bishop.calcLock)   // not under a running Bishop
+        {
         Input.Bytes = (byte[])stream;
         Input.Geometry.ParentTab = Rockery;
         Input.Soil.ParentTab = Rockery;
         Input.Seismics.ParentTab = Rockery;
         Input.Coefficients.ParentTab = Rockery;
         Input.Coefficients2.ParentTab = Rockery;
+        }
         stream.Close();
         if (UnitType == "US")
         {
@@ -601,12 +604,15 @@ public class Module_Rockery_Project : RTab
                 Calc();
                 Plot.ResetView();
             }
+            lock (Rockery.Bishop.calcLock)   // not under a running Bishop
+            {
             Input.Bytes = (byte[])stream;
             Input.Geometry.ParentTab = Rockery;
             Input.Soil.ParentTab = Rockery;
             Input.Seismics.ParentTab = Rockery;
             Input.Coefficients.ParentTab = Rockery;
             Input.Coefficients2.ParentTab = Rockery;
+            }
             stream.Close();
             if (UnitType == "US")
             {

@@ -89,7 +89,7 @@ public class BookChatTests
   }
 
   // A player program in its own process, driven through its standard input.
-  sealed class Child : IDisposable
+  internal sealed class Child : IDisposable
   {
     readonly Process proc;
     readonly StringBuilder output = new StringBuilder();
@@ -123,7 +123,7 @@ public class BookChatTests
     return p.Pkg.tabs.OfType<Module_Chat>().First().Tcp;
   }
 
-  static Child Server()
+  internal static Child Server()
   {
     var server = new Child("Server", "server");
     server.Send("screen");   // it listens from the start

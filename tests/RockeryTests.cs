@@ -175,6 +175,36 @@ public class RockeryTests
 		Assert.Equal("FS<sub>sl</sub>", rk.Report.GetHtmlCells("FS_sl\t1")[0][0]);
 	}
 
+	// The projects over TCP, from behind the licence login by the test's own calls (Save and Load are not offered without a
+	// key, and none is made): a project saved with typed values to a Server comes back over changed values, loaded while
+	// a Bishop run is going.
+	[Fact]
+	public void ProjectSavedToTheServerLoadsBackWhileBishopRuns()
+	{
+		using var server = BookChatTests.Server();
+		Module_Rockery rk = Start(out Player p);
+		Module_Rockery_Project project = rk.Project;
+		int n = 0;
+		Func<Func<bool>, bool> served = ok => Until(p, () => { if (n++ % 20 == 0) server.Send("frames 5"); return ok(); });
+		foreach (string c in new[] { "click Remote", "click Connect", "type Email = rock	example.org", "key Return" })
+			p.Execute(c);
+		Assert.True(served(() => project.IsConnected));
+		SmallWall(p);
+		project.ProjectCombo.v = "Wall1";
+		project.SaveProject();
+		Assert.True(served(() => project.WriteFileBytes_done));
+		p.Execute("type #4 = 0.6");
+		Assert.StartsWith("[Error]", rk.Input.Safety.FSot.Description);
+		p.Execute("click Bishop");
+		Assert.True(rk.Bishop.IsCalculating);
+		project.LoadProject();
+		Assert.True(served(() => rk.Input.Geometry.B.w == 1.2f));
+		Idle(p, rk);
+		Assert.Equal(4.110f, rk.Input.Safety.FSsl.w, 2);
+		Assert.StartsWith("[Check]", rk.Input.Safety.FSot.Description);
+		Assert.InRange(rk.Bishop.FoS.w, 1.0f, 9.9f);
+	}
+
 	// The Server program runs here; the Rockery program runs in its own process on typed commands; mail goes to aiosmtpd.
 	[Fact]
 	public void ProjectConnectsToTheServerEmailsTheKeyAndStaysLockedWithoutOne()

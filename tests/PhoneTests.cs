@@ -42,13 +42,21 @@ public class PhoneTests
 	}
 	static float Speed(Player p) => float.Parse(p.Screen().Split('\n').Last(l => l.EndsWith(" fps") || l.EndsWith(" m/s")).Split(' ')[1], CultureInfo.InvariantCulture);
 
-	// Speed of sound in ft/s at a temperature in F, and the arrow speed a shooter at 60 ft hears.
+	// Speed of sound in ft/s at a temperature in F.
 	static double Sound(double f) => 1051 + 1.1325504 * f;
+	// A shot through the player's microphone: the arrow at arrowFps over the distance chosen on the Dist tab (yd).
+	static float Shot(Player p, string wav, int yd, double arrowFps)
+	{
+		p.Execute("mic " + Wav(wav, Clicks(0.5, 0.5 + 3 * yd / arrowFps + 3 * yd / Sound(60))));
+		foreach (string c in new[] { "click Dist", "click " + yd, "click Shoot", "click Start", "frames 120" }) p.Execute(c);
+		return p.Pkg.chronograph.currentArrowTime;
+	}
+	// The package started at 60 F with no delay, and a shot at 20 yd (60 ft).
 	static Player Shoot(string package, double arrowFps)
 	{
 		var p = Run.Start(package);
-		p.Execute("mic " + Wav("shot.wav", Clicks(0.5, 0.5 + 60 / arrowFps + 60 / Sound(60))));
-		foreach (string c in new[] { "click Temp", "click 60", "click Dist", "click 20", "click Shoot", "click v 2", "click 0", "click Start", "frames 120" }) p.Execute(c);
+		foreach (string c in new[] { "click Temp", "click 60", "click Shoot", "click v 2", "click 0" }) p.Execute(c);
+		Shot(p, "shot.wav", 20, arrowFps);
 		return p;
 	}
 
@@ -116,14 +124,6 @@ public class PhoneTests
 		Assert.Equal(60 / (heard - 60 / Sound(100)) * 0.3048, Speed(p), 0);
 		p.Execute("click v");
 		p.Execute("click US");
-	}
-
-	// A shot through the player's microphone: the arrow at arrowFps over the distance chosen on the Dist tab (yd).
-	static float Shot(Player p, string wav, int yd, double arrowFps)
-	{
-		p.Execute("mic " + Wav(wav, Clicks(0.5, 0.5 + 3 * yd / arrowFps + 3 * yd / Sound(60))));
-		foreach (string c in new[] { "click Dist", "click " + yd, "click Shoot", "click Start", "frames 120" }) p.Execute(c);
-		return p.Pkg.chronograph.currentArrowTime;
 	}
 
 	[Fact]

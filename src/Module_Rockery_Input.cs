@@ -92,11 +92,6 @@ public class Module_Rockery_Input: RTab{
 		Calc();
 	}
 
-	// A start reads the saved input again after Calc has started a Bishop run: not under that run.
-	public override void Load(RLoadStream b) {
-		lock( Rockery.Bishop.calcLock ) base.Load(b);
-	}
-
 	public override void UpdateGui() {
 		base.UpdateGui();
 		

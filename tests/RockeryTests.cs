@@ -175,6 +175,20 @@ public class RockeryTests
 		Assert.Equal("FS<sub>sl</sub>", rk.Report.GetHtmlCells("FS_sl\t1")[0][0]);
 	}
 
+	// A web page keeps its walls only in its Server's projects: without a key, a typed wall is gone at the next start
+	// with the same data folder, and nothing was written there.
+	[Fact]
+	public void TypedWallIsNotKeptAcrossARestartWithoutAKey()
+	{
+		Start(out Player p);
+		foreach (string c in new[] { "click Input", "type #1 = 3.3", "key Return", "click Plot" }) p.Execute(c);
+		p = Run.Start("Rockery", true, restart: true);
+		p.Execute("click Input");
+		Assert.Contains("[Label] Geometry\n", p.Screen());
+		Assert.Equal("[TextField] 2.7", p.Screen().Split('\n').First(l => l.StartsWith("[TextField]")));
+		Assert.False(Directory.Exists(LorriMex.RFile.workPath + "Rockery") && Directory.GetFiles(LorriMex.RFile.workPath + "Rockery").Any());
+	}
+
 	// The projects over TCP, from behind the licence login by the test's own calls (Save and Load are not offered without a
 	// key, and none is made): a project saved with typed values to a Server comes back over changed values, loaded while
 	// a Bishop run is going.

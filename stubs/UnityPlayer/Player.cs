@@ -104,7 +104,7 @@ namespace UnityPlayer
     {
       var pkg = (ERPackage)Enum.Parse(typeof(ERPackage), package, true);
       if (!Scenes.TryGetValue(pkg.ToString(), out string scene)) throw new ArgumentException("RPackage.Start has no case for " + pkg);
-      RPackage.testing = testing; RPackage.isFree = false;   // a new process: set by Start for the free packages only
+      RPackage.testing = testing; RPackage.isFree = RPackage.isTcp = false;   // a new process: set by Start (free packages) and a project's connection only
       Engine.QuitRequested = false;
       Input.location.isEnabledByUser = true;
       if (pkg.ToString().StartsWith("Android_"))   // a phone: its sensors are there, their readings come from the commands
@@ -126,6 +126,7 @@ namespace UnityPlayer
       pg.SetActive(false); roots.Add(pg);
       Pkg = pg.AddComponent<RPackage>(); pg.AddComponent<AudioSource>();   // PlayChirp, the chronograph's recording
       Pkg.Package = pkg;
+      Pkg.UseLocalFiles = pkg != ERPackage.Rockery;   // a scene value: Rockery is a web page, its projects kept by its Server only
       // The camera rig the code reaches through RPackage: characterController.GetComponent<RSE_CameraWalker>(), whose Awake
       // finds "Main Camera"; mainCamera.GetComponent<RSE_CameraRotator/SmoothMouse>(), the rotator reads its parent's walker and Animation.
       GameObject walker = Child(pg, "First Person Controller"), cam = Child(walker, "Main Camera");

@@ -69,16 +69,20 @@ public class GPU_Blur : GPU_Base
 		SetShaderVars();
 	}
 
+	Material matInstance;
+
 	public void SetShaderVars()
 	{
 		int w = Screen.width;
 		int h = Screen.height;
 
 		MeshRenderer mr = gpu.gpu_plane.GetComponent<MeshRenderer>();
-		// Reading mr.material after assigning it gives the renderer's own instance, so these
-		// settings do not change the shared asset.
-		mr.material = material;
-		Material mat = mr.material;
+		// One copy of the material is made and reused, so these settings do not change the
+		// shared asset.
+		if (matInstance == null)
+			matInstance = new Material(material);
+		mr.sharedMaterial = matInstance;
+		Material mat = matInstance;
 
 		mat.SetTexture("_MainTex", gpu.gpu_texture);
 		// Sizes of one texel in UV space; the "2" values are half a texel. For example, w=1920

@@ -159,6 +159,7 @@ namespace UnityEngine
       get { Instance(); return mats.Length > 0 ? mats[0] : null; }
       set { mats = new[] { value }; instanced = true; }
     }
+    public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { mats = new[] { value }; instanced = false; } }
     public Material[] materials { get { Instance(); return (Material[])mats.Clone(); } set { mats = (Material[])(value ?? new Material[0]).Clone(); instanced = true; } }
     void Instance()
     {

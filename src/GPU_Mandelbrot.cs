@@ -26,6 +26,8 @@ public class GPU_Mandelbrot : GPU_Base
 
 	V2s points = new V2s();
 
+	Material materialInstance;
+
 	public GPU_Mandelbrot()
 	{
 	}
@@ -106,10 +108,12 @@ public class GPU_Mandelbrot : GPU_Base
 		int h = Screen.height;
 
 		var mr = gpu.gpu_plane.GetComponent<MeshRenderer>();
-		// Assigning the material first and then reading it back gives the renderer's own instance,
-		// so the SetFloat calls below affect only this plane.
-		mr.material = material;
-		var m = mr.material;
+		// One copy of the material is made and reused, so these settings do not change the
+		// shared asset.
+		if (materialInstance == null)
+			materialInstance = new Material(material);
+		mr.sharedMaterial = materialInstance;
+		var m = materialInstance;
 
 		m.SetFloat("_aX0", Range.wx.x);
 		m.SetFloat("_aX1", Range.wx.y);

@@ -298,7 +298,12 @@ public class GPU_RPS : GPU_Base
 								.Where(a => a.s1.TxTime.v != (int)ERStationTime.Daytime)
 								.Select(a => a.s1);
 
-		// If every station is Daytime the sequence is empty and Min throws.
+		// If every station is Daytime the sequence is empty and there is nothing to draw.
+		if (!ss.Any())
+		{
+			return;
+		}
+
 		double minLat = ss.Min(a => a.Latitude.v);
 		double minLon = ss.Min(a => a.Longitude.v);
 		double maxLat = ss.Max(a => a.Latitude.v);

@@ -206,8 +206,8 @@ namespace LorriMex
 			for(int i = 0; i < iterations; i++) {
         Amebsa(temperature); // Here,s where the fun happens!
         temperature *= temperatureChange;
-        // Stops once the geometric cooling has made the noise negligible.
-        if (temperature < 1e-6f) break;
+        // Clamps to zero once the geometric cooling has made the noise negligible.
+        if (temperature < 1e-6f) temperature = 0f;
         if (cancel()) break;
       }
     }

@@ -60,6 +60,7 @@ namespace LorriMex
 			// The outer search uses fixed settings of 500 steps, starting temperature 100 and
 			// cooling factor 0.98. The iterations, temperature and temperatureChange passed in are
 			// stored but not used in this path.
+			bestScore = float.PositiveInfinity;
 			annealIteration.Search(minTempDtempIter, maxTempDtempIter, 500, 100, 0.98f, annealSearchIterationDelegate);
 			BestTemperature = annealIteration.BestVals[0];
 			BestTemperatureChange = annealIteration.BestVals[1];
@@ -81,6 +82,7 @@ namespace LorriMex
 			maxTempDtempIter = new float[] {10000, 0.9999f, 500};
 			actualTempDtempIter = actualTempDtempIter.SetLength(3);
 			
+			bestScore = float.PositiveInfinity;
 			annealIteration.Search(minTempDtempIter, maxTempDtempIter, 500, 100, 0.98f, annealSearchIterationDelegate, cancel);
 			BestTemperature = annealIteration.BestVals[0];
 			BestTemperatureChange = annealIteration.BestVals[1];

@@ -332,16 +332,29 @@ namespace LorriMex
 
 		public static void Rename(string oldName, string newName)
 		{
-			// Both names must end with "/" to be treated as folders; an existing target folder or
-			// file is removed first so the move cannot clash.
+			// Both names must end with "/" to be treated as folders; an existing target folder is
+			// set aside and removed only after the move succeeds, an existing target file is removed first.
 			if (oldName.EndsWith("/") && newName.EndsWith("/"))
 			{
-				if (Directory.Exists(newName))
-					Directory.Delete(newName, true);
 				if (Directory.Exists(oldName))
 					try
 					{
-						Directory.Move(oldName, newName);
+						string backup = null;
+						if (Directory.Exists(newName))
+						{
+							backup = newName.TrimEnd('/') + "_" + Path.GetRandomFileName() + "/";
+							Directory.Move(newName, backup);
+						}
+						try
+						{
+							Directory.Move(oldName, newName);
+						}
+						catch (Exception)
+						{
+							if (backup != null) Directory.Move(backup, newName);
+							throw;
+						}
+						if (backup != null) Directory.Delete(backup, true);
 					}
 					catch (Exception e)
 					{

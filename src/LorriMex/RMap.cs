@@ -290,10 +290,11 @@ namespace LorriMex
                     mapSpace.MapPoint.Y.ForEach((y, j) => SumBdU[j] += dU * y);
                 }
 
-                float V_SumdU = V * SumdU;
+                float invV = V != 0 ? 1 / V : 0;
+                float V_SumdU = invV * SumdU;
                 // Derivative of the weighted mean W/V, computed from the sums of dU and dU*y per
                 // input dimension i.
-                SumBdU.ForEach((float x, int j) => DY[j, i] = V * (x - W[j] * V_SumdU));
+                SumBdU.ForEach((float x, int j) => DY[j, i] = invV * (x - W[j] * V_SumdU));
             }
 
             return DY;

@@ -142,11 +142,12 @@ public class RMapD {
         });
       });
       
-      double V_SumdU = V * SumdU;
+      double invV = V != 0 ? 1 / V : 0;
+      double V_SumdU = invV * SumdU;
       SumBdU.ForEach((x, j) => {
         // Derivative of the weighted mean sum(U*y)/sum(U) for each output j and input i, built
         // from the summed weight slopes.
-        DY[j,i] = V * (x - W[j]*V_SumdU);
+        DY[j,i] = invV * (x - W[j]*V_SumdU);
       });
     }
     

@@ -51,7 +51,8 @@ public class RRandom
         idum = IA1 * (idum - k * IQ1) - k * IR1;
         if ( idum < 0 ) idum += IM1;
         
-        // This reuses k from the first stream rather than idum2/IQ2.
+        // The second stream uses its own quotient idum2/IQ2.
+        k = idum2 / IQ2;
         idum2 = IA2 * ( idum2-k*IQ2 ) - k*IR2;
         if ( idum2<0 ) idum2 += IM2;
         
@@ -115,8 +116,8 @@ public class RRandom
         u = Float();
       } while (u == 0) ;
       
-      // Since 0 < u < 1, the result is zero or less.
-      return RMath.Ln(u);
+      // Since 0 < u < 1, the result is positive.
+      return -RMath.Ln(u);
     }
     public static float ExponentialDeviate(float mean, float variance)
         { return ExponentialDeviate()*variance+mean; }
@@ -151,7 +152,7 @@ public class RRandom
       // A zero std returns the mean without using a cached deviate.
       if (std == 0) return mean;
       float variance = std*std;
-      return GaussianDeviate()*variance+mean; 
+      return GaussianDeviate()*std+mean; 
     }
 
 }

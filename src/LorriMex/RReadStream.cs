@@ -47,7 +47,7 @@ namespace LorriMex
 		/// </summary>
 		public RLoadStream(string filename)
 		{
-			FileStream stream = new FileStream(filename, FileMode.Open);
+			FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
 			long total = stream.Length;
 			byte[] bytes;
 			if(total < blockSize) {
@@ -129,7 +129,13 @@ namespace LorriMex
 
 		int ReadInt()
 		{
-			stream.Read(bytes, 0, 4);
+			int offset = 0;
+			while(offset < 4) {
+				int actual = stream.Read(bytes, offset, 4 - offset);
+				if(0 == actual)
+					throw new EndOfStreamException();
+				offset += actual;
+			}
 			return BitConverter.ToInt32(bytes, 0);
 		}
 

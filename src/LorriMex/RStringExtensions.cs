@@ -370,6 +370,7 @@ namespace LorriMex
                         {
                             sb.Append(text[i++]);
                             sb.Append(text[i++]);
+                            continue;
                         }
                         if (i < text.Length) sb.Append(text[i++]);
                     }
@@ -730,8 +731,8 @@ namespace LorriMex
                 else flag = true;
             }
             // Only complete { } pairs are converted. A lone brace stays as it is.
-            while (s.Contains("{") && s.Contains("}"))
-                s = s.Before("{").Append("<font face=\"symbol\">", s.Between("{", "}"), "</font>", s.After("}"));
+            while (s.Contains("{") && s.After("{").Contains("}"))
+                s = s.Before("{").Append("<font face=\"symbol\">", s.Between("{", "}"), "</font>", s.After("{").After("}"));
             var lines = s.Split("\r\n");
             s = string.Empty;
             for (int n = 0; n < lines.Length; n++)

@@ -111,6 +111,9 @@ namespace LorriMex
                 }
                 catch (EndOfStreamException) { }
 
+                if (text.Length > 0 && text[text.Length - 1] == CR)
+                    text.Length--;
+
                 // If the loop stopped on a CR that comes before an LF, the LF is consumed too, so
                 // the next read starts on the following line.
                 if (c == CR && PeekChar == LF)
@@ -479,7 +482,12 @@ namespace LorriMex
         /// </summary>
         public static implicit operator Vector3(RTextStream s)
         {
-            return new Vector3((float)s, (float)s, (float)s);
+            float x = s;
+            char sep = s;
+            float y = s;
+            sep = s;
+            float z = s;
+            return new Vector3(x, y, z);
         }
 
         public static RTextStream operator +(RTextStream s, Vector3 v)
@@ -505,9 +513,11 @@ namespace LorriMex
         public static RTextStream operator +(RTextStream s, double[] v)
         {
             s += v.Length;
+            s += TB;
             foreach (double item in v)
             {
                 s += item;
+                s += TB;
             }
             return s;
         }
@@ -522,9 +532,11 @@ namespace LorriMex
         public static RTextStream operator +(RTextStream s, int[] v)
         {
             s += v.Length;
+            s += TB;
             foreach (int item in v)
             {
                 s += item;
+                s += TB;
             }
             return s;
         }
@@ -532,9 +544,11 @@ namespace LorriMex
         public static RTextStream operator +(RTextStream s, string[] v)
         {
             s += v.Length;
+            s += TB;
             foreach (string item in v)
             {
                 s += item;
+                s += TB;
             }
             return s;
         }
@@ -567,6 +581,7 @@ namespace LorriMex
         public static RTextStream operator +(RTextStream s, byte[] v)
         {
             s += v.Length;
+            s += TB;
             foreach (byte item in v)
             {
                 s += item;
@@ -734,6 +749,7 @@ namespace LorriMex
         public static RTextStream operator +(RTextStream s, Array v)
         {
             s += v.Length;
+            s += TB;
             for (int i = 0; i < v.Length; i++)
             {
                 s += (byte)v.GetValue(i);

@@ -224,7 +224,7 @@ namespace LorriMex
 			V2[] tmp2 = new V2[a.Length];
 			tmp.Deconvolution(a, tmp2);
 			V2[] tmp3 = new V2[a.Length];
-			tmp.Deconvolution(tmp2, tmp3);
+			tmp2.Deconvolution(a, tmp3);
 			for (int i = 0; i < a.Length; i++)
 			{
 				env[i] = RMathExtensions.Max(tmp3[i].x, 0f);
@@ -458,7 +458,7 @@ namespace LorriMex
 			data1.CopyValuesTo(ans);
 			ans.FFT();
 			for (int i = 0; i < n; i++)
-				ans[i] = ans[i] * ans[i].NegY;
+				ans[i] = ans[i].ComplexMultiply(ans[i].NegY);
 			ans.IFFT();
 		}
 		public static V2[] AutoCorrelation(this V2[] data1)

@@ -296,7 +296,15 @@ namespace LorriMex
 			}
 			// Slot 1 carries the Nyquist term for the inverse RealFt, so it must be set before the
 			// inverse call.
-			convolution[1] = convolution [N - 2];
+			if (forward)
+			{
+				convolution[0] = f1[0] * f2[0] / NN;
+				convolution[1] = f1[1] * f2[1] / NN;
+			} else
+			{
+				convolution[0] = f2[0] * f2[0] <= 1e-6f ? 0 : f1[0] / f2[0] / NN;
+				convolution[1] = f2[1] * f2[1] <= 1e-6f ? 0 : f1[1] / f2[1] / NN;
+			}
 			RealFt (convolution, -1);
 		}
 
@@ -326,7 +334,8 @@ namespace LorriMex
 				correlation[i] = (rerr * resig - imrr * imsig) / NN;
 				correlation[i + 1] = (rerr * imsig + imrr * resig) / NN;
 			}
-			correlation[1] = correlation [N - 2];
+			correlation[0] = f1[0] * f2[0] / NN;
+			correlation[1] = f1[1] * f2[1] / NN;
 			RealFt (correlation, -1);
 		}
 
@@ -582,10 +591,10 @@ namespace LorriMex
 		public void Time2Ftt (float[] time)
 		{
 			int w2 = FttWidth / 2;
-			if (ftt == null)
+			if (ftt == null || ftt.SampleN != FttWidth)
 				ftt = new RWaveform ();
-			// The SampleN setter only allocates when Time is null, so once ftt exists its window
-			// length stays fixed even if FttWidth changes later.
+			// The SampleN setter only allocates when Time is null, so ftt is rebuilt whenever
+			// FttWidth no longer matches its window length.
 			ftt.SampleN = FttWidth;
 			FttAmp = FttAmp.SetSize (SampleN, w2);
 			FttPhase = FttPhase.SetSize (SampleN, w2);
@@ -695,8 +704,8 @@ namespace LorriMex
 
 		/// <summary>
 		/// The time and velocity gains are applied both before and after the frequency gain. Where
-		/// VFilter is set, samples that fall outside its curve are zeroed. FFilter must be non-null
-		/// here. Time is restored afterwards, and the result goes to FilteredTime.
+		/// VFilter is set, samples that fall outside its curve are zeroed. A null FFilter applies
+		/// no frequency gain. Time is restored afterwards, and the result goes to FilteredTime.
 		/// </summary>
 		public void FreqFilter ()
 		{
@@ -739,7 +748,7 @@ namespace LorriMex
 			{ 
 				float f = (float)j * SamplesPerSec / SampleN;
 				RawFreq [j] = Freq [j];
-				while (i < FFilter.Length && FFilter [i].x <= f)
+				while (FFilter != null && i < FFilter.Length && FFilter [i].x <= f)
 					i++;
 				if (i > 0 && i < FFilter.Length)
 					Freq [j] *= (f - FFilter [i - 1].x) * (FFilter [i].y - FFilter [i - 1].y) / (FFilter [i].x - FFilter [i - 1].x) + FFilter [i - 1].y;

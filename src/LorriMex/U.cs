@@ -255,9 +255,9 @@ namespace LorriMex {
             hr_per_ft2 = dollars_per_ft2 = 1f / RMath.Sqr(0.3048f);
             ft2 = RMath.Sqr(0.3048f);
             dollars_per_ft3 = 1f / RMath.Cube(0.3048f);
-            // A cubic yard is 27 cubic feet. yd3 is therefore about 0.764555 m^3, and $/yd^3 is 27
-            // times $/ft^3.
-            dollars_per_yd3 = dollars_per_ft3 * 27f;
+            // A cubic yard is 27 cubic feet. yd3 is therefore about 0.764555 m^3, and the $/yd^3
+            // factor is the $/ft^3 factor divided by 27.
+            dollars_per_yd3 = dollars_per_ft3 / 27f;
             ft3 = RMath.Cube(0.3048f);
             yd3 = ft3 * 27f;
 
@@ -273,7 +273,7 @@ namespace LorriMex {
 
             psf = 0.0478803f;
             ksf = 47.8803f;
-            ksi = 0.00689476f;
+            ksi = 6.89476f;
             psi = 6.89476f;
             pcf = 0.157087f;
             in2 = 645.16f;
@@ -304,6 +304,8 @@ namespace LorriMex {
             bar_number_us = 3.1496062f;
 
             temp = 1f;
+            deg_F = temp;
+            deg_C = temp;
             hr_per_m2 = temp;
             bar_number_si = temp;
             dollars_per_m3 = temp;
@@ -327,6 +329,7 @@ namespace LorriMex {
             kN_per_m3 = temp;
             MPa = temp;
             kPa_ksf = temp;
+            kPa_psf = temp;
             kPa = temp;
             Pa = temp;
             mm_per_min2 = temp;
@@ -586,8 +589,8 @@ namespace LorriMex {
                     case "$/ft^3":
                         return 1f / RMath.Cube( 0.3048f );
                     case "$/yd^3":
-                        // Division runs first, so this is 27 / 0.3048^3.
-                        return 1f / RMath.Cube( 0.3048f ) * 27f;
+                        // This is 1 / (27 * 0.3048^3).
+                        return 1f / RMath.Cube( 0.3048f ) / 27f;
                     //REINFORCING
                     case "in":
                         return 25.4f;
@@ -602,7 +605,7 @@ namespace LorriMex {
                     case "ksf":
                         return 47.8803f;
                     case "ksi":
-                        return 0.00689476f;
+                        return 6.89476f;
                     case "psi":
                         return 6.89476f;
                     case "psf":

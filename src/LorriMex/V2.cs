@@ -52,7 +52,7 @@ namespace LorriMex {
         }
 
         public FieldInfo GetField( int index ) {
-            return GetType().GetFields()[ index ];
+            return typeof( Vector2 ).GetField( new[] { "x", "y" }[ index ] );
         }
 
         /// <summary>
@@ -407,10 +407,13 @@ namespace LorriMex {
         /// <summary>
         /// Steps through a grid from min to max with step d, advancing y first and then x; it
         /// returns false once x passes max.x. While the value equals min, only x is nudged by min.x
-        /// * 1e-7 and y is not stepped.
+        /// * 1e-7 (or by float.Epsilon when that is zero) and y is not stepped.
         /// </summary>
         public bool MoveNext( V2 min, V2 max, float d ) {
             var f = min.v.x * 1e-07f;
+            if ( f == 0 ) {
+                f = float.Epsilon;
+            }
             if ( this == min ) {
                 v.x += f;
                 return true;

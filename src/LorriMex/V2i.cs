@@ -30,7 +30,7 @@ namespace LorriMex {
 		public System.Reflection.FieldInfo GetField (int index) {return this.GetType().GetFields()[index];	}
 		public object GetValue(int index) 
 		{
-			return this[index];
+			return this[index].Round();
 		}
 		public string GetValueString (RAtt att, int index)
 		{

@@ -114,7 +114,7 @@ public struct V3 : IComparable {
 	public V2 ToV2XY { get { return new V2 (v.x, v.y); } }
 	public V2 ToV2XZ { get { return new V2 (v.x, v.z); } }
 	public V2 ToV2YZ { get { return new V2 (v.y, v.z); } }
-	public V2 ToV2(int maxAxis) { return new V2(this[maxAxis+1], this[maxAxis+2]); }
+	public V2 ToV2(int maxAxis) { return new V2(this[(maxAxis+1)%3], this[(maxAxis+2)%3]); }
 	
 	// Rotation
 	// -----------------------------------------------------------------
@@ -290,6 +290,7 @@ public struct V3 : IComparable {
 	public bool MoveNext(V3 min, V3 max, float d) {
 			
 		float epsilon = min.v.x * 1e-07f;
+		if (epsilon == 0) epsilon = float.Epsilon;
 		if (this == min) {
 			// Advance in x to next x value
 			v.x += epsilon;
@@ -830,6 +831,6 @@ public struct V3 : IComparable {
 	
 	public static explicit operator V3(V3i p) { return new V3(p.v.x, p.v.y, p.v.z); }
 	public static explicit operator V3(Color p) { return new V3(p.r, p.g, p.b); }
-	public static explicit operator Color(V3 p) { V3i r = p.Floor (); return new Color (r.x, r.y, r.z);  }
+	public static explicit operator Color(V3 p) { return new Color (p.v.x, p.v.y, p.v.z);  }
 }
 }

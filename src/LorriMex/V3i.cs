@@ -80,7 +80,7 @@ namespace LorriMex {
       return typeof(int);
     }
     public FieldInfo GetField(int index) {
-      return GetType().GetFields()[index];
+      return typeof(Vector3).GetField("xyz".Substring(index, 1));
     }
     public object GetValue(int index) {
       return this[index];

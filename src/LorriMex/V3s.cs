@@ -86,7 +86,7 @@ namespace LorriMex {
         index++;
       }
 
-      float deltax = this[index + 1].v.x - this[index].v.x;
+      float deltax = index < count-1 ? this[index + 1].v.x - this[index].v.x : 0;
 
       V3 location;
       // A segment with no positive x extent returns the last point with index count-1.
@@ -180,11 +180,10 @@ namespace LorriMex {
           nearestPoint = temp;
           // index is the start vertex of the nearest segment.
           index = i - 1;
-          depth = magsofar + temp.Distance2(this[index]);
+          depth = magsofar + temp.Distance(this[index]);
         }
-        magsofar += this[i-1].Distance2(this[i]);
+        magsofar += this[i-1].Distance(this[i]);
       }
-      depth = RMathExtensions.Sqrt(depth);
       return RMathExtensions.Sqrt(distance2);
     }
     public float XYDistance(V3 p) {
@@ -350,9 +349,9 @@ namespace LorriMex {
         // Runs backwards so RemoveAt(i) only shifts entries already visited.
         for (int i = points.Count - 1; i >= 0; i--) {
           if (points.Count < 3) break;
-          if (IsConcaveVertex(i, normal)) {
+          if (points.IsConcaveVertex(i, normal)) {
             for (int j = i - 1; j <= i + 1; j++) {
-              Triangles.Add(points[j]);
+              Triangles.Add(points[(j + points.Count) % points.Count]);
             }
             points.RemoveAt(i);
           }

@@ -308,7 +308,7 @@ public float FastArea(Vector3 normal) {
 	int ma, i, j, k; 
 	ma = normal.MaxAxis() + 2;
 	for (i = 1, j = 2, k = 0; i <= Count; i++, j++, k++) { 
-		area += this[i][ma-1] * (this[j][ma] - this[k][ma]);
+		area += this[i % Count][ma-1] * (this[j % Count][ma] - this[k][ma]);
 	}
 	area /= 2 * normal[ma-2]; 
 	return area;
@@ -354,8 +354,8 @@ public void Triangulate() {
 	var poly = new Vector3s(this);
 	var n = Normal();
 	while (poly.Count >= 3) {
-		for (int i = poly.Count - 1; i >= 0 && poly.Count >= 3; i--) {
-			if (IsConcaveVertex(i, n)) {
+		for (int i = poly.Count - 2; i >= 1 && poly.Count >= 3; i--) {
+			if (poly.IsConcaveVertex(i, n)) {
 				for (int j = i - 1; j <= i + 1; j++) {
 					Triangles.Add(poly[j]);
 				}

@@ -116,6 +116,7 @@ public class Module_BookReader_Reader : RTab
 				if (lines.Length > 0 && scrollV <= 1)
 				{
 					ScrollValue.v = lines.Length * scrollV;
+					textIndex = lines[RMath.Clamp(0, (int)Math.Round(ScrollValue.v), lines.Length - 1)];
 				}
 				else
 				{

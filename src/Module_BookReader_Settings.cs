@@ -250,7 +250,7 @@ public class Module_BookReader_Settings : RTab
             InitVoice();
         }
         base.StartGui();
-        Text.v = "你好吗？";
+        if (string.IsNullOrEmpty(Text.v)) Text.v = "你好吗？";
     }
 
     // called on each frame after UpdateGui()

@@ -383,7 +383,9 @@ public class Module_Briririx_BaseStation: RTab {
 			if(IsActive){
 				Udp_Client.Send(SendBytes, SendBytes.Length);
 				Sleep();
-				Receive();
+				if(!Receive()){
+					return vals;
+				}
 			}else{
 				// Offline reads grow EvalMem with zeros first, so an address that was never
 				// written reads back as 0 instead of going out of range.
@@ -418,7 +420,7 @@ public class Module_Briririx_BaseStation: RTab {
 					vals[m++] = 
 								((ivals[l]>>8)&0xFF).ToString("x2") + ":" +
 								((ivals[l])	&0xFF).ToString("x2") + ":" +
-								((ivals[l+1])>>24).ToString("x2") + ":" +
+								((ivals[l+1]>>24)&0xFF).ToString("x2") + ":" +
 								((ivals[l+1]>>16)&0xFF).ToString("x2") + ":" +
 								((ivals[l+1]>>8)&0xFF).ToString("x2") + ":" +
 								((ivals[l+1])	&0xFF).ToString("x2");

@@ -1110,9 +1110,9 @@ public override void ValueChanged(REntry entry = null, object prevVal = null, bo
 	if(InStartGui && RanValueChanged) return;
 	RanValueChanged = true;
 	
-	// The profile list is resized only when the profile count changes or during startup. Resizing
-	// on every edit would rebuild the per-profile labels for no reason.
-	if(entry == NumberOfFrequencies || InStartGui){
+	// The profile list is resized only when the profile count changes, on a full refresh with no
+	// entry, or during startup. Resizing on every edit would rebuild the per-profile labels for no reason.
+	if(entry == NumberOfFrequencies || entry == null || InStartGui){
 		// NumberOfFrequencies has no MinMax, so the list length follows whatever count the
 		// operator enters. Each profile takes two addresses starting at 0x60. With the default of
 		// 8, the profiles cover 0x60 through 0x6F.
@@ -1152,7 +1152,7 @@ public override void ValueChanged(REntry entry = null, object prevVal = null, bo
 	// Multi-bit fields here are spread into single flags, least significant bit first, in the
 	// order of the PLL register layout. Reordering the arguments moves bits inside the packed
 	// word.
-	SetAddressString(Address0012, (ControlBits0012.v & (1u<<0)) != 0, (ControlBits0012.v & (1u<<1)) != 0, (CorePowerLevel.v & (1u<<0)) != 0, (CorePowerLevel.v & (1u<<1)) != 0, CounterReset, (MUXOUTControl.v & (1u<<0)) != 0, (MUXOUTControl.v & (1u<<1)) != 0, (MUXOUTControl.v & (1u<<2)) != 0, PhaseDetectorPolarity, CPThreeState, CPGain0012, MuteUntilLockDetect, (OutputPowerLevel.v & (1u<<0)) != 0, (OutputPowerLevel.v & (1u<<1)) != 0, (CurrentSetting1.v & (1u<<0)) != 0, (CurrentSetting1.v & (1u<<1)) != 0, (CurrentSetting2.v & (1u<<0)) != 0, (CurrentSetting2.v & (1u<<1)) != 0, PowerDown1, PowerDown2);
+	SetAddressString(Address0012, (ControlBits0012.v & (1u<<0)) != 0, (ControlBits0012.v & (1u<<1)) != 0, (CorePowerLevel.v & (1u<<0)) != 0, (CorePowerLevel.v & (1u<<1)) != 0, CounterReset, (MUXOUTControl.v & (1u<<0)) != 0, (MUXOUTControl.v & (1u<<1)) != 0, (MUXOUTControl.v & (1u<<2)) != 0, PhaseDetectorPolarity, CPThreeState, CPGain0012, MuteUntilLockDetect, (OutputPowerLevel.v & (1u<<0)) != 0, (OutputPowerLevel.v & (1u<<1)) != 0, (CurrentSetting1.v & (1u<<0)) != 0, (CurrentSetting1.v & (1u<<1)) != 0, (CurrentSetting1.v & (1u<<2)) != 0, (CurrentSetting2.v & (1u<<0)) != 0, (CurrentSetting2.v & (1u<<1)) != 0, (CurrentSetting2.v & (1u<<2)) != 0, PowerDown1, PowerDown2);
 	// ReferenceCounter is 14 bits wide. Bits 0 to 5 go in as flags, and bits 6 to 13 go in as one
 	// byte after them. The default of 10 sets flags 1 and 3, and the byte is 0.
 	SetAddressString(Address0013, (ControlBits0013.v & (1u<<0)) != 0, (ControlBits0013.v & (1u<<1)) != 0, (ReferenceCounter.v & (1u<<0)) != 0, (ReferenceCounter.v & (1u<<1)) != 0, (ReferenceCounter.v & (1u<<2)) != 0, (ReferenceCounter.v & (1u<<3)) != 0, (ReferenceCounter.v & (1u<<4)) != 0, (ReferenceCounter.v & (1u<<5)) != 0, 
@@ -1182,8 +1182,8 @@ public override void ValueChanged(REntry entry = null, object prevVal = null, bo
 	SetAddressString(Address0033, (byte)(FSC70.v & 0xff));
 	SetAddressString(Address0034, IOUpdateRate310);
 	SetAddressString(Address0035, FrequencyTuningWord310);
-	// Only the low byte of the 16-bit PhaseOffsetWord is packed here.
-	SetAddressString(Address0036, (byte)(PhaseOffsetWord150.v & 0xff));
+	// The 16-bit PhaseOffsetWord is packed whole.
+	SetAddressString(Address0036, (ushort)(PhaseOffsetWord150.v & 0xffff));
 	// AmplitudeScaleFactor is 14 bits wide. Bits 0 to 5 go in as flags and bits 6 to 13 as a byte.
 	// Its default of 0x3FFF sets all six flags and gives a byte of 0xFF. The ramp rate follows as
 	// a 16-bit value.

@@ -142,7 +142,7 @@ public class Module_Chat_Tcp : RTab
 	        i += bytes.Length;
 	        if (i < n)
 	        {
-                RunMethodNoWait("GetFileBytes", fromFilename, RFile.ExePath + toFilename, i, n);
+                RunMethodNoWait("GetFileBytes", fromFilename, toFilename, i, n);
             }
         }
     }
@@ -252,14 +252,14 @@ public class Module_Chat_Tcp : RTab
                     {
                         RUser user = new RUser((string)r);
                         if (user.app == "Chat" || user.app == "GSE")
-                            connectedUsers.Add(user);
+                            lock (connectedUsers) connectedUsers.Add(user);
                         break;
                     }
                 case "UserDisconnected":
                     {
                         RUser user = new RUser((string)r);
                         if (user.app == "Chat" || user.app == "GSE")
-                            disconnectedUsers.Add(user);
+                            lock (disconnectedUsers) disconnectedUsers.Add(user);
                         break;
                     }
                 case "RunMethodNoWait":
@@ -275,13 +275,12 @@ public class Module_Chat_Tcp : RTab
                             for (int i = 0; i < runMethod.args.Length; i++) runMethod.argTypes[i] = runMethod.args[i].GetType();
                             runMethod.method = runMethod.methodClass.GetType().GetMethod(runMethod.methodName, runMethod.argTypes);
                         }
-                        runMethods.Add(runMethod);
+                        lock (runMethods) runMethods.Add(runMethod);
                         break;
                     }
                 case "RanMethod":
                     {
                         RMethod ranMethod = new RMethod() { methodName = (string)r, result = r.obj };
-                        ranMethods.Add(ranMethod);
                         if (ranMethod.result == null)
                         {
                             ranMethod.method = GetType().GetMethod(ranMethod.methodName + "_Callback");
@@ -293,6 +292,7 @@ public class Module_Chat_Tcp : RTab
                             ranMethod.method = GetType().GetMethod(ranMethod.methodName + "_Callback", ranMethod.argTypes);
                             ranMethod.args = new object[] { ranMethod.result };
                         }
+                        lock (ranMethods) ranMethods.Add(ranMethod);
                         break;
                     }
                 case "SetParameter":
@@ -384,8 +384,8 @@ public class Module_Chat_Tcp : RTab
             // ranMethods are sent back from the Method that was previously run (from the server)
             if (ranMethods.Count > 0)
             {
-                RMethod m = ranMethods[0];
-                ranMethods.RemoveAt(0);
+                RMethod m;
+                lock (ranMethods) { m = ranMethods[0]; ranMethods.RemoveAt(0); }
                 if (m.method != null)
                 {
                     try
@@ -401,14 +401,14 @@ public class Module_Chat_Tcp : RTab
 
             if (connectedUsers.Count > 0)
             {
-                RUser connectedUser = connectedUsers[0];
-                connectedUsers.RemoveAt(0);
+                RUser connectedUser;
+                lock (connectedUsers) { connectedUser = connectedUsers[0]; connectedUsers.RemoveAt(0); }
                 AddNewUser(connectedUser.name, connectedUser.email, connectedUser.location, connectedUser.app);
             }
             if (disconnectedUsers.Count > 0)
             {
-                RUser disconnectedUser = disconnectedUsers[0];
-                disconnectedUsers.RemoveAt(0);
+                RUser disconnectedUser;
+                lock (disconnectedUsers) { disconnectedUser = disconnectedUsers[0]; disconnectedUsers.RemoveAt(0); }
                 foreach (Module_Chat_Tcp_User user in Users.Items)
                 {
                     if (user == disconnectedUser)
@@ -422,8 +422,8 @@ public class Module_Chat_Tcp : RTab
             // runMethods are sent from the Server to this client, to run the indicated Method
             if (runMethods.Count > 0)
             {
-                RMethod m = runMethods[0];
-                runMethods.RemoveAt(0);
+                RMethod m;
+                lock (runMethods) { m = runMethods[0]; runMethods.RemoveAt(0); }
                 if (m.method != null)
                 {
                     // If the method doesn't return anything, the we don't need to send anything back to the server

@@ -107,7 +107,15 @@ public class Module_DEM_3D : RTab
 		{
 			foreach (var element in Elements)
 				foreach (var spring in element.Ball.Spring.Springs)
-					spring.Dem.Arrow.Active(ShowArrows);
+				{
+					if (spring.Dem.Arrow == null && ShowArrows)
+					{
+						spring.Dem.Arrow = RPackage.DrawArrow(spring.Dem.Arrow, transform, element.Ball.Location.dUnity(), spring.Element.Ball.Location.dUnity());
+						spring.Dem.Arrow.name = "Arrow " + spring.Element.Index + " to " + spring.Element;
+					}
+					if (spring.Dem.Arrow != null)
+						spring.Dem.Arrow.Active(ShowArrows);
+				}
 		}
 		else if (entry == ShowElements)
 		{
@@ -313,7 +321,7 @@ public class Module_DEM_3D : RTab
 					if (spring != null)
 					{
 						// Arrows are created only when shown at build time; the ShowArrows branch
-						// of ValueChanged toggles arrows that may not exist.
+						// of ValueChanged creates any that are missing.
 						if (ShowArrows)
 						{
 							spring.Dem.Arrow = RPackage.DrawArrow(spring.Dem.Arrow, transform, element.Ball.Location.dUnity(), spring.Element.Ball.Location.dUnity());

@@ -156,6 +156,10 @@ public class Module_Rockery_Input: RTab{
 		Geometry.Psi.w = 90 - Geometry.Alpha;
 		float psi = Geometry.Psi;
 		float phi = Soil.Phi;
+		tanPhi = phi.TanDeg();
+		if( (bool)Soil.CalcMu && (float)Soil.Mu != tanPhi ) {
+			Soil.Mu.v = tanPhi;
+		}
 		
 		float cos2w = (psi + phi).CosDeg().Sqr();
 		float cosd2a = psi.CosDeg().Sqr();
@@ -439,8 +443,8 @@ public class Module_Rockery_Input: RTab{
 				Safety.FSbcs.Description = "[Warning] " + Safety.FSbcs.OriginalDescription + ", < 1.875 (p. 75), Not Ok";
 			}
 			
-			// tanPhi is also read by DrawGui, which copies it into Soil.Mu when CalcMu is set. The
-			// value written there is used by the next Calc, not this one.
+			// tanPhi is also read by DrawGui, which copies it into Soil.Mu when CalcMu is set. Calc
+			// copies it at the start too, so this pass already uses it.
 			tanPhi = phi.TanDeg();
 			// The denominator goes to zero when tanPhi equals tan(theta), which makes xn and
 			// FSseismic infinite or undefined.

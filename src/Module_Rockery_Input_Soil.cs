@@ -79,6 +79,7 @@ public class Module_Rockery_Input_Soil : RTab
 			// Mu follows Phi only while CalcMu is set; with it off, Mu keeps its last value.
 			if(CalcMu.v){Mu.v = RMath.TanDeg(Phi);}
 		}
+		else if(entry==CalcMu && CalcMu.v){Mu.v = RMath.TanDeg(Phi);}
 		base.ValueChanged(entry,prevVal,save);
 		// Recalculation runs after the base handler, so Delta and Mu are already updated when it
 		// runs.

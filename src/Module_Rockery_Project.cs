@@ -285,10 +285,9 @@ public class Module_Rockery_Project : RTab
 
         if (IsConnected)
         {
-            if (parametersChanged.Count > 0)
+            REntryString entry = Dequeue(parametersChanged);
+            if (entry != null)
             {
-                REntryString entry = parametersChanged[0];
-                parametersChanged.RemoveAt(0);
                 ValueChanged(entry, null, true);
             }
             if (DateTime.Now - time > updateTimeSpan)
@@ -296,10 +295,10 @@ public class Module_Rockery_Project : RTab
                 RunMethodNoWait("Checkup");
                 time = DateTime.Now;
             }
-            if (ranMethods.Count > 0)
+            RMethod ranMethod = Dequeue(ranMethods);
+            if (ranMethod != null)
             {
-                RMethod method = ranMethods[0];
-                ranMethods.RemoveAt(0);
+                RMethod method = ranMethod;
                 if (method.method != null)
                 {
                     try
@@ -312,10 +311,10 @@ public class Module_Rockery_Project : RTab
                     }
                 }
             }
-			if (runMethods.Count > 0)
+			RMethod runMethod = Dequeue(runMethods);
+			if (runMethod != null)
 			{
-				RMethod method = runMethods[0];
-				runMethods.RemoveAt(0);
+				RMethod method = runMethod;
                 if (method.method != null)
                 {
                     if (method.method.ReturnType == typeof(void))
@@ -403,6 +402,16 @@ public class Module_Rockery_Project : RTab
 	List<RUser> connectedUsers = new List<RUser>();
 	List<RUser> disconnectedUsers = new List<RUser>();
 	List<REntryString> parametersChanged = new List<REntryString>();
+    static T Dequeue<T>(List<T> list) where T : class
+    {
+        lock (list)
+        {
+            if (list.Count == 0) return null;
+            T item = list[0];
+            list.RemoveAt(0);
+            return item;
+        }
+    }
     public void Listen_Thread()
     {
 		for (string buf = (string)r; buf.IsNotEmpty(); buf = (string)r)
@@ -411,11 +420,11 @@ public class Module_Rockery_Project : RTab
 			{
 			case "UserConnected":
 				RUser user = new RUser((string)r);
-				connectedUsers.Add(user);
+				lock (connectedUsers) connectedUsers.Add(user);
 				break;
 			case "UserDisconnected":
 				user = new RUser((string)r);
-				disconnectedUsers.Add(user);
+				lock (disconnectedUsers) disconnectedUsers.Add(user);
 				break;
 			case "RunMethodNoWait":
 				RMethod method = new RMethod()
@@ -437,7 +446,7 @@ public class Module_Rockery_Project : RTab
 					}
 					method.method = method.methodClass.GetType().GetMethod(method.methodName, method.argTypes);
 				}
-				runMethods.Add(method);
+				lock (runMethods) runMethods.Add(method);
 				break;
 			case "RanMethod":
 				method = new RMethod()
@@ -445,7 +454,6 @@ public class Module_Rockery_Project : RTab
 					methodName = (string)r,
 					result = r.obj,
 				};
-				ranMethods.Add(method);
 
                 RBase.Write("RanMethod methodName = ", method.methodName, ", result = ", method.result);
 
@@ -459,6 +467,7 @@ public class Module_Rockery_Project : RTab
                     method.method = this.GetType().GetMethod(method.methodName + "_Callback", method.argTypes);
                     method.args = new object[] { method.result };
                 }
+				lock (ranMethods) ranMethods.Add(method);
 				break;
 			case "SetParameter":
 				string name = (string)r.obj;
@@ -467,7 +476,7 @@ public class Module_Rockery_Project : RTab
 				{
 					REntryString entryS = entry as REntryString;
 					entryS.v = (string)r.obj;
-					parametersChanged.Add(entryS);
+					lock (parametersChanged) parametersChanged.Add(entryS);
 				}
 				break;
 			}

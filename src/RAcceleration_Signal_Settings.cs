@@ -233,7 +233,7 @@ public partial class RAcceleration_Signal_Settings : RTab
 		for (int f = 0; f < n_freqs; f ++)
 		{
 			RSignal_FreqAmp_Sample s = FreqAmp.Samples.AppendNewRowItem(Signal, true) as RSignal_FreqAmp_Sample;
-			s.Freq.w = f * (float) Duration / n_freqs;
+			s.Freq.w = f / (float) Duration;
 			s.Amp.w = rSignal.freqAmpPhase[f].x;
 		}
 		
@@ -241,7 +241,7 @@ public partial class RAcceleration_Signal_Settings : RTab
 		for (int f = 0; f < n_freqs; f ++)
 		{
 			RSignal_FreqPhase_Sample s = FreqPhase.Samples.AppendNewRowItem(Signal, true) as RSignal_FreqPhase_Sample;
-			s.Freq.w = f * (float) Duration;
+			s.Freq.w = f / (float) Duration;
 			s.PhaseSin.w = rSignal.freqAmpPhase[f].y;
 		}
 		

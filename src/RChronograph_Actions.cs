@@ -127,7 +127,7 @@ public class RChronograph_Actions : RTab
 
 	public override bool DrawGui()
 	{
-		Name = "Test";
+		Name = "Actions";
 
 		return base.DrawGui();
 	}

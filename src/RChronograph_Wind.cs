@@ -195,7 +195,7 @@ public class RChronograph_Wind : RTab
 
                             // The inverse of SetWindSpeed. -45 gives 0, 30 gives 50, and -15 gives
                             // 20.
-                            WindSpeed.w = ((windAngle + 45f) / 75f * 50f);
+                            WindSpeed.v = ((windAngle + 45f) / 75f * 50f);
                         }
                     }
                 }

@@ -166,9 +166,12 @@ public class RElements : RTetra<RTetraElement> {
         tetraMesh.transform.localScale = Vector3.one;
         tetraMesh.transform.localRotation = Quaternion.identity;
         tetraMesh.transform.localPosition = (Vector3)mid;
-        // AddComponent is called every time, so rebuilding an existing tetraMesh adds more
-        // components to it.
-        MeshFilter meshFilter = (MeshFilter)tetraMesh.AddComponent(typeof(MeshFilter));
+        // An existing MeshFilter is reused; AddComponent is called every time for the other
+        // components, so rebuilding an existing tetraMesh may add more components to it.
+        MeshFilter meshFilter = tetraMesh.GetComponent<MeshFilter>();
+        if (meshFilter == null) {
+            meshFilter = (MeshFilter)tetraMesh.AddComponent(typeof(MeshFilter));
+        }
         meshFilter.mesh = mesh;
         tetraMesh.AddComponent(typeof(MeshRenderer));
         tetraMesh.GetComponent<Renderer>().material = palette;
@@ -858,15 +861,14 @@ public class RElements : RTetra<RTetraElement> {
             int oldIndex = element.Index;
             element.Index = GetNearestIndex(element.Ball.Location);
             if (oldIndex != element.Index) {
+                // The element is removed first, so the search runs over a sorted list and the
+                // insertion point needs no adjustment.
+                RemoveAt(i);
                 int index = this.BinarySearch<RTetraElement, int>(w => w.Index, element.Index);
                 if (index < 0) {
                     // A negative result is the bitwise complement of the insertion point.
                     index = ~index;
                 }
-                // The insertion point was found before removal. When it lies after i, it is one
-                // too high once the element is removed, so it lands just past its equals; it stays
-                // sorted.
-                RemoveAt(i);
                 if (index < Count) {
                     Insert(index, element);
                 } else {

@@ -697,7 +697,9 @@ public class REntryDouble : REntryUnitFormat
             else
             {
                 // A slider move stores a float-precision value back into the double.
-                _v = GUILayout.HorizontalSlider((float)_v, (float)minw, (float)maxw);
+                float f0 = (float)_v;
+                float f1 = GUILayout.HorizontalSlider(f0, (float)minw, (float)maxw);
+                if (f1 != f0) _v = f1;
                 if (GUI.changed && _v != v0)
                 {
                     entryTextChanged = true;

@@ -62,11 +62,11 @@ public class REntryComboString : REntryString {
           names[i] += "|" + ds[i];
       }
       var cd = ci >= 0;
-      if (v.IsNotEmpty() && cd) names.RemoveAt(ci);
+      if (v.IsNotEmpty() && cd && ci > 0) names.RemoveAt(ci);
       // Index 1, not 0, so the entry at index 0 stays first and the chosen value becomes the
       // newest recent item below it. A value already in the list is removed first, so it never
       // appears twice.
-      if (v.IsNotEmpty()) names.Insert(1, v + "|Last date selected: " + DateTime.Now.ToShortDateString() + ", " + DateTime.Now.ToShortTimeString());
+      if (v.IsNotEmpty() && ci != 0) names.Insert(1, v + "|Last date selected: " + DateTime.Now.ToShortDateString() + ", " + DateTime.Now.ToShortTimeString());
       List.recentItems = names.ToArray();
       // The file holds a count followed by that many strings, which is the layout GetRecentItems
       // reads back. recentItems is cleared afterwards so the next read reloads from the file.

@@ -208,10 +208,11 @@ public class REntryDropDownList : REntry {
       this.v = v;
       v = b;
     } else {
+      int idx = b;
       try {
         this.v = s.IsNotEmpty() ? Convert.ToInt32(s) : 0;
       } catch (Exception) {
-        this.v = b;
+        this.v = idx;
       }
     }
   }
@@ -226,7 +227,7 @@ public class REntryDropDownList : REntry {
     return vStr;
   }
 
-  public bool Is(string val) { return vStr == val; }
+  public bool Is(string val) { return (string)this == val; }
 
   /// <summary>
   /// When there is no match, v is left at 0 and the method returns false.

@@ -37,8 +37,7 @@ public class REntryInt : REntryUnitFormat
 		slider = att.Slider;
 		min = att.Min.ToInt ();
 		max = att.Max.ToInt ();
-		// The default is always applied here, replacing any value held before StartGui.
-		v = att.Val.ToInt ();
+		// The default is applied only when no value was held before StartGui.
 		if (att != null && vStr.IsEmpty ())
 			SetToDefaultValue ();
 	}

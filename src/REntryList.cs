@@ -90,11 +90,12 @@ public class REntryList : REntry
   public override void CopyFrom(REntry oldEntry)
   {
     REntryList oldList = oldEntry as REntryList;
+    if (oldList == null) return;
     if (oldList.RowItem != null)
-      RowItem = oldList.CloneItem(oldList.RowItem);
+      RowItem = CloneItem(oldList.RowItem);
 
     Items.Clear();
-    foreach (RTab tab in oldList.Items) Items.Add(oldList.CloneItem(tab));
+    foreach (RTab tab in oldList.Items) Items.Add(CloneItem(tab));
   }
 
 	//------------------------------------------------------------------------------------------
@@ -402,7 +403,7 @@ public class REntryList : REntry
 		}
 
 		if (RowW == 0) RowW = Mathf.Max(parentTab.LabelW, parentTab.EditW);
-    maxDisplayItemN = att.MaxDisplayN;
+    if (att != null) maxDisplayItemN = att.MaxDisplayN;
     // Only rows from displayItemI0 up to endItem are laid out, capped at the list length.
     int endItem = Items.Count.Min(displayItemI0 + maxDisplayItemN);
 
@@ -441,7 +442,7 @@ public class REntryList : REntry
       }
       RTab Item0 = Items.Count == 0 ? RowItem : Items[0];
 
-      if (!att.HideHeaders)
+      if (att == null || !att.HideHeaders)
         foreach (var fldEntry in Item0.EntryFields.Select(fld => new { fld, val = fld.GetValue(Item0) as REntry }))
           if (fldEntry.val.CanShow() && fldEntry.val.DrawGridHeader())
             GridHeaderButtonPressed(fldEntry.val);
@@ -519,6 +520,7 @@ public class REntryList : REntry
       // placed right of the first drawn row and spans to the last drawn control.
       displayItemI0 = (int)GUI.VerticalScrollbar(slideRect, displayItemI0, 1.0f, 0.0f, Items.Count - maxDisplayItemN + 1);
     }
+    else displayItemI0 = 0;
 
     if (att == null || canAddItems)
     {

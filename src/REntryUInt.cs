@@ -37,7 +37,8 @@ public class REntryUInt : REntryUnitFormat
 		slider = att.Slider;
 		min = att.Min.ToUInt ();
 		max = att.Max.ToUInt ();
-		v = att.Val.ToUInt ();
+		if (vStr.IsEmpty ())
+			v = att.Val.ToUInt ();
 		if (att != null && vStr.IsEmpty ())
 			SetToDefaultValue ();
 	}

@@ -33,9 +33,9 @@ public class REntryV2Range : REntryUnitFormat {
     ? value * conversionFactor
     : value;
 
-   // The whole pair is clamped against both limit vectors; skipped unless min < max.
-   if( min < max ) {
-    vx = vx.Clamp( minw, maxw );
+   // Both ends are clamped against the x limits; skipped unless min.x < max.x.
+   if( min.x < max.x ) {
+    vx = new V2( vx.x.Clamp( minw.x, maxw.x ), vx.y.Clamp( minw.x, maxw.x ) );
    }
   }
  }
@@ -51,8 +51,8 @@ public class REntryV2Range : REntryUnitFormat {
     IsUS && U.IsSI || IsSI && U.IsUS
     ? value * conversionFactor
     : value;
-   if( min < max ) {
-    vy = vy.Clamp( minw, maxw );
+   if( min.y < max.y ) {
+    vy = new V2( vy.x.Clamp( minw.y, maxw.y ), vy.y.Clamp( minw.y, maxw.y ) );
    }
   }
  }
@@ -219,7 +219,7 @@ public class REntryV2Range : REntryUnitFormat {
        if( j == 0 && this[k, 1] > maxw[k] ) {
         this[k, 0] = maxw[k] - (this[k, 1] - this[k, 0]);
         this[k, 1] = maxw[k];
-       } else if ( k == 1 && this[k, 0] < min[k] ) {
+       } else if ( j == 1 && this[k, 0] < minw[k] ) {
         this[k, 1] = minw[k] + this[k, 1] - this[k, 0];
         this[k, 0] = minw[k];
        }

@@ -68,9 +68,9 @@ public class REntryV3 : REntryUnitFormat {
 		float convUS = 1;
 		if (swapUnits) {
 			RBase.Swap (ref unit, ref unitUS);
-			conv.Swap (ref convUS);
+			conv = 1 / conv;
 		}
-		// Swapping exchanges both the labels and the factors, so each number prints beside its own
+		// Swapping exchanges the labels and inverts the factor, so each number prints beside its own
 		// unit.
 		return Name + "\t" + Description + "\t" + (v * convUS).ToString (format) + "\t" + unit + "\t" + (v * conv).ToString (format) + "\t" + unitUS;
 	}

@@ -23,9 +23,9 @@ public class REntryV3i : REntryV3 {
 				if (IsReadOnly())
 					GUILayout.HorizontalSlider((float)_v[i].Round(), min[i], max[i]);
 				else {
-					// The rounded position is what the slider shows, but a drag can still write a
-					// fractional value back.
-					_v[i] = GUILayout.HorizontalSlider((float)_v[i].Round(), min[i], max[i]);
+					// The rounded position is what the slider shows, and a drag writes a
+					// rounded value back.
+					_v[i] = Mathf.Round(GUILayout.HorizontalSlider((float)_v[i].Round(), min[i], max[i]));
 					if (GUI.changed && _v != oldV) {
 						entryTextChanged = true;
 						RPackage.focusedEntry = this;

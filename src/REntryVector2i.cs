@@ -25,7 +25,7 @@ public class REntryVector2i : REntryVector2 {
 				else {
 					// Rounding before the slider snaps the shown position; a slider drag still
 					// returns a fractional float.
-					v[i] = GUILayout.HorizontalSlider((float)v[i].Round(), min[i], max[i]);
+					v[i] = (float)GUILayout.HorizontalSlider((float)v[i].Round(), min[i], max[i]).Round();
 					if (GUI.changed && v != oldV) {
 						entryTextChanged = true;
 						RPackage.focusedEntry = this;

@@ -25,7 +25,7 @@ public class REntryVector3i : REntryVector3 {
 				else {
 					// The rounded value feeds the slider, so a fractional value can be reported as
 					// a change on the first draw.
-					v[i] = GUILayout.HorizontalSlider((float)v[i].Round(), min[i], max[i]);
+					v[i] = (float)GUILayout.HorizontalSlider((float)v[i].Round(), min[i], max[i]).Round();
 					if (GUI.changed && v != oldV) {
 						entryTextChanged = true;
 						RPackage.focusedEntry = this;

@@ -83,10 +83,10 @@ public  REntryV3 userAcceleration;
       gravity.v = (V3)gyro.gravity * 180;
       rotationRate.v = gyro.rotationRate;
       rotationRateUnbiased.v = gyro.rotationRateUnbiased;
-      // Rotation rate is added once per draw, not scaled by time, so the sum depends on the frame
-      // rate.
-      rotation.v += rotationRate;
-      rotation2.v += rotationRateUnbiased;
+      // Rotation rate is scaled by the frame time before it is added, so the sum does not depend on
+      // the frame rate.
+      rotation.v += (V3)(gyro.rotationRate * Time.deltaTime);
+      rotation2.v += (V3)(gyro.rotationRateUnbiased * Time.deltaTime);
       updateInterval.v = gyro.updateInterval;
       userAcceleration.v = gyro.userAcceleration;
     }

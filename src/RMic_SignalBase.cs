@@ -47,6 +47,7 @@ public class RMic_SignalBase : RTab
 
     texW = 1000;
     texH = (texW * scale.z / scale.x).Round();
+    if (tex != null) UnityEngine.Object.Destroy(tex);
     tex = new Texture2D(texW, texH, TextureFormat.ARGB32, false);
     texWH = texW * texH;
     pixels = new Color32[texWH];

@@ -84,7 +84,7 @@ public class RSignal_TimeAmp : RTab
 
 		var l=0;
 		var u=0.1f;
-		for(int i=1;i<n;i++)
+		for(int i=1;i<n&&i<xy.Length;i++)
 		{
 			// The x value is the sample index, matching the axis range 0 to SmpN set in CalcAxis.
 			var xyv1 = new V2(i-1,xy[i-1].x);
@@ -98,7 +98,7 @@ public class RSignal_TimeAmp : RTab
 			l++;
 		}
 		// Segments left over from a previous, longer signal are destroyed from the end, so the
-		// list always holds exactly n-1 segments, or none when n is 0 or 1.
+		// list always holds exactly the segments drawn above, or none when fewer than two samples are drawn.
 		for(int i=lines.Count-1;i>=l;i--)
 		{
 			GameObject.Destroy(lines[i]);

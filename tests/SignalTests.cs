@@ -37,6 +37,9 @@ public class SignalTests
 		Assert.All(amp.Where((a, i) => i != 1), a => Assert.Equal(0, a, 3));
 		var lines = p.Screen().Split('\n').ToList();
 		Assert.Equal("[Label] 15.625", lines[lines.IndexOf("[Toggle  ] 2") + 1]);   // 1000 Smp/s over 64 samples
+		foreach (string c in new[] { "click Settings", "type SmpN = 128", "key Return", "click Time-Amp", "click Freq-Amp", "click Freq-Phase" })
+			p.Execute(c);   // more samples than the last Generate made
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

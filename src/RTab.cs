@@ -921,8 +921,9 @@ public class RTab : MonoBehaviour
     DateTime version = (DateTime)b;
 
     // If the current version date is greater than the saved file, skip.  See Save(..) above.
+    int savedTabI = (int)b;
     if (version < DateTime.Now)
-      selectedTabI = (int)b;
+      selectedTabI = savedTabI;
 
     REntry entry;
     EREntryType previousEntryType;

@@ -71,6 +71,8 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
 
             case ERMtDimension.DimYZ:
             Size = new V3i(Size.y, Size.z, 1);
+            rM = new M2(new float[] { d, 0, r, p.y }).Inverse();
+            lM = new M2(new float[] { d, 0, -r, p.y }).Inverse();
             break;
 
             case ERMtDimension.DimXZ:
@@ -308,9 +310,9 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
                 return index;
             }
             case ERMtDimension.DimYZ: {
-                int k = (int)((pnt.z - Min.z) / p.y).Round().Clamp(0, Size.z - 1);
+                int k = (int)((pnt.z - Min.z) / p.y).Round().Clamp(0, Size.y - 1);
                 bool kEven = (k % 2 == 0);
-                int j = (int)((pnt.y - Min.y - (kEven ? 0 : r)) / p.x).Round().Clamp(0, Size.y - 1);
+                int j = (int)((pnt.y - Min.y - (kEven ? 0 : r)) / p.x).Round().Clamp(0, Size.x - 1);
                 int index = j + k * ni;
                 return index;
             }
@@ -335,8 +337,8 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
             case ERMtDimension.DimX:
             case ERMtDimension.DimY:
             case ERMtDimension.DimZ: {
-                int index = (int)Dimension - 1;
-                // For DimX, DimY and DimZ, the enum value minus 1 gives the axis number 0, 1 or 2.
+                int index = (int)Dimension / 2;
+                // For DimX, DimY and DimZ, half the enum value gives the axis number 0, 1 or 2.
                 return ((pnt - Min) / d).Round[index].Clamp(0, Size[index] - 1);
             }
         }
@@ -369,7 +371,7 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
                 int j = index % ni;
                 int k = index / ni;
                 bool kEven = (k % 2 == 0);
-                V3 v3 = Min + new V3(j * p.x + (kEven ? 0 : r), 0, k * p.y);
+                V3 v3 = Min + new V3(0, j * p.x + (kEven ? 0 : r), k * p.y);
                 return v3;
             }
             case ERMtDimension.DimXY: {
@@ -424,7 +426,7 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
                 max = v2.ToV2XZ;
                 break;
             default:
-                size = Size.ToV2iYZ;
+                size = Dimension == ERMtDimension.DimYZ ? Size.ToV2iXY : Size.ToV2iYZ;
                 pnt = Pnt.ToV2YZ;
                 min = Min.ToV2YZ;
                 max = Max.ToV2YZ;
@@ -445,7 +447,7 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
             int iL = l.x.Floor();
 
             tri = new V3i(iR + size.x, iR + 1, iL) + J * size.x;
-            if (tri.y == tri.y) {
+            if (tri.y == tri.z) {
                 tri.y += size.x;
                 tri = tri.SwapXY();
                 if (tri.x % size.x == 0 && tri.y % size.x == size.x - 1) { tri = V3i.Empty; }

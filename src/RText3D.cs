@@ -188,8 +188,8 @@ public class RText3D
 
             foreach (var t in ts)
             {
-                // World position is set here even though p was built from local offsets.
-                t.gameObject.transform.position = t.p;
+                // p holds offsets in the parent's space and is converted to a world position here.
+                t.gameObject.transform.position = ParentGameObject.transform.TransformPoint(t.p);
             }
         }
     }

@@ -189,6 +189,7 @@ public class SNProof_CreepRate : RTab
                 // break.
                 if(p2_.x <= p1_.x) { count++; }
             }
+            if (vs.Length < 2) { count = 0; }
 
             float legendFontSize = RTab.Pkg.panelTextHeight * 0.75f;
 
@@ -309,7 +310,7 @@ public class SNProof_CreepRate : RTab
                             this.linePnts[lineEndPointI] = RTab.Pkg.DrawSphere(this.linePnts[lineEndPointI], base.transform, (p1 + p2) / 2f, lineThickness, color, 10);
                             lineEndPointI++;
 
-                            this.legendTexts.Add(new RText3D(axes.gameObject, p2 + V3.XAxis * 0.1f, supportNames[g == 0 ? legendI : legendI - count] + (g == 0 ? ", D1" : ", D2"), legendFontSize, TextAnchor.MiddleLeft));
+                            this.legendTexts.Add(new RText3D(axes.gameObject, p2 + V3.XAxis * 0.1f, supportNames.ElementAtOrDefault(g == 0 ? legendI : legendI - count) + (g == 0 ? ", D1" : ", D2"), legendFontSize, TextAnchor.MiddleLeft));
                             legendI++;
 
                             if (lineEndPointI == this.linePnts.Count) { this.linePnts.Add(null); }
@@ -369,7 +370,7 @@ public class SNProof_CreepRate : RTab
                     // lp is in axis units. When x is log10, this shows the value as the axis
                     // converts it back. A factor of 25.4 converts mm to inches, and the unit
                     // labels shown depend on U.IsSI.
-                    string status = LorriMex.U.IsSI ? lp.x + " mm/min, " + lp.y + " mm, " + lp.x / 25.4f + " in/min, " + lp.y / 25.4f + " in" : lp.x + " kip, " + lp.y + " in/min, " + lp.x * 25.4f + " kN, " + lp.y * 25.4f + " mm/min";
+                    string status = LorriMex.U.IsSI ? lp.x + " min, " + lp.y + " mm/min, " + lp.y / 25.4f + " in/min" : lp.x + " min, " + lp.y + " in/min, " + lp.y * 25.4f + " mm/min";
                     LorriMex.RBase.Status(status);
                 }
                 else { LorriMex.RBase.Status(string.Empty); }

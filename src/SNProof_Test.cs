@@ -432,7 +432,7 @@ public class SNProof_Test : RTab
 									else
 									{
 										nd2.Creep2.w = float.NaN;
-										var prev = (i + j - 1 >= 0 && !string.IsNullOrEmpty(data(i + j - 1).Dial2.vStr)) ? data(i + j - 1) : null;
+										var prev = (i + j - 1 >= 0 && !string.IsNullOrEmpty(data(i + j - 1).Dial2.vStr) && !string.IsNullOrEmpty(data(i + j - 1).HT.v) && !data(i + j - 1).HT.v.StartsWith("<")) ? data(i + j - 1) : null;
 										var next = (i + j + 1 < DataList.Length && !string.IsNullOrEmpty(data(i + j + 1).Dial2.vStr)) ? data(i + j + 1) : null;
 										if (prev != null && next != null)
 										{

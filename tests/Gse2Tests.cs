@@ -168,6 +168,9 @@ public class Gse2Tests
 		Assert.Equal(copied, RPackage.Clipboard);
 		Assert.Equal(sampled, rates());   // the creep rate rows keep their load steps and hold times
 		Near(0.127, sp.Test.Creep.w);
+		foreach (SNProof_Test_Data r in sp.Test.DataList.Items) { r.Dial2.v = r.Dial1.v; r.Dial2.vStr = r.Dial1.vStr; }   // gauge 2 reads as gauge 1
+		sp.Test.Calc();
+		Assert.All(sp.CreepRate.DataList.Items.Cast<SNProof_CreepRate_Data>(), r => Assert.Equal(r.Creep1.w, r.Creep2.w));
 		sp.Report.HtmlReport();
 		P.Frame(20);
 		Assert.Contains("Creep Rate", File.ReadAllText(RFile.ProjectPath + "SNProof_Report.html"));

@@ -240,7 +240,7 @@ public class Server_Users_FilterFields : RTab
 	/// </summary>
 	public void ResetFilters()
 	{
-		connectedItems = null;
+		connectedItems = new string[]{"*|All","true|True","false|False"};
 		chatNameItems = null;
 		emailItems = null;
 		ipItems = null;

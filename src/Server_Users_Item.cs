@@ -355,7 +355,8 @@ public class Server_Users_Item : RTab
                     rMethod.method = rMethod.methodClass.GetType().GetMethod(rMethod.methodName, rMethod.argTypes);
                 }
 
-                runMethods.Add(rMethod);
+                lock (runMethods)
+                    runMethods.Add(rMethod);
                 Checkup();
             }
             else if (tag == "DownloadFileBytes")
@@ -716,10 +717,17 @@ public class Server_Users_Item : RTab
             if ((DateTime.Now - time) > updateTimeSpan)
                 Connected.v = false;
 
-            if (Connected && runMethods.Count > 0)
+            RMethod rMethod = null;
+            lock (runMethods)
             {
-                RMethod rMethod = runMethods[0];
-                runMethods.RemoveAt(0);
+                if (Connected && runMethods.Count > 0)
+                {
+                    rMethod = runMethods[0];
+                    runMethods.RemoveAt(0);
+                }
+            }
+            if (rMethod != null)
+            {
                 if (rMethod.method != null)
                 {
                     if (rMethod.method.ReturnType == typeof(void))

@@ -246,7 +246,8 @@ public class SnapTest_CreepRate : RTab
       var legendItemI = 0;
 
       // count is one more than the number of times time fails to increase in the Creep1 series.
-      // The D2 legend uses it to restart label numbering. For example, Creep1 rows at 1,2,5,1,2,5
+      // Before D2 is drawn it is set to the number of D1 legend entries, which the D2 legend uses
+      // to restart label numbering. For example, Creep1 rows at 1,2,5,1,2,5
       // min give count 2.
       var count = 1;
 
@@ -271,6 +272,7 @@ public class SnapTest_CreepRate : RTab
 
       for (var j = 0; j < 2; j++)
       {
+        if (j == 1) count = legendItemI;
 
         if (j == 0)
         {
@@ -416,9 +418,10 @@ public class SnapTest_CreepRate : RTab
               linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, (p + pEnd) / 2, weight, color, 10);
               lineJ++;
 
-              // The label index is the running legend count, so labels must appear in the same
+              // The label index is the running legend count (restarted for D2), so labels must appear in the same
               // order as the segment breaks.
-              legendTexts.Add(new RText3D(Axes.gameObject, pEnd + V3.XAxis * 0.1f, lables[legendItemI] + (j == 0 ? ", D1" : ", D2"), _h, TextAnchor.MiddleLeft));
+              var labelI = j == 0 ? legendItemI : legendItemI - count;
+              if (labelI < lables.Length) legendTexts.Add(new RText3D(Axes.gameObject, pEnd + V3.XAxis * 0.1f, lables[labelI] + (j == 0 ? ", D1" : ", D2"), _h, TextAnchor.MiddleLeft));
               legendItemI++;
 
               if (lineJ == linePnts.Count)
@@ -482,7 +485,7 @@ public class SnapTest_CreepRate : RTab
           var mPos = Axes.ToLocalXY(mousePosition);
           // SI shows metric first with inches derived by dividing by 25.4. US shows inches first
           // and multiplies by 25.4 for metric.
-          var str = U.IsSI ? mPos.x + " mm/min, " + mPos.y + " mm, " + mPos.x / 25.4f + " in/min, " + mPos.y / 25.4f + " in" : mPos.x + " kip, " + mPos.y + " in/min, " + mPos.x * 25.4f + " kN, " + mPos.y * 25.4f + " mm/min";
+          var str = U.IsSI ? mPos.x + " min, " + mPos.y + " mm/min, " + mPos.y / 25.4f + " in/min" : mPos.x + " min, " + mPos.y + " in/min, " + mPos.y * 25.4f + " mm/min";
           RBase.Status(str);
         }
         else

@@ -192,13 +192,16 @@ public class USnap_Soil_Point: RTab, IV2
 		// recalc xy based on x or y entry
 		else if (entry == X) {
 			// An X or Y edit is folded into XY, then the XY branch recomputes the angles and
-			// lengths. InValueChanged is still set at this point, so that nested call returns at
-			// once.
+			// lengths. InValueChanged is cleared around that nested call so that it runs.
 			XY.w = new V2 (X, XY.w.y);
+			InValueChanged = false;
 			ValueChanged (XY);
+			InValueChanged = true;
 		} else if (entry == Y) {
 			XY.w = new V2 (XY.w.x, Y);
+			InValueChanged = false;
 			ValueChanged (XY);
+			InValueChanged = true;
 		}
 		// recalc all values under this item only
 		else for (int j = i; j < tabs.Count - 1; j++) {
@@ -208,12 +211,12 @@ public class USnap_Soil_Point: RTab, IV2
 				if (entry == Angle) {
 					// Angle and HLen edits keep the horizontal span and derive the rest. For
 					// example, HLen 3 at 60 degrees gives Len 6 and VLen sqrt(36-9)=5.2. VLen
-					// comes from a square root, so it is never negative even for a downward angle.
+					// comes from a square root and takes the sign of the segment direction.
 					p1.Len.w = p1.HLen / RMathExtensions.CosDeg (p1.Angle.w);
-					p1.VLen.w = RMathExtensions.Sqrt (RMathExtensions.Sqr (p1.Len.w) - RMathExtensions.Sqr (p1.HLen.w));
+					p1.VLen.w = RMathExtensions.Sqrt (RMathExtensions.Sqr (p1.Len.w) - RMathExtensions.Sqr (p1.HLen.w)) * Math.Sign (p1.Len.w) * Math.Sign (p1.Angle.w);
 				} else if (entry == HLen) {
 					p1.Len.w = p1.HLen.w / RMathExtensions.CosDeg (p1.Angle.w);
-					p1.VLen.w = RMathExtensions.Sqrt (RMathExtensions.Sqr (p1.Len.w) - RMathExtensions.Sqr (p1.HLen.w));
+					p1.VLen.w = RMathExtensions.Sqrt (RMathExtensions.Sqr (p1.Len.w) - RMathExtensions.Sqr (p1.HLen.w)) * Math.Sign (p1.Len.w) * Math.Sign (p1.Angle.w);
 				} else if (entry == VLen) {
 					// The angle is limited to -89.9..89.9 degrees, so a zero HLen here would
 					// divide by zero before the slider limit could apply.
@@ -221,7 +224,7 @@ public class USnap_Soil_Point: RTab, IV2
 					p1.Len.w = RMathExtensions.Sqrt (RMathExtensions.Sqr (p1.HLen.w) + RMathExtensions.Sqr (p1.VLen.w));
 				} else if (entry == Len) {
 					p1.HLen.v = p1.Len.v * RMathExtensions.CosDeg (p1.Angle.w);
-					p1.VLen.w = RMathExtensions.Sqrt (RMathExtensions.Sqr (p1.Len.w) - RMathExtensions.Sqr (p1.HLen.w));
+					p1.VLen.w = RMathExtensions.Sqrt (RMathExtensions.Sqr (p1.Len.w) - RMathExtensions.Sqr (p1.HLen.w)) * Math.Sign (p1.Len.w) * Math.Sign (p1.Angle.w);
 				}
 				// This builds a (length, angle in radians) pair and converts it to x and y
 				// offsets. For example, Len 5 at 36.87 degrees gives (4, 3).
@@ -402,8 +405,10 @@ public class USnap_Soil_Points: RTab
 								bool selected = closest >= 0 && closest < Points.Length ? 
 									Points.Items [closest].RowSelected : false;
 								// ctrl-leftmouse to toggle closest item selected
-								if (e.control)
-									Points.Items [closest].RowSelected = !Points.Items [closest].RowSelected;
+								if (e.control) {
+									if (closest >= 0 && closest < Points.Length)
+										Points.Items [closest].RowSelected = !Points.Items [closest].RowSelected;
+								}
 								// shift-leftmouse selects all from closest to start or until the next selected item
 								else if (e.shift) {
 									if (!selected) {
@@ -465,7 +470,7 @@ public class USnap_Soil_Points: RTab
 							USnap_Soil_Point p = Points [i] as USnap_Soil_Point;
 							// Selection is read from the sphere colour, because magenta is the
 							// colour UpdateSphere gives to selected rows.
-							if (p.sphere.GetComponent<Renderer> ().material.color == Color.magenta)
+							if (p.sphere != null && p.sphere.GetComponent<Renderer> ().material.color == Color.magenta)
 								Points.DeleteItem (i);
 						}
 					}
@@ -479,7 +484,7 @@ public class USnap_Soil_Points: RTab
 				leftMouseDrag = false;
 				// The moved points are saved only when the button is released over a selected
 				// sphere. A release elsewhere ends the drag without saving.
-				if (hitf && Point (closest).sphere.GetComponent<Renderer> ().material.color == Color.magenta) {
+				if (hitf && closest >= 0 && Point (closest).sphere.GetComponent<Renderer> ().material.color == Color.magenta) {
 						Point (closest).ValueChanged (Point (closest).XY, 
 							null, true);
 					Calc ();

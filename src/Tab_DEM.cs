@@ -97,8 +97,10 @@ public partial class Module_DEM_Membrane : RTab {
                 v[i] = new Vector3(v[i].x, SurfaceElevation, v[i].z);
             Elements.mesh.vertices = v;
             foreach (RTetraElement element in Elements) {
-                element.Ball.Sphere.transform.position = element.Ball.Location = new V3(element.Ball.Location.x, SurfaceElevation,
+                element.Ball.Location = new V3(element.Ball.Location.x, SurfaceElevation,
                     element.Ball.Location.z);
+                if (element.Ball.Sphere != null)
+                    element.Ball.Sphere.transform.position = element.Ball.Location;
             }
 
             foreach (RTetraElement element in Elements)
@@ -114,7 +116,8 @@ public partial class Module_DEM_Membrane : RTab {
                 element.Ball.Sphere.Active(ShowElements);
         else if (entry == ElementRadius) {
             foreach (RTetraElement element in Elements)
-                element.Ball.Sphere.transform.localScale = new V3(ElementRadius);
+                if (element.Ball.Sphere != null)
+                    element.Ball.Sphere.transform.localScale = new V3(ElementRadius);
         }
         else if (entry == ShowMesh)
             Elements.tetraMesh.Active(ShowMesh);

@@ -168,8 +168,8 @@ public class USnap_ArmorMax_Cost : RTab
         // back to the wall's shotcrete.
         USnap_Facing_sc facingSc = SnWall.IsCIP && SnWall.wall.cip.sc != null ? SnWall.wall.cip.sc : SnWall.wall.sc;
         // The cast-in-place layer counts only once the last nail row is installed; an empty
-        // NailList would index -1 here.
-        USnap_Facing_cip facingCip = SnWall.nails != null && SnWall.nails.nail(SnWall.nails.NailList.Length - 1).isInstalled ? SnWall.wall.cip : null;
+        // NailList gives no cast-in-place layer.
+        USnap_Facing_cip facingCip = SnWall.nails != null && SnWall.nails.NailList.Length > 0 && SnWall.nails.nail(SnWall.nails.NailList.Length - 1).isInstalled ? SnWall.wall.cip : null;
 
         // Layer thicknesses are entered in millimetres and are converted to metres.
         float scThickness = facingSc != null ? (float)facingSc.shotcrete.hc_sc / 1000f : 0f;

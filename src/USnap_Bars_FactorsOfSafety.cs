@@ -36,9 +36,9 @@ public class USnap_Bars_FactorsOfSafety : RTab {
 	bool ShowShear { get { return (Pkg.Package != ERPackage.SNAP_2 && Pkg.Package != ERPackage.SNAP_2013) && !Uniform; } }
 
 	public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false) {
-		if(save) {
-			// The copy runs on every save, even when Uniform is off, which overwrites each bar's
-			// own factors.
+		if(save && Uniform) {
+			// The copy runs only when Uniform is on, so each bar keeps its own factors
+			// otherwise.
 			foreach(USnap_Bars_Bar i in Bars.Bars) {
 				i.Bar_Fy_FoS.w = Bar_Fy_FoS.w;
 				i.Bar_Fys_FoS.w = Bar_Fys_FoS.w;

@@ -30,7 +30,11 @@ public class USnap_Facing_Flexible : USnap_FacingBase
 
     public USnap LSnap
     {
-        get { return this.ParentTab as USnap; }
+        get
+        {
+            USnap_Facings facings = this.ParentTab as USnap_Facings;
+            return facings != null ? facings.LSnap : this.ParentTab as USnap;
+        }
     }
 
 	public override void UpdateGui()
@@ -75,7 +79,11 @@ public class USnap_Facing_Flexible_Inputs1 : RTab
 
     public USnap LSnap
     {
-        get { return this.ParentTab as USnap; }
+        get
+        {
+            USnap_Facing_Flexible flex = this.ParentTab as USnap_Facing_Flexible;
+            return flex == null ? null : flex.LSnap;
+        }
     }
 
     public USnap_Facing_sc sc

@@ -21,7 +21,7 @@ public class USnap_Facing_cip_cantilever : RTab
 	[RAtt(
 		ERAtt.Name, "d", 
 		ERAtt.Description, "Distance for upper cantilever serviceability check, not more than 2 inches (AASHTO 8.16.8)",
-		ERAtt.Unit, "kN/mm", ERAtt.Format, "0.###", ERAtt.Val, 2
+		ERAtt.Unit, "mm", ERAtt.Format, "0.###", ERAtt.Val, 50.8f
 	)]
 	public REntryFloat d_cip;
 

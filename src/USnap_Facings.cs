@@ -136,7 +136,7 @@ public class USnap_Facing_sc_shotcrete : RTab
   [RAtt(ERAtt.Name, "C_P^", ERAtt.Description, "Factor that accounts for soil contribution to support. Used in estimating nominal resistances at soil nail head.", ERAtt.Format, "0.0", ERAtt.Val, 1, ERAtt.ShowIf, "isASD", false)]
   public REntryFloat C_P;
 
-  [RAtt(ERAtt.Name, "f_y-f^", ERAtt.Description, "Yield tensile nominal resistance of reinforcement in facing", ERAtt.Unit, "kPa  ", ERAtt.Format, "0.000", ERAtt.Val, 2799.2725f, ERAtt.ShowIf, "isASD", false)]
+  [RAtt(ERAtt.Name, "f_y-f^", ERAtt.Description, "Yield tensile nominal resistance of reinforcement in facing", ERAtt.Unit, "kPa  ", ERAtt.Format, "0.000", ERAtt.Val, 413685.4f, ERAtt.ShowIf, "isASD", false)]
   public REntryFloat f_yf;
 
   public bool isASD

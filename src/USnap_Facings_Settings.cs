@@ -71,7 +71,7 @@ public class USnap_Facing_cip_concrete : RTab
   [RAtt(ERAtt.Name, "h_c^", ERAtt.Description, "Permanent facing thickness", ERAtt.Unit, "mm", ERAtt.Format, "0.###", ERAtt.CanBeNull, ERAtt.Val, 8f * 25.4f)]
   public REntryFloat hc_cip;
 
-  [RAtt(ERAtt.Name, "f_y-f^", ERAtt.Description, "Yield tensile nominal resistance of reinforcement in facing", ERAtt.Unit, "kPa  ", ERAtt.Format, "0.000", ERAtt.Val, 2799.2725f, ERAtt.ShowIf, "isASD", false)]
+  [RAtt(ERAtt.Name, "f_y-f^", ERAtt.Description, "Yield tensile nominal resistance of reinforcement in facing", ERAtt.Unit, "kPa  ", ERAtt.Format, "0.000", ERAtt.Val, 413685.6f, ERAtt.ShowIf, "isASD", false)]
   public REntryFloat f_yf;
 
   [RAtt(ERAtt.Name, "C_F^", ERAtt.Val, 1f, ERAtt.Description, "Flexure Pressure Factor, Table 4.2 (Accounts for non-uniformity of pressure at back of facing)", ERAtt.Format, "0.000")]

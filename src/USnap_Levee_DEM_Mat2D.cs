@@ -208,7 +208,7 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 			if (ei.Parent_1 == null) continue;
 			if (!(ei.Parent_1 is USnap_ArmorMax_Segment)) continue;
 			USnap_ArmorMax_Segment iseg = (USnap_ArmorMax_Segment)ei.Parent_1;
-			for (int j = 0; j < Elements.ElementN; j++) {
+			for (int j = i + 1; j < Elements.ElementN; j++) {
 				if (i == j) continue;
 				RTetraElement ej = Elements[j];
 				if (ej == null) continue;
@@ -216,10 +216,9 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 				if (!(ej.Parent_1 is USnap_ArmorMax_Segment)) continue;
 				USnap_ArmorMax_Segment jseg = (USnap_ArmorMax_Segment)ej.Parent_1;
 				float mag = (ej.Ball.Location - ei.Ball.Location).Mag;
-				// The link reach depends on the display radius: 0.02 m extra inside one segment
-				// and 0.2 m across segments. With elements hidden, everything within 100 m is
-				// linked.
-				float smag = (bool)ShowElements ? (float)ElementRadius + (jseg == iseg ? 0.02f : 0.2f) : 100f;
+				// The link reach is the element spacing, two physical radii: 0.02 m extra inside one
+				// segment and 0.2 m across segments.
+				float smag = Elements.Resolution + (jseg == iseg ? 0.02f : 0.2f);
 				if (mag > smag) continue;
 
 				RSpring st = new RSpring();
@@ -231,8 +230,8 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 				stb.Dem.Length = mag;
 				
 				RSpringElement spring = ei.Ball.Spring;
-				// Each pair (i, j) is visited in both orders, so every neighbour pair gets two
-				// forward springs and two back springs.
+				// Each pair (i, j) is visited once, so every neighbour pair gets one forward
+				// spring and one back spring.
 				spring.Springs.Add(st);
 				spring.BackSprings.Add(stb);
 			}
@@ -354,11 +353,12 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 			}
 		} else if (entry == ShowElements) {
 			foreach (RTetraElement e in Elements) {
-				e.Ball.Sphere.Active(ShowElements);
+				if (e.Ball.Sphere == null && (bool)ShowElements) e.Ball.Sphere = Pkg.DrawSphere(e.Ball.Sphere, transform, e.Ball.Location, (float)ElementRadius, Color.yellow, 0);
+				if (e.Ball.Sphere != null) e.Ball.Sphere.Active(ShowElements);
 			}
 		} else if (entry == ElementRadius) {
 			foreach (RTetraElement e in Elements) {
-				e.Ball.Sphere.transform.localScale = (Vector3)new V3((float)ElementRadius);
+				if (e.Ball.Sphere != null) e.Ball.Sphere.transform.localScale = (Vector3)new V3((float)ElementRadius);
 			}
 		} else if (entry == ShowMesh) {
 			Elements.tetraMesh.Active(ShowMesh);

@@ -46,8 +46,8 @@ public class LeveeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 1: the Mat2D model of an ArmorMax support: a lattice draped on the ground, linked within the
-	// display radius (none below the spacing), held at the anchor heads. Under its own weight it sags and
+	// Job 1: the Mat2D model of an ArmorMax support: a lattice draped on the ground, each pair linked once
+	// within the element spacing, shown or not, held at the anchor heads. Under its own weight it sags and
 	// keeps every link; with a strength far below its weight links break. Reset takes the current state as rest.
 	[Fact]
 	public void Mat2DBuildRunAndBreak()
@@ -58,12 +58,19 @@ public class LeveeTests
 		USnap_Levee_DEM_Mat2D m = One<USnap_Levee_DEM_Mat2D>();
 		RElements E = m.Elements;
 		Assert.Equal(17 * 5, E.Count);
-		Assert.Equal(0, Links(E, false));
+		int linked = Links(E, false);
+		Assert.True(linked > E.Count);
+		Exec("scroll 300");
+		string showElements = "click #" + (P.Screen().Split('\n').ToList().IndexOf("[Label] Show Elements") + 2);
+		Exec(showElements, "click Build");   // hidden elements are linked as shown ones are
+		Assert.Equal(linked, Links(m.Elements, false));
+		Exec(showElements, "scroll -300");
+		Assert.All(m.Elements, e => Assert.NotNull(e.Ball.Sphere));
 		Exec("type Resolution = 0.15", "key Return", "scroll 300");
 		E = m.Elements;
 		Assert.Equal(34 * 9, E.Count);
 		Assert.Equal(0.3f, E.Resolution, 4);
-		Assert.True(Links(E, false) > 4 * E.Count);
+		Assert.True(Links(E, false) > 2 * E.Count);
 		RTetraElement[] anchors = E.Where(e => e.Ball.Dem.VelocityConstraint.x == 0).ToArray();
 		Assert.NotEmpty(anchors);
 		USnap_Nails nails = RPackage.LSnap.Supports.tabs.OfType<USnap_ArmorMax>().First().nails;

@@ -166,11 +166,11 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
             }
         } else if ( entry == ShowElements ) {
             foreach ( var e in Elements ) {
-                e.Ball.Sphere.Active( ShowElements );
+                if ( e.Ball.Sphere != null ) e.Ball.Sphere.Active( ShowElements );
             }
         } else if ( entry == ElementRadius ) {
             foreach ( var e in Elements ) {
-                e.Ball.Sphere.transform.localScale = new V3( ElementRadius );
+                if ( e.Ball.Sphere != null ) e.Ball.Sphere.transform.localScale = new V3( ElementRadius );
             }
         } else if ( entry == ShowMesh ) {
             Elements.tetraMesh.Active( ShowMesh );
@@ -197,7 +197,7 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
         if ( Elements != null ) {
             Elements.tetraMesh.Active( ShowMesh && selected );
             foreach ( var e in Elements ) {
-                e.Ball.Sphere.Active( ShowElements && selected );
+                if ( e.Ball.Sphere != null ) e.Ball.Sphere.Active( ShowElements && selected );
                 foreach ( var m in e.Ball.Spring.Springs ) {
                     m.Dem.Arrow.Active( ShowArrows && selected );
                 }

@@ -94,7 +94,8 @@ public class USnap_Levee_Lab_Tests : RTab
 			{
 				// A new tab is cloned from the template test found under LSnap; if none exists the
 				// measurement gets no tab.
-				usnap = (USnap_Levee_Lab_Test) GameObject.Instantiate(LSnap.GetComponentInChildren<USnap_Levee_Lab_Test>());
+				var template = LSnap.GetComponentInChildren<USnap_Levee_Lab_Test>();
+				usnap = template == null ? null : (USnap_Levee_Lab_Test) GameObject.Instantiate(template);
 				if (usnap!=null)
 				{
 					usnap.transform.parent = transform;

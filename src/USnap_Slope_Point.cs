@@ -202,12 +202,16 @@ public class USnap_Slope_Point : RTab, IV2
         else if (entry == X)
         {
             XY.w = new V2((float)X, XY.w.y);
+            InValueChanged = false;
             ValueChanged(XY);
+            InValueChanged = true;
         }
         else if (entry == Y)
         {
             XY.w = new V2(XY.w.x, (float)Y);
+            InValueChanged = false;
             ValueChanged(XY);
+            InValueChanged = true;
         }
         else if (indx < items.Count - 1)
         {
@@ -226,8 +230,9 @@ public class USnap_Slope_Point : RTab, IV2
             }
             else if ((entry == Angle && ShowYLen) || (entry == YLen && ShowAngle))
             {
-                // Dividing by sin of the angle breaks down at an angle of 0.
-                p0.Len.w = (float)YLen / p0.Angle.w.SinDeg();
+                // Dividing by sin of the angle breaks down at an angle of 0, so the length is kept then.
+                var sin = p0.Angle.w.SinDeg();
+                if (sin != 0) { p0.Len.w = (float)YLen / sin; }
             }
             else if (entry == XLen || entry == YLen)
             {

@@ -193,6 +193,8 @@ public class USnap_SnWall_Backslope : RTab, IV2
 					V2 current = new V2((float)point.Len, ((float)point.Angle).ToRad());
 					V2 current2 = current.ToIQ();
 					point.XY.w = prev + current2;
+					point.HLen.w = current2.x;
+					point.VLen.w = current2.y;
 				}
 				else if (entry == HLen)
 				{
@@ -211,9 +213,10 @@ public class USnap_SnWall_Backslope : RTab, IV2
 				else if (entry == Len)
 				{
 					// Holds the angle; VLen follows as a positive root, as in the HLen branch.
-					point.HLen.v = (float)point.Len * ((float)point.Angle).CosDeg();
+					point.HLen.w = (float)point.Len * ((float)point.Angle).CosDeg();
 					point.VLen.w = Mathf.Sqrt( Mathf.Pow((float)point.Len.w, 2) - Mathf.Pow((float)point.HLen.w, 2));
 				}
+				if (entry == HLen || entry == VLen || entry == Len) point.XY.w = prev + new V2((float)point.Len, ((float)point.Angle).ToRad()).ToIQ();
 			}
 			if (LSnap != null && !SnWall.InStartGui) LSnap.CalcSliceLines(false);		
 		}

@@ -287,13 +287,14 @@ public class USnap_SnWall_Design : RTab {
 		if (SnWall.IsCIP && cip != null) {
 			if (cip.HasMesh) {
 				float Aw = (float)cip.mesh.A_wire/1000000f;
+				float prevWireLength = (float)MeshWireLength;
 				if (cip.mesh.S_hw>0) {
 					MeshWireLength.w += RMathExtensions.Floor((float)WallHeight/((float)cip.mesh.S_hw/1000f))*(float)WallWidth;
 				}
 				if (cip.mesh.S_vw>0) {
 					MeshWireLength.w += RMathExtensions.Floor((float)WallWidth/((float)cip.mesh.S_vw/1000f))*(float)WallHeight;
 				}
-				MeshWireVolume.w += (float)MeshWireLength * Aw;
+				MeshWireVolume.w += ((float)MeshWireLength - prevWireLength) * Aw;
 			}
 		if (cip.HasBars) {
 			if (cip.bars.Has_V_Bars) {

@@ -39,10 +39,9 @@ public class USnap_SnWall_Design_Cost_Total : RTab {
 		if(save)
 		{
 			Design.Compute();
-			// Uses fixed prices converted by 0.4535 kg per pound and 0.3048 m per foot cubed, not
-			// the Steel_Cost and Concrete_Cost entries.
-			float steelCost		= Design.Breakdown.totals.SteelWeight * .35f / .4535f;  
-			float concreteCost	= Design.Breakdown.totals.ConcreteVolume * 2.77f / .3048f.Cube(); 
+			// Uses the Steel_Cost and Concrete_Cost entries, as Calc does.
+			float steelCost		= Design.Breakdown.totals.SteelWeight * Steel_Cost;  
+			float concreteCost	= Design.Breakdown.totals.ConcreteVolume * Concrete_Cost; 
 			float cost	= steelCost + concreteCost;
 			// Editing the total back-solves the factor; any other edit recomputes the total from
 			// the factor. A zero cost makes the factor non-finite.

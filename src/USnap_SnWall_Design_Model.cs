@@ -283,8 +283,8 @@ public class USnap_SnWall_Design_Model : RTab {
     		actual.wNorm				= x[i];
     		inputs.Add(actual.wNorm);
 
-			// Inputs compare raw values, while outputs and cost below compare normalised values.
-			float dif = ((float)desired - (float)actual);
+			// Inputs, like outputs and cost below, compare normalised values.
+			float dif = (desired.wNorm - actual.wNorm);
 			float val		= dif.Sqr() * k * w;
     		sum		+= val;
     		++i;

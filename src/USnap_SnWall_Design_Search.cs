@@ -209,7 +209,7 @@ public class USnap_SnWall_Design_Search : RTab
 			Walls.ConstructionNumber.v = cutI;
 			Walls.ValueChanged(Walls.ConstructionNumber);
 			
-			if (options.FS_static)
+			if (options.FS_static || (options.FS_cut && cutI <= cutN))
 			{
 				actions.Method_SaveOriginal.Description = "Computing static global factor of safety for cut "+cutI;
 				yield return null;

@@ -262,9 +262,9 @@ public class USnap_SnWall_Downslope : RTab, IV2
 		//Enter X,Y -> Update profile line lengths and angles
     if (entry == (REntry)XY)
     {
-      // Runs from the last point back to this one so that each segment reads its end point after
-      // that point is final.
-      for (var j = points.Count - 1; j >= i; j--)	//IMPORTANT: Start at last point and go to first modified point
+      // Runs from the last point back to the point before this one so that each segment reads its
+      // end point after that point is final.
+      for (var j = points.Count - 1; j >= Mathf.Max(i - 1, 0); j--)	//IMPORTANT: Start at last point and go to first modified point
       {
         var point = Point(j);
         var point1 = point.XY.w;

@@ -201,14 +201,16 @@ public class USnap_SnWall_Wall : RTab
         // gives 0.
         theta.w = RMath.ATanDeg(d.x, d.y);
         // Adjacent segments share a joint: an upper segment's Base is the lower segment's Top. The
-        // copy runs only when save is true, and it sets .w directly, so the other segment's
-        // ValueChanged and recalculation are not triggered.
+        // copy runs only when save is true; the other segment's ValueChanged is then called with
+        // save false, so its H, theta and results follow without copying the joint back.
         if (entry == Base && SnWall.IsUpperSegment)
         {
           USnap_SnWall lowerWall = SnWall.GetLowerSegment();
           if (lowerWall != null && save)
           {
+            object prevTop = lowerWall.wall.Top.w;
             lowerWall.wall.Top.w = (V2)Base;
+            lowerWall.wall.ValueChanged(lowerWall.wall.Top, prevTop, false);
           }
         }
         else if (entry == Top && SnWall.IsLowerSegment)
@@ -216,7 +218,9 @@ public class USnap_SnWall_Wall : RTab
           USnap_SnWall upperWall = SnWall.GetUpperSegment();
           if (upperWall != null && save)
           {
+            object prevBase = upperWall.wall.Base.w;
             upperWall.wall.Base.w = (V2)Top;
+            upperWall.wall.ValueChanged(upperWall.wall.Base, prevBase, false);
           }
         }
       }

@@ -84,7 +84,7 @@ public class USnap_Soils : RTab {
 
 				aSoilPoints.SetParentSoil(soil);
 
-				tabs.Insert(soilI, aSoilPoints);
+				tabs.Add(aSoilPoints);
 				aSoilPoints.ParentTab = this;
 				aSoilPoints.enabled = true;
 				aSoilPoints.tabIndex = soilI;

@@ -352,8 +352,8 @@ public class USnap_Soils_Settings_Soil : RTab
             // With Phi = 30: Nq = tan²60 · e^(π·tan30) ≈ 3 · 6.13 ≈ 18.4, Nc = (18.4 − 1) / 0.577
             // ≈ 30.1, Ngamma = 2 · 19.4 · 0.577 ≈ 22.4.
             Nq.w = (45 + Phi / 2).TanDeg().Sqr() * (Mathf.PI * TanPhi).Exp();
-            // At Phi = 0 TanPhi is 0, so this divides by zero and gives an infinite or NaN Nc.
-            Nc.w = ((float)Nq - 1) / TanPhi;
+            // At Phi = 0 TanPhi is 0, so Nc takes its limiting value π + 2 ≈ 5.14.
+            Nc.w = TanPhi == 0 ? Mathf.PI + 2 : ((float)Nq - 1) / TanPhi;
             Ngamma.w = 2 * ((float)Nq + 1) * TanPhi;
         }
         // When Terzaghi is set this branch runs after the one above and overwrites Nq, Nc and
@@ -361,7 +361,7 @@ public class USnap_Soils_Settings_Soil : RTab
         if (Soils.Settings.Terzaghi)
         {
             float Ka = (3f * Mathf.PI / 4f - Phi.w.ToRad() / 2) * TanPhi;
-            Nq.w = Ka.Sqr() / (Ka * (45 + Phi / 2).CosDeg().Sqr());
+            Nq.w = Ka.Exp().Sqr() / (2 * (45 + Phi / 2).CosDeg().Sqr());
             Nc.w = ((float)Nq - 1) / TanPhi;
             // The Kpγ table is built once per instance on first use and keyed by Phi in degrees
             // from 0 to 50.

@@ -107,6 +107,8 @@ public class SnapTests
 		Near(22.40, soil.Ngamma.w);
 		Assert.Equal(new[] { 10f, 5f }, Slice(25).SoilElevations.Select(y => (float)Math.Round(y, 3)));
 		Assert.Equal(new[] { 0f, 0f }, Slice(5).SoilElevations.Select(y => (float)Math.Round(y, 3)));
+		Exec("click Settings", "type #3 = 0", "key Return");
+		Near(Math.PI + 2, soil.Nc.w);   // the limit at phi 0
 	}
 
 	// Job 3: each cut's excavated volume per soil (trapezoids over the slice lines times the wall

@@ -195,8 +195,8 @@ public class USnap_ArmorMax : USnap_WallBase
         float xy = (float)nails.C_d;
         // Counts nail rows down the facing: first at C_d, then every S_V, while depth stays below
         // the facing's maximum. Example: C_d 1, S_V 1.5, max depth 5 gives rows at 1, 2.5 and 4,
-        // so 3 nails. A zero or negative S_V never ends this loop.
-        while(xy < maxDepth)
+        // so 3 nails. A zero or negative S_V gives only the first row.
+        while(xy < maxDepth && (totalNails == 0 || (float)nails.S_V > 0))
         {
             totalNails++;
             xy += (float)nails.S_V;
@@ -542,7 +542,7 @@ public class USnap_ArmorMax : USnap_WallBase
             float maxDepth = wallPs.GetMaxDepth();
             int totalNails = 0;
             float xy = (float)nails.C_d;
-            while(xy < maxDepth)
+            while(xy < maxDepth && (totalNails == 0 || (float)nails.S_V > 0))
             {
                 totalNails++;
                 xy += (float)nails.S_V;
@@ -595,7 +595,7 @@ public class USnap_ArmorMax : USnap_WallBase
                     V3 dir = (an - bn).Normalize;
                     // The plate is pushed out from the nail head by half the plate size, converted
                     // from millimetres to metres.
-                    V3 off = an + (dir * (wall.facingArmorMax.anchor.A_plate.w.Mag / 1000f / 2f));
+                    V3 off = an + (dir * (wall.facingArmorMax.anchor == null ? 0f : wall.facingArmorMax.anchor.A_plate.w.Mag / 1000f / 2f));
                     oBearingPlate.transform.position = off;
                     oBearingPlate.transform.EulerAnglesInDegrees(0f, 0f, -(float)nail.delta + 90);
 

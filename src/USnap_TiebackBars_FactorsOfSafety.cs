@@ -48,26 +48,26 @@ public class USnap_TiebackBars_FactorsOfSafety : RTab
 		}
 	}
 	/// <summary>
-	/// Shear factors show only outside the SNAP_2 and SNAP_2013 packages and only when per-bar
-	/// factors are in use, so they stay editable per bar there.
+	/// Shear factors show only outside the SNAP_2 and SNAP_2013 packages and only when uniform
+	/// factors are in use, since only then are they copied to the bars.
 	/// </summary>
 	bool ShowShear
 	{
 		get
 		{
-			return Pkg.Package != ERPackage.SNAP_2 && Pkg.Package != ERPackage.SNAP_2013 && !Uniform;
+			return Pkg.Package != ERPackage.SNAP_2 && Pkg.Package != ERPackage.SNAP_2013 && Uniform;
 		}
 	}
 
 
 	/// <summary>
-	/// On save the tab-level factors overwrite every bar's own factors, including the shear pair
+	/// On save with uniform factors in use, the tab-level factors overwrite every bar's own factors, including the shear pair
 	/// even when it is hidden. Copying happens before the base call so anything it triggers sees
 	/// the new bar values.
 	/// </summary>
 	public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false)
 	{
-		if(save)
+		if(save && Uniform)
 		{
 			// Bars is dereferenced without a null check, so saving requires this tab to sit under
 			// a tieback bars tab.

@@ -52,7 +52,7 @@ public class USnap_SnWall_Design_Search_Actions : RTab
 
     public void SaveOriginal() 
     {
-        StartCoroutine(search.SaveOriginalVals_Coroutine());
+        search.StartCoroutine(search.SaveOriginalVals_Coroutine());
     }
 
     #endregion
@@ -78,6 +78,7 @@ public class USnap_SnWall_Design_Search_Actions : RTab
             Method_Search.Description = Method_Search.OriginalDescription;
             // Clearing this flag makes the running coroutine exit at its next check.
             Pkg.isRunningSupportDesignSearch = false;
+            StopAllCoroutines();
 
             if (search.snap.Show_SnapVars)
             {
@@ -582,10 +583,13 @@ public class USnap_SnWall_Design_Search_Actions : RTab
             
             score += exK.Y[outputN];
 
-            // SetMin is evaluated in order, so minCost is only updated when the score also
-            // improves.
-            if (score.SetMin(ref minScore) && exK.Y[outputN].SetMin(ref minCost))
+            // Both minima are updated only when the score and the cost both improve.
+            if (score < minScore && exK.Y[outputN] < minCost)
+            {
+                minScore = score;
+                minCost = exK.Y[outputN];
                 bestK = k;
+            }
             
             if (!Pkg.isRunningSupportDesignSearch)
                 yield break;
@@ -634,7 +638,10 @@ public class USnap_SnWall_Design_Search_Actions : RTab
         #region Save Snap
 
         SaveSnap(bestMapPoint, inputEntries);
-        float snapScore = bestMapPoint.Y[outputN];
+        float snapScore = bestMapPoint.Y[outputN] / 1000000f;
+        for (int outputI = 0; outputI < outputN; outputI++)
+            if (bestMapPoint.Y[outputI] < outputEntries[outputI])
+                snapScore += outputEntries[outputI] - bestMapPoint.Y[outputI];
 		
         #endregion
 
@@ -832,12 +839,12 @@ public class USnap_SnWall_Design_Search_Actions : RTab
                         
 						minScore = score;
                         // The snapshot is replaced only by a design that meets every target when
-                        // in feasible mode and has a lower real cost. In infeasible mode, any
-                        // cheaper real design replaces it.
-                        if (keep && ex.Y[outputN] < snapScore)
+                        // in feasible mode and has a lower score. In infeasible mode, the score
+                        // weighs target shortfall first and real cost second.
+                        if (keep && score < snapScore)
                         {
                             SaveSnap(ex, inputEntries);
-                            snapScore = ex.Y[outputN];
+                            snapScore = score;
                         }
 
                     #endregion

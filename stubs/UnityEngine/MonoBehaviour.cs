@@ -33,6 +33,10 @@ namespace UnityEngine
       if (c != null) c.methodName = methodName;
       return c;
     }
+    public void StopAllCoroutines()
+    {
+      foreach (Coroutine c in Engine.coroutines.ToArray()) if (c.owner == this) c.Stop();
+    }
     public void StopCoroutine(string methodName)
     {
       foreach (Coroutine c in Engine.coroutines.ToArray()) if (c.owner == this && c.methodName == methodName) c.Stop();

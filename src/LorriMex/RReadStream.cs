@@ -98,7 +98,7 @@ namespace LorriMex
 			// prefix throws here.
 			int Size = CheckLength(ReadInt());
 			byte[] bytes = new byte[Size];
-			stream.Read(bytes, 0, bytes.Length);
+			ReadFully(bytes, bytes.Length);
 			return encoding.GetString(bytes);
 		}
 
@@ -127,57 +127,62 @@ namespace LorriMex
 			return (sbyte)bytes[0];
 		}
 
-		int ReadInt()
+		void ReadFully(byte[] buffer, int count)
 		{
 			int offset = 0;
-			while(offset < 4) {
-				int actual = stream.Read(bytes, offset, 4 - offset);
+			while(offset < count) {
+				int actual = stream.Read(buffer, offset, count - offset);
 				if(0 == actual)
 					throw new EndOfStreamException();
 				offset += actual;
 			}
+		}
+
+		int ReadInt()
+		{
+			ReadFully(bytes, 4);
 			return BitConverter.ToInt32(bytes, 0);
 		}
 
 		public float ReadFloat()
 		{
-			stream.Read(bytes, 0, 4);
+			ReadFully(bytes, 4);
 			return BitConverter.ToSingle(bytes, 0);
 		}
 
 		public double ReadDouble()
 		{
-			stream.Read(bytes, 0, 8);
+			ReadFully(bytes, 8);
 			return BitConverter.ToDouble(bytes, 0);
 		}
 
 		public uint ReadUInt()
 		{
-			stream.Read(bytes, 0, 4);
+			ReadFully(bytes, 4);
 			return BitConverter.ToUInt32(bytes, 0);
 		}
 
 		public short ReadShort()
 		{
-			stream.Read(bytes, 0, 2);
+			ReadFully(bytes, 2);
 			return BitConverter.ToInt16(bytes, 0);
 		}
 
 		public ushort ReadUShort()
 		{
-			stream.Read(bytes, 0, 2);
+			ReadFully(bytes, 2);
 			return BitConverter.ToUInt16(bytes, 0);
 		}
 
 		public long ReadLong()
 		{
-			stream.Read(bytes, 0, 8);
+			ReadFully(bytes, 8);
 			return BitConverter.ToInt64(bytes, 0);
 		}
 
 		public ulong ReadULong()
 		{
-			stream.Read(bytes, 0, 8);
+			ReadFully(bytes, 8);
 			return BitConverter.ToUInt64(bytes, 0);
 		}
 

@@ -591,7 +591,7 @@ public class Server_Users_Item : RTab
             try
             {
                 int bufferSize = RPackage.maxPacketSize;
-                FileStream fileStream = new FileStream(filename, FileMode.Open);
+                FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 long fileLength = fileStream.Length;
                 int n = (fileLength - fileI < bufferSize) ? (int)(fileLength - fileI) : bufferSize;
                 byte[] buffer = new byte[n];
@@ -615,7 +615,7 @@ public class Server_Users_Item : RTab
     {
         if (filename.Exists())
         {
-            FileStream fileStream = new FileStream(filename, FileMode.Open);
+            FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
             long fileLength = fileStream.Length;
 
             w += "RunMethodNoWait";
@@ -665,7 +665,7 @@ public class Server_Users_Item : RTab
         long fileI = getFile_I;
 
         int bufferSize = RPackage.maxPacketSize;
-        FileStream fileStream = new FileStream(fromFilename, FileMode.Open);
+        FileStream fileStream = new FileStream(fromFilename, FileMode.Open, FileAccess.Read);
         long fileLength = fileStream.Length;
         int n = (fileLength - fileI < bufferSize) ? (int)(fileLength - fileI) : bufferSize;
         byte[] buffer = new byte[n];

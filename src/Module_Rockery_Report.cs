@@ -201,11 +201,11 @@ public class Module_Rockery_Report : RTab
 					}
 				}
 			
-				while (cell.Contains("{") && cell.Contains("}"))
+				while (cell.Contains("{") && cell.After("{").Contains("}"))
 				{
 					cell = cell.Before("{") 
 						 + "<font face=\"symbol\">" + cell.Between("{", "}") + "</font>" 
-						 + cell.After("}");
+						 + cell.After("{").After("}");
 				}
 				cells[i] = cell;
 			}

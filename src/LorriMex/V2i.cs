@@ -27,7 +27,7 @@ namespace LorriMex {
 		public int Product { get {return x*y;} }
 
 		public Type GetType(int index)		{	return typeof(int);								}
-		public System.Reflection.FieldInfo GetField (int index) {return this.GetType().GetFields()[index];	}
+		public System.Reflection.FieldInfo GetField (int index) {return typeof(Vector2).GetField(new[] { "x", "y" }[index]);	}
 		public object GetValue(int index) 
 		{
 			return this[index].Round();

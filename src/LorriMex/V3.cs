@@ -62,7 +62,7 @@ public struct V3 : IComparable {
 	}
 	
 	public FieldInfo GetField(int index) {
-		return this.GetType().GetFields()[index];
+		return typeof(Vector3).GetField("xyz".Substring(index, 1));
 	}
 	
 	public object GetValue(int index) {

@@ -109,8 +109,11 @@ public partial class Module_DEM_Membrane : RTab {
         }
         else if (entry == ShowArrows)
             foreach (RTetraElement element in Elements)
-                foreach (RSpring spring in element.Ball.Spring.Springs)
+                foreach (RSpring spring in element.Ball.Spring.Springs) {
+                    if (spring.Dem.Arrow == null && ShowArrows)
+                        spring.Dem.Arrow = RPackage.DrawArrow(spring.Dem.Arrow, transform, element.Ball.Location, spring.Element.Ball.Location);
                     spring.Dem.Arrow.Active(ShowArrows);
+                }
         else if (entry == ShowElements)
             foreach (RTetraElement element in Elements)
                 element.Ball.Sphere.Active(ShowElements);

@@ -67,6 +67,16 @@ public class RProject_Select : RTab
     List<RUser> connectedUsers = new List<RUser>();
     List<RUser> disconnectedUsers = new List<RUser>();
     List<REntryString> parametersChanged = new List<REntryString>();
+    static T Dequeue<T>(List<T> list) where T : class
+    {
+        lock (list)
+        {
+            if (list.Count == 0) return null;
+            T item = list[0];
+            list.RemoveAt(0);
+            return item;
+        }
+    }
 
     public RProject_Select() : base()
     {
@@ -448,10 +458,10 @@ public class RProject_Select : RTab
 
         if (IsConnected)
         {
-            if (parametersChanged.Count > 0)
+            REntryString changed = Dequeue(parametersChanged);
+            if (changed != null)
             {
-                REntryString p = parametersChanged[0];
-                parametersChanged.RemoveAt(0);
+                REntryString p = changed;
                 ValueChanged(p, null, true);
             }
 
@@ -461,20 +471,20 @@ public class RProject_Select : RTab
                 time = DateTime.Now;
             }
 
-            if (ranMethods.Count > 0)
+            RMethod ranMethod = Dequeue(ranMethods);
+            if (ranMethod != null)
             {
-                RMethod p = ranMethods[0];
-                ranMethods.RemoveAt(0);
+                RMethod p = ranMethod;
                 if (p.method != null)
                 {
                     p.method.Invoke(this, p.args.IsEmpty() ? null : p.args);
                 }
             }
 
-            if (runMethods.Count > 0)
+            RMethod runMethod = Dequeue(runMethods);
+            if (runMethod != null)
             {
-                RMethod p = runMethods[0];
-                runMethods.RemoveAt(0);
+                RMethod p = runMethod;
                 if (p.method != null)
                 {
                     if (p.method.ReturnType == typeof(void))
@@ -585,7 +595,7 @@ public class RProject_Select : RTab
                             p.argTypes = p.args.Select((a) => { return a.GetType(); }).ToArray();
                             p.method = p.methodClass.GetType().GetMethod(p.methodName, p.argTypes);
                         }
-                        runMethods.Add(p);
+                        lock (runMethods) runMethods.Add(p);
                     }
                     break;
                 case "RanMethod":
@@ -598,7 +608,6 @@ public class RProject_Select : RTab
                             p.result = r.obj;
                         }
                         catch (Exception ex) { return; }
-                        ranMethods.Add(p);
                         if (p.result == null)
                             p.method = GetType().GetMethod(p.methodName + "_Callback");
                         else
@@ -614,6 +623,7 @@ public class RProject_Select : RTab
                             p.method = GetType().GetMethod(p.methodName + "_Callback", p.argTypes);
                             p.args = new object[] { p.result };
                         }
+                        lock (ranMethods) ranMethods.Add(p);
                     }
                     break;
                 case "SetParameter":
@@ -624,7 +634,7 @@ public class RProject_Select : RTab
                         {
                             REntryString s = entry as REntryString;
                             s.v = (string)r.obj;
-                            parametersChanged.Add(s);
+                            lock (parametersChanged) parametersChanged.Add(s);
                         }
                     }
                     break;

@@ -66,7 +66,7 @@ public class RChronograph_TempDist : RTab
                     {
                         Vector3 tfpos = TempFluidPlane.transform.position;
                         float min = -3.762395f;
-                        float max = hit.point.y;
+                        float max = Mathf.Max(hit.point.y, min);
                         TempFluidPlane.transform.position = new V3(tfpos.x, (min + max) / 2, tfpos.z);
                         TempFluidPlane.transform.localScale = new V3(TempFluidPlane.transform.localScale.x,
                                                                     TempFluidPlane.transform.localScale.y,

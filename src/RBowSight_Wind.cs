@@ -191,7 +191,7 @@ public class RBowSight_Wind : RTab
 							Sock.transform.localEulerAngles = new V3(euler.x, euler.y, windAngle);
 							// Inverse of the SetWindSpeed mapping: -45 degrees gives 0, 30 degrees
 							// gives 50, -15 degrees gives 20.
-							WindSpeed.w = (windAngle + 45) / 75 * 50;
+							WindSpeed.v = (windAngle + 45) / 75 * 50;
 						}
 					}
 				}

@@ -69,11 +69,11 @@ public class REntryV2 : REntryUnitFormat {
 		string unitUS = unit.SwapUnits ( );
 		float conv = unit.ConversionFactor ( );
 		float convUS = 1;
-		// With swapped units the factors are exchanged too, so each printed value stays next to
-		// its matching unit label.
+		// With swapped units the factor is inverted, so each printed value stays next to its
+		// matching unit label.
 		if (swapUnits) {
 			RBase.Swap (ref unit, ref unitUS);
-			conv.Swap (ref convUS);
+			conv = 1 / conv;
 		}
 		return Name + "\t" + Description + "\t" + (v * convUS).ToString (format) + "\t" + unit + "\t" + (v * conv).ToString (format) + "\t" + unitUS;
 	}

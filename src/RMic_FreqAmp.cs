@@ -74,6 +74,7 @@ public class RMic_FreqAmp : RTab
     DrawSignalFt();
   }
 
+  Texture2D signalTex;
   void DrawSignalFt()
   {
     float[] samples = Mic.samples;
@@ -94,7 +95,8 @@ public class RMic_FreqAmp : RTab
     // The texture is 1000 pixels wide, with its height set by the plane's aspect; a 45 by 11 box
     // gives H = 244.
     int H = (W * (s.z / s.x)).Round();  // restore original ratio
-    Texture2D t2D = new Texture2D(W, H, TextureFormat.ARGB32, false);
+    if (signalTex != null) UnityEngine.Object.Destroy(signalTex);
+    Texture2D t2D = signalTex = new Texture2D(W, H, TextureFormat.ARGB32, false);
 
     int count = W * H;
     Color32[] colors = new Color32[count];

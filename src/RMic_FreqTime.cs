@@ -67,6 +67,7 @@ public class RMic_FreqTime : RTab
     DrawSignal();
   }
 
+  Texture2D signalTex;
   void DrawSignal()
   {
     GameObject plane = settings.SignalPlane;
@@ -82,7 +83,8 @@ public class RMic_FreqTime : RTab
     Vector3 s = plane.transform.localScale;
     int W = 1000;
     int H = (W * (s.z / s.x)).Round();  // restore original ratio
-    Texture2D t2D = new Texture2D(W, H, TextureFormat.ARGB32, false);
+    if (signalTex != null) UnityEngine.Object.Destroy(signalTex);
+    Texture2D t2D = signalTex = new Texture2D(W, H, TextureFormat.ARGB32, false);
 
     int count = W * H;
     Color32[] colors = new Color32[count];

@@ -88,6 +88,7 @@ public class RMic_Settings : RTab
 
     Method_Collect.Name = "Collect";
   }
+  Texture2D signalTex;
   void DrawSignal() {
     if (Mic.samples == null || Mic.ft == null) return;
 
@@ -101,7 +102,8 @@ public class RMic_Settings : RTab
     int texW = 1000;
     // Height keeps the plane's aspect, for example scale 4.5 by 1.1 gives 244 rows.
     int texH = (texW * scale.z / scale.x).Round();
-    var tex = new Texture2D(texW, texH, TextureFormat.ARGB32, false);
+    if (signalTex != null) UnityEngine.Object.Destroy(signalTex);
+    var tex = signalTex = new Texture2D(texW, texH, TextureFormat.ARGB32, false);
     int n = texW * texH;
     Color32[] pixels = new Color32[n];
 

@@ -111,7 +111,7 @@ public class RSignal_FreqAmp : RTab
 		float lineWidthMM = 0.1f;
 
 		// create line segments of the graph
-		for (int i = 1; i < sampleN2; i++)
+		for (int i = 1; i < sampleN2 && i < freqAmp.Length; i++)
 		{
 			V2 p1 = new V2( (i - 1) * smpIntmS, freqAmp[i-1].x);
 			V2 p2 = new V2(i * smpIntmS, freqAmp[i].x);

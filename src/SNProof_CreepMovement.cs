@@ -271,6 +271,7 @@ public class SNProof_CreepMovement: RTab
                     numLines++;
                 }
             }
+            if( graphPnts.Length < 2 ) { numLines = 0; }
             float textSize = Pkg.panelTextHeight * 0.75f;
             float cVal = 0f;
             for( int t = 0; t < 2; t++ )
@@ -429,7 +430,7 @@ public class SNProof_CreepMovement: RTab
                             curPnt++;
 
                             //Legend
-                            legendTexts.Add( new RText3D( axes.gameObject, pos2 + V3.XAxis * 0.1f, titles[ t == 0 ? y : y - numLines ] + ( t == 0 ? ", D1" : ", D2" ), textSize, TextAnchor.MiddleLeft ) );
+                            legendTexts.Add( new RText3D( axes.gameObject, pos2 + V3.XAxis * 0.1f, titles.ElementAtOrDefault( t == 0 ? y : y - numLines ) + ( t == 0 ? ", D1" : ", D2" ), textSize, TextAnchor.MiddleLeft ) );
                             y++;
 
                             if( curPnt == linePnts.Count )

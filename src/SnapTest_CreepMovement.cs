@@ -245,6 +245,7 @@ public partial class SnapTest_CreepMovement
                 // gauge 2 legend labels.
                 if ( p2.x <= p1.x ) { itemDup++; }
             }
+            if ( pnts.Length < 2 ) { itemDup = 0; }
 			var pntf = Pkg.panelTextHeight * 0.75f;
             var colorCurve = 0f;
             for ( var jj = 0; jj < 2; jj++ )
@@ -353,7 +354,7 @@ public partial class SnapTest_CreepMovement
                             if ( linePntCount == linePnts.Count ) { linePnts.Add(null); }
                             linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, (data + data2) / 2f, linewidth, color, 10);
                             linePntCount++;
-                            legendTexts.Add(new RText3D(Axes.gameObject, data2 + V3.XAxis * 0.1f, items[jj == 0 ? itemCount : itemCount - itemDup] + (jj == 0 ? ", D1" : ", D2"), pntf, TextAnchor.MiddleLeft));
+                            legendTexts.Add(new RText3D(Axes.gameObject, data2 + V3.XAxis * 0.1f, items.ElementAtOrDefault(jj == 0 ? itemCount : itemCount - itemDup) + (jj == 0 ? ", D1" : ", D2"), pntf, TextAnchor.MiddleLeft));
                             itemCount++;
                             if ( linePntCount == linePnts.Count ) { linePnts.Add(null); }
                             linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, p2, linewidth, color, 10);

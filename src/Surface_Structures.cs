@@ -383,7 +383,7 @@ public class Surface_Structures_Houses : RTab
 						for (int i = Houses.Length - 1; i >= 0; i--)
 						{
 							var house = Houses[i] as Surface_Structures_House;
-							if (house.sphere.GetComponent<Renderer>().material.color == Color.magenta)
+							if (house.sphere != null && house.sphere.GetComponent<Renderer>().material.color == Color.magenta)
 							{
 								Houses.DeleteItem(i);
 							}

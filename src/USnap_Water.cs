@@ -231,7 +231,10 @@ public class USnap_Water : RTab
                                 // downward until it meets an already selected point. Shift on a
                                 // selected point deselects everything after it.
                                 if (e.control)
-                                    Points.Items[cindex].RowSelected = !Points.Items[cindex].RowSelected;
+                                {
+                                    if (cindex >= 0 && cindex < Points.Length)
+                                        Points.Items[cindex].RowSelected = !Points.Items[cindex].RowSelected;
+                                }
                                 else if (e.shift)
                                 {
                                     if (!bSel)
@@ -309,7 +312,7 @@ public class USnap_Water : RTab
                         for (int i = Points.Length - 1; i >= 0; i--)
                         {
                             USnap_Water_Point pnt = Points[i] as USnap_Water_Point;
-                            if (pnt.sphere.GetComponent<Renderer>().material.color == Color.magenta)
+                            if (pnt.sphere != null && pnt.sphere.GetComponent<Renderer>().material.color == Color.magenta)
                                 Points.DeleteItem(i);
                         }
                     }
@@ -324,7 +327,7 @@ public class USnap_Water : RTab
             if (!LeftMouse() && leftMouseDrag)
             {
                 leftMouseDrag = false;
-                if (c1 && Point(cindex).sphere.GetComponent<Renderer>().material.color == Color.magenta)
+                if (c1 && cindex >= 0 && Point(cindex).sphere.GetComponent<Renderer>().material.color == Color.magenta)
                 {
                     Point(cindex).ValueChanged(Point(cindex).XY, null, true);
                     Calc();
@@ -538,8 +541,8 @@ public class USnap_Water_Point : RTab, IV2
 
     bool InValueChanged;
     /// <summary>
-    /// InValueChanged blocks re-entry. The X and Y branches call this method again with XY, and
-    /// setting fields on neighbours may call back as well.
+    /// InValueChanged blocks re-entry from setting fields on neighbours. It is cleared around the
+    /// X and Y branches' own call with XY, so that call runs.
     /// </summary>
     public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false)
     {
@@ -583,12 +586,16 @@ public class USnap_Water_Point : RTab, IV2
         if (entry == X)
         {
             XY.w = new V2(X, XY.w.y);
+            InValueChanged = false;
             ValueChanged(XY, null, false);
+            InValueChanged = true;
         }
         else if (entry == Y)
         {
             XY.w = new V2(XY.w.x, Y);
+            InValueChanged = false;
             ValueChanged(XY, null, false);
+            InValueChanged = true;
         }
         else
         {

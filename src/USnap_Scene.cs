@@ -38,7 +38,7 @@ ERAtt.Description, "3D view of scene, arrow keys to move, hold shift key to move
 			get 
 			{
 				foreach (USnap_SnWall wl in LSnap.snWalls_Active)
-					if (wl.IsCIP && wl.nails != null && wl.nails.nail(wl.nails.NailList.Length - 1).isInstalled)
+					if (wl.IsCIP && wl.nails != null && wl.nails.NailList.Length > 0 && wl.nails.nail(wl.nails.NailList.Length - 1).isInstalled)
 						return true;
 
 				return false;

@@ -14,7 +14,7 @@ public class USnap_Facing_cip_cantilever : RTab
 	[RAtt(
 		ERAtt.Name, "z", 
 		ERAtt.Description, "Exposure factor for upper cantilever serviceability check (AASHTO 8.16.8: z=170 for moderate exposure, 130 for severe)",
-		ERAtt.Unit, "kN/mm", ERAtt.Format, "0.###", ERAtt.Val, 130
+		ERAtt.Unit, "kN/mm", ERAtt.Format, "0.###", ERAtt.ValUS, 130
 	)]
 	public REntryFloat z_cip;
     

@@ -312,7 +312,7 @@ public class USnap_SnWall_Downslope : RTab, IV2
 
       // Positions are rebuilt backward from the wall base, so an edit at point i moves point i and
       // every point before it, while later points stay fixed.
-      for (var j = points.Count - 1; j >= i; j--)	//IMPORTANT: Start at last point and go to first modified point
+      for (var j = points.Count - 1; j >= 0; j--)	//IMPORTANT: Start at last point and go to first point
       {
         LItem = Point(j);
         var p = j < points.Count - 1 ? Point(j + 1) : null;

@@ -31,9 +31,10 @@ public class USnap_Bars_FactorsOfSafety : RTab {
 	public USnap_SoilNails SoilNails { get { return Bars == null ? null : Bars.ParentTab as USnap_SoilNails; } }
 	public USnap LSnap { get { return SoilNails == null ? null : SoilNails.ParentTab as USnap; }}
 	/// <summary>
-	/// Shear factors are shown only outside the SNAP_2 packages and only when Uniform is off.
+	/// Shear factors are shown only outside the SNAP_2 packages and only when Uniform is on,
+	/// since only then are they copied to the bars.
 	/// </summary>
-	bool ShowShear { get { return (Pkg.Package != ERPackage.SNAP_2 && Pkg.Package != ERPackage.SNAP_2013) && !Uniform; } }
+	bool ShowShear { get { return (Pkg.Package != ERPackage.SNAP_2 && Pkg.Package != ERPackage.SNAP_2013) && Uniform; } }
 
 	public override void ValueChanged(REntry entry = null, object prevVal = null, bool save = false) {
 		if(save && Uniform) {

@@ -152,7 +152,7 @@ public class SnapTests
 		Assert.Equal("Bar for Launched Nail #4 1", bar4.ID.v);
 		Near(12.7, bar4.D_out.w);
 		Near(12.7, bar4.Bolt_Bar_No.w);
-		Exec("click Nails 2", "type #9 = 20", "key Return");
+		Exec("click Nails 2", "type #11 = 20", "key Return");
 		USnap_Bars_Bar bar1 = s.SoilNails.Bars.Bar(0);
 		Assert.Equal((19f, 19.1f), (bar1.Bolt_Bar_No.w, bar1.D_out.w));
 		Near(286.5, bar1.BarArea(), 0.1);

@@ -362,7 +362,8 @@ public class USnap_Soils_Settings_Soil : RTab
         {
             float Ka = (3f * Mathf.PI / 4f - Phi.w.ToRad() / 2) * TanPhi;
             Nq.w = Ka.Exp().Sqr() / (2 * (45 + Phi / 2).CosDeg().Sqr());
-            Nc.w = ((float)Nq - 1) / TanPhi;
+            // At Phi = 0 Terzaghi's Nc takes its limiting value 1.5π + 1 ≈ 5.71.
+            Nc.w = TanPhi == 0 ? 1.5f * Mathf.PI + 1 : ((float)Nq - 1) / TanPhi;
             // The Kpγ table is built once per instance on first use and keyed by Phi in degrees
             // from 0 to 50.
             if (KpgMap == null)

@@ -173,9 +173,9 @@ using UnityEngine;
 				V2 from = wall.GetYLocation(wall[0].y - C_d);
 				int i = 0;
 				// Rows run down from C_d below the wall top in steps of S_V until the wall base;
-				// S_V must be positive or the loop never ends. E.g. height 3 m, C_d 0.3, S_V 0.79
+				// a zero or negative S_V gives only the first row. E.g. height 3 m, C_d 0.3, S_V 0.79
 				// gives rows at 0.3, 1.09, 1.88, 2.67 m below top.
-				for (float z = from.y; z >= snwall.WallBase.y; z -= S_V)
+				for (float z = from.y; z >= snwall.WallBase.y && (i == 0 || (float)S_V > 0); z -= S_V)
 				{
 					V2 to = wall.GetYLocation(z);
 					V2 nto = to + nail_loc;

@@ -229,9 +229,10 @@ namespace LorriMex {
             // 0.3175 is 8 / 25.2. It maps a metric bar number, in mm, onto the US eighth-inch bar
             // scale.
             bar_number_si = 0.3175f;
-            // deg_F stays 1, so temperature is never scaled by these factors. An offset conversion
-            // cannot be written as a single multiplier.
+            // deg_F and deg_C stay 1, so temperature is never scaled by these factors. An offset
+            // conversion cannot be written as a single multiplier.
             deg_F = 1f;
+            deg_C = 1f;
         }
         /// <summary>
         /// Activates SI display. This is the mirror of SetToUS: every SI factor becomes 1 and every

@@ -15,7 +15,7 @@ public class ArmorCostTests
 			Assert.Equal("", p.Execute(c));
 	}
 
-	// Job 5: area = 6 m * 10 m = 60 m^2, facing time 8 hr/m^2 * 60 = 480 hr, its labour 480 * 50 = 24000 $;
+	// Area = 6 m * 10 m = 60 m^2, facing time 8 hr/m^2 * 60 = 480 hr, its labour 480 * 50 = 24000 $;
 	// anchors and pins 8 hr/nail each over rows * floor(W / S_H) nails; the wall's total is labour plus the
 	// steel of the breakdown. Widening the wall to 20 m doubles the area and the facing time when the tab is
 	// shown again.

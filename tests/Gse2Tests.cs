@@ -33,7 +33,7 @@ public class Gse2Tests
 		return m;
 	}
 
-	// Job 5: each view button puts the camera CamDist from the truck on its side, looking at it; Drop sets the
+	// Each view button puts the camera CamDist from the truck on its side, looking at it; Drop sets the
 	// truck DropHeight above the ground, again from its start on a second drop; Find draws the guide line.
 	[Fact]
 	public void TruckViewsDropAndFind()
@@ -64,7 +64,7 @@ public class Gse2Tests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 4: with a material the Membrane builds its lattice and links; a Membrane surface lifts the element
+	// With a material the Membrane builds its lattice and links; a Membrane surface lifts the element
 	// picked with P held and the step run each frame spreads it; DEM 3D fills its range; the view takes slices.
 	[Fact]
 	public void DemBuildsPicksAndSteps()
@@ -98,7 +98,7 @@ public class Gse2Tests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 6: RSurface shows its child tabs; trees per acre and spacing convert (43560 ft^2 an acre); a house is
+	// RSurface shows its child tabs; trees per acre and spacing convert (43560 ft^2 an acre); a house is
 	// placed where the mouse meets the ground with '.' held, then dragged by its marker; points give Min/Max.
 	[Fact]
 	public void SurfaceTabsTreesHousesAndPoints()
@@ -133,7 +133,7 @@ public class Gse2Tests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 7 (behind the login): the design gives the test load; a proof test on the Sample readings gets the
+	// Behind the login: the design gives the test load; a proof test on the Sample readings gets the
 	// creep SnapTest gets, 6 min - 2 min = 0.127 mm, and the creep rate from the next reading after a loading
 	// step; Copy, Clear, Paste round-trip the readings; the HTML report is written.
 	[Fact]
@@ -176,7 +176,7 @@ public class Gse2Tests
 		Assert.Contains("Creep Rate", File.ReadAllText(RFile.ProjectPath + "SNProof_Report.html"));
 	}
 
-	// Job 8: SNAP3's GPU tab; Mandelbrot's range (typed, or a rectangle dragged on the view) goes to its shader;
+	// SNAP3's GPU tab; Mandelbrot's range (typed, or a rectangle dragged on the view) goes to its shader;
 	// Blur loads the PNG picked from its folder through WWW and sets its filter; Run iterates, then stops.
 	[Fact]
 	public void GpuMandelbrotAndBlurSetTheirShaders()

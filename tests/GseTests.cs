@@ -30,7 +30,7 @@ public class GseTests
 	static BaseStation.Device Device(double ft = 3) { return new BaseStation.Device(new IPEndPoint(IPAddress.Loopback, 0), ft); }
 	static void Link(BaseStation.Device dev) { Do("type Eval Addr = 127.0.0.1", "type Eval Port = " + dev.Port, "type Packet Delay = 0"); }
 
-	// Job 1: the Materials tab waits for a project; its rows feed the soil layers' Material drop-down, and the GSE modules
+	// The Materials tab waits for a project; its rows feed the soil layers' Material drop-down, and the GSE modules
 	// decide the property columns (Opacity for BRIRIRIX, no friction angle without SNAP).
 	[Fact]
 	public void MaterialsWaitForAProjectAndFeedTheSoilLayerLinks()
@@ -49,7 +49,7 @@ public class GseTests
 		Assert.Equal(new[] { "Soft Clay", "Gravel" }, layer.Material.ItemNames);
 	}
 
-	// Job 2: typing a point's XY sets the segment before it (angle, L_H, L); typing a segment's L or angle moves every
+	// Typing a point's XY sets the segment before it (angle, L_H, L); typing a segment's L or angle moves every
 	// later point with it. The section mesh joins each column's vertices to the next column's.
 	[Fact]
 	public void SlopePointsCascadeAndSubsurfaceRowsAdd()
@@ -79,7 +79,7 @@ public class GseTests
 		Assert.Contains("[TextField] 50.8", P.Screen());   // the 2 in diameter, in mm
 	}
 
-	// Job 3: Set Value writes the register on the base station, Get Value reads it back; the TR registers go out with
+	// Set Value writes the register on the base station, Get Value reads it back; the TR registers go out with
 	// the TR ID (0xFF broadcast) in the address's upper byte, Write All with the frequency profiles. With the device
 	// gone a read gives nothing after its wait instead of hanging.
 	[Fact]
@@ -101,7 +101,7 @@ public class GseTests
 		Assert.Equal("", b.BaseStation.MezzanineAddressValue.vStr);
 	}
 
-	// Job 3: Init checks the link (3 written to address 100 reads back 3) and sets the TRs up; the run loads the 32
+	// Init checks the link (3 written to address 100 reads back 3) and sets the TRs up; the run loads the 32
 	// frequency-phase profiles into both TRs, TR1 transmits and TR2 records, and each IQ packet adds to its waveform:
 	// profile p is the I (p even) or Q (p odd) of waveform p/2. At 3 ft and 911 MHz the phase lag is 0.7795 of a turn:
 	// I = cos = 0.185, Q = sin = -0.983 of the amplitude. Stopping writes "TapeMeasure Data.txt".
@@ -130,7 +130,7 @@ public class GseTests
 		Assert.True(iq[0] > 0 && iq[1] < 0 && -iq[1] > 3 * iq[0], lines[3]);
 	}
 
-	// Job 3: the cubic layout puts TR_N (8 x 2 x 2) transceivers over TR_Sz, centred; the range finder ties step and count:
+	// The cubic layout puts TR_N (8 x 2 x 2) transceivers over TR_Sz, centred; the range finder ties step and count:
 	// 3 frequencies over 911-921 MHz are 3.333 MHz apart, 450 phases split a 10 ns bin (9.832761 ft) into 0.021851 ft.
 	[Fact]
 	public void TrUnitsCubicGridAndRangeFinderLinks()
@@ -162,7 +162,7 @@ public class GseTests
 		return File.Exists("netsh.log") ? File.ReadAllLines("netsh.log").Select(l => l.TrimEnd()).ToArray() : new string[0];
 	}
 
-	// Job 3: Setup sets the base station's neighbour entry through netsh (the static address too on a local link) only
+	// Setup sets the base station's neighbour entry through netsh (the static address too on a local link) only
 	// for a valid address and MAC; Program FPGA writes the programmer's command file for the newest .bit file and starts
 	// iMPACT; an office button sets the address and DNS, then opens the browser.
 	[Fact]

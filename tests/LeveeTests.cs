@@ -25,7 +25,7 @@ public class LeveeTests
 	// An ArmorMax support 2 m wide (SNAP3 offers the type; its anchors come from the default nail layout).
 	static readonly string[] ArmorMax = { "click Supports", "click +", "click v", "click ArmorMax", "click ArmorMax 1", "type #2 = 2", "key Return" };
 
-	// Job 3: the package starts with no exception; each row of the Tests table gets its own test tab after
+	// The package starts with no exception; each row of the Tests table gets its own test tab after
 	// the table when the project opens, each saving to its own file; a deleted row's tab goes.
 	[Fact]
 	public void LabTestTabPerRow()
@@ -46,7 +46,7 @@ public class LeveeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 1: the Mat2D model of an ArmorMax support: a lattice draped on the ground, each pair linked once
+	// The Mat2D model of an ArmorMax support: a lattice draped on the ground, each pair linked once
 	// within the element spacing, shown or not, held at the anchor heads. Under its own weight it sags and
 	// keeps every link; with a strength far below its weight links break. Reset takes the current state as rest.
 	[Fact]
@@ -90,7 +90,7 @@ public class LeveeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 2: a Mat segment builds once its Location spans the element spacing (a zero box waits without
+	// A Mat segment builds once its Location spans the element spacing (a zero box waits without
 	// error), with the facing's mat properties; links made on the flat lattice keep their draped length at rest.
 	[Fact]
 	public void MatSegmentBuild()
@@ -111,7 +111,7 @@ public class LeveeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 4: speed moves the tractor along z and rolls its wheels with it; steering turns the wheel and front tyres.
+	// Speed moves the tractor along z and rolls its wheels with it; steering turns the wheel and front tyres.
 	[Fact]
 	public void TractorAnimation()
 	{
@@ -129,7 +129,7 @@ public class LeveeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 5: entering the Scene maps the terrain heights from the slice lines (height fraction of the 150 m
+	// Entering the Scene maps the terrain heights from the slice lines (height fraction of the 150 m
 	// terrain above bottomY); Save/Load keep and restore each view; the opacity slider sets the facing material.
 	[Fact]
 	public void SceneViewsTerrainAndOpacity()

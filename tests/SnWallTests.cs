@@ -28,7 +28,7 @@ public class SnWallTests
 
 	static void Near(double expected, double actual, double tol = 0.002) { Assert.InRange(actual, expected * (1 - tol) - 1e-3, expected * (1 + tol) + 1e-3); }
 
-	// Job 1: rows C_d below the top every S_V down to the base, each nail's tension diagram from the
+	// Rows C_d below the top every S_V down to the base, each nail's tension diagram from the
 	// head, T_F + q_u pi D (L/100) / FS_y = 61380 N + 100 kPa pi 0.2032 m 0.06 m / 1.8 = 63.51 kN,
 	// capped at the tendon's T_N = 506.7 mm^2 413.69 MPa / 1.8 = 116.46 kN, down to 0 at the tail.
 	[Fact]
@@ -46,7 +46,7 @@ public class SnWallTests
 		Assert.True(top.isInstalled);
 	}
 
-	// Job 2, hand calculation (SI, per m of wall):
+	// Hand calculation (SI, per m of wall):
 	// facing flexure: mesh a = 19 mm^2 * 1000 / 152.4 mm = 124.7 mm^2/m, T = a 413.69 MPa = 51575 N/m,
 	//   m = T (d - T / (1.7 f'c b)) = 51575 (101.5 - 1.084) = 5179 N-m/m at nail head and midspan,
 	//   T_FN = C_F (m_neg + m_pos) 8 S_H / S_V = 82863 N, T_F = 82863 / 1.35 = 61380 N (governs
@@ -130,7 +130,7 @@ public class SnWallTests
 		Near(0.2558, w.TabVars.lrfd_Vars_2.rho_min.w);
 	}
 
-	// Job 3: one cut per nail row, S_V/2 below it (4.5, 3.0, 1.5, 0), then the final grade; a row's
+	// One cut per nail row, S_V/2 below it (4.5, 3.0, 1.5, 0), then the final grade; a row's
 	// nails go in the stage after its cut; a skipped cut is dug with the next one; the ground in
 	// front is the lowest surface of the active walls.
 	[Fact]
@@ -157,7 +157,7 @@ public class SnWallTests
 		Assert.All(w.nails.NailList.Items.Cast<USnap_Nails_Nail>(), n => Assert.True(n.isInstalled));
 	}
 
-	// Job 4: take-off of the 6 m wall, 100 m wide: 4 rows x floor(100 / 1.5) = 66 columns = 264
+	// Take-off of the 6 m wall, 100 m wide: 4 rows x floor(100 / 1.5) = 66 columns = 264
 	// nails, 264 * 6 m = 1584 m of bar, 506.7 mm^2 * 1584 m = 0.8026 m^3 of it; then a search over
 	// the nail length alone, for a static factor of safety of at least 0.2, ends with a design that
 	// meets it and costs no more than the original, loaded into the wall.
@@ -186,7 +186,7 @@ public class SnWallTests
 		Assert.True(w.Design.Examples.Examples.Length >= 5);
 	}
 
-	// Job 5: the ArmorMax tool starts at its licence login; the same support in the free SNAP3 on a
+	// The ArmorMax tool starts at its licence login; the same support in the free SNAP3 on a
 	// 1:2 slope, mat from x 0 to 10, anchors L 5.49 m at 20 deg every S_V 0.79 m from C_d 0.3 m down
 	// the 11.18 m of ground: 14 anchors. The lowest one's tail is 4.457 m deep, its 102 x 150 mm
 	// plate bears (18.85 * 4.457 * 29.4 + 0.5 * 18.85 * 0.15 * 41.1) * 0.0153 = 38.68 kN, less than
@@ -239,7 +239,7 @@ public class SnWallTests
 		Assert.Equal(w.checks.TF.w, tF);
 	}
 
-	// Job 6: the report walks every tab shown, down to each wall's checks, with their marks
+	// The report walks every tab shown, down to each wall's checks, with their marks
 	// coloured as in the program's other reports.
 	[Fact]
 	public void ReportHasEachWallsChecksWithTheirMarks()

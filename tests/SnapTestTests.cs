@@ -26,7 +26,7 @@ public class SnapTestTests
 	static string[] Tabs(SnapTest st) => st.tabs.Skip(1).Select(t => t.Name).ToArray();
 	static void Near(double expected, double actual, double tol = 0.002) { Assert.InRange(actual, expected - Math.Abs(expected) * tol - 1e-4, expected + Math.Abs(expected) * tol + 1e-4); }
 
-	// Job 1: the Tests list and one tab per row, named after its ID, of the row's type; a test keeps its
+	// The Tests list and one tab per row, named after its ID, of the row's type; a test keeps its
 	// readings under its own name (a cut and pasted test gets its tab and readings back).
 	[Fact]
 	public void TestRowsAddPasteCutDeleteEachWithItsTab()
@@ -48,7 +48,7 @@ public class SnapTestTests
 		Assert.Equal(new[] { "Verification 2", "Nail A" }, Tabs(st));
 	}
 
-	// Job 2: q_u 103.4214 kPa, D 133.35 mm, FS 2, A_S 510 mm^2, F_y 517.107 MPa, L_BV 3.048 m, P_r 2:
+	// Q_u 103.4214 kPa, D 133.35 mm, FS 2, A_S 510 mm^2, F_y 517.107 MPa, L_BV 3.048 m, P_r 2:
 	// C 0.9, Q_u = q_u pi D = 43326 N/m, Q_d = 21663 N/m, L_BV calc = C F_y A_S / (P_r Q_d) = 5.48 m,
 	// DTL = L_BV Q_d = 66.03 kN, Load_Max = 0.9 F_y A_S = 237.35 kN (verification only).
 	[Fact]
@@ -67,7 +67,7 @@ public class SnapTestTests
 		Near(62839.7, d.Qu.w); Near(3.777, d.L_BV_calc.w);
 	}
 
-	// Job 3: a proof test on the Sample readings: creep 6 min - 2 min = (0.227 - 0.222) in = 0.127 mm
+	// A proof test on the Sample readings: creep 6 min - 2 min = (0.227 - 0.222) in = 0.127 mm
 	// < 1 mm without a 60 min reading; the load-movement plot has one point per loaded row up to 1.50
 	// DTL; Copy, Clear and Paste round-trip the table.
 	[Fact]
@@ -92,7 +92,7 @@ public class SnapTestTests
 		Near(0.127, t.Creep.w);
 	}
 
-	// Job 4: the verification Sample holds 1.50, 1.75 and 2.00 DTL for 10 min: 7 creep rows each; the
+	// The verification Sample holds 1.50, 1.75 and 2.00 DTL for 10 min: 7 creep rows each; the
 	// rate is the central difference, at 2 min ((0.222 - 0.219) + (0.225 - 0.222)) / 2 in/min.
 	[Fact]
 	public void CreepTablesFollowTheHoldRowsAndTickBoxes()
@@ -112,7 +112,7 @@ public class SnapTestTests
 		Assert.Equal(1, v.CreepRate.Axes.IsLog10.x);
 	}
 
-	// Job 5: the report and its screenshots go under the project folder; Help needs the Ultimate upgrade.
+	// The report and its screenshots go under the project folder; Help needs the Ultimate upgrade.
 	[Fact]
 	public void ReportWritesHtmlWithScreenshots()
 	{

@@ -32,7 +32,7 @@ public class SnapTests
 	static RSliceLine Slice(float x) { return RPackage.LSnap.SliceLines.OrderBy(s => Math.Abs(s.x - x)).First(); }
 	static void Near(double expected, double actual, double tol = 0.01) { Assert.InRange(actual, expected - tol, expected + tol); }
 
-	// Job 1: description and units saved under the project folder and read back on a restart (values
+	// Description and units saved under the project folder and read back on a restart (values
 	// convert: -18.8976 m is -62.0 ft); a project not in use moves to the archive and back.
 	[Fact]
 	public void ProjectSettingsSurviveRestartAndArchive()
@@ -61,7 +61,7 @@ public class SnapTests
 		Assert.True(File.Exists(dir + "Pkg_Project.settings"));
 	}
 
-	// Job 1, language (SNAP3 only): the 中文 toggle of the language table renames tabs and entries.
+	// Language (SNAP3 only): the 中文 toggle of the language table renames tabs and entries.
 	[Fact]
 	public void ChineseNamesFollowTheLanguageToggle()
 	{
@@ -74,7 +74,7 @@ public class SnapTests
 		Assert.Contains("[Label] Archive 存档", P.Screen());
 	}
 
-	// Job 2: pasted rows sorted by x, shown, typed over, copied back; GetY interpolates and extends
+	// Pasted rows sorted by x, shown, typed over, copied back; GetY interpolates and extends
 	// the end segments. Text with no point on any line leaves no points: the default line returns.
 	[Fact]
 	public void SlopePointsPasteCopyAndGetY()
@@ -90,7 +90,7 @@ public class SnapTests
 		Assert.Equal(new[] { -18.8976f, 15.24f }, s.Slope.Slope_Points.Points.Items.Select(p => ((USnap_Slope_Point)p).XY.w.x));
 	}
 
-	// Jobs 3 and 8: phi 30 gives delta 20 and, with the factors calculated, Nq = tan^2 60 e^(pi tan 30)
+	// Phi 30 gives delta 20 and, with the factors calculated, Nq = tan^2 60 e^(pi tan 30)
 	// = 18.40, Nc = (Nq - 1) / tan 30 = 30.14, Ngamma = 2 (Nq + 1) tan 30 = 22.40. Soil 2's top at
 	// y = 5 cuts the slice lines under the crest and is held to the ground at the toe.
 	[Fact]
@@ -111,7 +111,7 @@ public class SnapTests
 		Near(Math.PI + 2, soil.Nc.w);   // the limit at phi 0
 	}
 
-	// Job 3: each cut's excavated volume per soil (trapezoids over the slice lines times the wall
+	// Each cut's excavated volume per soil (trapezoids over the slice lines times the wall
 	// width), rows as increments, the last as the total; soil 2 lies below every cut.
 	[Fact]
 	public void SoilExcavationPerCut()
@@ -126,7 +126,7 @@ public class SnapTests
 		Assert.All(rows, r => Assert.Equal(0f, r.soilVolume(1).w));
 	}
 
-	// Job 4: water points pasted in any order, shown and copied sorted; the slice lines hold the water
+	// Water points pasted in any order, shown and copied sorted; the slice lines hold the water
 	// line, kept at or under the ground.
 	[Fact]
 	public void WaterPointsPasteAndSliceLines()
@@ -139,7 +139,7 @@ public class SnapTests
 		Assert.StartsWith("0.00\t-1.00\r\n30.00\t6.00\r\n", P.Execute("clipboard"));
 	}
 
-	// Job 5: each Generate button adds a launched nail linked to its own inner bar, whose bar number
+	// Each Generate button adds a launched nail linked to its own inner bar, whose bar number
 	// follows its diameter; a typed bar number snaps to a size (19 mm: 19.1 mm, 286.5 mm^2).
 	[Fact]
 	public void NailCataloguesGenerateAndBarNumbers()
@@ -159,7 +159,7 @@ public class SnapTests
 		Assert.Equal(1.8f, s.SoilNails.Bars.factorsOfSafety.Bar_Fy_FoS.w);
 	}
 
-	// Job 6: a facing row of each type makes a facing tab of its class (SNAP3 offers all four); a
+	// A facing row of each type makes a facing tab of its class (SNAP3 offers all four); a
 	// cast-in-place facing sets its wall's bar counts from the spacing: height / hr, width / vr.
 	[Fact]
 	public void FacingTabsAndBarCounts()
@@ -178,7 +178,7 @@ public class SnapTests
 		Assert.Equal(Math.Round(w.wall.Width.w / 20), w.wall.V_Bars.v);
 	}
 
-	// Job 7: a surcharge counts between X1 and X2 (10~20 kPa interpolated) at the stages of its
+	// A surcharge counts between X1 and X2 (10~20 kPa interpolated) at the stages of its
 	// construction sequence only; an unreadable sequence is marked. A = 0.4: A_m = 0.4 (1.45 - 0.4)
 	// = 0.42, K_h = 0.74 A_m (A_m / 3 in)^0.25 = 0.190 for d = 76.2 mm, A / 2 for d = 300 mm.
 	[Fact]
@@ -202,7 +202,7 @@ public class SnapTests
 		Near(0.2, s.Seismics.Kh.w, 1e-4);
 	}
 
-	// Job 9: the minimum circle on the uniform slope (c' = 10 kPa) against the Bishop equation summed
+	// The minimum circle on the uniform slope (c' = 10 kPa) against the Bishop equation summed
 	// by hand for that circle, F = sum (c b + W tan phi) / m_a / sum W sin a, m_a = cos a + tan phi sin
 	// a / F; the seismic case adds K_h W to the drive and lowers F.
 	[Fact]

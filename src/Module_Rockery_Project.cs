@@ -298,35 +298,33 @@ public class Module_Rockery_Project : RTab
             RMethod ranMethod = Dequeue(ranMethods);
             if (ranMethod != null)
             {
-                RMethod method = ranMethod;
-                if (method.method != null)
+                if (ranMethod.method != null)
                 {
                     try
                     {
-                        method.method.Invoke(this, method.args.IsEmpty() ? null : method.args);
+                        ranMethod.method.Invoke(this, ranMethod.args.IsEmpty() ? null : ranMethod.args);
                     }
                     catch (Exception e)
                     {
-                        RBase.Write("Error: methodName = ", method.methodName, ", ", e.ToString());
+                        RBase.Write("Error: methodName = ", ranMethod.methodName, ", ", e.ToString());
                     }
                 }
             }
 			RMethod runMethod = Dequeue(runMethods);
 			if (runMethod != null)
 			{
-				RMethod method = runMethod;
-                if (method.method != null)
+                if (runMethod.method != null)
                 {
-                    if (method.method.ReturnType == typeof(void))
+                    if (runMethod.method.ReturnType == typeof(void))
                     {
-                        method.method.Invoke(method.methodClass, method.args);
+                        runMethod.method.Invoke(runMethod.methodClass, runMethod.args);
                     }
                     else
                     {
-                        method.result = method.method.Invoke(method.methodClass, method.args);
+                        runMethod.result = runMethod.method.Invoke(runMethod.methodClass, runMethod.args);
                         w += "RanMethod";
-                        w += method.methodName;
-                        w.obj = method.result;
+                        w += runMethod.methodName;
+                        w.obj = runMethod.result;
                         w.Flush();
                         time = DateTime.Now;
                     }

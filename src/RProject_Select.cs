@@ -461,8 +461,7 @@ public class RProject_Select : RTab
             REntryString changed = Dequeue(parametersChanged);
             if (changed != null)
             {
-                REntryString p = changed;
-                ValueChanged(p, null, true);
+                ValueChanged(changed, null, true);
             }
 
             if (DateTime.Now - time > updateTimeSpan)
@@ -474,28 +473,26 @@ public class RProject_Select : RTab
             RMethod ranMethod = Dequeue(ranMethods);
             if (ranMethod != null)
             {
-                RMethod p = ranMethod;
-                if (p.method != null)
+                if (ranMethod.method != null)
                 {
-                    p.method.Invoke(this, p.args.IsEmpty() ? null : p.args);
+                    ranMethod.method.Invoke(this, ranMethod.args.IsEmpty() ? null : ranMethod.args);
                 }
             }
 
             RMethod runMethod = Dequeue(runMethods);
             if (runMethod != null)
             {
-                RMethod p = runMethod;
-                if (p.method != null)
+                if (runMethod.method != null)
                 {
-                    if (p.method.ReturnType == typeof(void))
-                        p.method.Invoke(p.methodClass, p.args);
+                    if (runMethod.method.ReturnType == typeof(void))
+                        runMethod.method.Invoke(runMethod.methodClass, runMethod.args);
 
                     else
                     {
-                        p.result = p.method.Invoke(p.methodClass, p.args);
+                        runMethod.result = runMethod.method.Invoke(runMethod.methodClass, runMethod.args);
                         w += "RanMethod";
-                        w += p.methodName;
-                        w.obj = p.result;
+                        w += runMethod.methodName;
+                        w.obj = runMethod.result;
                         w.Flush();
                         time = DateTime.Now;
                     }

@@ -285,7 +285,7 @@ public class Module_Rockery_Project : RTab
 
         if (IsConnected)
         {
-            REntryString entry = Dequeue(parametersChanged);
+            REntryString entry = parametersChanged.Dequeue();
             if (entry != null)
             {
                 ValueChanged(entry, null, true);
@@ -295,7 +295,7 @@ public class Module_Rockery_Project : RTab
                 RunMethodNoWait("Checkup");
                 time = DateTime.Now;
             }
-            RMethod ranMethod = Dequeue(ranMethods);
+            RMethod ranMethod = ranMethods.Dequeue();
             if (ranMethod != null)
             {
                 if (ranMethod.method != null)
@@ -310,7 +310,7 @@ public class Module_Rockery_Project : RTab
                     }
                 }
             }
-			RMethod runMethod = Dequeue(runMethods);
+			RMethod runMethod = runMethods.Dequeue();
 			if (runMethod != null)
 			{
                 if (runMethod.method != null)
@@ -400,16 +400,6 @@ public class Module_Rockery_Project : RTab
 	List<RUser> connectedUsers = new List<RUser>();
 	List<RUser> disconnectedUsers = new List<RUser>();
 	List<REntryString> parametersChanged = new List<REntryString>();
-    static T Dequeue<T>(List<T> list) where T : class
-    {
-        lock (list)
-        {
-            if (list.Count == 0) return null;
-            T item = list[0];
-            list.RemoveAt(0);
-            return item;
-        }
-    }
     public void Listen_Thread()
     {
 		for (string buf = (string)r; buf.IsNotEmpty(); buf = (string)r)

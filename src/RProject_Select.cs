@@ -67,16 +67,6 @@ public class RProject_Select : RTab
     List<RUser> connectedUsers = new List<RUser>();
     List<RUser> disconnectedUsers = new List<RUser>();
     List<REntryString> parametersChanged = new List<REntryString>();
-    static T Dequeue<T>(List<T> list) where T : class
-    {
-        lock (list)
-        {
-            if (list.Count == 0) return null;
-            T item = list[0];
-            list.RemoveAt(0);
-            return item;
-        }
-    }
 
     public RProject_Select() : base()
     {
@@ -458,7 +448,7 @@ public class RProject_Select : RTab
 
         if (IsConnected)
         {
-            REntryString changed = Dequeue(parametersChanged);
+            REntryString changed = parametersChanged.Dequeue();
             if (changed != null)
             {
                 ValueChanged(changed, null, true);
@@ -470,7 +460,7 @@ public class RProject_Select : RTab
                 time = DateTime.Now;
             }
 
-            RMethod ranMethod = Dequeue(ranMethods);
+            RMethod ranMethod = ranMethods.Dequeue();
             if (ranMethod != null)
             {
                 if (ranMethod.method != null)
@@ -479,7 +469,7 @@ public class RProject_Select : RTab
                 }
             }
 
-            RMethod runMethod = Dequeue(runMethods);
+            RMethod runMethod = runMethods.Dequeue();
             if (runMethod != null)
             {
                 if (runMethod.method != null)

@@ -219,6 +219,21 @@ namespace LorriMex
             if (list.Count > n) list.RemoveRange(n, list.Count - n);
         }
 
+        /// <summary>
+        /// Takes out the first item under the list's lock, or gives null when the list is empty; for
+        /// lists that a listen thread fills.
+        /// </summary>
+        public static T Dequeue<T>(this List<T> list) where T : class
+        {
+            lock (list)
+            {
+                if (list.Count == 0) return null;
+                T item = list[0];
+                list.RemoveAt(0);
+                return item;
+            }
+        }
+
         public static bool IsEmpty<T>(this T[] a) { return a == null || a.Length == 0; }
 
         /// <summary>

@@ -231,13 +231,13 @@ namespace LorriMex
 		public static bool MiddleMouse { get { return mouseButton == 2; } }
 		public static bool NoMouse { get { return mouseButton == -1; } }
 		
-		public static void Swap(ref double a, ref double b) { double inc = a; a = b; b = inc; }
-		public static void Swap(ref int a, ref int b) { int inc = a; a = b; b = inc; }
-		public static void Swap(ref float a, ref float b) { float inc = a; a = b; b = inc; }
-		public static void Swap(ref string a, ref string b) { string inc = a; a = b; b = inc; }
-		public static void Swap(ref UnityEngine.Vector3 a, ref UnityEngine.Vector3 b) { UnityEngine.Vector3 inc = a; a = b; b = inc; }
-		public static void Swap(ref V2 a, ref V2 b) { V2 inc = a; a = b; b = inc; }
-		public static void Swap(ref V3 a, ref V3 b) { V3 inc = a; a = b; b = inc; }
+		public static void Swap(ref double a, ref double b) { double t = a; a = b; b = t; }
+		public static void Swap(ref int a, ref int b) { int t = a; a = b; b = t; }
+		public static void Swap(ref float a, ref float b) { float t = a; a = b; b = t; }
+		public static void Swap(ref string a, ref string b) { string t = a; a = b; b = t; }
+		public static void Swap(ref UnityEngine.Vector3 a, ref UnityEngine.Vector3 b) { UnityEngine.Vector3 t = a; a = b; b = t; }
+		public static void Swap(ref V2 a, ref V2 b) { V2 t = a; a = b; b = t; }
+		public static void Swap(ref V3 a, ref V3 b) { V3 t = a; a = b; b = t; }
 		
 		static string statusText;
 		public static string StatusText { get { return statusText; } }

@@ -33,8 +33,7 @@ namespace LorriMex
       foreach(float val in nVals) if (val < 0 || val > 1) return float.PositiveInfinity;
       // Worked example: nVals[i]=0.25 with min 10 and max 50 gives 0.25*40+10 = 20.
       for(int i = 0; i < nVals.Length; i++) vals[i] = nVals[i] * (maxVals[i] - minVals[i]) + minVals[i];
-      float score = annealDelegate(vals);
-      return score;
+      return annealDelegate(vals);
     }
     int ParameterCount {
       get {
@@ -95,7 +94,7 @@ namespace LorriMex
         // Ln of a uniform value in (0,1) is negative and tt is negative, so this adds a positive
         // random amount. The trial point is judged worse than it is, the opposite of the sign used
         // for the stored vertices.
-        valueNew = valueOld - tt * (float)RMathExtensions.Ln(RRandom.Float());
+        valueNew = valueOld - tt * RMathExtensions.Ln(RRandom.Float());
         if (valueNew < yhi) {
           // The vertex stores the unperturbed score, while yhi keeps the perturbed one for the
           // next comparison in this step.
@@ -122,15 +121,15 @@ namespace LorriMex
       	j = 0; ihi = 1; // determines which point is the highest (by calculation later)  by default
       	// Each vertex score gets fresh noise every pass. This noise is what lets uphill moves be
       	// accepted.
-      	ynhi = ylo = y[0] + tt * (float)RMathExtensions.Ln(RRandom.Float()); // assign data point for search
+      	ynhi = ylo = y[0] + tt * RMathExtensions.Ln(RRandom.Float()); // assign data point for search
 
-      	yhi = y[1] + tt * (float)RMathExtensions.Ln(RRandom.Float());
+      	yhi = y[1] + tt * RMathExtensions.Ln(RRandom.Float());
       	if (ylo > yhi) { // ensure yhi is the largest
 					ihi = 0; j = 1; ynhi = yhi; yhi = ylo; ylo = ynhi;
       	}
       	for(i = 2; i < mpts; i++) {
 
-					yhi2 = y[i] + tt * (float)RMathExtensions.Ln(RRandom.Float());
+					yhi2 = y[i] + tt * RMathExtensions.Ln(RRandom.Float());
 					if (yhi2 <= ylo) { // get lowest
 						j = i; ylo = yhi2;
 					}

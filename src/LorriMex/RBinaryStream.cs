@@ -213,26 +213,25 @@ public class RBinaryStream : RStream
 			sb[i] = Encode(sb[i]);
 		}
 		
-		var result = sb.ToString();
-		return result;
+		return sb.ToString();
 	}
 	
 	static private char Encode(char ch)
 	{
-		if      (ch< 26) ch+=(char)'a';
+		if      (ch< 26) ch+='a';
 		else if (ch< 52) ch+=(char)('A'-26);
 		else if (ch< 62) ch-=(char)('4'-'0');
-		else if (ch==62) ch =(char)'_';
+		else if (ch==62) ch ='_';
 		else ch = '-';
 		return ch; 
 	}
 	
 	static private char Decode(char ch)
 	{
-		if      (ch>='a' && ch<='z') ch-=(char)'a';
+		if      (ch>='a' && ch<='z') ch-='a';
 		else if (ch>='A' && ch<='Z') ch-=(char)('A'-26);
 		else if (ch>='0' && ch<='9') ch+=(char)('4'-'0');
-		else if (ch=='_' ) ch =(char)'>';
+		else if (ch=='_' ) ch ='>';
 		else ch='?';
 		return ch;
 	}
@@ -293,8 +292,7 @@ public class RBinaryStream : RStream
 	{
 		var bs = this;
 		var bs2= Decode((string)bs);
-		var obj= bs2.Obj;
-		return obj;
+		return bs2.Obj;
 	}
 	
 	public void EncryptItems(params object[] items)
@@ -334,8 +332,7 @@ public class RBinaryStream : RStream
 	{
 		var src = this;
 		var bs  = Decrypt((string)src);
-		var obj = bs.Obj;
-		return obj;
+		return bs.Obj;
 	}
 	
 	public static string Encrypt(RBinaryStream b) { return Encrypt(b.Bytes); }
@@ -375,26 +372,25 @@ public class RBinaryStream : RStream
 			sb[i] = Encrypt((char)((sb[i]+RRandom.Int(0, 63))%63));
 		}
 		
-		var result = sb.ToString();
-		return result;
+		return sb.ToString();
 	}
 	
 	static private char Encrypt(char ch)
 	{
-		if      (ch< 26) ch+=(char)'a';
+		if      (ch< 26) ch+='a';
 		else if (ch< 52) ch+=(char)('A'-26);
 		else if (ch< 62) ch-=(char)('4'-'0');
-		else if (ch==62) ch =(char)'_';
+		else if (ch==62) ch ='_';
 		else ch = '-';
 		return ch; 
 	}
 	
 	static private char Decrypt(char ch)
 	{
-		if      (ch>='a' && ch<='z') ch-=(char)'a';
+		if      (ch>='a' && ch<='z') ch-='a';
 		else if (ch>='A' && ch<='Z') ch-=(char)('A'-26);
 		else if (ch>='0' && ch<='9') ch+=(char)('4'-'0');
-		else if (ch=='_' ) ch =(char)'>';
+		else if (ch=='_' ) ch ='>';
 		else ch='?';
 		return ch;
 	}
@@ -498,12 +494,11 @@ public class RBinaryStream : RStream
 		int length = (int)s;
 		char[] array = new char[length];
 		s.binaryReader.Read(array, 0, length);
-		string str = new string(array);
-		return str;
+		return new string(array);
 	}
 	public static RBinaryStream operator + (RBinaryStream s, string v) 
 	{
-		if (v==null) s+=(int)0;
+		if (v==null) s+=0;
 		else
 		{
 			s+=v.Length; s.binaryWriter.Write(v.ToCharArray());
@@ -523,7 +518,7 @@ public class RBinaryStream : RStream
 	public static RBinaryStream operator + (RBinaryStream s, Vector3 v) { s+=v.x; s+=v.y; s+=v.z; return s; }
 	public static RBinaryStream operator + (RBinaryStream s, List<Vector3> v) 
 	{ 
-		if (v==null) s+=(int)0;
+		if (v==null) s+=0;
 		else
 		{
 			s+=v.Count; 
@@ -535,7 +530,7 @@ public class RBinaryStream : RStream
 	public static RBinaryStream operator + (RBinaryStream s, Vector2 v) { s+=v.x; s+=v.y; return s; }
 	public static RBinaryStream operator + (RBinaryStream s, List<Vector2> v) 
 	{ 
-		if (v==null) s+=(int)0;
+		if (v==null) s+=0;
 		else
 		{
 			s+=v.Count; 
@@ -548,7 +543,7 @@ public class RBinaryStream : RStream
 	public static RBinaryStream operator + (RBinaryStream s, V3 v) { s+=v.x; s+=v.y; s+=v.z; return s; }
 	public static RBinaryStream operator + (RBinaryStream s, List<V3> v) 
 	{ 
-		if (v==null) s+=(int)0;
+		if (v==null) s+=0;
 		else
 		{
 			s+=v.Count; 
@@ -560,7 +555,7 @@ public class RBinaryStream : RStream
 	public static RBinaryStream operator + (RBinaryStream s, V2 v) { s+=v.x; s+=v.y; return s; }
 	public static RBinaryStream operator + (RBinaryStream s, List<V2> v) 
 	{ 
-		if (v==null) s+=(int)0;
+		if (v==null) s+=0;
 		else
 		{
 			s+=v.Count; 
@@ -573,7 +568,7 @@ public class RBinaryStream : RStream
 	public static RBinaryStream operator + (RBinaryStream s, V3i v) { s+=v.x; s+=v.y; s+=v.z; return s; }
 	public static RBinaryStream operator + (RBinaryStream s, List<V3i> v) 
 	{ 
-		if (v==null) s+=(int)0;
+		if (v==null) s+=0;
 		else
 		{
 			s+=v.Count; 
@@ -585,7 +580,7 @@ public class RBinaryStream : RStream
 	public static RBinaryStream operator + (RBinaryStream s, V2i v) { s+=v.x; s+=v.y; return s; }
 	public static RBinaryStream operator + (RBinaryStream s, List<V2i> v) 
 	{ 
-		if (v==null) s+=(int)0;
+		if (v==null) s+=0;
 		else
 		{
 			s+=v.Count; 

@@ -204,8 +204,7 @@ namespace LorriMex
 
 		public static string GetFilenameToOpen(string title, string directory, string filter)
 		{
-			string file = null;
-			return file;
+			return null;
 		}
 		
 		private static void GetFilenameToOpenThread() 
@@ -231,8 +230,7 @@ namespace LorriMex
 		
 		public static string GetFilenameToSave(string title, string directory, string filter)
 		{
-			string file = null;
-			return file;
+			return null;
 		}
 		
 		public static bool WriteTimeEqual(string f1, string f2)
@@ -250,7 +248,7 @@ namespace LorriMex
 			int s1 = (int) (r1 / TimeSpan.TicksPerSecond);
 			int s2 = (int) (r2 / TimeSpan.TicksPerSecond);
 			// Absolut distance
-			int d = (int) Math.Abs(s1 - s2);
+			int d = Math.Abs(s1 - s2);
 			// Tolerance is 3 seconds
 			return d <= 3;
 		}

@@ -151,7 +151,6 @@ public class RRandom
     {
       // A zero std returns the mean without using a cached deviate.
       if (std == 0) return mean;
-      float variance = std*std;
       return GaussianDeviate()*std+mean; 
     }
 

@@ -615,37 +615,37 @@ namespace LorriMex
 
 		public static implicit operator Vector3(RLoadStream s)
 		{
-			return ((object)s.obj).ToVector3();
+			return s.obj.ToVector3();
 		}
 
 		public static implicit operator Vector2(RLoadStream s)
 		{
-			return ((object)s.obj).ToVector2();
+			return s.obj.ToVector2();
 		}
 
 		public static implicit operator V3(RLoadStream s)
 		{
-			return ((object)s.obj).ToV3();
+			return s.obj.ToV3();
 		}
 
 		public static implicit operator V2(RLoadStream s)
 		{
-			return ((object)s.obj).ToV2();
+			return s.obj.ToV2();
 		}
 
 		public static implicit operator V3i(RLoadStream s)
 		{
-			return ((object)s.obj).ToV3i();
+			return s.obj.ToV3i();
 		}
 
 		public static implicit operator V2i(RLoadStream s)
 		{
-			return ((object)s.obj).ToV2i();
+			return s.obj.ToV2i();
 		}
 
 		public static implicit operator V2s(RLoadStream s)
 		{
-			return ((object)s.obj).ToV2s();
+			return s.obj.ToV2s();
 		}
 		#endregion overloaded operators
 	}

@@ -112,9 +112,9 @@ namespace LorriMex
             else if (ch >= '0' && ch <= '9')
                 ch = (char)(((int)ch) + 4);
             else if (ch == '_')
-                ch = (char)'>';
+                ch = '>';
             else
-                ch = (char)'?';
+                ch = '?';
             return ch;
         }
 
@@ -190,8 +190,7 @@ namespace LorriMex
                         break;
                 }
             }
-            var bs = ret.Bytes;
-            return bs;
+            return ret.Bytes;
         }
 
         /// <summary>

@@ -414,7 +414,7 @@ namespace LorriMex
 			//------ make conjugate mirror image
 			int N2 = N / 2;
 
-			const float pi = 3.1415927f;
+			const float pi = Mathf.PI;
 			const float pi2 = pi*2;
 			V2 minus = new V2(1, -1);
 
@@ -720,7 +720,7 @@ namespace LorriMex
 			double c1 = 0.5, c2, h1r, h1i, h2r, h2i;
 			double wr, wi, wpr, wpi, wtemp, theta;
 
-			theta = 3.1415927f / n;
+			theta = Mathf.PI / n;
 			if (isign == 1)
 			{
 				c2 = -0.5;
@@ -780,7 +780,7 @@ namespace LorriMex
 			float c1 = 0.5f, c2, h1r, h1i, h2r, h2i;
 			float wr, wi, wpr, wpi, wtemp, theta;
 
-			theta = 3.1415927f / n;
+			theta = Mathf.PI / n;
 			if (isign == 1)
 			{
 				c2 = -0.5f;
@@ -1171,17 +1171,17 @@ namespace LorriMex
 			{
 				return a[0];
 			}
-			bool start = true;
+			bool ascending = true;
 			if (a[0][axis] > a[1][axis])
-				start = false;
+				ascending = false;
 
 			float xyi = a[index + 1][axis];
 			while (index < count - 1)
 			{
 				xyi = a[index + 1][axis];
-				if (start && xy < xyi)
+				if (ascending && xy < xyi)
 					break;
-				if (!start && xy > xyi)
+				if (!ascending && xy > xyi)
 					break;
 				index++;
 			}
@@ -1199,11 +1199,11 @@ namespace LorriMex
 			else
 			{
 				float delta = a[index + 1][axis] - a[index][axis];
-				if (start && delta > 0 && index < count - 1)
+				if (ascending && delta > 0 && index < count - 1)
 				{
 					p = ((a[index + 1] - a[index]) * ((xy - a[index][axis]) / delta) + a[index]);
 				}
-				else if (!start && delta < 0 && index < count - 1)
+				else if (!ascending && delta < 0 && index < count - 1)
 				{
 					p = ((a[index + 1] - a[index]) * ((xy - a[index][axis]) / delta) + a[index]);
 				}

@@ -71,10 +71,10 @@ namespace LorriMex {
                 int n, mmax;
                 mmax = 1;
                 // Butterfly passes over growing sub-transform sizes. mmax is half the current
-                // size, and 6.2831855f is 2π.
+                // size.
                 while ( xN > mmax ) {
                     n = mmax << 1;
-                    var wTemp = iSign * 6.2831855f / n;
+                    var wTemp = iSign * 2 * Mathf.PI / n;
                     // The real part -2sin²(θ/2) equals cos θ - 1 but keeps precision for small θ.
                     // The twiddle factor is advanced by recurrence instead of calling sin and cos
                     // per step.
@@ -161,11 +161,11 @@ namespace LorriMex {
         }
 
         public float GetMaxDepth() {
-            float com = 0;
+            float depth = 0;
             for ( var i = 1; i < Count; i++ ) {
-                com += this[ i ].Distance( this[ i - 1 ] );
+                depth += this[ i ].Distance( this[ i - 1 ] );
             }
-            return com;
+            return depth;
         }
 
         public V2 GetXLocation( float x ) {

@@ -245,7 +245,7 @@ namespace LorriMex {
           if (this[i].v.x == this[i + 1].v.x) {
             RMath.SetMax(ref z, Math.Max(this[i].v.z, this[i + 1].v.z));
           } else {
-            RMath.SetMax(ref z, (float)(this[i].v.z + ((x - this[i].v.x) * (this[i + 1].v.z - this[i].v.z)) / (this[i + 1].v.x - this[i].v.x)));
+            RMath.SetMax(ref z, this[i].v.z + ((x - this[i].v.x) * (this[i + 1].v.z - this[i].v.z)) / (this[i + 1].v.x - this[i].v.x));
           }
         }
       }

@@ -240,8 +240,7 @@ public bool AboutContains(Vector3 p) {
 }
 
 public bool Contains (Vector3 p) {
-	var i = IndexOf(p);
-	return i >= 0;
+	return IndexOf(p) >= 0;
 }
 
 public int IndexOf (Vector3 p) {

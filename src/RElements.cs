@@ -940,10 +940,10 @@ public class RElements : RTetra<RTetraElement> {
         ree.SetMinMaxResolution(new V3(-10), new V3(10), 1);
         int i = ree.IndexAt(V3.zero);
         int[] indexes = ree.GetLinkIndexes(i);
-        V3 next = ree.IndexToPosition(i);
+        V3 center = ree.IndexToPosition(i);
         V3s list = new V3s();
         foreach (int i2 in indexes) {
-            list.Add((ree.IndexToPosition(i2) - next).Normalize);
+            list.Add((ree.IndexToPosition(i2) - center).Normalize);
         }
         // Rotating by 120° three times gives three points spaced evenly around each link axis.
         float r = 2 * (float)Math.PI / 3;

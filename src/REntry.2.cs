@@ -153,10 +153,9 @@ public class REntryFloat : REntryUnitFormat
     public override void ConvertToUS()
     {
         base.ConvertToUS();
-        float convFactor = conversionFactor;
         // Empty values are not scaled. The v setter then rewrites vStr in the new unit.
         if (v.IsNotEmpty() && vStr.IsNotEmpty())
-            v *= convFactor;
+            v *= conversionFactor;
     }
     /// <summary>
     /// Converts values and units of the entry tab to SI.
@@ -526,10 +525,9 @@ public class REntryDouble : REntryUnitFormat
     public override void ConvertToUS()
     {
         base.ConvertToUS();
-        double convFactor = conversionFactor;
         // Empty values are not scaled.
         if (v.IsNotEmpty() && vStr.IsNotEmpty())
-            v *= convFactor;
+            v *= conversionFactor;
     }
     /// <summary>
     /// Converts values and units of the entry tab to SI.
@@ -780,8 +778,8 @@ public class REntryVector3 : REntryUnitFormat
                 // limits are kept.
                 if (min[j] == 0f && max[j] == 0f)
                 {
-                    min[j] = Convert.ToSingle(amin[j]);
-                    max[j] = Convert.ToSingle(amax[j]);
+                    min[j] = amin[j];
+                    max[j] = amax[j];
                 }
             }
             slider = att.Slider;

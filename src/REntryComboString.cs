@@ -61,8 +61,7 @@ public class REntryComboString : REntryString {
         if (ds[i].IsNotEmpty())
           names[i] += "|" + ds[i];
       }
-      var cd = ci >= 0;
-      if (v.IsNotEmpty() && cd && ci > 0) names.RemoveAt(ci);
+      if (v.IsNotEmpty() && ci > 0) names.RemoveAt(ci);
       // Index 1, not 0, so the entry at index 0 stays first and the chosen value becomes the
       // newest recent item below it. A value already in the list is removed first, so it never
       // appears twice.

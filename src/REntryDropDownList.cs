@@ -203,10 +203,10 @@ public class REntryDropDownList : REntry {
     var s = (string)b;
     // The saved name is matched first. If it does not match, it is parsed as an integer, and if
     // that fails the following index is used instead.
-    var v = ItemNames.IndexOf(s);
-    if (v >= 0) {
-      this.v = v;
-      v = b;
+    var index = ItemNames.IndexOf(s);
+    if (index >= 0) {
+      v = index;
+      index = b;
     } else {
       int idx = b;
       try {

@@ -949,17 +949,17 @@ public class REntryList : REntry
   //------------------------------------------------------------------------------------------
   // RemoveAt
   //
-  public void RemoveAt(int minI)
+  public void RemoveAt(int index)
   {
-    if (minI < 0 || minI >= Items.Count) return;
+    if (index < 0 || index >= Items.Count) return;
 
-    if (Items[minI].isRowItem)
+    if (Items[index].isRowItem)
     {
       RowItem.gameObject.SetActive(RowItem.enabled = false);
     } else {
-      Object.Destroy(Items[minI]);
+      Object.Destroy(Items[index]);
     }
-    Items.RemoveAt(minI);
+    Items.RemoveAt(index);
 
     for (int i = 0; i < Items.Count; i++) Items[i].tabIndex = i;
   }

@@ -68,14 +68,13 @@ public class REntryV2 : REntryUnitFormat {
 		string unit = this.unit;
 		string unitUS = unit.SwapUnits ( );
 		float conv = unit.ConversionFactor ( );
-		float convUS = 1;
 		// With swapped units the factor is inverted, so each printed value stays next to its
 		// matching unit label.
 		if (swapUnits) {
 			RBase.Swap (ref unit, ref unitUS);
 			conv = 1 / conv;
 		}
-		return Name + "\t" + Description + "\t" + (v * convUS).ToString (format) + "\t" + unit + "\t" + (v * conv).ToString (format) + "\t" + unitUS;
+		return Name + "\t" + Description + "\t" + v.ToString (format) + "\t" + unit + "\t" + (v * conv).ToString (format) + "\t" + unitUS;
 	}
 
 	//-------------------------------------------------------------------------------------------------------------
@@ -156,8 +155,7 @@ public class REntryV2 : REntryUnitFormat {
 		base.ConvertToUS ( );
 		// Only v is scaled here; min and max stay in their stored system and are scaled on read
 		// through minw and maxw.
-		float f = conversionFactor;
-		v *= f;
+		v *= conversionFactor;
 	}
 
 	//-------------------------------------------------------------------------------------------------------------

@@ -122,11 +122,11 @@ public class REntryV2Range : REntryUnitFormat {
    return i == 0 ? wx[j] : wy[j];
   }
   set {
-   float unit = LorriMex.U.IsUS ? conversionFactor : 1;
+   float factor = LorriMex.U.IsUS ? conversionFactor : 1;
    if( i == 0 ) {
-    vx[j] = value * unit;
+    vx[j] = value * factor;
    } else {
-    vy[j] = value * unit;
+    vy[j] = value * factor;
    }
   }
  }

@@ -65,14 +65,13 @@ public class REntryV3 : REntryUnitFormat {
 		string unit = this.unit;
 		string unitUS = unit.SwapUnits ( );
 		float conv = unit.ConversionFactor ( );
-		float convUS = 1;
 		if (swapUnits) {
 			RBase.Swap (ref unit, ref unitUS);
 			conv = 1 / conv;
 		}
 		// Swapping exchanges the labels and inverts the factor, so each number prints beside its own
 		// unit.
-		return Name + "\t" + Description + "\t" + (v * convUS).ToString (format) + "\t" + unit + "\t" + (v * conv).ToString (format) + "\t" + unitUS;
+		return Name + "\t" + Description + "\t" + v.ToString (format) + "\t" + unit + "\t" + (v * conv).ToString (format) + "\t" + unitUS;
 	}
 
 	//-------------------------------------------------------------------------------------------------------------
@@ -180,8 +179,8 @@ public class REntryV3 : REntryUnitFormat {
 			Vector3 newMax = att.Max.ToVector3 ( );
 			for (int i = 0; i < 3; i++) {
 				if (min [i] == 0 && max [i] == 0) {
-					min [i] = Convert.ToSingle (newMin [i]);
-					max [i] = Convert.ToSingle (newMax [i]);
+					min [i] = newMin [i];
+					max [i] = newMax [i];
 				}
 			}
 			slider = att.Slider;

@@ -153,13 +153,13 @@ public class REntryV3Range : REntryUnitFormat {
    return i == 0 ? wx[j] : i == 1 ? wy[j] : wz[j];
   }
   set {
-   float unit = LorriMex.U.IsUS ? conversionFactor : 1;
+   float factor = LorriMex.U.IsUS ? conversionFactor : 1;
    if( i == 0 ) {
-    vx[j] = value * unit;
+    vx[j] = value * factor;
    } else if( i == 1) {
-    vy[j] = value * unit;
+    vy[j] = value * factor;
    } else {
-    vz[j] = value * unit;
+    vz[j] = value * factor;
    }
   }
  }
@@ -177,8 +177,8 @@ public class REntryV3Range : REntryUnitFormat {
     // Attribute limits fill an axis only when both its limits are still zero, so limits set
     // earlier survive.
     if( min[i] == 0 && max[i] == 0 ) {
-     min[i] = attMin[i].ToFloat();
-     max[i] = attMax[i].ToFloat();
+     min[i] = attMin[i];
+     max[i] = attMax[i];
     }
    }
 

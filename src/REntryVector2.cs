@@ -37,8 +37,8 @@ public class REntryVector2 : REntryUnitFormat {
 				// Only axes whose limits are still both zero take the attribute limits, so limits
 				// set earlier (for example through serialization) survive a restart of the GUI.
 				if (min [i] == 0 && max [i] == 0) {
-					min [i] = Convert.ToSingle (newMin [i]);
-					max [i] = Convert.ToSingle (newMax [i]);
+					min [i] = newMin [i];
+					max [i] = newMax [i];
 				}
 			}
 			slider = att.Slider;

@@ -69,9 +69,9 @@ public class RSpringElement
 
         // k ends equal to the link count when element.Index is not among the neighbour links.
         int k = 0;
-        for (int[] i = Parent.Ball.Dem.Elements.GetLinkIndexes(Parent.Index);
-             k < i.Length; k++)
-            if (i[k] == element.Index)
+        for (int[] links = Parent.Ball.Dem.Elements.GetLinkIndexes(Parent.Index);
+             k < links.Length; k++)
+            if (links[k] == element.Index)
                 break;
 
         // Dem is null when the target ball has no Dem, but Parent.Ball.Dem is read anyway and must

@@ -435,7 +435,7 @@ public class RTab : MonoBehaviour
     scrollPosition = new Vector2();
 
     // Find all the FieldInfo fields whose type is a REntry subclass
-    EntryFields = this.GetType().GetFields(GetBindingFlags).Where(a => a.FieldType.IsType(typeof(REntry))).Select(a => a).ToArray();
+    EntryFields = this.GetType().GetFields(GetBindingFlags).Where(a => a.FieldType.IsType(typeof(REntry))).ToArray();
 
     foreach (FieldInfo fieldInfo in EntryFields)
     {
@@ -452,8 +452,8 @@ public class RTab : MonoBehaviour
         }
       }
     }
-    EntryUnitFormatFields = EntryFields.Where(a => a.FieldType.IsType(typeof(REntryUnitFormat))).Select(a => a).ToArray();
-    MethodFields = EntryFields.Where(a => a.FieldType.IsType(typeof(REntryMethod))).Select(a => a).ToArray();
+    EntryUnitFormatFields = EntryFields.Where(a => a.FieldType.IsType(typeof(REntryUnitFormat))).ToArray();
+    MethodFields = EntryFields.Where(a => a.FieldType.IsType(typeof(REntryMethod))).ToArray();
 
     // StartGui the REntryMethod fields
     foreach (FieldInfo fi in MethodFields)
@@ -651,7 +651,7 @@ public class RTab : MonoBehaviour
         // Width is the widest tab name plus 10 px on each side. For example, widest name 80 px
         // gives 100 px buttons, and a 1000 px screen fits 10 per row. With 23 tabs that makes 3
         // rows.
-        buttonWidth = (int)(Mathf.CeilToInt(showTabs.Select(a => a.Name.TextWidth()).Max() + padding * 2));
+        buttonWidth = Mathf.CeilToInt(showTabs.Select(a => a.Name.TextWidth()).Max() + padding * 2);
         buttonHeight = 28;
         int colN = Screen.width / buttonWidth;
         this.colN = Mathf.Min(colN, showTabs.Count);
@@ -818,9 +818,9 @@ public class RTab : MonoBehaviour
         try
         {
           scrollPosition = GUILayout.BeginScrollView(scrollPosition, false, false, GUILayout.Width(scrollWidth), GUILayout.Height(scrollHeight));
-          foreach (var fld_texturesField in EntryFields.Select(fld => new {fld, texturesField = fld.GetValue(this) as REntry}))
-            if(fld_texturesField.texturesField.CanShow())
-              fld_texturesField.texturesField.DrawGui(LabelW, EditW, UnitW);
+          foreach (REntry entry in EntryFields.Select(a => a.GetValue(this) as REntry))
+            if (entry.CanShow())
+              entry.DrawGui(LabelW, EditW, UnitW);
           GUILayout.EndScrollView();
         }
         catch (Exception x)
@@ -839,7 +839,7 @@ public class RTab : MonoBehaviour
   /// </summary>
   public virtual void Save(RSaveStream b)
   {
-    // Add the version date.  Necessary for a koan which saves previous changes to a variable.  Want to load
+    // Add the version date.  Necessary for REntry.PreviousChanges (REntryPreviousChange), which records previous names of a variable.  Want to load
     // the previous changes only up to the time of the original save.
     DateTime version = DateTime.Now;
     b += version;
@@ -1433,8 +1433,8 @@ public class RTab : MonoBehaviour
   {
     try
     {
-      return EntryFields.Select(f => new { f, e = f.GetValue(this) as REntry })
-                        .Where(a => a.e != null).Select(a => a.e.GetLabelW()).Max();
+      return EntryFields.Select(f => f.GetValue(this) as REntry)
+                        .Where(e => e != null).Select(e => e.GetLabelW()).Max();
     }
     catch (Exception x)
     {
@@ -1495,7 +1495,7 @@ public class RTab : MonoBehaviour
       if (EntryFields == null)
         return RS.Bytes;
 
-      // Add the version date.  Necessary for a koan which saves previous changes to a variable.  Want to load
+      // Add the version date.  Necessary for REntry.PreviousChanges (REntryPreviousChange), which records previous names of a variable.  Want to load
       // the previous changes only up to the time of the original save.
       DateTime version = DateTime.Now;
       RS += version;
@@ -2054,8 +2054,7 @@ public class RTab : MonoBehaviour
     var bytes = tex.EncodeToPNG();
     UnityEngine.Object.Destroy(tex);
     // Write the screenshot to the file
-    string file = filename;
-    RSaveStream RS = new RSaveStream(file);
+    RSaveStream RS = new RSaveStream(filename);
     RS.WriteBytes(bytes);
     RS.Close();
 

@@ -299,36 +299,36 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
             case ERMtDimension.DimXYZ: {
                 // k and j are rounded first to find the parities. j is then recomputed without the
                 // layer's rh offset so that it matches IndexToPosition.
-                int k = (int)((pnt.z - Min.z) / p.z).Round().Clamp(0, nk - 1);
-                int j = (int)((pnt.y - Min.y) / p.y).Round().Clamp(0, nj - 1);
+                int k = ((pnt.z - Min.z) / p.z).Round().Clamp(0, nk - 1);
+                int j = ((pnt.y - Min.y) / p.y).Round().Clamp(0, nj - 1);
                 bool jEven = (j % 2 == 0);
                 bool kEven = (k % 2 == 0);
                 bool jkEven = jEven ^ kEven;
-                int i = (int)((pnt.x - Min.x - (jkEven ? r : 0)) / p.x).Round().Clamp(0, ni - 1);
-                j = (int)((pnt.y - Min.y - (kEven ? 0 : rh)) / p.y).Round().Clamp(0, nj - 1);
+                int i = ((pnt.x - Min.x - (jkEven ? r : 0)) / p.x).Round().Clamp(0, ni - 1);
+                j = ((pnt.y - Min.y - (kEven ? 0 : rh)) / p.y).Round().Clamp(0, nj - 1);
                 int index = i + ni * (j + k * nj);
                 return index;
             }
             case ERMtDimension.DimYZ: {
-                int k = (int)((pnt.z - Min.z) / p.y).Round().Clamp(0, Size.y - 1);
+                int k = ((pnt.z - Min.z) / p.y).Round().Clamp(0, Size.y - 1);
                 bool kEven = (k % 2 == 0);
-                int j = (int)((pnt.y - Min.y - (kEven ? 0 : r)) / p.x).Round().Clamp(0, Size.x - 1);
+                int j = ((pnt.y - Min.y - (kEven ? 0 : r)) / p.x).Round().Clamp(0, Size.x - 1);
                 int index = j + k * ni;
                 return index;
             }
             case ERMtDimension.DimXZ: {
-                int k = (int)((pnt.z - Min.z) / p.y).Round().Clamp(0, Size.z - 1);
+                int k = ((pnt.z - Min.z) / p.y).Round().Clamp(0, Size.z - 1);
                 bool kEven = (k % 2 == 0);
-                int i = (int)((pnt.x - Min.x - (kEven ? 0 : r)) / p.x).Round().Clamp(0, Size.x - 1);
+                int i = ((pnt.x - Min.x - (kEven ? 0 : r)) / p.x).Round().Clamp(0, Size.x - 1);
                 int index = i + k * ni;
                 return index;
             }
             case ERMtDimension.DimXY: {
-                int j = (int)((pnt.y - Min.y) / p.y).Round().Clamp(0, Size.y - 1);
+                int j = ((pnt.y - Min.y) / p.y).Round().Clamp(0, Size.y - 1);
                 bool jEven = (j % 2 == 0);
                 // Unlike the other cases, this one uses Floor, so a point gets the column at or to
                 // its left.
-                int i = (int)((pnt.x - Min.x - (jEven ? 0 : r)) / p.x).Floor().Clamp(0, Size.x - 1);
+                int i = ((pnt.x - Min.x - (jEven ? 0 : r)) / p.x).Floor().Clamp(0, Size.x - 1);
                 int index = i + j * ni;
                 return index;
             }
@@ -412,18 +412,14 @@ public class RTetra<RTetraElement> : List<RTetraElement> {
             case ERMtDimension.DimXY:
                 size = Size.ToV2iXY;
                 pnt = Pnt.ToV2XY;
-                V3 v2 = Min;
-                min = v2.ToV2XY;
-                v2 = Max;
-                max = v2.ToV2XY;
+                min = Min.ToV2XY;
+                max = Max.ToV2XY;
                 break;
             case ERMtDimension.DimXZ:
                 size = Size.ToV2iXZ;
                 pnt = Pnt.ToV2XZ;
-                v2 = Min;
-                min = v2.ToV2XZ;
-                v2 = Max;
-                max = v2.ToV2XZ;
+                min = Min.ToV2XZ;
+                max = Max.ToV2XZ;
                 break;
             default:
                 size = Dimension == ERMtDimension.DimYZ ? Size.ToV2iXY : Size.ToV2iYZ;

@@ -330,9 +330,9 @@ public class REntryLink: REntryDropDownList
 				{
 					foreach (RTab rt in l.Items)
 					{
-						var tab = rt.EntryFields[0].GetValue(rt) as REntryString;
-						if (tab != null)
-							list.Add(tab.v);
+						var key = rt.EntryFields[0].GetValue(rt) as REntryString;
+						if (key != null)
+							list.Add(key.v);
 					}
 					return list.ToArray();
 				}

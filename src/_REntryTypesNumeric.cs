@@ -337,8 +337,7 @@ public class REntryFloatRanges: REntryUnitFormat
 	public override void ConvertToUS()
 	{
 		base.ConvertToUS();
-		float conv = conversionFactor;
-		v *= conv;
+		v *= conversionFactor;
 	}
 	public override void ConvertToSI()
 	{

@@ -390,8 +390,7 @@ public class GPU_RPS_AM_Station : RTab
 		ll *= sc;
 		// Latitude is flipped so north is drawn upward.
 		ll.y = -ll.y;
-		int spr = 10;
-		sphere = RTab.Pkg.DrawSphere(sphere, transform, ll.ToV3XY, spr, Color.yellow, 10);
+		sphere = RTab.Pkg.DrawSphere(sphere, transform, ll.ToV3XY, 10, Color.yellow, 10);
 		if (vText3D != null)
 		{
 			// Each update replaces the label rather than adding another one.
@@ -399,12 +398,11 @@ public class GPU_RPS_AM_Station : RTab
 		}
 		vText3D = new RText3D(gameObject, TextAnchor.UpperRight);
 		V3 loc = new V3(ll.x, ll.y, -0.2f);
-		string str = CallSign.v;
-		vText3D.BuildText(loc, str, 1000);
+		vText3D.BuildText(loc, CallSign.v, 1000);
 
 		if (pointLight != null) Destroy(pointLight.gameObject);
 		// Copies the parent's template light, so gpu_rps.pointLight must be assigned.
-		pointLight = (Light)Instantiate(gpu_rps.pointLight);
+		pointLight = Instantiate(gpu_rps.pointLight);
 		pointLight.type = LightType.Point;
 		pointLight.color = Color.red;
 		pointLight.intensity = 8;

@@ -233,8 +233,7 @@ public class Module_BookReader_Settings : RTab
 
             list.Add(i);
 
-            int j = s1.Length;
-            i += Mathf.Max(j, 1);
+            i += Mathf.Max(s1.Length, 1);
 		}
 		
 		if (list.Count > 0 && list[list.Count - 1] != s.Length) list.Add(s.Length);

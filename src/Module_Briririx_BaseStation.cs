@@ -47,14 +47,14 @@ public class Module_Briririx_BaseStation: RTab {
 		tw.Close();
 		
 		//Launch Xilinx
-		Process iso = new Process ();
-		iso.StartInfo.FileName = "D:\\Xilinx\\13.1\\ISE_DS\\ISE\\bin\\nt64\\impact.exe";
-		iso.StartInfo.UseShellExecute = true ;
-		iso.StartInfo.CreateNoWindow = false ;
-		iso.Start ();
+		Process process = new Process ();
+		process.StartInfo.FileName = "D:\\Xilinx\\13.1\\ISE_DS\\ISE\\bin\\nt64\\impact.exe";
+		process.StartInfo.UseShellExecute = true ;
+		process.StartInfo.CreateNoWindow = false ;
+		process.Start ();
 		// Blocks the editor until iMPACT exits.
-		iso.WaitForExit () ;
-		iso.Dispose () ;
+		process.WaitForExit () ;
+		process.Dispose () ;
 	}
 	#endregion
 	
@@ -64,13 +64,13 @@ public class Module_Briririx_BaseStation: RTab {
 	       ERAtt.Description,"Open help file for programming FPGA")]
 	public REntryMethod Method_OpenFpgaHelp;
 	public void OpenFpgaHelp(){
-		Process iso = new Process ();
-		iso.StartInfo.FileName = RFile.WorkPath + "Projects\\Evaluation board setup.pptx";
-		iso.StartInfo.UseShellExecute = true ;
-		iso.StartInfo.CreateNoWindow = false ;
-		iso.Start () ;
-		iso.WaitForExit () ;
-		iso.Dispose () ;
+		Process process = new Process ();
+		process.StartInfo.FileName = RFile.WorkPath + "Projects\\Evaluation board setup.pptx";
+		process.StartInfo.UseShellExecute = true ;
+		process.StartInfo.CreateNoWindow = false ;
+		process.Start () ;
+		process.WaitForExit () ;
+		process.Dispose () ;
 	}
 	#endregion
 	
@@ -468,7 +468,7 @@ public class Module_Briririx_BaseStation: RTab {
 	
 	int debugI = 0;
 	private void Debug(string s){
-		RWriteStream stream = new RWriteStream((string)RFile.WorkPath + "Debug " + (debugI++).ToString("00") + ".txt");
+		RWriteStream stream = new RWriteStream(RFile.WorkPath + "Debug " + (debugI++).ToString("00") + ".txt");
 		stream += s;
 		stream.Close();
 	}

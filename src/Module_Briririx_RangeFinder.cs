@@ -122,7 +122,7 @@ public class Module_Briririx_RangeFinder : RTab
         else if (entry == PhaseN)
         {
             float c = TimeBin_ns / 1e9f;
-            PhaseShift.w = (float)(c * AirLightSpeed_ft_per_sec / PhaseN);
+            PhaseShift.w = c * AirLightSpeed_ft_per_sec / PhaseN;
 
             string ft_in = ToFtInch(PhaseShift);
             AppendFtInch(PhaseN, ",  {D}Phase = ", ft_in);

@@ -30,7 +30,7 @@ public class Module_Briririx_TapeMeasure : RTab
 	/// Spacing of the 8 sweep frequencies across the 10 MHz band: 10/7 ≈ 1.4286 MHz, so index 7
 	/// lands on 911 + 7 × 10/7 = 921 MHz.
 	/// </summary>
-	const float dFreq = 10f / 7;
+	const float dFreq = freqRange / (FreqN - 1);
 
 	///////////////////////////////////////////////
 
@@ -311,7 +311,7 @@ public class Module_Briririx_TapeMeasure : RTab
 
 				// Tuning word relative to the 700 MHz clock: 911 MHz gives (211 / 700) × 2^32 ≈
 				// 1.2946e9.
-				profile.FrequencyTuningWord.v = ((float)((freq-freq_clk)/freq_clk*(float)( 1L << 32 ))).ToUInt();
+				profile.FrequencyTuningWord.v = ((freq-freq_clk)/freq_clk*(float)( 1L << 32 )).ToUInt();
 
 				float ph = ( i % 4 * 90f ).ToRad();
 
@@ -463,7 +463,7 @@ public class Module_Briririx_TapeMeasure : RTab
 
 	public Module_Briririx_TapeMeasure_Dist_Pow Avg( int i )
 	{
-		return (Module_Briririx_TapeMeasure_Dist_Pow)(object)MovingAvg[ i ];
+		return (Module_Briririx_TapeMeasure_Dist_Pow)MovingAvg[ i ];
 	}
 
 	/// <summary>
@@ -614,9 +614,7 @@ public class Module_Briririx_TapeMeasure : RTab
 		{
 			for( int j = 0; j < FreqN * 2; j++ )
 			{
-				var wfj = Waveforms[ j ];
-
-				ws.WriteTab( wfj.IQ[ i ] );
+				ws.WriteTab( Waveforms[ j ].IQ[ i ] );
 			}
 
 			var iq3 = V2.zero;

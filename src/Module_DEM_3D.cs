@@ -302,8 +302,7 @@ public class Module_DEM_3D : RTab
 		Elements.SetMinMaxResolution(min, max, Resolution);
 		for (int index = 0; index < Elements.ElementN; index++)
 		{
-			var position = Elements.IndexToPosition(index);
-			AddNewElement(position);
+			AddNewElement(Elements.IndexToPosition(index));
 		}
 		// Links are built only after every element exists, because GetElementAt must resolve
 		// forward indexes to elements already in the list. A negative index means there is no
@@ -352,7 +351,7 @@ public class Module_DEM_3D : RTab
 		var R = Elements.Resolution / 2;
 		// Sphere volume 4/3·π·R³ scaled by 1.35, the same factor as the Element Radius slider
 		// maximum. With Resolution 1, R=0.5 and the volume is about 0.707.
-		var Area = 4 * R.Cube() * Mathf.PI / 3 * 1.35f;
+		var volume = 4 * R.Cube() * Mathf.PI / 3 * 1.35f;
 		var index = Elements.GetNearestIndex(position);
 		var element = new RTetraElement()
 		{
@@ -373,7 +372,7 @@ public class Module_DEM_3D : RTab
 					Elements = this.Elements,
 					Stiffness = (Material.Modulus.v.Middle) * (U.IsUS ? 144 : 1) * Mathf.PI * R / 4,
 					TensionStrength = Material.TensileStrength.vx.Middle * (U.IsUS ? 144 : 1) * Mathf.PI * R.Sqr(),
-					Mass = (Material.UnitWeight.v.Middle) * Area / (32.174f * U.ft),
+					Mass = (Material.UnitWeight.v.Middle) * volume / (32.174f * U.ft),
 					VelocityConstraint = new V3i(1),
 					AngularVelocityConstraint = new V3i(1),
 					Restitution = (float)Material.Restitution

@@ -140,8 +140,7 @@ public class Module_Rockery_Bishop : RTab
 
 		for(int i = 0; i < Elements.ElementN; i++)
 		{
-			V3 c = Elements.IndexToPosition(i);
-			AddNewElement(c);
+			AddNewElement(Elements.IndexToPosition(i));
 		}
 		Elements.BuildMesh2D();
 
@@ -538,10 +537,10 @@ public class Module_Rockery_Bishop : RTab
 	public float GetFailureRadiusX(V2 center, float radius, float x, float y)
 	{
 		float r2 = (radius * radius);
-		float dx2 = RMath.Sqr(center.y - y);
-		if(r2 > dx2)
+		float dy2 = RMath.Sqr(center.y - y);
+		if(r2 > dy2)
 		{
-			float dx = RMath.Sqrt(r2 - dx2);
+			float dx = RMath.Sqrt(r2 - dy2);
 			if(x > center.x)
 				return center.x + dx;
 			else
@@ -800,7 +799,7 @@ public class Module_Rockery_Bishop : RTab
 			// Bishop's method: the resisting sum depends on fs itself, so it is iterated from a
 			// start of 5 until two successive values agree within 0.01, or 1000 passes run out.
 			float T = s.Q;
-			float seismicFailure_1 = s.SliceFailureAngleSin;
+			float sinA = s.SliceFailureAngleSin;
 			if(UseSeismic)
 			{
 				float Kh = (float)Rockery.Input.Seismics.Kh;
@@ -809,13 +808,13 @@ public class Module_Rockery_Bishop : RTab
 				// R is half the slice's mid height from failure line to top, used as the lever of
 				// the horizontal seismic force relative to the radius.
 				float R = (s.MidTop.y - s.MidFailure.y) / 2;
-				float seismicR_2 = RMath.CosDeg(s.SliceFailureAngle) - (R / r);
-				float seismicFailure = (W * (1 - Kv) + T) * seismicFailure_1 + (W * Kh * seismicR_2);
+				float leverArm = RMath.CosDeg(s.SliceFailureAngle) - (R / r);
+				float seismicFailure = (W * (1 - Kv) + T) * sinA + (W * Kh * leverArm);
 				WR += seismicFailure;
 			}
 			else
 			{
-				float staticFailure = (W + T) * seismicFailure_1;
+				float staticFailure = (W + T) * sinA;
 				WR += staticFailure;
 			}
 		}

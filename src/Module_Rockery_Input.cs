@@ -190,9 +190,7 @@ public class Module_Rockery_Input: RTab{
 			// The Coulomb active coefficient uses the wall back angle psi, the wall friction delta
 			// and the backslope beta. The denominator term is squared, so Ka > 0 as long as the
 			// square-root argument stays non-negative.
-			float ans = Coefficients.Ka.w = cos2w/(cosd2a*cos_delta_p2a*numerator.Sqr());
-			
-			float Ka = ans;
+			float Ka = Coefficients.Ka.w = cos2w/(cosd2a*cos_delta_p2a*numerator.Sqr());
 			
 			float gammaS = Soil.GammaS.w;
 			float qs = Geometry.qs.w;
@@ -512,10 +510,10 @@ public class Module_Rockery_Input: RTab{
 		Vector3[] mesh_vertices = Rockery.WallMesh.vertices;
 		
 		float meshdepth = -0.15f;
-		mesh_vertices[ 0] = (V3)new V3(0, 0, meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(Geometry.H/ Geometry.FaceRatio, Geometry.H*1.05f, meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(Geometry.B, Geometry.H*1.05f, meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(Geometry.B, 0, meshdepth);
+		mesh_vertices[ 0] = new V3(0, 0, meshdepth);
+		mesh_vertices[ 1] = new V3(Geometry.H/ Geometry.FaceRatio, Geometry.H*1.05f, meshdepth);
+		mesh_vertices[ 2] = new V3(Geometry.B, Geometry.H*1.05f, meshdepth);
+		mesh_vertices[ 3] = new V3(Geometry.B, 0, meshdepth);
 		
 		Rockery.WallMesh.vertices = mesh_vertices;
 		Rockery.WallMesh.RecalculateBounds();
@@ -523,10 +521,10 @@ public class Module_Rockery_Input: RTab{
 		mesh_vertices = Rockery.BackdrainMesh.vertices;
 		
 		meshdepth = -0.04f;
-		mesh_vertices[ 0] = (V3)new V3(Geometry.B - 0.2f, 0, meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(Geometry.B - 0.2f, Geometry.H, meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(Geometry.B + 0.3f + Geometry.H/ Geometry.BackcutRatio, Geometry.H, meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(Geometry.B + 0.3f, 0, meshdepth);
+		mesh_vertices[ 0] = new V3(Geometry.B - 0.2f, 0, meshdepth);
+		mesh_vertices[ 1] = new V3(Geometry.B - 0.2f, Geometry.H, meshdepth);
+		mesh_vertices[ 2] = new V3(Geometry.B + 0.3f + Geometry.H/ Geometry.BackcutRatio, Geometry.H, meshdepth);
+		mesh_vertices[ 3] = new V3(Geometry.B + 0.3f, 0, meshdepth);
 		
 		Rockery.BackdrainMesh.vertices = mesh_vertices;
 		Rockery.BackdrainMesh.RecalculateBounds();
@@ -534,10 +532,10 @@ public class Module_Rockery_Input: RTab{
 		
 		mesh_vertices = Rockery.DownslopeMesh.vertices;
 		
-		mesh_vertices[ 0] = (V3)new V3(-0.6f, 0, meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(-0.6f, Geometry.D, meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(0.4f, Geometry.D, meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(0.4f, 0, meshdepth);
+		mesh_vertices[ 0] = new V3(-0.6f, 0, meshdepth);
+		mesh_vertices[ 1] = new V3(-0.6f, Geometry.D, meshdepth);
+		mesh_vertices[ 2] = new V3(0.4f, Geometry.D, meshdepth);
+		mesh_vertices[ 3] = new V3(0.4f, 0, meshdepth);
 		
 		Rockery.DownslopeMesh.vertices = mesh_vertices;
 		Rockery.DownslopeMesh.RecalculateBounds();
@@ -586,8 +584,8 @@ public class Module_Rockery_Input: RTab{
 			
 			mesh_vertices[ i*2].z = mesh_vertices[ i*2 + 1].z = meshdepth;
 			
-			uv[ i*2] = (V2)(bottom * 3);
-			uv[ i*2 +1] = (V2)(top * 3);
+			uv[ i*2] = bottom * 3;
+			uv[ i*2 +1] = top * 3;
 		}
 		
 		Rockery.BackslopeMesh.vertices = mesh_vertices;
@@ -630,10 +628,10 @@ public class Module_Rockery_Input: RTab{
 		mesh_vertices = Rockery.ArrowMesh_B0.vertices;
 		
 		float x = 0.2f;
-		mesh_vertices[ 0] = (V3)new V3(0, -0.2f, meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(0, 0, meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(x, 0, meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(x, -0.2f, meshdepth);
+		mesh_vertices[ 0] = new V3(0, -0.2f, meshdepth);
+		mesh_vertices[ 1] = new V3(0, 0, meshdepth);
+		mesh_vertices[ 2] = new V3(x, 0, meshdepth);
+		mesh_vertices[ 3] = new V3(x, -0.2f, meshdepth);
 		
 		Rockery.ArrowMesh_B0.vertices = mesh_vertices;
 		Rockery.ArrowMesh_B0.RecalculateBounds();
@@ -652,10 +650,10 @@ public class Module_Rockery_Input: RTab{
 		mesh_vertices = Rockery.ArrowMesh_B1.vertices;
 		
 		x = 0.2f;
-		mesh_vertices[ 0] = (V3)new V3(Geometry.B - x, -0.2f, meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(Geometry.B - x, 0, meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(Geometry.B, 0, meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(Geometry.B, -0.2f, meshdepth);
+		mesh_vertices[ 0] = new V3(Geometry.B - x, -0.2f, meshdepth);
+		mesh_vertices[ 1] = new V3(Geometry.B - x, 0, meshdepth);
+		mesh_vertices[ 2] = new V3(Geometry.B, 0, meshdepth);
+		mesh_vertices[ 3] = new V3(Geometry.B, -0.2f, meshdepth);
 		
 		Rockery.ArrowMesh_B1.vertices = mesh_vertices;
 		Rockery.ArrowMesh_B1.RecalculateBounds();
@@ -674,10 +672,10 @@ public class Module_Rockery_Input: RTab{
 		mesh_vertices = Rockery.ArrowMesh_D0.vertices;
 		
 		x = 0.1f;
-		mesh_vertices[ 0] = (V3)new V3(-0.8f, 0, meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(-0.8f, Mathf.Min( (float)Geometry.D, 0.2f), meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(-0.6f, Mathf.Min( (float)Geometry.D, 0.2f), meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(-0.6f, 0, meshdepth);
+		mesh_vertices[ 0] = new V3(-0.8f, 0, meshdepth);
+		mesh_vertices[ 1] = new V3(-0.8f, Mathf.Min( (float)Geometry.D, 0.2f), meshdepth);
+		mesh_vertices[ 2] = new V3(-0.6f, Mathf.Min( (float)Geometry.D, 0.2f), meshdepth);
+		mesh_vertices[ 3] = new V3(-0.6f, 0, meshdepth);
 		
 		Rockery.ArrowMesh_D0.vertices = mesh_vertices;
 		Rockery.ArrowMesh_D0.RecalculateBounds();
@@ -696,10 +694,10 @@ public class Module_Rockery_Input: RTab{
 		mesh_vertices = Rockery.ArrowMesh_D1.vertices;
 		
 		x = 0.1f;
-		mesh_vertices[ 0] = (V3)new V3(-0.8f, Mathf.Max( 0, (float)Geometry.D - 0.2f), meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(-0.8f, Geometry.D, meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(-0.6f, Geometry.D, meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(-0.6f, Mathf.Max( 0, (float)Geometry.D - 0.2f), meshdepth);
+		mesh_vertices[ 0] = new V3(-0.8f, Mathf.Max( 0, (float)Geometry.D - 0.2f), meshdepth);
+		mesh_vertices[ 1] = new V3(-0.8f, Geometry.D, meshdepth);
+		mesh_vertices[ 2] = new V3(-0.6f, Geometry.D, meshdepth);
+		mesh_vertices[ 3] = new V3(-0.6f, Mathf.Max( 0, (float)Geometry.D - 0.2f), meshdepth);
 		
 		Rockery.ArrowMesh_D1.vertices = mesh_vertices;
 		Rockery.ArrowMesh_D1.RecalculateBounds();
@@ -718,10 +716,10 @@ public class Module_Rockery_Input: RTab{
 		mesh_vertices = Rockery.ArrowMesh_H0.vertices;
 		
 		x = 0.1f;
-		mesh_vertices[ 0] = (V3)new V3(-0.8f, Geometry.D, meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(-0.8f, Geometry.D + (float)Geometry.Hr/2 - 0.2f, meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(-0.6f, Geometry.D + (float)Geometry.Hr/2 - 0.2f, meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(-0.6f, Geometry.D , meshdepth);
+		mesh_vertices[ 0] = new V3(-0.8f, Geometry.D, meshdepth);
+		mesh_vertices[ 1] = new V3(-0.8f, Geometry.D + (float)Geometry.Hr/2 - 0.2f, meshdepth);
+		mesh_vertices[ 2] = new V3(-0.6f, Geometry.D + (float)Geometry.Hr/2 - 0.2f, meshdepth);
+		mesh_vertices[ 3] = new V3(-0.6f, Geometry.D , meshdepth);
 		
 		Rockery.ArrowMesh_H0.vertices = mesh_vertices;
 		Rockery.ArrowMesh_H0.RecalculateBounds();
@@ -742,10 +740,10 @@ public class Module_Rockery_Input: RTab{
 		
 		mesh_vertices = Rockery.ArrowMesh_H1.vertices;
 		
-		mesh_vertices[ 0] = (V3)new V3(-0.8f, Geometry.H - (float)Geometry.Hr/2 + 0.2f, meshdepth);
-		mesh_vertices[ 1] = (V3)new V3(-0.8f, Geometry.H, meshdepth);
-		mesh_vertices[ 2] = (V3)new V3(Geometry.B, Geometry.H, meshdepth);
-		mesh_vertices[ 3] = (V3)new V3(Geometry.B, Geometry.H - (float)Geometry.Hr/2 + 0.2f, meshdepth);
+		mesh_vertices[ 0] = new V3(-0.8f, Geometry.H - (float)Geometry.Hr/2 + 0.2f, meshdepth);
+		mesh_vertices[ 1] = new V3(-0.8f, Geometry.H, meshdepth);
+		mesh_vertices[ 2] = new V3(Geometry.B, Geometry.H, meshdepth);
+		mesh_vertices[ 3] = new V3(Geometry.B, Geometry.H - (float)Geometry.Hr/2 + 0.2f, meshdepth);
 		
 		Rockery.ArrowMesh_H1.vertices = mesh_vertices;
 		Rockery.ArrowMesh_H1.RecalculateBounds();

@@ -242,7 +242,7 @@ public class Module_Truck_View : RTab
 			// gives 8, and 0.625 gives 0.
 			PointLight.GetComponent<Light>().intensity = ((((Scale - 0.25f) / 0.75f) - 0.5f).Abs() * 2) * 8;
 			// Mirrors Scale within 0.25..1 so the second transceiver flashes opposite the first,
-			// then line 392 restores it.
+			// then the same assignment after the second transceiver restores it.
 			Scale = 1 - (Scale - 0.25f);
 			TRs[1].GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1.5f - Scale / 2, .4f - Scale * .5f));
 			TRs[1].GetComponent<Renderer>().material.SetTextureScale("_MainTex", new Vector2(Scale, Scale));

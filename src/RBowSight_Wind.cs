@@ -103,8 +103,7 @@ public class RBowSight_Wind : RTab
 			// Only the sideways part of the wind counts, via the sine of the sock's yaw. The
 			// constant converts metres to feet, giving feet per second only if the stored speed is
 			// in metres per second.
-			float wind_fps = sin * WindSpeed.w * 3.28084f;
-			return wind_fps;
+			return sin * WindSpeed.w * 3.28084f;
 		}
 	}
 

@@ -625,7 +625,7 @@ public class RChronograph : RTab
 
 			Ray ray = camera.ScreenPointToRay(mousePos);
 			RaycastHit hit;
-			bool hitSomething = Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 9);
+			bool hitSomething = Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << RPackage.panelLayer);
 			V2 hitPos = hitSomething ? new V2 (hit.point.x, hit.point.y) : V2.Empty;
 
 			if (GUIUtility.hotControl == 0 && hitSomething)

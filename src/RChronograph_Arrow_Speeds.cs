@@ -124,7 +124,7 @@ public class RChronograph_Arrow_Speeds : RTab
 		// are skipped. Existing rows are reused in order, and missing ones are appended.
 		for (int dist = 0; dist <=100; dist+=10) {
 			if (dist != 10 && dist != 70 && dist != 90) {
-				RChronograph_Arrow_Speed speed = distSpeedSaved < speeds.Items.Count ? (RChronograph_Arrow_Speed)speeds.Items [distSpeedSaved] : speeds.AppendNewRowItem ((RTab)item.ArrowSpeeds) as RChronograph_Arrow_Speed;
+				RChronograph_Arrow_Speed speed = distSpeedSaved < speeds.Items.Count ? (RChronograph_Arrow_Speed)speeds.Items [distSpeedSaved] : speeds.AppendNewRowItem (item.ArrowSpeeds) as RChronograph_Arrow_Speed;
 				
 				speed.Distance.v = dist;
 				// The speed is clamped to at least 1, so the flight-time division below never

@@ -61,7 +61,7 @@ public class RChronograph_Arrow_Tab : RTab
 					ArrowItem = Chronograph_Arrow_Item as RChronograph_Arrow_Item;
 				}
 				if (ArrowItem) {
-					arrowItem = (RChronograph_Arrow_Item)Instantiate ((MonoBehaviour)ArrowItem as RChronograph_Arrow_Item);
+					arrowItem = Instantiate (ArrowItem);
 					arrowItem.transform.parent = transform;
 					arrowItem.name = (string)arrow.ArrowName;
 				} else {

@@ -136,9 +136,7 @@ public class RChronograph_Distance : RTab {
 						// This is the inverse of SetDistance: y 2.461576 maps to 20 and minYpos
 						// maps to 0. The value is written to Distance.v directly, so it skips
 						// SetDistance.
-						float dec1 = (dec - minYpos) / (2.461576f - minYpos) * 20f;
-
-						Distance.v = dec1;
+						Distance.v = (dec - minYpos) / (2.461576f - minYpos) * 20f;
 
 					}
 				}

@@ -26,7 +26,7 @@ public class RChronograph_Settings : RTab
     /// <summary>
     /// Parses the chosen list item on every read. "10" gives 10.0 seconds.
     /// </summary>
-    public float delay { get { return (float)Delay.GetVString().ToFloat(); } }
+    public float delay { get { return Delay.GetVString().ToFloat(); } }
 
     [HideInInspector]
     [RAtt(ERAtt.Name, "Duration, s"),
@@ -64,7 +64,7 @@ public class RChronograph_Settings : RTab
     /// Number of samples for one signal at 44100 samples per second. A 2-second duration gives
     /// 88200, and 4 seconds gives 176400.
     /// </summary>
-    public int SmpN { get { return (int)(44100*duration); } }
+    public int SmpN { get { return 44100 * duration; } }
     public int WindowSize = 64;
 
     [HideInInspector]

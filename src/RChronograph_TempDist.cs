@@ -71,8 +71,7 @@ public class RChronograph_TempDist : RTab
                         TempFluidPlane.transform.localScale = new V3(TempFluidPlane.transform.localScale.x,
                                                                     TempFluidPlane.transform.localScale.y,
                                                                     (max - min) / (0.8423741f - min) * 0.4620817f);
-                        float t = (max - min) / (0.8423741f - min) * 56f - 40f;
-                        Temperature.w = t;
+                        Temperature.w = (max - min) / (0.8423741f - min) * 56f - 40f;
                     }
                     else if ((hit.point.x - DistFluidPlane.transform.position.x).Abs() < 1f)
                     {
@@ -87,8 +86,7 @@ public class RChronograph_TempDist : RTab
                                                                     (max - min) / (2.461576f - min) * 0.163525f);
                         // The free end at 2.461576 gives 20. The clamped low end at -4.085375
                         // gives about 99.5.
-                        float t = (max - min) / (2.461576f - min) * 20f;
-                        Distance.v = t;
+                        Distance.v = (max - min) / (2.461576f - min) * 20f;
                     }
                 }
             }

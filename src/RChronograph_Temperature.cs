@@ -233,8 +233,7 @@ public class RChronograph_Temperature : RTab
                                                                     (max - min) / (0.8423741f - min) * 0.4620817f);
                         // The inverse of the mapping in SetTemperature. A hit at the top gives 16,
                         // and a hit at the base gives -40.
-                        float t = (max - min) / (0.8423741f - min) * 56f - 40f;
-                        Temperature.w = t;
+                        Temperature.w = (max - min) / (0.8423741f - min) * 56f - 40f;
                     }
                 }
             }

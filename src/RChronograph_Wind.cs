@@ -25,8 +25,7 @@ public class RChronograph_Wind : RTab
             V3 angles = Sock.transform.localEulerAngles;
             float A = angles.y;
             float sinA = A.SinDeg();
-            float win = sinA * WindSpeed.w * 3.28084f;
-            return win;
+            return sinA * WindSpeed.w * 3.28084f;
         }
     }
 

@@ -16,6 +16,6 @@ public class REthernet {
 	netsh.StartInfo.Arguments = args;
 	netsh.Start();
 	netsh.WaitForExit();
-	((System.ComponentModel.Component)netsh).Dispose();
+	netsh.Dispose();
  }
 }

@@ -177,7 +177,7 @@ public class RMic_FreqAmp : RTab
       Ray mr = mc.ScreenPointToRay(mp);
       RaycastHit hit;
       // Only layer 9 is hit, which is the layer the plot plane is expected to be on.
-      bool isHit = Physics.Raycast(mr, out hit, float.PositiveInfinity, 1 << 9);
+      bool isHit = Physics.Raycast(mr, out hit, float.PositiveInfinity, 1 << RPackage.panelLayer);
       V2 pp = isHit ? new V2(hit.point.x, hit.point.y) : V2.Empty;
       // The status shows the plot coordinates only when no GUI control is being dragged.
       if((GUIUtility.hotControl == 0) && isHit)

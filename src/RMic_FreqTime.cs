@@ -142,7 +142,7 @@ public class RMic_FreqTime : RTab
       mp.y = mc.pixelHeight - mp.y;
       Ray mr = mc.ScreenPointToRay(mp);
       RaycastHit hit;
-      bool isHit = Physics.Raycast(mr, out hit, float.PositiveInfinity, 1 << 9);
+      bool isHit = Physics.Raycast(mr, out hit, float.PositiveInfinity, 1 << RPackage.panelLayer);
       V2 pp = isHit ? new V2(hit.point.x, hit.point.y) : V2.Empty;
       if((GUIUtility.hotControl == 0) && isHit)
       {

@@ -207,8 +207,7 @@ public class RMic_Settings : RTab
       var pos = e.mousePosition; pos.y = camera.pixelHeight - pos.y;
       var ray = camera.ScreenPointToRay(pos);
       RaycastHit hit;
-      // Mask 512 is bit 9, so only colliders on layer 9 are hit.
-      bool bHit = Physics.Raycast(ray, out hit, Mathf.Infinity, 512);
+      bool bHit = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << RPackage.panelLayer);
       V2 v = bHit ? new V2(hit.point.x, hit.point.y) : V2.Empty;
       // The status line shows plot-value coordinates only while no control is active and the hit
       // lies inside the axis rectangle.

@@ -67,7 +67,7 @@ public class RMic_SignalBase : RTab
       var pos = e.mousePosition; pos.y = camera.pixelHeight - pos.y;
       var ray = camera.ScreenPointToRay(pos);
       RaycastHit hit;
-      bool bHit = Physics.Raycast(ray, out hit, Mathf.Infinity, 512);
+      bool bHit = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << RPackage.panelLayer);
       V2 v = bHit ? new V2(hit.point.x, hit.point.y) : V2.Empty;
       if (GUIUtility.hotControl == 0 && bHit) RBase.Status(v.Inside(Axes.minw.ToV2XY, Axes.maxw.ToV2XY) ? Axes.ToLocalXY(v).ToString() : string.Empty);
     }

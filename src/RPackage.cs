@@ -616,7 +616,7 @@ public class RPackage : RTab
     }
     V3 v = (p2 + p1) / 2f;
     if (gameObject == null) {
-      gameObject = UnityEngine.Object.Instantiate(This.Cylinder) as GameObject;
+      gameObject = UnityEngine.Object.Instantiate(This.Cylinder);
       gameObject.name = "Line";
     }
     gameObject.transform.parent = parent;
@@ -635,7 +635,7 @@ public class RPackage : RTab
     }
     V3 v = (p2 + p1) / 2f;
     if (gameObject == null) {
-      gameObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
+      gameObject = UnityEngine.Object.Instantiate(prefab);
     }
     gameObject.transform.parent = parent;
     float distance = p1.Distance(p2);
@@ -651,7 +651,7 @@ public class RPackage : RTab
   }
   public static GameObject DrawArrow(GameObject gameObject, Transform parent, V3 p0, V3 p1) {
     if (gameObject == null) {
-      gameObject = UnityEngine.Object.Instantiate(This.Arrow2) as GameObject;
+      gameObject = UnityEngine.Object.Instantiate(This.Arrow2);
     }
     gameObject.transform.parent = parent;
     gameObject = gameObject.MoveArrowTo(p0, p1).Active(true);
@@ -659,7 +659,7 @@ public class RPackage : RTab
   }
   public GameObject DrawSphere(GameObject gameObject, Transform parent, V3 c, float r, Color color, int layer) {
     if (gameObject == null) {
-      gameObject = UnityEngine.Object.Instantiate(This.Sphere) as GameObject;
+      gameObject = UnityEngine.Object.Instantiate(This.Sphere);
       gameObject.name = "Sphere";
     }
     gameObject.transform.parent = parent;
@@ -758,16 +758,16 @@ public class RPackage : RTab
     if (RTab.Pkg.UseLocalFiles) {
       if (filename.IsNotEmpty()) {
         RSaveStream saveStream = new RSaveStream(filename);
-        int num = maxPacketSize;
-        long num1 = bytes.Length;
-        byte[] numArray = new byte[num];
-        long num2 = (long)0;
-        while (num2 < num1) {
-          int num3 = (int)(num1 - num2 < (long)num ? num1 - num2 : (long)num);
-          Array.Copy(bytes, num2, numArray, (long)0, (long)num3);
-          saveStream.stream.Write(numArray, 0, num3);
+        int packetSize = maxPacketSize;
+        long length = bytes.Length;
+        byte[] packet = new byte[packetSize];
+        long offset = (long)0;
+        while (offset < length) {
+          int count = (int)(length - offset < (long)packetSize ? length - offset : (long)packetSize);
+          Array.Copy(bytes, offset, packet, (long)0, (long)count);
+          saveStream.stream.Write(packet, 0, count);
           saveStream.stream.Flush();
-          num2 += (long)num;
+          offset += (long)packetSize;
         }
         saveStream.Close();
       }
@@ -777,20 +777,20 @@ public class RPackage : RTab
         if (RTab.Pkg.tcp.IsConnected) {
           if (RTab.Pkg.tcp.IsValidKey) {
             if (RTab.Pkg.tcp.ProjectCombo.v.IsNotEmpty()) {
-              int num = maxPacketSize;
-              long num1 = bytes.Length;
+              int packetSize = maxPacketSize;
+              long length = bytes.Length;
               RTab.Pkg.tcp.w += "SendFile";
               RTab.Pkg.tcp.w += filename;
-              RTab.Pkg.tcp.w += (long)num1;
+              RTab.Pkg.tcp.w += length;
               RTab.Pkg.tcp.w.stream.Flush();
-              byte[] numArray = new byte[num];
-              long num2 = (long)0;
-              while (num2 < num1) {
-                int num3 = (int)(num1 - num2 < (long)num ? num1 - num2 : (long)num);
-                Array.Copy(bytes, num2, numArray, (long)0, (long)num3);
-                RTab.Pkg.tcp.w.stream.Write(numArray, 0, num3);
+              byte[] packet = new byte[packetSize];
+              long offset = (long)0;
+              while (offset < length) {
+                int count = (int)(length - offset < (long)packetSize ? length - offset : (long)packetSize);
+                Array.Copy(bytes, offset, packet, (long)0, (long)count);
+                RTab.Pkg.tcp.w.stream.Write(packet, 0, count);
                 RTab.Pkg.tcp.w.stream.Flush();
-                num2 += (long)num;
+                offset += (long)packetSize;
               }
             }
           }
@@ -832,8 +832,7 @@ public static void RotateMainCamera(float x, float y, float a) {
         sb.Append(o.ToString() + (i < (N - 1) ? "\n" : string.Empty));
       }
     }
-    string s1 = sb.ToString();
-    RBase.Write(s1);
+    RBase.Write(sb.ToString());
   }
 }
 [RPC] public void RPC_RunMethod(string s) {
@@ -848,8 +847,7 @@ public static void RotateMainCamera(float x, float y, float a) {
         sb.Append(o.ToString() + (i < (N - 1) ? "\n" : string.Empty));
       }
     }
-    string s1 = sb.ToString();
-    RBase.Write(s1);
+    RBase.Write(sb.ToString());
   }
 }
   public void RunRPC(string RPC_MethodName, RPCMode rpcMode, params object[] items) {

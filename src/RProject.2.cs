@@ -639,7 +639,7 @@ public class Surface_Points : RTab
 			Camera cam = RTab.Pkg.mainCamera.GetComponent<Camera>();
 			Event e = RTab.Pkg.currentEvent;
 			Vector2 mousePos = e.mousePosition;
-			int layer = 8;
+			int layer = RPackage.terrainLayer;
 			// GUI event coordinates have y growing downward while ScreenPointToRay expects y
 			// growing upward, so y is flipped against the camera's pixel height.
 			mousePos.y = cam.pixelHeight - mousePos.y;

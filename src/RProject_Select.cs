@@ -660,8 +660,7 @@ public class RProject_Select : RTab
     public void GetProjects()
     {
         RFile.workPath = RFile.ExePath + packageStr + "/";
-        string path = RFile.workPath;
-        GetProjects(path, "Pkg_Project.settings");
+        GetProjects(RFile.workPath, "Pkg_Project.settings");
 
         RebuildGui = true;
         ParentTab.RebuildGui = true;
@@ -674,8 +673,7 @@ public class RProject_Select : RTab
     public void GetArchives()
     {
         RFile.workPath = RFile.ExePath + packageStr + "/";
-        string path = RFile.workPath;
-        GetArchives(path, "~Pkg_Project.settings");
+        GetArchives(RFile.workPath, "~Pkg_Project.settings");
 
         RebuildGui = true;
         ParentTab.RebuildGui = true;
@@ -908,20 +906,20 @@ public class RProject_Select : RTab
     {
         get
         {
-            RSaveStream r = new RSaveStream();
-            if (EntryFields == null) return r.Bytes;
+            RSaveStream s = new RSaveStream();
+            if (EntryFields == null) return s.Bytes;
             DateTime t = DateTime.Now;
-            r += t;
+            s += t;
             foreach (System.Reflection.FieldInfo f in EntryFields)
             {
                 REntry e = f.GetValue(this) as REntry;
                 if (e != null)
-                    e.Save(f, r);
+                    e.Save(f, s);
             }
-            r += (string)null;
-            byte[] b = r.Bytes;
-            r.Close();
-            r = null;
+            s += (string)null;
+            byte[] b = s.Bytes;
+            s.Close();
+            s = null;
             return b;
         }
         set

@@ -72,7 +72,7 @@ public class RProximity : RTab
       DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
       // Timestamp is in seconds since the Unix epoch; times 1e7 converts it to 100 ns ticks, for
       // example 1.5 s gives 15,000,000 ticks past the epoch.
-      DateTime gpsTime = new System.DateTime((long)((double)loc.lastData.timestamp * 1e7) + epochStart.Ticks);
+      DateTime gpsTime = new System.DateTime((long)(loc.lastData.timestamp * 1e7) + epochStart.Ticks);
       DateTime systemTime = System.DateTime.UtcNow;
       // Shown as the age of the last fix relative to UTC now, not the fix time itself.
       TimeSpan difference = systemTime - gpsTime;

@@ -36,7 +36,7 @@ public class RSE_CameraRotator : MonoBehaviour
         var them = me.parent;
         // There is no null check here. A camera with no parent, or a parent without
         // RSE_CameraWalker, fails on the first frame.
-        cameraWalker = (RSE_CameraWalker)them.GetComponent<RSE_CameraWalker> ();
+        cameraWalker = them.GetComponent<RSE_CameraWalker> ();
         _animation = them.GetComponent<Animation> ();
     }
 
@@ -137,7 +137,7 @@ public class RSE_CameraRotator : MonoBehaviour
 			// parent's origin.
 			Rigidbody bulletx = Instantiate (bullet, 
                                                        them.position + fireDirection + V3.YAxis * .5f,
-			                                       me.rotation) as Rigidbody;
+			                                       me.rotation);
 			bulletx.name = "bullet";
 
 			// This keeps the bullet from hitting the shooter. It needs a Collider on the root

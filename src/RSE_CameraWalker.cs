@@ -69,8 +69,8 @@ public class RSE_CameraWalker : MonoBehaviour
 			// extra forward speed while in the air, funnel player in direction player
 			// was moving when jump button was pressed.
 
-			float speed = controller.velocity.sqrMagnitude;
-			if (speed > 1000) {
+			float speedSqr = controller.velocity.sqrMagnitude;
+			if (speedSqr > 1000) {
 				if (cameraRotator.cameraDistance > 0) {
 					moveDirection = cameraRotator.player.transform.forward * 100;
 				} else {

@@ -56,7 +56,7 @@ public class RSignal_FreqAmp : RTab
 
 		Axes.minw = new V3(-7, -11, -0.2f);
 		Axes.maxw = new V3(8, 0, -0.2f);
-		float smpIntmS = 1 / (float)Settings.Duration;
+		float freqStep = 1 / (float)Settings.Duration;
 		float y0 = 0;
 		float y1 = 1;
 
@@ -78,7 +78,7 @@ public class RSignal_FreqAmp : RTab
 		Axes.minv = new V3(0, y0, -0.2f);
 		// The x span covers SmpN/2 bins 1/Duration apart; with SmpN 32 and Duration 0.032 s it ends
 		// at 15 / 0.032 = 468.75 Hz.
-		Axes.maxv = new V3(((int)Settings.SmpN / 2 - 1) * smpIntmS, y1, -0.2f);
+		Axes.maxv = new V3(((int)Settings.SmpN / 2 - 1) * freqStep, y1, -0.2f);
 		Axes.minv2 = Axes.maxv2 = V3.zero;
 
 		Axes.xTitle = "Freq";
@@ -106,15 +106,15 @@ public class RSignal_FreqAmp : RTab
 		if (freqAmp == null)
 			return;
 
-		float smpIntmS = 1 / (float)Settings.Duration;
+		float freqStep = 1 / (float)Settings.Duration;
 		int lineN = 0;
 		float lineWidthMM = 0.1f;
 
 		// create line segments of the graph
 		for (int i = 1; i < sampleN2 && i < freqAmp.Length; i++)
 		{
-			V2 p1 = new V2( (i - 1) * smpIntmS, freqAmp[i-1].x);
-			V2 p2 = new V2(i * smpIntmS, freqAmp[i].x);
+			V2 p1 = new V2( (i - 1) * freqStep, freqAmp[i-1].x);
+			V2 p2 = new V2(i * freqStep, freqAmp[i].x);
 
 			V3 a1 = (Axes.ToGlobalXY(p1).ToV3XY - V3.ZAxis * 0.2f);
 			V3 a2 = (Axes.ToGlobalXY(p2).ToV3XY - V3.ZAxis * 0.2f);

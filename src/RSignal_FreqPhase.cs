@@ -76,13 +76,13 @@ public class RSignal_FreqPhase : RTab
 
 		Axes.minw = new V3(-7, -11, -0.2f);
 		Axes.maxw = new V3(8, 0, -0.2f);
-		float smpIntmS = 1 / (float)Settings.Duration;
+		float freqStep = 1 / (float)Settings.Duration;
 		// Phase is in degrees, so the axis is fixed at ±180.
 		float y0 = -180;
 		float y1 = 180;
 
 		Axes.minv = new V3(0, y0, -0.2f);
-		Axes.maxv = new V3(((int)Settings.SmpN / 2 - 1) * smpIntmS, y1, -0.2f);
+		Axes.maxv = new V3(((int)Settings.SmpN / 2 - 1) * freqStep, y1, -0.2f);
 		Axes.minv2 = Axes.maxv2 = V3.zero;
 
 		Axes.xTitle = "Freq";
@@ -103,19 +103,19 @@ public class RSignal_FreqPhase : RTab
 		// get number of samples
 		int sampleN = (int)Settings.SmpN;
 		int sampleN2 = sampleN / 2;
-		V2[] freqAmp = Signal.freqAmpPhase;
-		if (freqAmp == null)
+		V2[] freqAmpPhase = Signal.freqAmpPhase;
+		if (freqAmpPhase == null)
 			return;
 
-		float smpIntmS = 1 / (float)Settings.Duration;
+		float freqStep = 1 / (float)Settings.Duration;
 		int lineN = 0;
 		float lineWidthMM = 0.1f;
 
 		// create line segments of the graph
-		for (int i = 1; i < sampleN2 && i < freqAmp.Length; i++)
+		for (int i = 1; i < sampleN2 && i < freqAmpPhase.Length; i++)
 		{
-			V2 p1 = new V2( (i - 1) * smpIntmS, freqAmp[i-1].y);
-			V2 p2 = new V2(i * smpIntmS, freqAmp[i].y);
+			V2 p1 = new V2( (i - 1) * freqStep, freqAmpPhase[i-1].y);
+			V2 p2 = new V2(i * freqStep, freqAmpPhase[i].y);
 
 			V3 a1 = (Axes.ToGlobalXY(p1).ToV3XY - V3.ZAxis * 0.2f);
 			V3 a2 = (Axes.ToGlobalXY(p2).ToV3XY - V3.ZAxis * 0.2f);

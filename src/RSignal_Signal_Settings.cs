@@ -129,7 +129,6 @@ public partial class RSignal_Signal_Settings : RTab
 	public void Generate()
 	{
 		int sampleN = (int)SmpN;
-		int sampleN2 = sampleN / 2;
 
 		// timeIQ is resized to SmpN before any of the generators write into it.
 		rSignal.timeIQ = rSignal.timeIQ.SetLength(sampleN);

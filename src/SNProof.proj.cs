@@ -156,7 +156,7 @@ public class SNProof_Design:RTab
         Qd.w = Qu / FS;
 
         // eqn 4.3.2.4 (iii)
-        L_BV_calc.w = (new float[] { 3f, (float)(C * fy * A_S / (Pr * Qd)) }).Max();
+        L_BV_calc.w = (new float[] { 3f, C * fy * A_S / (Pr * Qd) }).Max();
 
         // pdf report eqn 17
         DTL.w = (L_BV_used * Qd) / 1000f;

@@ -503,7 +503,7 @@ public class SNProof_CreepMovement: RTab
             Ray mr = cam.ScreenPointToRay( mp );
             RaycastHit hit;
             // 512 is the bit mask for layer 9; only colliders on that layer are hit.
-            bool isHit = Physics.Raycast( mr, out hit, Mathf.Infinity, 512 );
+            bool isHit = Physics.Raycast( mr, out hit, Mathf.Infinity, 1 << RPackage.panelLayer );
             V2 mpv = isHit ? new V2( hit.point.x, hit.point.y ) : V2.Empty;
             RAxes a = this.SNProof.Axes;
 

@@ -70,24 +70,24 @@ public class SNProof_CreepRate : RTab
         {
             // Rows with an empty load-increment label stay shown. A labelled row is shown only if
             // the toggle named after it is both offered and on.
-            var anyEntryMode = true;
+            var show = true;
             for (int i = 0; i < DataList.Length; i++)
             {
                 var data = this.data(i);
                 if (data.LI.v.IsNotEmpty())
                 {
-                    anyEntryMode = false;
+                    show = false;
                     // The row label must match the toggle's display name exactly, so renaming an
                     // RAtt name breaks this match.
-                    if (Show_DTL_150 && DTL_150 && DTL_150.Name == data.LI.v) { anyEntryMode = true; }
-                    else if (Show_DTL_175 && DTL_175 && DTL_175.Name == data.LI.v) { anyEntryMode = true; }
-                    else if (Show_DTL_200 && DTL_200 && DTL_200.Name == data.LI.v) { anyEntryMode = true; }
-                    else if (Show_DTL_225 && DTL_225 && DTL_225.Name == data.LI.v) { anyEntryMode = true; }
-                    else if (Show_DTL_250 && DTL_250 && DTL_250.Name == data.LI.v) { anyEntryMode = true; }
-                    else if (Show_DTL_275 && DTL_275 && DTL_275.Name == data.LI.v) { anyEntryMode = true; }
-                    else if (Show_DTL_300 && DTL_300 && DTL_300.Name == data.LI.v) { anyEntryMode = true; }
+                    if (Show_DTL_150 && DTL_150 && DTL_150.Name == data.LI.v) { show = true; }
+                    else if (Show_DTL_175 && DTL_175 && DTL_175.Name == data.LI.v) { show = true; }
+                    else if (Show_DTL_200 && DTL_200 && DTL_200.Name == data.LI.v) { show = true; }
+                    else if (Show_DTL_225 && DTL_225 && DTL_225.Name == data.LI.v) { show = true; }
+                    else if (Show_DTL_250 && DTL_250 && DTL_250.Name == data.LI.v) { show = true; }
+                    else if (Show_DTL_275 && DTL_275 && DTL_275.Name == data.LI.v) { show = true; }
+                    else if (Show_DTL_300 && DTL_300 && DTL_300.Name == data.LI.v) { show = true; }
                 }
-                data.CanShow = anyEntryMode;
+                data.CanShow = show;
             }
 
             // The creep movement tab gets the same increment choices so both plots show the same
@@ -164,8 +164,8 @@ public class SNProof_CreepRate : RTab
             RAxes axes = this.SNProof.Axes;
             // These indices count how many pooled lines and spheres are reused this pass. Anything
             // beyond them is destroyed at the end, so every draw must advance its index.
-            int lineStartI = 0;
-            int lineEndPointI = 0;
+            int curLine = 0;
+            int curPnt = 0;
             float lineThickness = 0.25f;
 
             // Legend labels are not pooled; they are rebuilt on each redraw.
@@ -211,23 +211,22 @@ public class SNProof_CreepRate : RTab
                     // = 15 * 1 / 4 - 7 - 2 = -5.25.
                     p1 = new V3((axes.maxw.x - axes.minw.x) * (legendI / 4 + 1) / 4f + axes.minw.x - 2f, this.SNProof.Axes.minw.y - 1.5f, -0.2f);
                     p2 = p1 + V3.XAxis * 1f;
-                    if (lineStartI == this.lines.Count) { this.lines.Add(null); }
-                    this.lines[lineStartI] = RTab.Pkg.DrawLine(this.lines[lineStartI], base.transform, p1, p2, lineThickness, color, 0);
-                    lineStartI++;
-                    if (lineEndPointI == this.linePnts.Count) { this.linePnts.Add(null); }
-                    this.linePnts[lineEndPointI] = RTab.Pkg.DrawSphere(this.linePnts[lineEndPointI], base.transform, (p1 + p2) / 2f, lineThickness, color, 10);
-                    lineEndPointI++;
+                    if (curLine == this.lines.Count) { this.lines.Add(null); }
+                    this.lines[curLine] = RTab.Pkg.DrawLine(this.lines[curLine], base.transform, p1, p2, lineThickness, color, 0);
+                    curLine++;
+                    if (curPnt == this.linePnts.Count) { this.linePnts.Add(null); }
+                    this.linePnts[curPnt] = RTab.Pkg.DrawSphere(this.linePnts[curPnt], base.transform, (p1 + p2) / 2f, lineThickness, color, 10);
+                    curPnt++;
 
                     // Labels are taken in row order, one per labelled shown row. Each series break
                     // uses the next label, so labels are assumed to line up with the breaks in
                     // time.
-                    var supportNames = this.DataList.Items.Where(a => a.CanShow && ((SNProof_CreepRate_Data)(object)a).LI.v.IsNotEmpty()).Select(a => ((SNProof_CreepRate_Data)(object)a).LI.v).ToArray();
-                    if(supportNames.Length > 0)
+                    var titles = this.DataList.Items.Where(a => a.CanShow && ((SNProof_CreepRate_Data)a).LI.v.IsNotEmpty()).Select(a => ((SNProof_CreepRate_Data)a).LI.v).ToArray();
+                    if(titles.Length > 0)
                     {
-                        int j1 = 1;
                         // The marker is placed on the second point, at index 1, which vs.Length >
                         // 1 guarantees exists.
-                        V3 p3 = this.SNProof.Axes.ToGlobalXY(vs[j1]).ToV3XY - V3.ZAxis * 0.05f;
+                        V3 p3 = this.SNProof.Axes.ToGlobalXY(vs[1]).ToV3XY - V3.ZAxis * 0.05f;
 
                         if (legendI % 4 == 0)
                         {
@@ -245,19 +244,19 @@ public class SNProof_CreepRate : RTab
                         hue += 1f / 14f;
                         color = LorriMex.RColor.PaletteColor(ERPalette.Rainbow, hue);
 
-                        if (lineStartI == this.lines.Count) { this.lines.Add(null); }
-                        this.lines[lineStartI] = RTab.Pkg.DrawLine(this.lines[lineStartI], base.transform, p1, p2, lineThickness, color, 0);
-                        lineStartI++;
-                        if (lineEndPointI == this.linePnts.Count) { this.linePnts.Add(null); }
-                        this.linePnts[lineEndPointI] = RTab.Pkg.DrawSphere(this.linePnts[lineEndPointI], base.transform, (p1 + p2) / 2f, lineThickness, color, 10);
-                        lineEndPointI++;
+                        if (curLine == this.lines.Count) { this.lines.Add(null); }
+                        this.lines[curLine] = RTab.Pkg.DrawLine(this.lines[curLine], base.transform, p1, p2, lineThickness, color, 0);
+                        curLine++;
+                        if (curPnt == this.linePnts.Count) { this.linePnts.Add(null); }
+                        this.linePnts[curPnt] = RTab.Pkg.DrawSphere(this.linePnts[curPnt], base.transform, (p1 + p2) / 2f, lineThickness, color, 10);
+                        curPnt++;
 
-                        this.legendTexts.Add(new RText3D(axes.gameObject, p2 + V3.XAxis * 0.1f, supportNames[g == 0 ? legendI : legendI - count] + (g == 0 ? ", D1" : ", D2"), legendFontSize, TextAnchor.MiddleLeft));
+                        this.legendTexts.Add(new RText3D(axes.gameObject, p2 + V3.XAxis * 0.1f, titles[g == 0 ? legendI : legendI - count] + (g == 0 ? ", D1" : ", D2"), legendFontSize, TextAnchor.MiddleLeft));
                         legendI++;
 
-                        if (lineEndPointI == this.linePnts.Count) { this.linePnts.Add(null); }
-                        this.linePnts[lineEndPointI] = RTab.Pkg.DrawSphere(this.linePnts[lineEndPointI], base.transform, p3, lineThickness, color, 10);
-                        lineEndPointI++;
+                        if (curPnt == this.linePnts.Count) { this.linePnts.Add(null); }
+                        this.linePnts[curPnt] = RTab.Pkg.DrawSphere(this.linePnts[curPnt], base.transform, p3, lineThickness, color, 10);
+                        curPnt++;
                     }
 
                     for (int j = 1; j < vs.Count(); j++)
@@ -270,22 +269,22 @@ public class SNProof_CreepRate : RTab
                         // to the earlier time.
                         if (_p2.x > _p1.x)
                         {
-                            if (lineStartI == this.lines.Count) { this.lines.Add(null); }
-                            this.lines[lineStartI] = RTab.Pkg.DrawLine(this.lines[lineStartI], base.transform, _p1, _p2, lineThickness, color, 0);
-                            lineStartI++;
+                            if (curLine == this.lines.Count) { this.lines.Add(null); }
+                            this.lines[curLine] = RTab.Pkg.DrawLine(this.lines[curLine], base.transform, _p1, _p2, lineThickness, color, 0);
+                            curLine++;
 
                             // The first point of a series has a marker drawn only when the first
                             // segment continues the run.
                             if(j == 1)
                             {
-                                if (lineEndPointI == this.linePnts.Count) { this.linePnts.Add(null); }
-                                this.linePnts[lineEndPointI] = RTab.Pkg.DrawSphere(this.linePnts[lineEndPointI], base.transform, _p1, lineThickness, color, 10);
-                                lineEndPointI++;
+                                if (curPnt == this.linePnts.Count) { this.linePnts.Add(null); }
+                                this.linePnts[curPnt] = RTab.Pkg.DrawSphere(this.linePnts[curPnt], base.transform, _p1, lineThickness, color, 10);
+                                curPnt++;
                             }
 
-                            if (lineEndPointI == this.linePnts.Count) { this.linePnts.Add(null); }
-                            this.linePnts[lineEndPointI] = RTab.Pkg.DrawSphere(this.linePnts[lineEndPointI], base.transform, _p2, lineThickness, color, 10);
-                            lineEndPointI++;
+                            if (curPnt == this.linePnts.Count) { this.linePnts.Add(null); }
+                            this.linePnts[curPnt] = RTab.Pkg.DrawSphere(this.linePnts[curPnt], base.transform, _p2, lineThickness, color, 10);
+                            curPnt++;
                         }
                         else
                         {
@@ -303,19 +302,19 @@ public class SNProof_CreepRate : RTab
                             hue += 1f / 14f;
                             color = LorriMex.RColor.PaletteColor(ERPalette.Rainbow, hue);
 
-                            if (lineStartI == this.lines.Count) { this.lines.Add(null); }
-                            this.lines[lineStartI] = RTab.Pkg.DrawLine(this.lines[lineStartI], base.transform, p1, p2, lineThickness, color, 0);
-                            lineStartI++;
-                            if (lineEndPointI == this.linePnts.Count) { this.linePnts.Add(null); }
-                            this.linePnts[lineEndPointI] = RTab.Pkg.DrawSphere(this.linePnts[lineEndPointI], base.transform, (p1 + p2) / 2f, lineThickness, color, 10);
-                            lineEndPointI++;
+                            if (curLine == this.lines.Count) { this.lines.Add(null); }
+                            this.lines[curLine] = RTab.Pkg.DrawLine(this.lines[curLine], base.transform, p1, p2, lineThickness, color, 0);
+                            curLine++;
+                            if (curPnt == this.linePnts.Count) { this.linePnts.Add(null); }
+                            this.linePnts[curPnt] = RTab.Pkg.DrawSphere(this.linePnts[curPnt], base.transform, (p1 + p2) / 2f, lineThickness, color, 10);
+                            curPnt++;
 
-                            this.legendTexts.Add(new RText3D(axes.gameObject, p2 + V3.XAxis * 0.1f, supportNames.ElementAtOrDefault(g == 0 ? legendI : legendI - count) + (g == 0 ? ", D1" : ", D2"), legendFontSize, TextAnchor.MiddleLeft));
+                            this.legendTexts.Add(new RText3D(axes.gameObject, p2 + V3.XAxis * 0.1f, titles.ElementAtOrDefault(g == 0 ? legendI : legendI - count) + (g == 0 ? ", D1" : ", D2"), legendFontSize, TextAnchor.MiddleLeft));
                             legendI++;
 
-                            if (lineEndPointI == this.linePnts.Count) { this.linePnts.Add(null); }
-                            this.linePnts[lineEndPointI] = RTab.Pkg.DrawSphere(this.linePnts[lineEndPointI], base.transform, _p2, lineThickness, color, 10);
-                            lineEndPointI++;
+                            if (curPnt == this.linePnts.Count) { this.linePnts.Add(null); }
+                            this.linePnts[curPnt] = RTab.Pkg.DrawSphere(this.linePnts[curPnt], base.transform, _p2, lineThickness, color, 10);
+                            curPnt++;
                         }
 
                     }
@@ -329,8 +328,8 @@ public class SNProof_CreepRate : RTab
             this.legendTexts.Add(new RText3D(this.SNProof.Axes.gameObject, p1, (this.SNProof.Design.ProofTest ? "Proof" : "Verification") + " Test - Creep Rate vs. Time", legendFontSize * 2f, TextAnchor.LowerCenter));
 
             // This trims the pooled objects left over from a previous draw that had more segments.
-            for (int i = this.lines.Count - 1; i >= lineStartI; i--) { GameObject.Destroy(this.lines[i]); this.lines.RemoveAt(i); }
-            for (int i = this.linePnts.Count - 1; i >= lineEndPointI; i--) { GameObject.Destroy(this.linePnts[i]); this.linePnts.RemoveAt(i); }
+            for (int i = this.lines.Count - 1; i >= curLine; i--) { GameObject.Destroy(this.lines[i]); this.lines.RemoveAt(i); }
+            for (int i = this.linePnts.Count - 1; i >= curPnt; i--) { GameObject.Destroy(this.linePnts[i]); this.linePnts.RemoveAt(i); }
         }
 
         // This runs even when the tab is not selected, so switching away hides everything drawn
@@ -357,7 +356,7 @@ public class SNProof_CreepRate : RTab
             var mouseRay = cam.ScreenPointToRay(mousePos);
             // Only layer 9 is hit, which is expected to be the plot surface, so clicks on other
             // objects give no readout.
-            bool raycasted = Physics.Raycast(mouseRay, out RaycastHit hitInfo, float.PositiveInfinity, 1 << 9);
+            bool raycasted = Physics.Raycast(mouseRay, out RaycastHit hitInfo, float.PositiveInfinity, 1 << RPackage.panelLayer);
             var tp = raycasted ? new V2(hitInfo.point.x, hitInfo.point.y) : V2.Empty;
             var axes = this.SNProof.Axes;
 

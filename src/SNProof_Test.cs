@@ -77,8 +77,8 @@ public class SNProof_Test : RTab
 		mousePos.y = cam.pixelHeight - mousePos.y;
 		var ray = cam.ScreenPointToRay(mousePos);
 		const float MaxDistance = float.PositiveInfinity;
-		const int Raster = 1 << 9;
-		var noHit = !Physics.Raycast(ray, out var hit, MaxDistance, Raster);
+		const int PlotLayerMask = 1 << 9;
+		var noHit = !Physics.Raycast(ray, out var hit, MaxDistance, PlotLayerMask);
 		var v = noHit ? V2.Empty : new V2(hit.point.x, hit.point.y);
 
 		var a = SNProof.Axes;

@@ -93,7 +93,7 @@ public partial class SnapTest_CreepMovement
         if (save == true)
         {
             // Show only items of the selected loads
-            var first = true;
+            var show = true;
             // Rows with an empty load name keep the flag from the previous named row. This lets
             // readings that follow a load header show or hide with it.
             for ( var k = 0; k < DataList.Length; k++ )
@@ -101,21 +101,21 @@ public partial class SnapTest_CreepMovement
                 var item = data(k);
                 if ( item.LI.v.IsNotEmpty() )
                 {
-                    first = false;
+                    show = false;
                     // A load counts only if it is both checked and offered. Because the Show_
                     // chain is cumulative, a load is offered only when every lower load exists in
                     // the data.
-                    if (Show_DTL_150 && DTL_150 && DTL_150.Name == item.LI.v) { first = true; }
-                    else if (Show_DTL_175 && DTL_175 && DTL_175.Name == item.LI.v) { first = true; }
-                    else if (Show_DTL_200 && DTL_200 && DTL_200.Name == item.LI.v) { first = true; }
-                    else if (Show_DTL_225 && DTL_225 && DTL_225.Name == item.LI.v) { first = true; }
-                    else if (Show_DTL_250 && DTL_250 && DTL_250.Name == item.LI.v) { first = true; }
-                    else if (Show_DTL_275 && DTL_275 && DTL_275.Name == item.LI.v) { first = true; }
-                    else if (Show_DTL_300 && DTL_300 && DTL_300.Name == item.LI.v) { first = true; }
+                    if (Show_DTL_150 && DTL_150 && DTL_150.Name == item.LI.v) { show = true; }
+                    else if (Show_DTL_175 && DTL_175 && DTL_175.Name == item.LI.v) { show = true; }
+                    else if (Show_DTL_200 && DTL_200 && DTL_200.Name == item.LI.v) { show = true; }
+                    else if (Show_DTL_225 && DTL_225 && DTL_225.Name == item.LI.v) { show = true; }
+                    else if (Show_DTL_250 && DTL_250 && DTL_250.Name == item.LI.v) { show = true; }
+                    else if (Show_DTL_275 && DTL_275 && DTL_275.Name == item.LI.v) { show = true; }
+                    else if (Show_DTL_300 && DTL_300 && DTL_300.Name == item.LI.v) { show = true; }
                 }
 
-                // Check first flag
-                item.CanShow = first;
+                // Apply the show flag
+                item.CanShow = show;
             }
 
 			// Save
@@ -151,9 +151,9 @@ public partial class SnapTest_CreepMovement
 		minMax.Init();
 		// Rows with a time of zero or less are skipped because the time axis is log scale. Rows
 		// with empty gauge text are skipped so blank cells do not pull the range to zero.
-		var ress = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Time.v > 0 && (a as SnapTest_CreepMovement_Data).Creep1.vStr.IsNotEmpty()).Select(a => new V3((float)(a as SnapTest_CreepMovement_Data).Time.v, (float)(a as SnapTest_CreepMovement_Data).Creep1.v, 0)).ToArray();
+		var ress = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Time.v > 0 && (a as SnapTest_CreepMovement_Data).Creep1.vStr.IsNotEmpty()).Select(a => new V3((a as SnapTest_CreepMovement_Data).Time.v, (a as SnapTest_CreepMovement_Data).Creep1.v, 0)).ToArray();
 		foreach (var res in ress) { minMax.ClampMinMax(res); }
-		ress = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Time.v > 0 && (a as SnapTest_CreepMovement_Data).Creep2.vStr.IsNotEmpty()).Select(a => new V3((float)(a as SnapTest_CreepMovement_Data).Time.v, (float)(a as SnapTest_CreepMovement_Data).Creep2.v, 0)).ToArray();
+		ress = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Time.v > 0 && (a as SnapTest_CreepMovement_Data).Creep2.vStr.IsNotEmpty()).Select(a => new V3((a as SnapTest_CreepMovement_Data).Time.v, (a as SnapTest_CreepMovement_Data).Creep2.v, 0)).ToArray();
 		foreach (var res in ress) { minMax.ClampMinMax(res); }
 		
 		// Return
@@ -225,7 +225,7 @@ public partial class SnapTest_CreepMovement
 			var lineCount = 0;
 			var linePntCount = 0;
 			var linewidth = 0.25f;
-			var data = default(V3);
+			var legendPos = default(V3);
             
 			// Create legend
             foreach (var legendText in legendTexts ) { GameObject.Destroy(legendText.gameObject); }
@@ -233,8 +233,8 @@ public partial class SnapTest_CreepMovement
             var itemCount = 0;
             // Rows with empty gauge 1 text or a time of zero or less are left out. This matches
             // GetMinMax and the gauge 1 pass, so all three see the same point set.
-            var pnts = DataList.Items.Where( a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Creep1.vStr.IsNotEmpty() && (a as SnapTest_CreepMovement_Data).Time.v > 0 ).Select( a => new V2((float)(a as SnapTest_CreepMovement_Data).Time.v, (float)(a as SnapTest_CreepMovement_Data).Creep1.v ) ).ToArray();
-            var itemDup = 1;
+            var pnts = DataList.Items.Where( a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Creep1.vStr.IsNotEmpty() && (a as SnapTest_CreepMovement_Data).Time.v > 0 ).Select( a => new V2((a as SnapTest_CreepMovement_Data).Time.v, (a as SnapTest_CreepMovement_Data).Creep1.v ) ).ToArray();
+            var d1RunCount = 1;
             // p1 and p2 are only compared by x. The z offset does not change the outcome.
             for (var j = 1; j < pnts.Count(); j++)
             {
@@ -243,15 +243,15 @@ public partial class SnapTest_CreepMovement
                 // This counts load-stage breaks in the gauge 1 series, using the same test as the
                 // draw loop (a non-increasing screen x). The result is later used to realign the
                 // gauge 2 legend labels.
-                if ( p2.x <= p1.x ) { itemDup++; }
+                if ( p2.x <= p1.x ) { d1RunCount++; }
             }
-            if ( pnts.Length < 2 ) { itemDup = 0; }
-			var pntf = Pkg.panelTextHeight * 0.75f;
+            if ( pnts.Length < 2 ) { d1RunCount = 0; }
+			var textSize = Pkg.panelTextHeight * 0.75f;
             var colorCurve = 0f;
             for ( var jj = 0; jj < 2; jj++ )
             {
-                if ( jj == 0 ) { pnts = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Creep1.vStr.IsNotEmpty() && (a as SnapTest_CreepMovement_Data).Time.v > 0).Select(a => new V2((float)(a as SnapTest_CreepMovement_Data).Time.v, (float)(a as SnapTest_CreepMovement_Data).Creep1.v)).ToArray(); }
-                else { pnts = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Creep2.vStr.IsNotEmpty() && (a as SnapTest_CreepMovement_Data).Time.v > 0).Select(a => new V2((float)(a as SnapTest_CreepMovement_Data).Time.v, (float)(a as SnapTest_CreepMovement_Data).Creep2.v)).ToArray(); }
+                if ( jj == 0 ) { pnts = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Creep1.vStr.IsNotEmpty() && (a as SnapTest_CreepMovement_Data).Time.v > 0).Select(a => new V2((a as SnapTest_CreepMovement_Data).Time.v, (a as SnapTest_CreepMovement_Data).Creep1.v)).ToArray(); }
+                else { pnts = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).Creep2.vStr.IsNotEmpty() && (a as SnapTest_CreepMovement_Data).Time.v > 0).Select(a => new V2((a as SnapTest_CreepMovement_Data).Time.v, (a as SnapTest_CreepMovement_Data).Creep2.v)).ToArray(); }
                 if ( pnts.Length > 1 ) 
                 {
                     // The series' first legend swatch uses the current colour before any stage
@@ -260,16 +260,16 @@ public partial class SnapTest_CreepMovement
                     // Legend slots fill columns of four. Column c = itemCount / 4 sits at minw.x -
                     // 2 + width * (c + 1) / 4. With minw.x = -7 and maxw.x = 8, column 0 starts at
                     // x = -5.25 and column 1 at x = -1.5.
-                    data = new V3(((Axes.maxw.x - Axes.minw.x) * ((itemCount / 4) + 1) / 4) + Axes.minw.x - 2, Axes.minw.y - 1.5f, -0.2f);
-                    var data2 = data + V3.XAxis * 1f;
+                    legendPos = new V3(((Axes.maxw.x - Axes.minw.x) * ((itemCount / 4) + 1) / 4) + Axes.minw.x - 2, Axes.minw.y - 1.5f, -0.2f);
+                    var legendPos2 = legendPos + V3.XAxis * 1f;
                     // Line and sphere objects are reused by index across redraws. A slot is
                     // appended only when the running count reaches the list length, and extra
                     // slots are destroyed at the end.
                     if ( lineCount == lines.Count ) { lines.Add(null); }
-                    lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, data, data2, linewidth, color, 0);
+                    lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, legendPos, legendPos2, linewidth, color, 0);
                     lineCount++;
                     if ( linePntCount == linePnts.Count ) { linePnts.Add(null); }
-                    linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, (data + data2) / 2f, linewidth, color, 10);
+                    linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, (legendPos + legendPos2) / 2f, linewidth, color, 10);
                     linePntCount++;
 				
                     // There is one label per visible row with a load name. Legend entries index
@@ -278,37 +278,36 @@ public partial class SnapTest_CreepMovement
                     var items = DataList.Items.Where(a => a.CanShow == true && (a as SnapTest_CreepMovement_Data).LI.v.IsNotEmpty()).Select(a => (a as SnapTest_CreepMovement_Data).LI.v).ToArray();
                     if (items.Length > 0)
                     {
-                        var j = 1;
                         // The first stage marker goes on the series' second point, so pnts must
                         // hold at least two entries. The check above ensures this.
-                        var pnt = Axes.ToGlobalXY(pnts[j]).ToV3XY - V3.ZAxis * 0.05f;
+                        var pnt = Axes.ToGlobalXY(pnts[1]).ToV3XY - V3.ZAxis * 0.05f;
                         // Every fourth entry starts a new legend column. Other entries step 0.5
                         // down from the one before.
                         if (itemCount % 4 == 0) 
                         { 
-                            data = new V3(((Axes.maxw.x - Axes.minw.x) * ( (itemCount / 4) + 1) / 4) + Axes.minw.x - 2, Axes.minw.y - 1.5f, -0.2f); 
-                            data2 = data + V3.XAxis * 1f;
+                            legendPos = new V3(((Axes.maxw.x - Axes.minw.x) * ( (itemCount / 4) + 1) / 4) + Axes.minw.x - 2, Axes.minw.y - 1.5f, -0.2f); 
+                            legendPos2 = legendPos + V3.XAxis * 1f;
                         } 
                         else 
                         { 
-                            data.v.y -= 0.5f;
-                            data2.v.y -= 0.5f;
+                            legendPos.v.y -= 0.5f;
+                            legendPos2.v.y -= 0.5f;
                         }
                         // Each new stage advances the rainbow palette by 1/14. This gives two
                         // gauges times seven loads before the hue range is used up.
                         colorCurve += 1f / 14f;
                         color = RColor.PaletteColor(ERPalette.Rainbow, colorCurve, 1);
                         if ( lineCount == lines.Count ) { lines.Add(null); }
-                        lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, data, data2, linewidth, color, 0);
+                        lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, legendPos, legendPos2, linewidth, color, 0);
                         lineCount++;
                         if ( linePntCount == linePnts.Count ) { linePnts.Add(null); }
-                        linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, (data + data2) / 2f, linewidth, color, 10);
+                        linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, (legendPos + legendPos2) / 2f, linewidth, color, 10);
                         linePntCount++;
-                        // The D2 pass reuses the label list from its start, so subtracting itemDup
+                        // The D2 pass reuses the label list from its start, so subtracting d1RunCount
                         // (the number of load-stage breaks in the D1 series plus one) steps back
                         // to the first stage's label. This holds only when both gauges have
                         // readings at the same stages.
-                        legendTexts.Add(new RText3D(Axes.gameObject, data2 + V3.XAxis * 0.1f, items[jj == 0 ? itemCount : itemCount - itemDup] + (jj == 0 ? ", D1" : ", D2"), pntf, TextAnchor.MiddleLeft));
+                        legendTexts.Add(new RText3D(Axes.gameObject, legendPos2 + V3.XAxis * 0.1f, items[jj == 0 ? itemCount : itemCount - d1RunCount] + (jj == 0 ? ", D1" : ", D2"), textSize, TextAnchor.MiddleLeft));
                         itemCount++;
                         if ( linePntCount == linePnts.Count ) { linePnts.Add(null); }
                         linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, pnt, linewidth, color, 10);
@@ -338,23 +337,23 @@ public partial class SnapTest_CreepMovement
                         {
                             if (itemCount % 4 == 0) 
                             { 
-						        data = new V3(((Axes.maxw.x - Axes.minw.x) * ( (itemCount / 4) + 1) / 4) + Axes.minw.x - 2, Axes.minw.y - 1.5f, -0.2f); 
-						        data2 = data + V3.XAxis * 1f;
+						        legendPos = new V3(((Axes.maxw.x - Axes.minw.x) * ( (itemCount / 4) + 1) / 4) + Axes.minw.x - 2, Axes.minw.y - 1.5f, -0.2f); 
+						        legendPos2 = legendPos + V3.XAxis * 1f;
                             } 
                             else 
                             { 
-						        data.v.y -= 0.5f;
-						        data2.v.y -= 0.5f;
+						        legendPos.v.y -= 0.5f;
+						        legendPos2.v.y -= 0.5f;
                             }
                             colorCurve += 1f / 14f;
 					        color = RColor.PaletteColor(ERPalette.Rainbow, colorCurve, 1);
                             if ( lineCount == lines.Count ) { lines.Add(null); }
-                            lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, data, data2, linewidth, color, 0);
+                            lines[lineCount] = Pkg.DrawLine(lines[lineCount], transform, legendPos, legendPos2, linewidth, color, 0);
                             lineCount++;
                             if ( linePntCount == linePnts.Count ) { linePnts.Add(null); }
-                            linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, (data + data2) / 2f, linewidth, color, 10);
+                            linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, (legendPos + legendPos2) / 2f, linewidth, color, 10);
                             linePntCount++;
-                            legendTexts.Add(new RText3D(Axes.gameObject, data2 + V3.XAxis * 0.1f, items.ElementAtOrDefault(jj == 0 ? itemCount : itemCount - itemDup) + (jj == 0 ? ", D1" : ", D2"), pntf, TextAnchor.MiddleLeft));
+                            legendTexts.Add(new RText3D(Axes.gameObject, legendPos2 + V3.XAxis * 0.1f, items.ElementAtOrDefault(jj == 0 ? itemCount : itemCount - d1RunCount) + (jj == 0 ? ", D1" : ", D2"), textSize, TextAnchor.MiddleLeft));
                             itemCount++;
                             if ( linePntCount == linePnts.Count ) { linePnts.Add(null); }
                             linePnts[linePntCount] = Pkg.DrawSphere(linePnts[linePntCount], transform, p2, linewidth, color, 10);
@@ -363,10 +362,10 @@ public partial class SnapTest_CreepMovement
 				    }
                 }
             }
-            data = new V3((Axes.minw.x + Axes.maxw.x) / 2f, Axes.maxw.y + 0.1f, -0.2f);
+            legendPos = new V3((Axes.minw.x + Axes.maxw.x) / 2f, Axes.maxw.y + 0.1f, -0.2f);
             // The title is added after the legend so the loop at the top of the next redraw
             // destroys it along with the legend text.
-            legendTexts.Add(new RText3D(Axes.gameObject, data, (TestBase.Design.isProofTest ? "Proof" : "Verification") + " Test - Creep vs. Time", pntf * 3, TextAnchor.LowerCenter));
+            legendTexts.Add(new RText3D(Axes.gameObject, legendPos, (TestBase.Design.isProofTest ? "Proof" : "Verification") + " Test - Creep vs. Time", textSize * 3, TextAnchor.LowerCenter));
 
 	        // Destroy the remainder
 	        for ( var j = lines.Count - 1; j >= lineCount; j-- ) { GameObject.Destroy(lines[j]); lines.RemoveAt(j); }
@@ -398,14 +397,14 @@ public partial class SnapTest_CreepMovement
 		if (e != null)
 		{            
 			// Camera
-			var worldPlane = Pkg.cameraPanelView.GetComponent<Camera>();
+			var cam = Pkg.cameraPanelView.GetComponent<Camera>();
 			var mousePos = e.mousePosition;
 			// GUI y runs from the top, while ScreenPointToRay expects y from the bottom.
-			mousePos.y = worldPlane.pixelHeight - mousePos.y;
-			var ray = worldPlane.ScreenPointToRay(mousePos);
+			mousePos.y = cam.pixelHeight - mousePos.y;
+			var ray = cam.ScreenPointToRay(mousePos);
 			RaycastHit hitInfo;
 			// Layer mask 512 tests only layer 9.
-			var isHit = Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, 512);
+			var isHit = Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, 1 << RPackage.panelLayer);
 			var hitPnt = isHit == true ? new V2(hitInfo.point.x, hitInfo.point.y) : V2.Empty;
 
 			// Mouse inside panel

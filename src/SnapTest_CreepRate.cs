@@ -119,22 +119,22 @@ public class SnapTest_CreepRate : RTab
     {
       // Rows with an empty LI stay visible. A labelled row is visible only when its level is
       // offered, ticked, and the entry Name matches LI exactly.
-      var A = true;
+      var show = true;
       for (var j = 0; j < DataList.Length; j++)
       {
-        var test = data(j);
-        if (test.LI.v.IsNotEmpty())
+        var row = data(j);
+        if (row.LI.v.IsNotEmpty())
         {
-          A = false;
-          if (Show_DTL_150 && DTL_150 && DTL_150.Name == test.LI.v) { A = true; }
-          else if (Show_DTL_175 && DTL_175 && DTL_175.Name == test.LI.v) { A = true; }
-          else if (Show_DTL_200 && DTL_200 && DTL_200.Name == test.LI.v) { A = true; }
-          else if (Show_DTL_225 && DTL_225 && DTL_225.Name == test.LI.v) { A = true; }
-          else if (Show_DTL_250 && DTL_250 && DTL_250.Name == test.LI.v) { A = true; }
-          else if (Show_DTL_275 && DTL_275 && DTL_275.Name == test.LI.v) { A = true; }
-          else if (Show_DTL_300 && DTL_300 && DTL_300.Name == test.LI.v) { A = true; }
+          show = false;
+          if (Show_DTL_150 && DTL_150 && DTL_150.Name == row.LI.v) { show = true; }
+          else if (Show_DTL_175 && DTL_175 && DTL_175.Name == row.LI.v) { show = true; }
+          else if (Show_DTL_200 && DTL_200 && DTL_200.Name == row.LI.v) { show = true; }
+          else if (Show_DTL_225 && DTL_225 && DTL_225.Name == row.LI.v) { show = true; }
+          else if (Show_DTL_250 && DTL_250 && DTL_250.Name == row.LI.v) { show = true; }
+          else if (Show_DTL_275 && DTL_275 && DTL_275.Name == row.LI.v) { show = true; }
+          else if (Show_DTL_300 && DTL_300 && DTL_300.Name == row.LI.v) { show = true; }
         }
-        test.CanShow = A;
+        row.CanShow = show;
       }
       // CreepMovement is dereferenced without a null check, so this path needs a parent
       // SnapTest_TestBase with CreepMovement set.
@@ -226,9 +226,9 @@ public class SnapTest_CreepRate : RTab
   /// </summary>
   public void CalcGraph()
   {
-    var graphExists = IsSelected();
+    var isSelected = IsSelected();
 
-    if (graphExists)
+    if (isSelected)
     {
       CalcAxis();
 
@@ -266,9 +266,9 @@ public class SnapTest_CreepRate : RTab
         }
       }
 
-      var _h = RTab.Pkg.panelTextHeight * 0.75f;
+      var textSize = RTab.Pkg.panelTextHeight * 0.75f;
 
-      var v01 = 0.0f;
+      var hue = 0.0f;
 
       for (var j = 0; j < 2; j++)
       {
@@ -287,7 +287,7 @@ public class SnapTest_CreepRate : RTab
         {
           // Colour walks the rainbow palette in steps of 1/14, giving 14 distinct series before it
           // reaches the end.
-          var color = RColor.PaletteColor(ERPalette.Rainbow, v01);
+          var color = RColor.PaletteColor(ERPalette.Rainbow, hue);
 
           // Legend columns each hold four entries. Column k starts at x = 15*(k+1)/4 - 9, which is
           // -5.25 for the first column, and 1.5 below the plot.
@@ -298,7 +298,7 @@ public class SnapTest_CreepRate : RTab
             lines.Add(null);
           }
 
-          // This line and sphere use the colour before v01 is advanced, so they form an extra
+          // This line and sphere use the colour before hue is advanced, so they form an extra
           // swatch with no label text.
           lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p, pEnd, weight, color, 0);
 
@@ -309,14 +309,13 @@ public class SnapTest_CreepRate : RTab
           linePnts[lineJ] = RTab.Pkg.DrawSphere(linePnts[lineJ], transform, (p + pEnd) / 2, weight, color, 10);
           lineJ++;
 
-          var lables = DataList.Items.Where(a => a.CanShow && (a as SnapTest_CreepRate_Data).LI.v.IsNotEmpty()).Select(a => (a as SnapTest_CreepRate_Data).LI.v)
+          var labels = DataList.Items.Where(a => a.CanShow && (a as SnapTest_CreepRate_Data).LI.v.IsNotEmpty()).Select(a => (a as SnapTest_CreepRate_Data).LI.v)
             .ToArray();
-          if (lables.Length > 0)
+          if (labels.Length > 0)
           {
-            var j1 = 1;
             // The legend marker repeats the series' second point, which exists because pnts has
             // more than one entry.
-            var lp = Axes.ToGlobalXY(pnts[j1]).ToV3XY - V3.ZAxis * 0.05f;
+            var lp = Axes.ToGlobalXY(pnts[1]).ToV3XY - V3.ZAxis * 0.05f;
 
             if (legendItemI % 4 == 0)
             {
@@ -329,8 +328,8 @@ public class SnapTest_CreepRate : RTab
               p.v.y -= 0.5f;
               pEnd.v.y -= 0.5f;
             }
-            v01 += 1.0f / 14.0f;
-            color = RColor.PaletteColor(ERPalette.Rainbow, v01);
+            hue += 1.0f / 14.0f;
+            color = RColor.PaletteColor(ERPalette.Rainbow, hue);
 
             if (lineI == lines.Count)
             {
@@ -347,7 +346,7 @@ public class SnapTest_CreepRate : RTab
 
             // For D2, subtracting count maps the running legend index back to the first label.
             // This assumes the labels for D1 and D2 line up row for row.
-            legendTexts.Add(new RText3D(Axes.gameObject, pEnd + V3.XAxis * 0.1f, lables[j == 0 ? legendItemI : legendItemI - count] + (j == 0 ? ", D1" : ", D2"), _h, TextAnchor.MiddleLeft));
+            legendTexts.Add(new RText3D(Axes.gameObject, pEnd + V3.XAxis * 0.1f, labels[j == 0 ? legendItemI : legendItemI - count] + (j == 0 ? ", D1" : ", D2"), textSize, TextAnchor.MiddleLeft));
             legendItemI++;
 
             if (lineJ == linePnts.Count)
@@ -402,8 +401,8 @@ public class SnapTest_CreepRate : RTab
                 p.v.y -= 0.5f;
                 pEnd.v.y -= 0.5f;
               }
-              v01 += 1.0f / 14.0f;
-              color = RColor.PaletteColor(ERPalette.Rainbow, v01);
+              hue += 1.0f / 14.0f;
+              color = RColor.PaletteColor(ERPalette.Rainbow, hue);
 
               if (lineI == lines.Count)
               {
@@ -421,7 +420,7 @@ public class SnapTest_CreepRate : RTab
               // The label index is the running legend count (restarted for D2), so labels must appear in the same
               // order as the segment breaks.
               var labelI = j == 0 ? legendItemI : legendItemI - count;
-              if (labelI < lables.Length) legendTexts.Add(new RText3D(Axes.gameObject, pEnd + V3.XAxis * 0.1f, lables[labelI] + (j == 0 ? ", D1" : ", D2"), _h, TextAnchor.MiddleLeft));
+              if (labelI < labels.Length) legendTexts.Add(new RText3D(Axes.gameObject, pEnd + V3.XAxis * 0.1f, labels[labelI] + (j == 0 ? ", D1" : ", D2"), textSize, TextAnchor.MiddleLeft));
               legendItemI++;
 
               if (lineJ == linePnts.Count)
@@ -436,7 +435,7 @@ public class SnapTest_CreepRate : RTab
       }
 
       p = new V3((Axes.minw.x + Axes.maxw.x) / 2, Axes.maxw.y + 0.1f, -0.2f);
-      legendTexts.Add(new RText3D(Axes.gameObject, p, (TestBase.Design.isProofTest ? "Proof" : "Verification") + " Test - Creep Rate vs. Time", _h * 2, TextAnchor.LowerCenter));
+      legendTexts.Add(new RText3D(Axes.gameObject, p, (TestBase.Design.isProofTest ? "Proof" : "Verification") + " Test - Creep Rate vs. Time", textSize * 2, TextAnchor.LowerCenter));
       // Objects left over from a larger previous pass are destroyed from the end of the list so
       // that indices stay valid while removing.
       for (var i = lines.Count - 1; i >= lineI; i--)
@@ -452,19 +451,19 @@ public class SnapTest_CreepRate : RTab
       }
     }
 
-    if (legendTexts != null) foreach (var item in legendTexts) if (item != null) item.gameObject.Active(graphExists);
+    if (legendTexts != null) foreach (var item in legendTexts) if (item != null) item.gameObject.Active(isSelected);
 
-    if (lines != null) foreach (var item in lines) if (item != null && item.gameObject != null) item.gameObject.Active(graphExists);
+    if (lines != null) foreach (var item in lines) if (item != null && item.gameObject != null) item.gameObject.Active(isSelected);
 
-    if (linePnts != null) foreach (var item in linePnts) if (item != null && item.gameObject != null) item.gameObject.Active(graphExists);
+    if (linePnts != null) foreach (var item in linePnts) if (item != null && item.gameObject != null) item.gameObject.Active(isSelected);
   }
 
   public override void DrawGui2()
   {
     base.DrawGui2();
 
-    var graphExists = IsSelected();
-    if (!graphExists) return;
+    var isSelected = IsSelected();
+    if (!isSelected) return;
 
     var e = RTab.Pkg.currentEvent;
     if (e != null)
@@ -475,14 +474,14 @@ public class SnapTest_CreepRate : RTab
       var ray = cam.ScreenPointToRay(mousePos);
       RaycastHit hit;
       // Only hits on layer 9 are treated as the plot surface.
-      bool hitDesign = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 9);
-      var mousePosition = hitDesign ? new V2(hit.point.x, hit.point.y) : V2.Empty;
+      bool isHit = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << RPackage.panelLayer);
+      var hitPnt = isHit ? new V2(hit.point.x, hit.point.y) : V2.Empty;
 
-      if (GUIUtility.hotControl == 0 && hitDesign)
+      if (GUIUtility.hotControl == 0 && isHit)
       {
-        if (mousePosition.Inside(Axes.minw.ToV2XY, Axes.maxw.ToV2XY))
+        if (hitPnt.Inside(Axes.minw.ToV2XY, Axes.maxw.ToV2XY))
         {
-          var mPos = Axes.ToLocalXY(mousePosition);
+          var mPos = Axes.ToLocalXY(hitPnt);
           // SI shows metric first with inches derived by dividing by 25.4. US shows inches first
           // and multiplies by 25.4 for metric.
           var str = U.IsSI ? mPos.x + " min, " + mPos.y + " mm/min, " + mPos.y / 25.4f + " in/min" : mPos.x + " min, " + mPos.y + " in/min, " + mPos.y * 25.4f + " mm/min";

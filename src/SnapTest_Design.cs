@@ -20,10 +20,10 @@ public class SnapTest_Design : RTab
     #region Classes
     public SnapTest_Design_Inputs inputs { get { return Inputs == null || Inputs.Length == 0 ? null : Inputs.Items[0] as SnapTest_Design_Inputs; } }
     public SnapTest_Design_Outputs outputs { get { return Outputs == null || Outputs.Length == 0 ? null : Outputs.Items[0] as SnapTest_Design_Outputs; } }
-    public SnapTest_TestBase SnapTest { get { return ParentTab as SnapTest_TestBase; } }
-    public SnapTest_TestData TestData { get { return SnapTest == null ? null : SnapTest.TestData; } }
-    public bool isVerificationTest { get { return SnapTest is SnapTest_Verification; } }
-    public bool isProofTest { get { return SnapTest is SnapTest_Proof; } }
+    public SnapTest_TestBase TestBase { get { return ParentTab as SnapTest_TestBase; } }
+    public SnapTest_TestData TestData { get { return TestBase == null ? null : TestBase.TestData; } }
+    public bool isVerificationTest { get { return TestBase is SnapTest_Verification; } }
+    public bool isProofTest { get { return TestBase is SnapTest_Proof; } }
     #endregion Classes
     #region REntry(s)
     #region Inputs
@@ -82,7 +82,7 @@ public class SnapTest_Design : RTab
         C.Description = U.IsUS ? "Nail yield strength constant, 90% when F_y^ <= 75, 80% otherwise" : "Nail yield strength constant, 90% when F_y^ <= 517.107, 80% otherwise";
         // Pullout resistance per unit length is bond strength times hole perimeter; 103.4214 kPa
         // and 133.35 mm give about 43326 N/m.
-        Qu.w = (float)qu * (float)D * 3.1415927f;
+        Qu.w = (float)qu * (float)D * RMath.PI;
         // With FS of 2 the example gives 21663 N/m; an FS of zero would divide by zero.
         Qd.w = (float)Qu / (float)FS;
         // The calculated bond length never drops below 3, even when the steel-limited length is
@@ -90,7 +90,7 @@ public class SnapTest_Design : RTab
         L_BV_calc.w = RMath.Max(3, (float)C * (float)fy * (float)A_S / ((float)Pr * (float)Qd));  // minimum 3 m
         // Dividing by 1000 turns N into kN; 3.048 m times 21663 N/m gives about 66.0 kN.
         DTL.w = (float)L_BV_used * (float)Qd / 1000;
-        L_BV_used.Warning((float)L_BV_used.v >= (U.IsSI ? 3 : 10), "L_BV used^ must be a minimum of " + (U.IsSI ? "3 m" : "10 ft") + " - OK", "L_BV used^ must be a minimum of " + (U.IsSI ? "3 m" : "10 ft") + " - Not OK");
+        L_BV_used.Warning(L_BV_used.v >= (U.IsSI ? 3 : 10), "L_BV used^ must be a minimum of " + (U.IsSI ? "3 m" : "10 ft") + " - OK", "L_BV used^ must be a minimum of " + (U.IsSI ? "3 m" : "10 ft") + " - Not OK");
         if (isVerificationTest)
         {
             // Load_Max uses 0.9 on fy regardless of C; 517.107 MPa on 0.79 gives
@@ -126,7 +126,7 @@ public class SnapTest_Design : RTab
         {
             // Diameter is taken from area; in US units a bar number is diameter in eighths of an
             // inch, so 25.4 mm maps to 8.
-            float a = (4 * (float)A_S / 3.1415927f).Sqrt();
+            float a = (4 * (float)A_S / RMath.PI).Sqrt();
             if (U.IsUS)
             {
                 Bolt_Bar_No.v = a / 25.4f * 8f;

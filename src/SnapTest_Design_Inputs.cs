@@ -64,7 +64,7 @@ public class SnapTest_Design_Inputs : RTab
         if (entry == A_S) // area
         {
             // Area back to diameter: d = sqrt(4A/pi); 491 mm^2 gives about 25 mm.
-            float a = (4 * (float)A_S / 3.1415927f).Sqrt();
+            float a = (4 * (float)A_S / RMath.PI).Sqrt();
             if (U.IsUS)
             {
                 // US bar numbers count eighths of an inch, so a 25.4 mm diameter is bar 8.

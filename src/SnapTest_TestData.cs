@@ -74,9 +74,9 @@ public class SnapTest_TestData : RTab
 			p.y = (main.pixelHeight - p.y);
 			Ray ray = main.ScreenPointToRay(p); RaycastHit hit;
 			// Layer mask 512 restricts the hit to layer 9.
-			bool hitReal = Physics.Raycast(ray, out hit, float.PositiveInfinity, 512); /// layer 9
-			V2 hitPoint = hitReal ? new V2(hit.point.x, hit.point.y) : V2.Empty;
-			if (GUIUtility.hotControl == 0 && hitReal)
+			bool isHit = Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << RPackage.panelLayer); /// layer 9
+			V2 hitPoint = isHit ? new V2(hit.point.x, hit.point.y) : V2.Empty;
+			if (GUIUtility.hotControl == 0 && isHit)
 			{
 				if (hitPoint.Inside(Axes.minw.ToV2XY, Axes.maxw.ToV2XY))
 				{
@@ -271,17 +271,17 @@ public class SnapTest_TestData : RTab
 						SnapTest_TestData_Data dj = data(i + j); float time = dj.HT.v.Before(" min").ToFloat();
 						if (dj.Dial1.vStr.IsNotEmpty() || dj.Dial2.vStr.IsNotEmpty())
 						{
-							SnapTest_CreepMovement_Data ducm = TestBase.CreepMovement.DataList.AppendNewRowItem(TestBase.CreepMovement, true) as SnapTest_CreepMovement_Data;
-							ducm.LI.v = dj.LI; ducm.Time.w = time;
-							ducm.Creep1.w = dj.Dial1.vStr.IsEmpty() ? float.NaN : dj.Dial1.w;
-							ducm.Creep2.w = dj.Dial2.vStr.IsEmpty() ? float.NaN : dj.Dial2.w;
+							SnapTest_CreepMovement_Data movementRow = TestBase.CreepMovement.DataList.AppendNewRowItem(TestBase.CreepMovement, true) as SnapTest_CreepMovement_Data;
+							movementRow.LI.v = dj.LI; movementRow.Time.w = time;
+							movementRow.Creep1.w = dj.Dial1.vStr.IsEmpty() ? float.NaN : dj.Dial1.w;
+							movementRow.Creep2.w = dj.Dial2.vStr.IsEmpty() ? float.NaN : dj.Dial2.w;
 
-							SnapTest_CreepRate_Data ducr = TestBase.CreepRate.DataList.AppendNewRowItem(TestBase.CreepRate, true) as SnapTest_CreepRate_Data;
-							ducr.LI.v = dj.LI; ducr.Time.w = time;
-							if (dj.Dial1.vStr.IsEmpty()) ducr.Creep1.w = float.NaN;
+							SnapTest_CreepRate_Data rateRow = TestBase.CreepRate.DataList.AppendNewRowItem(TestBase.CreepRate, true) as SnapTest_CreepRate_Data;
+							rateRow.LI.v = dj.LI; rateRow.Time.w = time;
+							if (dj.Dial1.vStr.IsEmpty()) rateRow.Creep1.w = float.NaN;
 							else
 							{
-								ducr.Creep1.w = float.NaN;
+								rateRow.Creep1.w = float.NaN;
 								// A neighbour row above must also have a hold time that does not
 								// start with "<" (a loading step, not this hold), for either dial.
 								SnapTest_TestData_Data pd = (i + j - 1) >= 0 && data(i + j - 1).Dial1.vStr.IsNotEmpty() && data(i + j - 1).HT.v.IsNotEmpty() && !data(i + j - 1).HT.v.StartsWith("<") ? data(i + j - 1) : null;
@@ -292,25 +292,25 @@ public class SnapTest_TestData : RTab
 									// Central difference: the mean of the backward and forward
 									// slopes in mm per minute. If two times are equal, this
 									// divides by zero.
-									ducr.Creep1.v = ((dj.Dial1.v - pd.Dial1.v) / (time - ptime) + (nd.Dial1.v - dj.Dial1.v) / (ntime - time)) / 2;
+									rateRow.Creep1.v = ((dj.Dial1.v - pd.Dial1.v) / (time - ptime) + (nd.Dial1.v - dj.Dial1.v) / (ntime - time)) / 2;
 								}
-								else if(nd != null) { float ntime = nd.HT.v.Before(" min").ToFloat(); ducr.Creep1.v = (nd.Dial1.v - dj.Dial1.v) / (ntime - time); }
-								else if(pd != null) { float ptime = pd.HT.v.Before(" min").ToFloat(); ducr.Creep1.v = (dj.Dial1.v - pd.Dial1.v) / (time - ptime); }					
+								else if(nd != null) { float ntime = nd.HT.v.Before(" min").ToFloat(); rateRow.Creep1.v = (nd.Dial1.v - dj.Dial1.v) / (ntime - time); }
+								else if(pd != null) { float ptime = pd.HT.v.Before(" min").ToFloat(); rateRow.Creep1.v = (dj.Dial1.v - pd.Dial1.v) / (time - ptime); }					
 							}
 
-							if (dj.Dial2.vStr.IsEmpty()) ducr.Creep2.w = float.NaN;
+							if (dj.Dial2.vStr.IsEmpty()) rateRow.Creep2.w = float.NaN;
 							else
 							{
-								ducr.Creep2.w = float.NaN;
+								rateRow.Creep2.w = float.NaN;
 								SnapTest_TestData_Data pd = (i + j - 1) >= 0 && data(i + j - 1).Dial2.vStr.IsNotEmpty() && data(i + j - 1).HT.v.IsNotEmpty() && !data(i + j - 1).HT.v.StartsWith("<") ? data(i + j - 1) : null;
 								SnapTest_TestData_Data nd = (i + j + 1) < DataList.Length && data(i + j + 1).Dial2.vStr.IsNotEmpty() ? data(i + j + 1) : null;
 								if (pd != null && nd != null)
 								{
 									float ptime = pd.HT.v.Before(" min").ToFloat(); float ntime = nd.HT.v.Before(" min").ToFloat();
-									ducr.Creep2.w = (((float)dj.Dial2 - (float)pd.Dial2) / (time - ptime) + ((float)nd.Dial2 - (float)dj.Dial2) / (ntime - time)) / 2;
+									rateRow.Creep2.w = (((float)dj.Dial2 - (float)pd.Dial2) / (time - ptime) + ((float)nd.Dial2 - (float)dj.Dial2) / (ntime - time)) / 2;
 								}
-								else if(nd != null) { float ntime = nd.HT.v.Before(" min").ToFloat(); ducr.Creep2.w = ((float)nd.Dial2 - (float)dj.Dial2) / (ntime - time); }
-								else if(pd != null) { float ptime = pd.HT.v.Before(" min").ToFloat(); ducr.Creep2.w = ((float)dj.Dial2 - (float)pd.Dial2) / (time - ptime); }
+								else if(nd != null) { float ntime = nd.HT.v.Before(" min").ToFloat(); rateRow.Creep2.w = ((float)nd.Dial2 - (float)dj.Dial2) / (ntime - time); }
+								else if(pd != null) { float ptime = pd.HT.v.Before(" min").ToFloat(); rateRow.Creep2.w = ((float)dj.Dial2 - (float)pd.Dial2) / (time - ptime); }
 							}
 						}
 					}

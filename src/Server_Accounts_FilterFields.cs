@@ -45,7 +45,6 @@ public class Server_Accounts_FilterFields : RTab
             // Grouping by value leaves one sorted entry per distinct email, so duplicate accounts
             // show once.
             tl.AddRange (from a in Accounts.Accounts.Items select (a as Server_Accounts_Item).Email.v
-                        into b select b
                         into c group c by c into g orderby g.Key select g.Key);
             emailItems = tl.ToArray ();
         }
@@ -61,7 +60,6 @@ public class Server_Accounts_FilterFields : RTab
             tl.Add ("*|All");
             if (Accounts != null)
                 tl.AddRange (from a in Accounts.Accounts.Items select (a as Server_Accounts_Item).App.GetVString ()
-                            into b select b
                             into c group c by c into g orderby g.Key select g.Key);
             appItems = tl.ToArray ();
         }

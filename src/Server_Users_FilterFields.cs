@@ -85,17 +85,17 @@ public class Server_Users_FilterFields : RTab
 		// it is.
 		if (Users != null && chatNameItems.IsEmpty())
 		{
-			var chatNames = new List<string>();
-			chatNames.Add("*|All");
+			var items = new List<string>();
+			items.Add("*|All");
 			// "*|All" is added before the sorted values, so it always stays first. Its "*" matches
 			// the default Val in the attribute. Every entry in Users.Users.Items must be a
 			// Server_Users_Item, or the cast gives null and reading UpgradeLevel throws.
-			chatNames.AddRange((from a in Users.Users.Items.Select((RTab a) => {
+			items.AddRange((from a in Users.Users.Items.Select((RTab a) => {
 
 				return (a as Server_Users_Item).UpgradeLevel.v;
 
 			}).Distinct() orderby a select a).ToList());
-			chatNameItems = chatNames.ToArray();
+			chatNameItems = items.ToArray();
 		}
 		return chatNameItems;
 	}

@@ -385,7 +385,7 @@ public class USnap_Soil_Points: RTab
 			RaycastHit hit;
 			// xy position on near plane
 			bool hitn = Physics.Raycast (ray, out hit, float.PositiveInfinity, 
-				(1 << 9));
+				(1 << RPackage.panelLayer));
 			V2 xyn =  hitn ? new V2 (hit.point.x, hit.point.y) : V2.Empty;
 			// xy position on far plane
 			bool hitf = hitn ? Physics.Raycast (ray, out hit, float.PositiveInfinity, 

@@ -277,16 +277,15 @@ public class Surface_Structures_Houses : RTab
 			Ray ray = cam.ScreenPointToRay(p);
 			RaycastHit hit;
 
-			// Layer 8 is hit first for the ground point, and layer 10 only after it for a house
-			// marker; topP and botP are named the other way round from these layers.
-			var hasBottom = Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 8);
-			V3 topP = hasBottom ? (V3)hit.point : V3.Empty;
+			// Layer 8 is hit first for the ground point, and layer 10 only after it for a house marker.
+			var hitGround = Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << RPackage.terrainLayer);
+			V3 groundP = hitGround ? (V3)hit.point : V3.Empty;
 
-			var hasTop = hasBottom ? Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 10) : false;
-			V3 botP = hasTop ? (V3)hit.point : V3.Empty;
+			var hitMarker = hitGround ? Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 10) : false;
+			V3 markerP = hitMarker ? (V3)hit.point : V3.Empty;
 			// Index of the clicked marker in the list, or -1 when the hit object is not a house
 			// sphere.
-			int topI = hasTop ? Houses.Items.Select(a => ((IV3)a).sphere).ToList().IndexOf(hit.collider.gameObject) : -1;
+			int markerI = hitMarker ? Houses.Items.Select(a => ((IV3)a).sphere).ToList().IndexOf(hit.collider.gameObject) : -1;
 
 			// True only on the frame the left button goes down.
 			leftMouseClick = LeftMouse() && !leftMouse0;
@@ -297,32 +296,32 @@ public class Surface_Structures_Houses : RTab
 			{
 				if (leftMouse0)
 				{
-					if (hasBottom)
+					if (hitGround)
 					{
 						if (leftMouseClick)
 						{
-							if (hasTop)
+							if (hitMarker)
 							{
-								var sel = topI >= 0 && topI < Houses.Length ? Houses.Items[topI].RowSelected : false;
+								var sel = markerI >= 0 && markerI < Houses.Length ? Houses.Items[markerI].RowSelected : false;
 								// Ctrl toggles one house; Shift extends the selection back to the
 								// nearest selected row, or clears the rows after a selected one; a
 								// plain click selects just that house or starts dragging the
 								// selection.
 								if (currentEvent.control)
 								{
-									if (topI >= 0 && topI < Houses.Length)
-										Houses.Items[topI].RowSelected = !Houses.Items[topI].RowSelected;
+									if (markerI >= 0 && markerI < Houses.Length)
+										Houses.Items[markerI].RowSelected = !Houses.Items[markerI].RowSelected;
 								}
 								else if (currentEvent.shift)
 								{
 									if (!sel)
 									{
-										for (int i = topI; i >= 0 && !Houses.Items[i].RowSelected; i--)
+										for (int i = markerI; i >= 0 && !Houses.Items[i].RowSelected; i--)
 											Houses.Items[i].RowSelected = true;
 									}
 									else
 									{
-										for (int i = topI + 1; i < Houses.Length; i++)
+										for (int i = markerI + 1; i < Houses.Length; i++)
 											Houses.Items[i].RowSelected = false;
 									}
 								}
@@ -332,12 +331,12 @@ public class Surface_Structures_Houses : RTab
 									{
 										for (int i = 0; i < Houses.Length; i++)
 											Houses[i].RowSelected = false;
-										if (topI >= 0 && topI < Houses.Length)
-											Houses.Items[topI].RowSelected = true;
+										if (markerI >= 0 && markerI < Houses.Length)
+											Houses.Items[markerI].RowSelected = true;
 									}
 									else
 									{
-										clickP = topP;
+										clickP = groundP;
 										leftMouseDrag = true;
 									}
 								}
@@ -349,11 +348,11 @@ public class Surface_Structures_Houses : RTab
 									// Clicking ground with no marker adds a house there, selects
 									// only it and starts dragging it.
 									IV3 iv3 = Houses.AppendNewRowItem(this, true) as IV3;
-									iv3.V3 = topP;
+									iv3.V3 = groundP;
 									for (int i = 0; i < Houses.Length; i++)
 										Houses[i].RowSelected = false;
 									iv3.RowSelected = true;
-									clickP = topP;
+									clickP = groundP;
 									leftMouseDrag = true;
 								}
 							}
@@ -364,13 +363,13 @@ public class Surface_Structures_Houses : RTab
 						{
 							// Moves every selected house by the ground offset since the last
 							// frame, then resets the reference point.
-							var v3 = topP - clickP;
+							var v3 = groundP - clickP;
 							foreach (var i in Houses.Items)
 							{
 								if (i.RowSelected)
 									((IV3)i).V3 = ((IV3)i).V3 + v3;
 							}
-							clickP = topP;
+							clickP = groundP;
 							BuildSpheres();
 						}
 					}
@@ -400,9 +399,9 @@ public class Surface_Structures_Houses : RTab
 			{
 				leftMouseDrag = false;
 				// Saves and recalculates only when the drag ends over a selected marker.
-				if (hasTop && house(topI) != null && house(topI).sphere.GetComponent<Renderer>().material.color == Color.magenta)
+				if (hitMarker && house(markerI) != null && house(markerI).sphere.GetComponent<Renderer>().material.color == Color.magenta)
 				{
-					house(topI).ValueChanged(house(topI).V, null, true);
+					house(markerI).ValueChanged(house(markerI).V, null, true);
 					Calc();
 				}
 			}

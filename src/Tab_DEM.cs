@@ -283,7 +283,6 @@ public partial class Module_DEM_Membrane : RTab {
             foreach (RTetraElement element in Elements) {
                 foreach (RSpring spring in element.Ball.Spring.Springs) {
                     RTetraElement element2 = spring.Element;
-                    bool _break = true;
                     V3 n2 = element2.Ball.Location - element.Ball.Location;
                     float n2m = n2.Mag;
                     // Positive displacement means stretched, so the force is negative in tension.
@@ -294,7 +293,7 @@ public partial class Module_DEM_Membrane : RTab {
 
                     // The spring breaks once its tensile pull exceeds TensionStrength, and it
                     // stays broken from then on, because nothing shown ever clears IsBroken.
-                    if ((_break) && (!spring.Dem.IsBroken) && (-force > spring.Dem.TensionStrength))
+                    if ((!spring.Dem.IsBroken) && (-force > spring.Dem.TensionStrength))
                         spring.Dem.IsBroken = true;
 
                     // A broken spring still pushes back when compressed (negative displacement)

@@ -234,29 +234,29 @@ public Material RightLeftArrowMaterial;
 			// starting at weight zero at the slice top.
 			V2s wPl = new V2s();
 			
-			var wElevation = 0.0f;
-			wPl.Add(new V2(Top, wElevation));
+			var weight = 0.0f;
+			wPl.Add(new V2(Top, weight));
 
 			for (int j = 0; j < soilCount; j++)
 			{
 				// The deepest layer runs to 100 below minY, so it extends under every possible
 				// slip surface.
-				var w = j < soilCount - 1 ? sl.SliceSoilElevations[j + 1] : SliceLines.minY - 100.0f;
-				if (w < Top)
+				var layerBottom = j < soilCount - 1 ? sl.SliceSoilElevations[j + 1] : SliceLines.minY - 100.0f;
+				if (layerBottom < Top)
 				{
 					// Weight of layer j across the slice, from the current top down to the next
 					// layer's top; a gamma of 18 with dx 0.1 and 2 m depth adds 3.6.
-					float amount = Soils.Settings.Soil(j).GammaS.w * SliceLines.dx * (Top - w);
-					wElevation += amount;
+					float amount = Soils.Settings.Soil(j).GammaS.w * SliceLines.dx * (Top - layerBottom);
+					weight += amount;
 
 					// A point is added only when the elevation drops strictly, so zero-thickness
 					// layers add no duplicate vertex.
-					if (w < wPl[wPl.Count - 1].x)
+					if (layerBottom < wPl[wPl.Count - 1].x)
 					{
-						wPl.Add(new V2(w, wElevation));
+						wPl.Add(new V2(layerBottom, weight));
 					}
 				}
-				Top = w;
+				Top = layerBottom;
 			}
 
 			// Reversed so the elevations ascend from the deepest point to the surface.

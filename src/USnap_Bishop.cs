@@ -550,9 +550,9 @@ public partial class USnap_Bishop : RTab
 
         Draw_fsScale();
 
-        if (Pkg.currentEvent is Event)
+        if (Pkg.currentEvent != null)
         {
-            Event thisEvent = Pkg.currentEvent as Event;
+            Event thisEvent = Pkg.currentEvent;
 
             // True only on the frame when the button goes down, because it is compared with the
             // previous frame's state.
@@ -686,13 +686,13 @@ public partial class USnap_Bishop : RTab
         q2 = q1 = LorriMex.V2.Empty;
         LorriMex.V2 d = p2 - p1;
         float d2 = d.Mag2;
-        float two = d2 + d2;
+        float twoA = d2 + d2;
         LorriMex.V2 f = d * (p1 - sc);
-        float two_p1_c = 2f * f.SumXY;
-        float result1 = sc.Mag2 + p1.Mag2 - 2 * sc.Dot(p1) - r * r;
-        // Quadratic a*t^2 + b*t + c with a = |d|^2. The variable two holds 2a, so b^2 - 2*two*c
+        float b = 2f * f.SumXY;
+        float c = sc.Mag2 + p1.Mag2 - 2 * sc.Dot(p1) - r * r;
+        // Quadratic a*t^2 + b*t + c with a = |d|^2. twoA holds 2a, so b^2 - 2*twoA*c
         // equals b^2 - 4ac.
-        float discriminant = two_p1_c * two_p1_c - 2 * two * result1;
+        float discriminant = b * b - 2 * twoA * c;
 
         // A degenerate segment (both ends equal) makes a zero and would divide by zero, so it
         // reports no intersection.
@@ -702,8 +702,8 @@ public partial class USnap_Bishop : RTab
         }
         float discriminantSqrt = LorriMex.RMathExtensions.Sqrt(discriminant);
 
-        float t1 = (-two_p1_c + discriminantSqrt) / two;
-        float t2 = (-two_p1_c - discriminantSqrt) / two;
+        float t1 = (-b + discriminantSqrt) / twoA;
+        float t2 = (-b - discriminantSqrt) / twoA;
 
         int numQ = 0;
         // t in [0, 1] keeps only points on the segment itself, not on its extension.
@@ -987,8 +987,8 @@ public partial class USnap_Bishop : RTab
                                 float S2 = Mathf.PI * LorriMex.RMathExtensions.Pow(DB_out, 3) / 32;
                                 float FyTubeWAFoS = (float)nail._tube.Tube_Fy * 1000000f / (float)nail._tube.Tube_Fy_FoS;
 
-                                bool UseSeismics = (bool)this.LSnap.Seismics.UseSeismics;
-                                float FyBarWAFoS = (float)nail._bar.Bar_Fy * 1000000f / (float)(UseSeismics ? nail._bar.Bar_Fys_FoS : nail._bar.Bar_Fy_FoS);
+                                bool seismic = (bool)this.LSnap.Seismics.UseSeismics;
+                                float FyBarWAFoS = (float)nail._bar.Bar_Fy * 1000000f / (float)(seismic ? nail._bar.Bar_Fys_FoS : nail._bar.Bar_Fy_FoS);
 
                                 float K = FyTubeWAFoS * S1 + FyBarWAFoS * S2;
 
@@ -1003,7 +1003,7 @@ public partial class USnap_Bishop : RTab
                                 // counted.
                                 float L = Mathf.Sqrt(2 * K / (Nq * Q * DT_out));
 
-                                float FoS = (float)nail._tube.Tube_S_FoS;
+                                float tubeShearFoS = (float)nail._tube.Tube_S_FoS;
 
                                 float PU = pointIntersectingNail.Distance((LorriMex.V2)nail.EndPoint);
 
@@ -1013,7 +1013,7 @@ public partial class USnap_Bishop : RTab
                                 }
                                 else
                                 {
-                                    sForce = Mathf.Sqrt(2 * K * Nq * Q * DT_out) / FoS;
+                                    sForce = Mathf.Sqrt(2 * K * Nq * Q * DT_out) / tubeShearFoS;
                                 }
 
                                 nail._sForce = sForce / 1000;

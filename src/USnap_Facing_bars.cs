@@ -186,7 +186,7 @@ public class USnap_Facing_bars : RTab
                         // divided by 1000 and the count is rounded to the nearest whole number.
                         // For example, 3 m at 304.8 mm gives 9.84, which rounds to 10. A spacing
                         // of zero or less gives 0 instead of dividing by zero.
-                        wall.wall.H_Bars.v = this.hr.w <= 0 ? 0 : (int) (z / (this.hr.w / 1000f) + 0.5f).Floor();
+                        wall.wall.H_Bars.v = this.hr.w <= 0 ? 0 : (z / (this.hr.w / 1000f) + 0.5f).Floor();
                     }
                 }
             }
@@ -199,7 +199,7 @@ public class USnap_Facing_bars : RTab
                         // The vertical bar count works the same way, but uses the wall width in
                         // place of the height.
                         float z = (float)wall.wall.Width;
-                        wall.wall.V_Bars.v = this.vr.w <= 0 ? 0 : (int)(z / (this.vr.w / 1000f) + 0.5f).Floor();
+                        wall.wall.V_Bars.v = this.vr.w <= 0 ? 0 : (z / (this.vr.w / 1000f) + 0.5f).Floor();
                     }
                 }
             }

@@ -144,7 +144,7 @@ public class USnap_Facing_cip : USnap_FacingBase
         // picked by itself and the GUI is rebuilt.
         if (this.Facing.vStr.IsEmpty() && this.Facing.ItemNames.Length > 0)
         {
-            IEnumerable<string> lst = this.Facing.itemNames.Where(a => a.IsNotEmpty()).Select(a => a);
+            IEnumerable<string> lst = this.Facing.itemNames.Where(a => a.IsNotEmpty());
             if (lst.Count() == 1)
             {
                 this.Facing.SetVString(lst.ElementAt(0));

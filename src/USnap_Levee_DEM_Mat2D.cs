@@ -108,9 +108,6 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 		// Spacing smaller than 0.1 m is raised to 0.1 m on all three axes.
 		if (RMath.SetMax(ref distribution.v.x, 0.1f)) distribution.z = distribution.y = distribution.x;
 		
-		// This mass value is never used below; each element's mass is set in AddNewElement.
-		float m = dr / 2f * (float)UnitWeight * 3.1415f / 4f;
-		
 		Elements.Min = new V3(+1e6f, +1e6f, +1e6f);
 		Elements.Max = new V3(-1e6f, -1e6f, -1e6f);
 
@@ -506,9 +503,7 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 						float hookeTensionForce = -s.Dem.Stiffness * s.Dem.Displacement;
 	
 						// cut tension bonds on spring elements
-						bool haveTension = true;
-						if (haveTension // if anchored model, not tension of the grid, but rather tension of the mat-anchor connection
-						    && !s.Dem.IsBroken && -hookeTensionForce > s.Dem.TensionStrength) {
+						if (!s.Dem.IsBroken && -hookeTensionForce > s.Dem.TensionStrength) {
 							s.Dem.IsBroken = true;
 							s.Dem.Arrow.Active(false);
 						}
@@ -546,8 +541,7 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 					e.Ball.Dem.Velocity += (e.Ball.Dem.Force / e.Ball.Dem.Mass) * Elements.TimeStep;
 					e.Ball.Dem.Velocity *= e.Ball.Dem.VelocityConstraint;
 	
-					V3 z = e.Ball.Dem.Velocity*Elements.TimeStep;
-					e.Ball.Location += z;
+					e.Ball.Location += e.Ball.Dem.Velocity*Elements.TimeStep;
 	
 					e.Ball.Dem.Acceleration = (e.Ball.Dem.Force / e.Ball.Dem.Mass);
 				}

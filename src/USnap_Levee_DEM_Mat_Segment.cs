@@ -336,16 +336,15 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
                 foreach ( var e in Elements ) {
                     foreach ( var m in e.Ball.Spring.Springs ) {
                         var element = m.Element;
-                        var isContact = true;
                         var Distance = element.Ball.Location - e.Ball.Location;
-                        var Radius = Distance.Mag;
+                        var linkLength = Distance.Mag;
                         // Positive displacement means stretched, giving a negative (pulling)
                         // Force. A spring breaks when the pull exceeds TensionStrength, and it
                         // stays broken.
-                        m.Dem.Displacement = Radius - m.Dem.Length;
+                        m.Dem.Displacement = linkLength - m.Dem.Length;
                         var Force = -m.Dem.Stiffness * m.Dem.Displacement;
 
-                        if ( isContact && !m.Dem.IsBroken && -Force > m.Dem.TensionStrength ) {
+                        if ( !m.Dem.IsBroken && -Force > m.Dem.TensionStrength ) {
                             m.Dem.IsBroken = true;
                             m.Dem.Arrow.Active( false );
                         }
@@ -364,7 +363,7 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
 
                         // Unit direction. The damping term uses the relative velocity along the
                         // link, and equal and opposite forces go to both ends.
-                        Distance /= Radius;
+                        Distance /= linkLength;
                         var ForceArrow = Distance * ( Force - ( element.Ball.Dem.Velocity - e.Ball.Dem.Velocity ).Dot( Distance ) * m.Dem.Damping );
                         e.Ball.Dem.Force -= ForceArrow;
                         element.Ball.Dem.Force += ForceArrow;
@@ -379,8 +378,7 @@ public partial class USnap_Levee_DEM_Mat_Segment : RTab {
                     // (semi-implicit Euler). A 0 component in VelocityConstraint locks that axis.
                     e.Ball.Dem.Velocity += e.Ball.Dem.Force * ( Elements.TimeStep / e.Ball.Dem.Mass );
                     e.Ball.Dem.Velocity *= e.Ball.Dem.VelocityConstraint;
-                    var Offset = e.Ball.Dem.Velocity * Elements.TimeStep;
-                    e.Ball.Location += Offset;
+                    e.Ball.Location += e.Ball.Dem.Velocity * Elements.TimeStep;
                     e.Ball.Dem.Acceleration = e.Ball.Dem.Force / e.Ball.Dem.Mass;
                 }
 

@@ -25,11 +25,11 @@ public class USnap_Levee_Lab_Tests : RTab
 	int listChanged = 0;
 
 	// convenience method for access to measurement list
-	public USnap_Levee_Lab_Tests_Item Facing(int i) { return i >= 0 && i  < Measurement.Length ? (USnap_Levee_Lab_Tests_Item) Measurement[i] : null; }
-	public USnap LSnap { get { return Tests==null || Tests.Levee==null ? null : Tests.Levee.LSnap; } }
+	public USnap_Levee_Lab_Tests_Item TestItem(int i) { return i >= 0 && i  < Measurement.Length ? (USnap_Levee_Lab_Tests_Item) Measurement[i] : null; }
+	public USnap LSnap { get { return Lab==null || Lab.Levee==null ? null : Lab.Levee.LSnap; } }
 	
-	// testsview: the Lab tab, whose tab list holds this table and one test tab per row after it
-	public USnap_Levee_Lab Tests { get { return ParentTab as USnap_Levee_Lab; } }
+	// the Lab tab, whose tab list holds this table and one test tab per row after it
+	public USnap_Levee_Lab Lab { get { return ParentTab as USnap_Levee_Lab; } }
 	public IEnumerator GetEnumerator() { return Measurement.GetEnumerator(); }
 
 	// convenience method for access to measurement list
@@ -51,12 +51,12 @@ public class USnap_Levee_Lab_Tests : RTab
 		// leave stale test tabs behind.
 		foreach (var child in Measurement.Items)
 		{
-			for (int itab = 0; itab < Tests.tabs.Count; itab++)
-				if (Tests.tabs[itab].Name == child.Name)
+			for (int itab = 0; itab < Lab.tabs.Count; itab++)
+				if (Lab.tabs[itab].Name == child.Name)
 				{
 					// Only the first tab with a matching name is removed per measurement.
-					GameObject.Destroy(Tests.tabs[itab]);
-					Tests.tabs.RemoveAt(itab);
+					GameObject.Destroy(Lab.tabs[itab]);
+					Lab.tabs.RemoveAt(itab);
 					break;
 				}
 		}
@@ -72,57 +72,56 @@ public class USnap_Levee_Lab_Tests : RTab
 	public void ResetPacketTabs2()
 	{
 		// Existing test tabs are pulled out first and reused by name, so a tab whose test still
-		// exists keeps its state; any left in usnaps at the end are destroyed.
-		List<RTab> usnaps = (from a in Tests.tabs where a.IsType(typeof(USnap_Levee_Lab_Test)) select a).ToList();
-		foreach (RTab t in usnaps)
-			Tests.tabs.Remove(t);
+		// exists keeps its state; any left in oldTestTabs at the end are destroyed.
+		List<RTab> oldTestTabs = (from a in Lab.tabs where a.IsType(typeof(USnap_Levee_Lab_Test)) select a).ToList();
+		foreach (RTab t in oldTestTabs)
+			Lab.tabs.Remove(t);
 
 		// New tabs are inserted directly after this tab, in measurement order.
 		int last_tab_index = tabIndex;
 		// make new ones
-		foreach (USnap_Levee_Lab_Tests_Item m in this)
+		foreach (USnap_Levee_Lab_Tests_Item test in this)
 		{
-            var test = m;
-            RTab usnap = null;
-			var match_tab = usnaps.FirstOrDefault(a => a.Name == test.ID.v);
+            RTab testTab = null;
+			var match_tab = oldTestTabs.FirstOrDefault(a => a.Name == test.ID.v);
 			if (match_tab != null)
 			{
-                usnap = match_tab;
-				usnaps.Remove(match_tab);
+                testTab = match_tab;
+				oldTestTabs.Remove(match_tab);
 			}
 			else
 			{
 				// A new tab is cloned from the template test found under LSnap; if none exists the
 				// measurement gets no tab.
 				var template = LSnap.GetComponentInChildren<USnap_Levee_Lab_Test>();
-				usnap = template == null ? null : (USnap_Levee_Lab_Test) GameObject.Instantiate(template);
-				if (usnap!=null)
+				testTab = template == null ? null : GameObject.Instantiate(template);
+				if (testTab!=null)
 				{
-					usnap.transform.parent = transform;
-					usnap.transform.name = "Test " + (string)test.ID;
+					testTab.transform.parent = transform;
+					testTab.transform.name = "Test " + (string)test.ID;
 				}
 			}
-			if (usnap!=null)
+			if (testTab!=null)
 			{
 				last_tab_index++;
-				Tests.tabs.Insert(last_tab_index, usnap);
-				usnap.ParentTab = Tests;
-				usnap.enabled = true;
-				usnap.tabIndex = last_tab_index;
-				usnap.Name = test.ID;
-				usnap.Description = test.TestDescription;
-				usnap.StartGui();
+				Lab.tabs.Insert(last_tab_index, testTab);
+				testTab.ParentTab = Lab;
+				testTab.enabled = true;
+				testTab.tabIndex = last_tab_index;
+				testTab.Name = test.ID;
+				testTab.Description = test.TestDescription;
+				testTab.StartGui();
 			}
 		}
 		// Insertion shifts later tabs, so every tabIndex is renumbered to match its position in
 		// the list.
-		for (int i = 0; i < Tests.tabs.Count; i++)
-			Tests.tabs[i].tabIndex = i;
+		for (int i = 0; i < Lab.tabs.Count; i++)
+			Lab.tabs[i].tabIndex = i;
 
-		foreach (var us in usnaps)
-			GameObject.Destroy(us.gameObject);
+		foreach (var oldTab in oldTestTabs)
+			GameObject.Destroy(oldTab.gameObject);
 
-		Tests.ResetTabMenu();
+		Lab.ResetTabMenu();
 	}
 
 	public override void UpdateGui()

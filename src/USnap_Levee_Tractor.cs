@@ -47,15 +47,15 @@ public class USnap_Levee_Tractor : RTab
 		}
 		if (leftRearTire != null)
 		{
-			float distPerRev = 0.663398f;
+			float wheelRadius = 0.663398f;
 			// Wheel spin per frame in radians is distance over radius; e.g. at 1 m/s and 60 fps,
 			// 1/0.663398/60 ≈ 0.0251 rad ≈ 1.44 deg.
-			float revRate = (Speed / distPerRev * Time.deltaTime).ToDeg();
+			float revRate = (Speed / wheelRadius * Time.deltaTime).ToDeg();
 			leftRearTire.transform.localEulerAngles += new V3(0f, 0f, revRate);
 			rightRearTire.transform.localEulerAngles += new V3(0f, 0f, revRate);
 
-			distPerRev = 0.454237f;
-			revRate = (Speed / distPerRev * Time.deltaTime).ToDeg();
+			wheelRadius = 0.454237f;
+			revRate = (Speed / wheelRadius * Time.deltaTime).ToDeg();
 			// The front wheels turn by different fractions of the steering angle, the inner wheel
 			// by Steering/10 and the outer by Steering/15, so the two wheels never show the same
 			// angle while turning.
@@ -67,8 +67,8 @@ public class USnap_Levee_Tractor : RTab
 			// path.
 			Tractor.transform.localPosition += new V3(0f, 0f, Speed * Time.deltaTime);
 
-			distPerRev = 0.25192824f;
-			revRate = (Speed / distPerRev * Time.deltaTime).ToDeg();
+			wheelRadius = 0.25192824f;
+			revRate = (Speed / wheelRadius * Time.deltaTime).ToDeg();
 			rearTire.transform.localEulerAngles += new V3(0f, 0f, revRate);
 
 			// The blade turns at a fixed 1000 deg/s regardless of Speed.

@@ -171,12 +171,12 @@ public class USnap_Nails_Nail : RTab
         V2 nailDelta = (nailTail - nailHead) / (float)nParts;
         float nailLen = nailTail.Distance(nailHead);
 
-        USnap_Facing_sc wall1;
-        USnap_Facing_cip wall2;
+        USnap_Facing_sc scFacing;
+        USnap_Facing_cip cipFacing;
         float S_H, S_V, T_by, out_TF, out_All, out_F;
         USnap_Soils_Settings_Soil soil;
         List<RNailTForce> TForce1, TForce2;
-        float all, out_qu, l1, new_qu, qu1, force;
+        float all, plateWidth, l1, new_qu, qu1, force;
         float _Fys;
         float _Fps;
         float R_Tg;
@@ -187,10 +187,10 @@ public class USnap_Nails_Nail : RTab
 
         if (SnWall != null && bar != null)
         {
-            wall1 = SnWall.wall.facingBase as USnap_Facing_sc;
-            wall2 = SnWall.wall.facingBase as USnap_Facing_cip;
+            scFacing = SnWall.wall.facingBase as USnap_Facing_sc;
+            cipFacing = SnWall.wall.facingBase as USnap_Facing_cip;
             // Facings other than shotcrete or cast-in-place produce no forces.
-            if (wall1 == null && wall2 == null) // could be soldier-pile
+            if (scFacing == null && cipFacing == null) // could be soldier-pile
                 return;
             // The check outputs must exist before forces can be read.
             if (SnWall.IsSC && SnWall.sc_vars3 == null) // no gui yet
@@ -234,15 +234,15 @@ public class USnap_Nails_Nail : RTab
             // minFactor falls as lenRatio rises and is the factor applied to a nail head right at
             // the wall base.
             float minFactor = (lenRatio - 1.8f) * -0.23529412f + 0.1f;
-            float DistBelowTop = (nailHead.y - SnWall.WallBase.y) / 0.3048f; // height of nail head above wall base, in feet
+            float headAboveBase = (nailHead.y - SnWall.WallBase.y) / 0.3048f; // height of nail head above wall base, in feet
             float factor;
             // Heads in the upper half of the wall keep the full length; below that the factor runs
             // linearly from minFactor at the base to 1 at mid-height, so a head at H/4 gets
             // minFactor + 0.5 * (1 - minFactor).
-            if (DistBelowTop >= H / 2)
+            if (headAboveBase >= H / 2)
                 factor = 1f;
             else
-                factor = (DistBelowTop / (H / 2)) * (1f - minFactor) + minFactor;
+                factor = (headAboveBase / (H / 2)) * (1f - minFactor) + minFactor;
             // Shortening only applies when the wall's ShortenTForces switch is on.
             if (Nails.SnWall != null && !Nails.SnWall.TabNails.ShortenTForces.v)
                 factor = 1f;
@@ -345,16 +345,16 @@ public class USnap_Nails_Nail : RTab
             // After reversal both lists run head to tail, so NailDist increases along each.
             TForce2.Reverse(); // go from tail to head
 
-            V2[] _1 = new V2[TForce1.Count], _2 = new V2[TForce2.Count];
-            for (int i = 0; i < _1.Length; i++) 
-                _1[i] = new V2(TForce1[i].NailDist, TForce1[i].TForce);
-            for (int i = 0; i < _2.Length; i++) 
-                _2[i] = new V2(TForce2[i].NailDist, TForce2[i].TForce);
+            V2[] headPnts = new V2[TForce1.Count], tailPnts = new V2[TForce2.Count];
+            for (int i = 0; i < headPnts.Length; i++) 
+                headPnts[i] = new V2(TForce1[i].NailDist, TForce1[i].TForce);
+            for (int i = 0; i < tailPnts.Length; i++) 
+                tailPnts[i] = new V2(TForce2[i].NailDist, TForce2[i].TForce);
 
             List<RNailTForce> TForce3 = new List<RNailTForce>();
             // If the head profile ends before the tail profile begins, the two never cross and are
             // simply joined.
-            if (_1[_1.Length - 1].x < _2[0].x) // no intersections
+            if (headPnts[headPnts.Length - 1].x < tailPnts[0].x) // no intersections
             {
                 for (int i = 0; i < TForce1.Count; i++) 
                     TForce3.Add(TForce1[i]);
@@ -370,13 +370,13 @@ public class USnap_Nails_Nail : RTab
                 checkLen = TForce1[1].NailDist;
                 for (int i = 0; i < nParts; i++)
                 {
-                    float a = _1.GetY(checkLen);
-                    float a2 = _2.GetY(checkLen);
+                    float a = headPnts.GetY(checkLen);
+                    float a2 = tailPnts.GetY(checkLen);
                     // The first sampled distance where the head curve reaches the tail curve is
                     // taken as the crossover; from there the tail curve governs.
                     if (a >= a2) // if previous intersection found
                     {
-                        for (int j = 0; j < _1.Length && _1[j].x < checkLen; j++)
+                        for (int j = 0; j < headPnts.Length && headPnts[j].x < checkLen; j++)
                         {
                             // Rows at the same distance as the last one stored are skipped so the
                             // diagram has no duplicate points.
@@ -399,9 +399,9 @@ public class USnap_Nails_Nail : RTab
                             });
                         // Only tail points past the crossover are appended, keeping distances
                         // increasing.
-                        for (int j = 0; j < _2.Length; j++)
+                        for (int j = 0; j < tailPnts.Length; j++)
                         {
-                            if (_2[j].x > checkLen && TForce2[j].NailDist != TForce3[TForce3.Count - 1].NailDist)
+                            if (tailPnts[j].x > checkLen && TForce2[j].NailDist != TForce3[TForce3.Count - 1].NailDist)
                                 TForce3.Add(TForce2[j]);
                         }
                         break;
@@ -412,7 +412,6 @@ public class USnap_Nails_Nail : RTab
 
             // Rows are cleared and rebuilt on every call, so any manual edits to TForces are lost.
             this.TForces.Items.Clear(); // start over
-            int row = 0;
             foreach (RNailTForce tf in TForce3)
             {
                 USnap_Nails_Nail_TForce f = TForces.AppendNewRowItem(this, true) as USnap_Nails_Nail_TForce;
@@ -423,7 +422,6 @@ public class USnap_Nails_Nail : RTab
                 f.Soil.Link_Packet = LSnap.Soils.Settings.Soil(0);
                 f.Soil.SetValue(tf.Soil);
                 f.FailureMode.v = tf.FailureMode;
-                row++;
             }
 
             tForcePnts = new V2[TForces.Length + 1];
@@ -454,8 +452,8 @@ public class USnap_Nails_Nail : RTab
         }
         else if (FlexWall != null)
         {
-            USnap_Facing_Flexible wall0 = FlexWall.wall.facingFlex;
-            if (wall0 == null || wall0.inputs1 == null)
+            USnap_Facing_Flexible flexFacing = FlexWall.wall.facingFlex;
+            if (flexFacing == null || flexFacing.inputs1 == null)
                 return;
             if (Nails.tube == null)
                 return;
@@ -470,7 +468,7 @@ public class USnap_Nails_Nail : RTab
             out_All = out_F * tubeBar.Bar_Fy * 1e6f;
             R_Tg = out_All / _Fys2; // yielding resistance of the bar
             S_V = Nails.S_V;
-            out_qu = wall0.inputs1.b_PL / 1000f; // from mm to m
+            plateWidth = flexFacing.inputs1.b_PL / 1000f; // from mm to m
             float D_tube = (_tube != null ? _tube.D_out : tubeBar.D_out) / 1000f;
             _r_PO = 0;
 
@@ -482,10 +480,10 @@ public class USnap_Nails_Nail : RTab
             int surcharge = 0;
             // The surcharge term is always zero, so the bearing comes from cohesion and
             // self-weight terms only.
-            float bearing = (float)soil.cohesion * (float)soil.Nc + surcharge * (float)soil.Nq + (float)soil.GammaS * out_qu * (float)soil.Ngamma / 2f;
+            float bearing = (float)soil.cohesion * (float)soil.Nc + surcharge * (float)soil.Nq + (float)soil.GammaS * plateWidth * (float)soil.Ngamma / 2f;
             // Head resistance is the plate bearing over a square of side b_PL, capped by bar yield
             // R_Tg.
-            _r_PO = Mathf.Min(bearing * RMathExtensions.Sqr(out_qu), R_Tg);
+            _r_PO = Mathf.Min(bearing * RMathExtensions.Sqr(plateWidth), R_Tg);
 
             TForce1 = new List<RNailTForce>(); // T-Forces in first half of nail
             qu1 = soil.qu;
@@ -577,13 +575,13 @@ public class USnap_Nails_Nail : RTab
                 checkLen -= dPos;
             }
             TForce2.Reverse(); // go from tail to head
-            V2[] _2_1 = new V2[TForce1.Count], _2_2 = new V2[TForce2.Count];
-            for (int i = 0; i < _2_1.Length; i++) 
-                _2_1[i] = new V2(TForce1[i].NailDist, TForce1[i].TForce);
-            for (int i = 0; i < _2_2.Length; i++) 
-                _2_2[i] = new V2(TForce2[i].NailDist, TForce2[i].TForce);
+            V2[] headPnts = new V2[TForce1.Count], tailPnts = new V2[TForce2.Count];
+            for (int i = 0; i < headPnts.Length; i++) 
+                headPnts[i] = new V2(TForce1[i].NailDist, TForce1[i].TForce);
+            for (int i = 0; i < tailPnts.Length; i++) 
+                tailPnts[i] = new V2(TForce2[i].NailDist, TForce2[i].TForce);
             List<RNailTForce> TForce3_2 = new List<RNailTForce>();
-            if (_2_1[_2_1.Length - 1].x < _2_2[0].x)
+            if (headPnts[headPnts.Length - 1].x < tailPnts[0].x)
             {
                 for (int i = 0; i < TForce1.Count; i++) 
                     TForce3_2.Add(TForce1[i]);
@@ -597,11 +595,11 @@ public class USnap_Nails_Nail : RTab
                 checkLen = 0;
                 for (int i = 0; i < nParts; i++)
                 {
-                    float a = _2_1.GetY(checkLen);
-                    float a2 = _2_2.GetY(checkLen);
+                    float a = headPnts.GetY(checkLen);
+                    float a2 = tailPnts.GetY(checkLen);
                     if (a >= a2) // if previous intersection found
                     {
-                        for (int j = 0; j < _2_1.Length && _2_1[j].x < checkLen; j++)
+                        for (int j = 0; j < headPnts.Length && headPnts[j].x < checkLen; j++)
                         {
                             TForce3_2.Add(new RNailTForce()
                             {
@@ -618,9 +616,9 @@ public class USnap_Nails_Nail : RTab
                             Soil = TForce1[TForce1.Count - 1].Soil,
                             FailureMode = a2 >= R_Tg ? "Tendon Failure" : "Pullout"
                         });
-                        for (int j = 0; j < _2_2.Length; j++)
+                        for (int j = 0; j < tailPnts.Length; j++)
                         {
-                            if (_2_2[j].x > checkLen)
+                            if (tailPnts[j].x > checkLen)
                                 TForce3_2.Add(TForce2[j]);
                         }
                         break;
@@ -629,7 +627,6 @@ public class USnap_Nails_Nail : RTab
                 }
             }
             this.TForces.Items.Clear(); // start over
-            int row = 0;
             foreach (RNailTForce tf in TForce3_2)
             {
                 USnap_Nails_Nail_TForce f = TForces.AppendNewRowItem(this, true) as USnap_Nails_Nail_TForce;
@@ -638,7 +635,6 @@ public class USnap_Nails_Nail : RTab
                 f.Soil.Link_Packet = LSnap.Soils.Settings.Soil(0);
                 f.Soil.SetValue(tf.Soil);
                 f.FailureMode.v = tf.FailureMode;
-                row++;
             }
 
             // convert TForce to local scale to fit Fan shape

@@ -148,7 +148,7 @@ ERAtt.Description, "3D view of scene, arrow keys to move, hold shift key to move
 			Ray r = new Ray(p1, V3.YAxis);
 			// Casts upward from 100 below the character, on layer mask 256 only, to find the
 			// ground under it.
-			RaycastHit hit; bool result = Physics.Raycast(r, out hit, float.PositiveInfinity, 256);	
+			RaycastHit hit; bool result = Physics.Raycast(r, out hit, float.PositiveInfinity, 1 << RPackage.terrainLayer);	
 			V3 p2 = result ? hit.point : V3.Empty;
 			
 			if (result)
@@ -259,11 +259,7 @@ ERAtt.Description, "3D view of scene, arrow keys to move, hold shift key to move
 
 			if (LSnap.snWalls_Active.Count() == 0) return;
 			
-			float wallWidth = LSnap.snWalls_Active.Max(a => a.wall.Width.w);
-			
 			RSliceLines sl = LSnap.SliceLines;
-			float slw = sl.x1 - sl.x0;
-			float slh = sl.topY - sl.bottomY;
 
 			// Fixed 500 x 150 x 500 terrain, centred in x on the base plane and starting at
 			// bottomY, so slope heights map straight onto it.

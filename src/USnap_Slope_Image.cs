@@ -95,7 +95,7 @@ public class USnap_Slope_Image : RTab
 
             // Layer 9 gives the drawing plane point; the handle layer 10 is only tested when the
             // plane was hit.
-            bool rayS = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 9);
+            bool rayS = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << RPackage.panelLayer);
             LorriMex.V2 p = rayS ? new LorriMex.V2(hit.point.x, hit.point.y) : LorriMex.V2.Empty;
             bool rayP = rayS ? Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 10) : false;
             LorriMex.V2 pntP = rayP ? new LorriMex.V2(hit.point.x, hit.point.y) : LorriMex.V2.Empty;

@@ -129,9 +129,8 @@ public class USnap_Slope_Point : RTab, IV2
                 // this pass.
                 if (ptab != null && ptab.sphere != null)
                 {
-                    Vector3 p1 = ptab.sphere.transform.position; ;
-                    Color color1 = Color.yellow;
-                    line = RTab.Pkg.DrawLine(line, this.transform, p0, p1, lw, color1, 0);
+                    Vector3 p1 = ptab.sphere.transform.position;
+                    line = RTab.Pkg.DrawLine(line, this.transform, p0, p1, lw, Color.yellow, 0);
                     line.Active(sel);
                 }
 

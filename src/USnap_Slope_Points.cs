@@ -4,7 +4,6 @@ using UnityEngine;
 using System.ComponentModel;
 using System.Linq;
 using Drawing = System.Drawing;
-using rv = LorriMex.V2;
 
 [Serializable]
 [RAtt(ERAtt.Name, "Slope", ERAtt.Description, "Existing slope")]
@@ -77,8 +76,7 @@ public class USnap_Slope_Points : RTab
 	public void SetView()
 	{
 		CalcSlopePoints();
-		V2s f = slopePnts;
-		RMinMax mm = f.GetMinMax();
+		RMinMax mm = slopePnts.GetMinMax();
 		// Only re-centre when the point extent actually changed, to avoid recentring every frame.
 		if (minMax0 == null || mm.Min != minMax0.Min || mm.Max != minMax0.Max)
 		{
@@ -164,14 +162,14 @@ public class USnap_Slope_Points : RTab
 		Ray ray = cam.ScreenPointToRay(draw);
 
 		RaycastHit hit;
-		bool hit1 = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 9);
+		bool hit1 = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << RPackage.panelLayer);
 		V2 hit1p = hit1 ? new V2(hit.point.x, hit.point.y) : V2.Empty;
 
 		// The sphere layer is only tested when the background layer was hit, so a point is never
 		// picked outside the plot plane.
 		bool hit2 = hit1 ? Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 10) : false;
 		V2 hit2p = hit2 ? new V2(hit.point.x, hit.point.y) : V2.Empty;
-		int hit3 = hit2 ? Points.Items.Select(a => ((IV2)a).sphere).ToList().IndexOf(hit.collider.gameObject) : -1;
+		int hitIndex = hit2 ? Points.Items.Select(a => ((IV2)a).sphere).ToList().IndexOf(hit.collider.gameObject) : -1;
 
 		// A click is only the frame where the button goes from up to down; holding it counts as
 		// drag.
@@ -187,20 +185,20 @@ public class USnap_Slope_Points : RTab
 					{
 						if (hit2)
 						{
-							bool psi = hit3 >= 0 && hit3 < Points.Length ? Points.Items[hit3].RowSelected : false;
+							bool hitWasSelected = hitIndex >= 0 && hitIndex < Points.Length ? Points.Items[hitIndex].RowSelected : false;
 
 							if (eventCurrent.control)
 							{
-								Points.Items[hit3].RowSelected = !Points.Items[hit3].RowSelected;
+								Points.Items[hitIndex].RowSelected = !Points.Items[hitIndex].RowSelected;
 							}
 							else if (eventCurrent.shift)
 							{
 								//shift up or shift down
-								if (!psi)
+								if (!hitWasSelected)
 								{
 									// Shift on an unselected point selects back toward the start
 									// until it reaches an already selected point.
-									for (int psj = hit3; psj >= 0; psj--)
+									for (int psj = hitIndex; psj >= 0; psj--)
 									{
 										if (Points.Items[psj].RowSelected) break;
 										Points.Items[psj].RowSelected = true;
@@ -209,7 +207,7 @@ public class USnap_Slope_Points : RTab
 								else
 								{
 									// Shift on a selected point clears everything after it.
-									for (int psj = hit3 + 1; psj < Points.Length; psj++)
+									for (int psj = hitIndex + 1; psj < Points.Length; psj++)
 									{
 										Points.Items[psj].RowSelected = false;
 									}
@@ -217,11 +215,11 @@ public class USnap_Slope_Points : RTab
 							}
 							else
 							{
-								if (!psi)
+								if (!hitWasSelected)
 								{
 									foreach (RTab ps in Points.Items) ps.RowSelected = false;
 									{
-										if (hit3 >= 0 && hit3 < Points.Length) Points.Items[hit3].RowSelected = true;
+										if (hitIndex >= 0 && hitIndex < Points.Length) Points.Items[hitIndex].RowSelected = true;
 									}
 								}
 								else
@@ -249,7 +247,7 @@ public class USnap_Slope_Points : RTab
 					{
 						// Move by the change since the last frame, then rebase clickP so the
 						// offset does not accumulate.
-						rv v2 = hit1p - clickP;
+						V2 v2 = hit1p - clickP;
 						foreach (IV2 ptsva in Points.Items)
 						{
 							if (ptsva.RowSelected)
@@ -315,18 +313,17 @@ public class USnap_Slope_Points : RTab
 	/// </summary>
 	public float GetY(float x, out int segmentI)
 	{
-		float ret = 0;
 		int len = Points.Length;
 		segmentI = 0;
 		// No points means a flat ground at height 0; one point means a flat ground at that point's
 		// y.
 		if (len == 0) return 0;
-		rv a = this[0];
+		V2 a = this[0];
 		if (len == 1) return a.y;
 		segmentI = 0;
 		while (segmentI < len - 1)
 		{
-			rv b = this[segmentI + 1];
+			V2 b = this[segmentI + 1];
 			// The first point only seeds a; x left of the first point still uses segment 0 and
 			// extrapolates.
 			if (x < b.v.x || segmentI == len - 2)
@@ -340,7 +337,7 @@ public class USnap_Slope_Points : RTab
 			a = b;
 			segmentI++;
 		}
-		return ret;
+		return 0;
 	}
 
 	public void CalcSlopePoints()
@@ -399,7 +396,7 @@ public class USnap_Slope_Points : RTab
 			if (two.Length >= 2)
 			{
 				USnap_Slope_Point pnt = Points.AppendNewRowItem(this, true) as USnap_Slope_Point;
-				pnt.XY.v = new rv(two[0], two[1]);
+				pnt.XY.v = new V2(two[0], two[1]);
 			}
 		}
 		// Sorts by x (pasted rows may arrive unordered) and refreshes each row's X and Y from XY.
@@ -413,17 +410,17 @@ public class USnap_Slope_Points : RTab
 
 	public override void Load()
 	{
-		foreach (RTab pnt2a in Points.Items)
+		foreach (RTab item in Points.Items)
 		{
 			// Items that are row items, disabled or inactive are kept and marked as row items; the
 			// rest are destroyed before the base load refills the list.
-			if (pnt2a.isRowItem == true || pnt2a.enabled == false || pnt2a.gameObject.activeSelf == false)
+			if (item.isRowItem == true || item.enabled == false || item.gameObject.activeSelf == false)
 			{
-				pnt2a.isRowItem = true;
+				item.isRowItem = true;
 			}
 			else
 			{
-				Destroy((RTab)pnt2a);
+				Destroy(item);
 			}
 		}
 		Points.Items.Clear();

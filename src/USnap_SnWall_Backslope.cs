@@ -93,14 +93,12 @@ public class USnap_SnWall_Backslope : RTab, IV2
 				int i = ParentEntryList.Items.IndexOf(this);
 				if (i >= 0 && i < ParentEntryList.Length)
 				{
-					USnap_SnWall_Backslope point1 = Point(i);
 					// Each segment runs from the previous point, or from the wall top for the
 					// first row, to this row's point.
 					V2 point0 = i == 0 ? WallTop : Point(i-1).XY.w;
-					V2 point2 = point1.XY.w;
+					V2 point2 = Point(i).XY.w;
 
-					Color c2 = Color.yellow;
-					line = RTab.Pkg.DrawLine(line, transform, point0.ToV3XY, point2.ToV3XY, r2, c2, 0);
+					line = RTab.Pkg.DrawLine(line, transform, point0.ToV3XY, point2.ToV3XY, r2, Color.yellow, 0);
 					line.Active(selected);
 				}
 				else if (line != null) Destroy(line);
@@ -201,20 +199,20 @@ public class USnap_SnWall_Backslope : RTab, IV2
 					// Holds the angle and rescales the length; VLen is then taken as a positive
 					// root, so a negative slope comes back with a positive height.
 					point.Len.w = (float)point.HLen / ((float)point.Angle).CosDeg();
-					point.VLen.w = Mathf.Sqrt( Mathf.Pow((float)point.Len.w, 2) - Mathf.Pow((float)point.HLen.w, 2));
+					point.VLen.w = Mathf.Sqrt( Mathf.Pow(point.Len.w, 2) - Mathf.Pow(point.HLen.w, 2));
 				}
 				else if (entry == VLen)
 				{
 					// Example: HLen 3 and VLen 4 give an angle of about 53 degrees and Len 5. HLen
 					// of zero divides by zero here.
 					point.Angle.w = ((float)point.VLen / (float)point.HLen).ATanDeg();
-					point.Len.w = (float)Mathf.Sqrt( Mathf.Pow((float)point.HLen, 2) + Mathf.Pow((float)point.VLen, 2));
+					point.Len.w = Mathf.Sqrt( Mathf.Pow((float)point.HLen, 2) + Mathf.Pow((float)point.VLen, 2));
 				}
 				else if (entry == Len)
 				{
 					// Holds the angle; VLen follows as a positive root, as in the HLen branch.
 					point.HLen.w = (float)point.Len * ((float)point.Angle).CosDeg();
-					point.VLen.w = Mathf.Sqrt( Mathf.Pow((float)point.Len.w, 2) - Mathf.Pow((float)point.HLen.w, 2));
+					point.VLen.w = Mathf.Sqrt( Mathf.Pow(point.Len.w, 2) - Mathf.Pow(point.HLen.w, 2));
 				}
 				if (entry == HLen || entry == VLen || entry == Len) point.XY.w = prev + new V2((float)point.Len, ((float)point.Angle).ToRad()).ToIQ();
 			}

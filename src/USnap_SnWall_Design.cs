@@ -173,7 +173,6 @@ public class USnap_SnWall_Design : RTab {
 		ComputeMaterialQuantities ();
 	}
 	public void ComputeCosts() {
-		float area = (float)WallHeight * (float)WallWidth;
 		// Concrete is the facing concrete plus the drillhole grout.
 		Breakdown.totals.ConcreteVolume.w = (float)FacingConcreteVolume + (float)TotalDrillholeConcreteVolumeFt3;
 		Breakdown.totals.SteelVolume.w = (float)FacingSteelVolume + (float)TotalNailVolume + (float)StudVolume;

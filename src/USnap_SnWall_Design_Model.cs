@@ -156,8 +156,7 @@ public class USnap_SnWall_Design_Model : RTab {
 	    			result.w = val;
 	    			outputs.Add(result.wNorm);
     			}
-    			float cost							= example.totalCost;
-    			actualParameters.totalCost = cost;
+    			actualParameters.totalCost = example.totalCost;
     			// Total cost is appended after the outputs, so the map output has outputN plus one
     			// values with cost at index outputN.
     			outputs.Add(actualParameters.TotalCost.wNorm);
@@ -268,7 +267,6 @@ public class USnap_SnWall_Design_Model : RTab {
     /// </summary>
     public float Anneal(float[] x)
     {
-    	int n = search.activeInputEntries.Length;
     	int i = 0;
     	float sum	= 0;
     	float k		= 100000;
@@ -284,9 +282,7 @@ public class USnap_SnWall_Design_Model : RTab {
     		inputs.Add(actual.wNorm);
 
 			// Inputs, like outputs and cost below, compare normalised values.
-			float dif = (desired.wNorm - actual.wNorm);
-			float val		= dif.Sqr() * k * w;
-    		sum		+= val;
+    		sum += (desired.wNorm - actual.wNorm).Sqr() * k * w;
     		++i;
     	}
     	map.SetInput(inputs.ToArray());
@@ -328,7 +324,6 @@ public class USnap_SnWall_Design_Model : RTab {
    			{	   				
    				REntryFloat range			= (REntryFloat)search.ranges.GetEntry(entry);
    				var desired					= GetDesiredParameterEntry(entry);
-    			var actual					= GetActualParameterEntry(entry);
     			// Target sits 0.01 above the required value; the check below accepts results down
     			// to the required value itself.
     			desired.w = range.w + .01f;
@@ -345,10 +340,8 @@ public class USnap_SnWall_Design_Model : RTab {
    			bool ok = true;
    			foreach(var entry in search.activeOutputEntries)
    			{
-   				var import = GetParameterImportanceEntry(entry);
    				if(entry.StartsWith("FS"))
 	   			{	   				
-	   				REntryFloat range			= (REntryFloat)search.ranges.GetEntry(entry);
 	   				var desired					= GetDesiredParameterEntry(entry);
 	    			var actual					= GetActualParameterEntry(entry);
 	   				if(actual.w < desired.w - .01f)
@@ -444,7 +437,6 @@ public class USnap_SnWall_Design_Model : RTab {
     /// </summary>
     public float OptimumAnneal(float[] x)
     {
-    	int n	= search.activeInputEntries.Length;
     	int i	= 0;
     	float sum	= 0;
     	float k		= 100000;

@@ -260,7 +260,7 @@ public class USnap_SnWall_Downslope : RTab, IV2
     InValueChanged = true;
 
 		//Enter X,Y -> Update profile line lengths and angles
-    if (entry == (REntry)XY)
+    if (entry == XY)
     {
       // Runs from the last point back to the point before this one so that each segment reads its
       // end point after that point is final.
@@ -316,7 +316,6 @@ public class USnap_SnWall_Downslope : RTab, IV2
       {
         LItem = Point(j);
         var p = j < points.Count - 1 ? Point(j + 1) : null;
-        var prevXY = LItem.XY.w;
         var nowXY = p ? Point(j + 1).XY.w : WallBase;
         LItem.XY.w = nowXY - new V2((float)LItem.Len, (float)LItem.Angle).ToIQDeg();
       }

@@ -51,8 +51,8 @@ public class USnap_SnWall_Wall : RTab
 
   public override void UpdateGui()
   {
-    // Captured before base.UpdateGui runs and not read again in this method.
-    string v0 = Facing.GetVString();
+    // Clamps Facing.v and refreshes Facing.vStr before base.UpdateGui; the returned text is not needed.
+    Facing.GetVString();
     base.UpdateGui();
     // No defaults are filled while a package loads or the GUI is starting, so saved values are not
     // overwritten.
@@ -163,8 +163,7 @@ public class USnap_SnWall_Wall : RTab
     {
       // TopStatic is hidden for the SNAP_2 package; its stored value is still used in
       // ValueChanged.
-      bool val = Pkg.Package != ERPackage.SNAP_2;
-      return val;
+      return Pkg.Package != ERPackage.SNAP_2;
     }
   }
 

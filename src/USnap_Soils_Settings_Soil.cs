@@ -360,8 +360,8 @@ public class USnap_Soils_Settings_Soil : RTab
         // Ngamma.
         if (Soils.Settings.Terzaghi)
         {
-            float Ka = (3f * Mathf.PI / 4f - Phi.w.ToRad() / 2) * TanPhi;
-            Nq.w = Ka.Exp().Sqr() / (2 * (45 + Phi / 2).CosDeg().Sqr());
+            float lnA = (3f * Mathf.PI / 4f - Phi.w.ToRad() / 2) * TanPhi;
+            Nq.w = lnA.Exp().Sqr() / (2 * (45 + Phi / 2).CosDeg().Sqr());
             // At Phi = 0 Terzaghi's Nc takes its limiting value 1.5π + 1 ≈ 5.71.
             Nc.w = TanPhi == 0 ? 1.5f * Mathf.PI + 1 : ((float)Nq - 1) / TanPhi;
             // The Kpγ table is built once per instance on first use and keyed by Phi in degrees
@@ -384,7 +384,7 @@ public class USnap_Soils_Settings_Soil : RTab
             // Kpγ for Phi between the table points comes from the map, for example Phi = 32 lies
             // between 52 and 82.
             float Kpg = KpgMap.SetInput((float)Phi).Outputs[0];
-            Ngamma.w = (float)TanPhi / 2 * ((float)Kpg / (Phi.w.CosDeg().Sqr()) - 1);
+            Ngamma.w = TanPhi / 2 * (Kpg / (Phi.w.CosDeg().Sqr()) - 1);
 
         }
         else if (Soils.Settings.Meyerhof)

@@ -271,7 +271,7 @@ public class USnap_ArmorMax : USnap_WallBase
         // objects go too; walked from the end so indices stay valid while deleting.
         for (int k = nails.NailList.Length - 1; k >= nailNum; k--)
         {
-            ((USnap_Nails_Nail)nails.nail(k)).OnDestroy();
+            nails.nail(k).OnDestroy();
             nails.NailList.DeleteItem(k);
         }
 
@@ -302,7 +302,7 @@ public class USnap_ArmorMax : USnap_WallBase
             return;
 
         var ev = RTab.Pkg.currentEvent;
-        if ((object)ev != null)
+        if (ev != null)
         {
             Camera cam = RTab.Pkg.cameraPanelView.GetComponent<Camera>();
             Vector2 posF = ev.mousePosition;
@@ -316,7 +316,7 @@ public class USnap_ArmorMax : USnap_WallBase
             {
                 // Layer mask 512 (layer 9) is hit-tested for the drag surface; 1024 (layer 10)
                 // below is hit-tested for the handle spheres.
-                bool mouseOver = Physics.Raycast(ray, out hit, Mathf.Infinity, 512);
+                bool mouseOver = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << RPackage.panelLayer);
                 if (mouseOver)
                 {
                     V2 p = mouseOver ? new V2(hit.point.x, hit.point.y) : V2.Empty;
@@ -548,7 +548,6 @@ public class USnap_ArmorMax : USnap_WallBase
                 xy += (float)nails.S_V;
             }
 
-            int nailNum = 0;
             int n = 0;
             int staggerNum = 0;
             for (int k = 0; k < totalNails; k++)
@@ -619,7 +618,6 @@ public class USnap_ArmorMax : USnap_WallBase
 
                     n++;
                 }
-                nailNum++;
                 staggerNum++;
             }
 

@@ -171,10 +171,9 @@ public class USnap_Supports_Settings : RTab
 
                                     if (wallactive.Wall.GetVString() == wall.ID.v)
                                     {
-                                        var pack2 = pack as USnap_WallBase;
-                                        pack2.isWallActive = true;
+                                        pack.isWallActive = true;
 
-                                        var sn = pack2 as USnap_SnWall;
+                                        var sn = pack as USnap_SnWall;
                                         if (sn != null && sn.construction != null)
                                         {
                                             // An active group also writes its construction
@@ -339,8 +338,7 @@ public class USnap_Supports_Settings : RTab
 
         for (int j = 0; j < wallPackets.Count; j++)
         {
-            var wallPacket = wallPackets[j];
-            wallPacket.CalcSurface();
+            wallPackets[j].CalcSurface();
         }
     }
 
@@ -350,8 +348,7 @@ public class USnap_Supports_Settings : RTab
 
         for (int j = 0; j < wallPackets.Count; j++)
         {
-            var wallPacket = wallPackets[j];
-            wallPacket.CalcTForces();
+            wallPackets[j].CalcTForces();
         }
     }
 
@@ -493,7 +490,7 @@ public class USnap_Supports_Support : RTab
 
     string GetNewName()
     {
-        var name = (string)WallType.GetVString();
+        var name = WallType.GetVString();
         var id = " 1";
         int i = 2;
         // Finds the first free suffix, for example "SN Wall 1" taken gives "SN Wall 2".

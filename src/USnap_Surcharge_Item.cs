@@ -130,8 +130,6 @@ public class USnap_Surcharge_Item : RTab
 		if (LSnap == null || LSnap.SliceLines == null || LSnap.SliceLines.Count == 0) return;
 
 		var sel = IsSelected();
-		var hh = (sel ? 0.01f : 0.005f) * Pkg.panelTextHeight;
-		var col = sel && RowSelected ? Color.magenta : Color.yellow;
 
 		P1 = new V2(X1.w, LSnap.SliceLines.GetSurfaceElevation(X1.w));
 		P2 = new V2(X2.w, LSnap.SliceLines.GetSurfaceElevation(X2.w));
@@ -146,7 +144,7 @@ public class USnap_Surcharge_Item : RTab
 		H1 = VX1 + 1 * V2.YAxis - q_sH.w.x * V2.XAxis * 0.1f;
 		H2 = VX2 + 1 * V2.YAxis - q_sH.w.y * V2.XAxis * 0.1f;
 
-		var published = false;
+		var rowSelectedByFocus = false;
 		// Typing into one of this item's fields selects its row and deselects every other item, so
 		// the arrows follow the field being edited.
 		if(!RowSelected && entryHasFocus)
@@ -154,7 +152,7 @@ public class USnap_Surcharge_Item : RTab
 				{
 					l.RowSelected = l == this;
 					if (l.RowSelected)
-						published = true;
+						rowSelectedByFocus = true;
 				}
 
 		var show = IsSelected() && RowSelected;
@@ -194,20 +192,19 @@ public class USnap_Surcharge_Item : RTab
 			RaycastHit hit;
 			// Layer 9 is the axis plane the mouse is projected onto; layer 10 holds the arrow
 			// colliders, tried only when the plane is hit.
-			var pi = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 9); //axis plane
-			var p = pi ? new V2(hit.point.x, hit.point.y) : V2.Empty;
-			var ogi = pi ? Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 10) : false;
-			var og = ogi ? new V2(hit.point.x, hit.point.y) : V2.Empty;
+			var hitPlane = Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << RPackage.panelLayer); //axis plane
+			var p = hitPlane ? new V2(hit.point.x, hit.point.y) : V2.Empty;
+			var hitArrow = hitPlane ? Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 10) : false;
 			// Click is the rising edge of the left button; leftMouse0 holds the previous frame's
 			// state and must be updated after this test.
 			leftMouseClick = LeftMouse() && !leftMouse0;
 			leftMouse0 = LeftMouse();
 
 
-			if (GUIUtility.hotControl == 0 && LeftMouse() && pi)
+			if (GUIUtility.hotControl == 0 && LeftMouse() && hitPlane)
 			{ //manipulation
 				if (leftMouseClick)
-					if (ogi)
+					if (hitArrow)
 					{
 						Point = hit.collider.gameObject;
 						Point.GetComponent<Renderer>().material.color = Color.magenta;
@@ -338,7 +335,7 @@ public class USnap_Surcharge_Item : RTab
 				if (leftMouseDrag)
 					leftMouseDrag = false;
 
-				if (pi && ogi)
+				if (hitPlane && hitArrow)
 				{
 					var h = hit.collider.gameObject;
 					foreach (var l in Arrows)
@@ -347,11 +344,11 @@ public class USnap_Surcharge_Item : RTab
 				else
 					foreach (var l in Arrows)
 						l.GetComponent<Renderer>().material.color = Color.yellow;
-			}else if(GUIUtility.hotControl == 0 && pi)
+			}else if(GUIUtility.hotControl == 0 && hitPlane)
 			   Status(p.Inside(LSnap.Axes.minw.ToV2XY, LSnap.Axes.maxw.ToV2XY) ? LSnap.Axes.ToLocalXY(p).ToString() : string.Empty); //currentmouse position status
 
 		}
-		if(published)
+		if(rowSelectedByFocus)
 			Surcharge.BuildSurchargeArrows();
 	}
 

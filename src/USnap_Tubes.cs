@@ -70,7 +70,7 @@ public class USnap_Tubes : RTab
 	{
 		get
 		{
-			return (USnap_Tubes_Tube)(object)Tubes[i];
+			return (USnap_Tubes_Tube)Tubes[i];
 		}
 	}
 	

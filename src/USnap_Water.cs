@@ -45,8 +45,8 @@ public class USnap_Water : RTab
         // the water line.
         for (int i = 0; i < vertices.Length / 2 - 1; i++)
         {
-            var slise = sl[i];
-            V2 v = new V2(slise.x, slise.WaterElevation);
+            var slice = sl[i];
+            V2 v = new V2(slice.x, slice.WaterElevation);
             V2 v1 = v;
             v1.y = sl.bottomY;
             vertices[i * 2] = new V3(v1.x, v1.y, z);              // нижняя точка
@@ -207,11 +207,11 @@ public class USnap_Water : RTab
             // Mask 512 is the layer that gives the drawing-plane position under the cursor. Mask
             // 1024 is tested only after that hit and detects a point sphere. cindex is -1 if no
             // sphere was hit.
-            bool c10 = Physics.Raycast(ray, out RaycastHit ht, float.PositiveInfinity, 512);
-            V2 pointHT512 = c10 ? new V2(ht.point.x, ht.point.y) : V2.Empty;
-            bool c1 = c10 && Physics.Raycast(ray, out ht, float.PositiveInfinity, 1024);
-            V2 pointHpos = c1 ? new V2(ht.point.x, ht.point.y) : V2.Empty;
-            int cindex = c1 ? Points.Items.Select(a => ((IV2)a).sphere).ToList().IndexOf(ht.collider.gameObject) : -1;
+            bool hitPlane = Physics.Raycast(ray, out RaycastHit ht, float.PositiveInfinity, 1 << RPackage.panelLayer);
+            V2 planePoint = hitPlane ? new V2(ht.point.x, ht.point.y) : V2.Empty;
+            bool hitSphere = hitPlane && Physics.Raycast(ray, out ht, float.PositiveInfinity, 1024);
+            V2 spherePoint = hitSphere ? new V2(ht.point.x, ht.point.y) : V2.Empty;
+            int cindex = hitSphere ? Points.Items.Select(a => ((IV2)a).sphere).ToList().IndexOf(ht.collider.gameObject) : -1;
 
 
             // True only on the frame the button goes down, so holding the button does not count as
@@ -221,10 +221,10 @@ public class USnap_Water : RTab
             if (GUIUtility.hotControl == 0)
                 if (LeftMouse())
                 {
-                    if (c10)
+                    if (hitPlane)
                         if (leftMouseClick)
                         {
-                            if (c1)
+                            if (hitSphere)
                             {
                                 bool bSel = (cindex >= 0 && cindex < Points.Length) ? Points.Items[cindex].RowSelected : false;
                                 // Ctrl toggles the hit point. Shift on an unselected point selects
@@ -262,7 +262,7 @@ public class USnap_Water : RTab
                                     }
                                     else
                                     {
-                                        clickP = pointHpos;
+                                        clickP = spherePoint;
                                         leftMouseDrag = true;
                                     }
                                 }
@@ -273,11 +273,11 @@ public class USnap_Water : RTab
                                 // A click on empty space that is not over a control adds a point
                                 // at the cursor, selects only that point, and starts dragging it.
                                 IV2 point = Points.AppendNewRowItem(this) as IV2;
-                                point.V2 = pointHT512;
+                                point.V2 = planePoint;
                                 foreach (RTab item in Points.Items)
                                     item.RowSelected = false;
                                 point.RowSelected = true;
-                                clickP = pointHT512;
+                                clickP = planePoint;
                                 leftMouseDrag = true;
                             }
                             BuildSpheres();
@@ -289,11 +289,11 @@ public class USnap_Water : RTab
                                 // Moves by the change since the last event and then resets the
                                 // reference. Each point moves by the cursor's travel, and rounding
                                 // errors do not build up.
-                                V2 deltaP = pointHT512 - clickP;
+                                V2 deltaP = planePoint - clickP;
                                 foreach (IV2 pnt in Points.Items)
                                     if (pnt.RowSelected)
                                         pnt.V2 += deltaP;
-                                clickP = pointHT512;
+                                clickP = planePoint;
                                 BuildSpheres();
                             }
                         }
@@ -327,17 +327,17 @@ public class USnap_Water : RTab
             if (!LeftMouse() && leftMouseDrag)
             {
                 leftMouseDrag = false;
-                if (c1 && cindex >= 0 && Point(cindex).sphere.GetComponent<Renderer>().material.color == Color.magenta)
+                if (hitSphere && cindex >= 0 && Point(cindex).sphere.GetComponent<Renderer>().material.color == Color.magenta)
                 {
                     Point(cindex).ValueChanged(Point(cindex).XY, null, true);
                     Calc();
                 }
             }
-            if (GUIUtility.hotControl == 0 && c10)
+            if (GUIUtility.hotControl == 0 && hitPlane)
             {
                 // Shows the cursor position in axis coordinates only while it is inside the axes
                 // box. Otherwise the status is cleared.
-                RBase.Status(pointHT512.Inside(LSnap.Axes.minw.ToV2XY, LSnap.Axes.maxw.ToV2XY) ? LSnap.Axes.ToLocalXY(pointHT512).ToString() : string.Empty, 0);
+                RBase.Status(planePoint.Inside(LSnap.Axes.minw.ToV2XY, LSnap.Axes.maxw.ToV2XY) ? LSnap.Axes.ToLocalXY(planePoint).ToString() : string.Empty, 0);
             }
         }
     }
@@ -365,7 +365,6 @@ public class USnap_Water : RTab
     /// </summary>
     public float GetY(float x, out int segmentI)
     {
-        float res = 0;
         int n = Points.Length;    // количество точек
         segmentI = 0;
         if (n == 0)
@@ -385,7 +384,7 @@ public class USnap_Water : RTab
             segmentI++;
         }
 
-        return res;
+        return 0;
     }
 
 
@@ -442,15 +441,15 @@ public class USnap_Water_Point : RTab, IV2
     public GameObject sphere { get; set; }
     public GameObject line { get; set; }
 
-    public USnap_Water Points => ParentEntryList == null ? null : ParentEntryList.parentTab as USnap_Water;
-    public USnap LSnap => Points == null ? null : Points.ParentTab as USnap;
+    public USnap_Water Water => ParentEntryList == null ? null : ParentEntryList.parentTab as USnap_Water;
+    public USnap LSnap => Water == null ? null : Water.ParentTab as USnap;
     public USnap_Slope Slope => LSnap == null ? null : LSnap.Slope;
     public override void OnListChange()
     {
         base.OnListChange();
         UpdateSphere();
-        if (Points != null)
-            Points.OnListChange();
+        if (Water != null)
+            Water.OnListChange();
     }
 
 
@@ -494,8 +493,7 @@ public class USnap_Water_Point : RTab, IV2
                 if (next != null && next.sphere != null)
                 {
                     V3 p2 = next.sphere.transform.position;
-                    Color col2 = Color.blue;
-                    line = Pkg.DrawLine(line, transform, (V3)p1, (V3)p2, w1, col2, 0);
+                    line = Pkg.DrawLine(line, transform, p1, p2, w1, Color.blue, 0);
                     line.Active(bSelected);
                 }
             }
@@ -548,8 +546,8 @@ public class USnap_Water_Point : RTab, IV2
     {
         if (ParentEntryList == null) return;
         List<RTab> Items = ParentEntryList.Items;
-        int iii = Items.IndexOf(this);
-        if (iii < 0 || iii >= Items.Count)
+        int index = Items.IndexOf(this);
+        if (index < 0 || index >= Items.Count)
             return;
         if (InValueChanged) return;
         InValueChanged = true;
@@ -559,7 +557,7 @@ public class USnap_Water_Point : RTab, IV2
             // Starts one point earlier because moving this point also changes the segment that
             // ends at it. Each point stores the segment to its successor as length, angle in
             // degrees, and horizontal and vertical parts.
-            for (int i = Math.Max(0, iii - 1); i < Items.Count - 1; i++)
+            for (int i = Math.Max(0, index - 1); i < Items.Count - 1; i++)
             {
                 USnap_Water_Point wi = (USnap_Water_Point)Items[i];
                 USnap_Water_Point wi1 = (USnap_Water_Point)Items[i + 1];
@@ -599,10 +597,10 @@ public class USnap_Water_Point : RTab, IV2
         }
         else
         {
-            if (iii < Items.Count - 1)
+            if (index < Items.Count - 1)
             {
-                USnap_Water_Point wi = (USnap_Water_Point)Items[iii];
-                USnap_Water_Point wi1 = (USnap_Water_Point)Items[iii + 1];
+                USnap_Water_Point wi = (USnap_Water_Point)Items[index];
+                USnap_Water_Point wi1 = (USnap_Water_Point)Items[index + 1];
 
                 // Изменилось, что в точке, от которой идет указанный сегмент
                 if ((entry == Angle && ShowLen) || (entry == Len && ShowAngle))
@@ -620,7 +618,7 @@ public class USnap_Water_Point : RTab, IV2
                 }
 
                 // Изменилось, что в точке, к которой идет указанный сегмент
-                for (int i = Math.Max(0, iii - 1); i < Items.Count - 1; i++)
+                for (int i = Math.Max(0, index - 1); i < Items.Count - 1; i++)
                 {
                     wi = (USnap_Water_Point)Items[i];
                     wi1 = (USnap_Water_Point)Items[i + 1];
@@ -663,7 +661,7 @@ public class USnap_Water_Point : RTab, IV2
             XY.v = Slope.SlopePntsMinMax.Center().ToV2XY;
             // Moves a new point by (1,1) until no other point has about the same position, so new
             // points never sit on top of each other.
-            while (Points.Points.Items.Find(a => ((USnap_Water_Point)a).XY.w.AboutEquals(XY.v)) != null)
+            while (Water.Points.Items.Find(a => ((USnap_Water_Point)a).XY.w.AboutEquals(XY.v)) != null)
                 XY.v += new V2(1);
         }
     }
@@ -672,9 +670,9 @@ public class USnap_Water_Point : RTab, IV2
     {
         // Skipped during loading, so bulk loads do not rebuild and reselect after every point.
         // Otherwise the new point becomes the only selection and gets focus.
-        if (Points != null && ParentEntryList != null && ParentEntryList.parentTab != null && !ParentEntryList.parentTab.isLoading && save)
+        if (Water != null && ParentEntryList != null && ParentEntryList.parentTab != null && !ParentEntryList.parentTab.isLoading && save)
         {
-            Points.BuildSpheres();
+            Water.BuildSpheres();
             foreach (RTab item in ParentEntryList.Items)
                 item.RowSelected = item == this;
             RPackage.focusedEntry = XY;

@@ -173,8 +173,7 @@ public class USnap_SnWall_Design_Search_Actions : RTab
                 yield return new WaitForEndOfFrame();
                 while(Bishop.IsCalculating) yield return null;
                 
-                float fs_static = SnWall.circle_fs;
-                ex.Y[outputI] = fs_static;
+                ex.Y[outputI] = SnWall.circle_fs;
                 outputI++;
             }
 
@@ -188,8 +187,7 @@ public class USnap_SnWall_Design_Search_Actions : RTab
                 Bishop.ValueChanged(Bishop.UseSeismics, null, true);
                 yield return new WaitForEndOfFrame();
                 while(Bishop.IsCalculating) yield return null;
-                float fs_seis = SnWall.circle_fs;
-                ex.Y[outputI] = fs_seis;
+                ex.Y[outputI] = SnWall.circle_fs;
                 outputI++;
                 // Seismics is switched off again so later stage analyses and displays use the
                 // static case.
@@ -218,8 +216,7 @@ public class USnap_SnWall_Design_Search_Actions : RTab
                     yield return new WaitForEndOfFrame();
                     while(Bishop.IsCalculating) yield return null;
                     
-                    float fs_cut = SnWall.circle_fs;
-                    RMath.SetMin(ref minFsCut, fs_cut);
+                    RMath.SetMin(ref minFsCut, SnWall.circle_fs);
                     cutI++;
                 }
                 
@@ -704,8 +701,8 @@ public class USnap_SnWall_Design_Search_Actions : RTab
 	                {
 	                    REntryFloat outputEntryI = outputEntries[i];
 
-	                    float outputI = outputs[i];
-	                    if (outputI < outputEntryI) score += outputEntryI - outputI;
+	                    float outputVal = outputs[i];
+	                    if (outputVal < outputEntryI) score += outputEntryI - outputVal;
 	                }
                 }
 
@@ -907,8 +904,7 @@ public class USnap_SnWall_Design_Search_Actions : RTab
 
         for (int i = 0; i < inputN; i++)
         {
-            float origI = search.GetOriginalEntry(search.activeInputEntries[i]);
-            ex.X[i] = origI;
+            ex.X[i] = search.GetOriginalEntry(search.activeInputEntries[i]);
         }
 
         yield return StartCoroutine(LoadExample_Coroutine(ex));
@@ -938,8 +934,7 @@ public class USnap_SnWall_Design_Search_Actions : RTab
 
         for (int i = 0; i < inputN; i++)
         {
-            float origI = search.GetSnapEntry(search.activeInputEntries[i]);
-            ex.X[i] = origI;
+            ex.X[i] = search.GetSnapEntry(search.activeInputEntries[i]);
         }
 
         StartCoroutine(LoadExample_Coroutine(ex));

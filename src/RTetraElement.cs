@@ -8,5 +8,5 @@ public class RTetraElement
 {
     public int Index;
     public RBallElement Ball;
-    public RTab Parent_1; // the tab whose part of the model the element is (a mat segment)
+    public RTab SegmentTab; // the tab whose part of the model the element is (a mat segment)
 }

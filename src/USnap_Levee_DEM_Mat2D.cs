@@ -134,7 +134,7 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 				p.y = LSnap.SliceLines.GetSurfaceElevation(p.x);
 				AddNewElement(p);
 				Elements[i].Ball.Dem.Location0 = p;
-				Elements[i].Parent_1 = segments.Find(a => p.x >= a.X.w.x && p.x <= a.X.w.y);
+				Elements[i].SegmentTab = segments.Find(a => p.x >= a.X.w.x && p.x <= a.X.w.y);
 			}
 		}
 		if (Supports != null)
@@ -161,9 +161,9 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 				for (int a = 0; !found && a < Elements.Count; a++) {
 					RTetraElement e = Elements[a];
 					if (e == null) continue;
-					if (e.Parent_1 == null) continue;
-					if (!(e.Parent_1 is USnap_ArmorMax_Segment)) continue;
-					USnap_ArmorMax_Segment eSeg = (USnap_ArmorMax_Segment)e.Parent_1;
+					if (e.SegmentTab == null) continue;
+					if (!(e.SegmentTab is USnap_ArmorMax_Segment)) continue;
+					USnap_ArmorMax_Segment eSeg = (USnap_ArmorMax_Segment)e.SegmentTab;
 					if (eSeg != armorMaxSeg) continue;
 					V3 ev = e.Ball.Location - v;
 					float m1 = ev.Mag;
@@ -202,16 +202,16 @@ public class USnap_Levee_DEM_Mat2D :	RTab // DEM - Discrete Element Model
 		for (int i = 0; i < Elements.ElementN; i++) { // connect tetraelements to other tetraelements
 			RTetraElement ei = Elements[i];
 			if (ei == null) continue;
-			if (ei.Parent_1 == null) continue;
-			if (!(ei.Parent_1 is USnap_ArmorMax_Segment)) continue;
-			USnap_ArmorMax_Segment iseg = (USnap_ArmorMax_Segment)ei.Parent_1;
+			if (ei.SegmentTab == null) continue;
+			if (!(ei.SegmentTab is USnap_ArmorMax_Segment)) continue;
+			USnap_ArmorMax_Segment iseg = (USnap_ArmorMax_Segment)ei.SegmentTab;
 			for (int j = i + 1; j < Elements.ElementN; j++) {
 				if (i == j) continue;
 				RTetraElement ej = Elements[j];
 				if (ej == null) continue;
-				if (ej.Parent_1 == null) continue;
-				if (!(ej.Parent_1 is USnap_ArmorMax_Segment)) continue;
-				USnap_ArmorMax_Segment jseg = (USnap_ArmorMax_Segment)ej.Parent_1;
+				if (ej.SegmentTab == null) continue;
+				if (!(ej.SegmentTab is USnap_ArmorMax_Segment)) continue;
+				USnap_ArmorMax_Segment jseg = (USnap_ArmorMax_Segment)ej.SegmentTab;
 				float mag = (ej.Ball.Location - ei.Ball.Location).Mag;
 				// The link reach is the element spacing, two physical radii: 0.02 m extra inside one
 				// segment and 0.2 m across segments.

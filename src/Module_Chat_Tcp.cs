@@ -384,8 +384,7 @@ public class Module_Chat_Tcp : RTab
             // ranMethods are sent back from the Method that was previously run (from the server)
             if (ranMethods.Count > 0)
             {
-                RMethod m;
-                lock (ranMethods) { m = ranMethods[0]; ranMethods.RemoveAt(0); }
+                RMethod m = ranMethods.Dequeue();
                 if (m.method != null)
                 {
                     try
@@ -401,14 +400,12 @@ public class Module_Chat_Tcp : RTab
 
             if (connectedUsers.Count > 0)
             {
-                RUser connectedUser;
-                lock (connectedUsers) { connectedUser = connectedUsers[0]; connectedUsers.RemoveAt(0); }
+                RUser connectedUser = connectedUsers.Dequeue();
                 AddNewUser(connectedUser.name, connectedUser.email, connectedUser.location, connectedUser.app);
             }
             if (disconnectedUsers.Count > 0)
             {
-                RUser disconnectedUser;
-                lock (disconnectedUsers) { disconnectedUser = disconnectedUsers[0]; disconnectedUsers.RemoveAt(0); }
+                RUser disconnectedUser = disconnectedUsers.Dequeue();
                 foreach (Module_Chat_Tcp_User user in Users.Items)
                 {
                     if (user == disconnectedUser)
@@ -422,8 +419,7 @@ public class Module_Chat_Tcp : RTab
             // runMethods are sent from the Server to this client, to run the indicated Method
             if (runMethods.Count > 0)
             {
-                RMethod m;
-                lock (runMethods) { m = runMethods[0]; runMethods.RemoveAt(0); }
+                RMethod m = runMethods.Dequeue();
                 if (m.method != null)
                 {
                     // If the method doesn't return anything, the we don't need to send anything back to the server

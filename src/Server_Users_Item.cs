@@ -717,15 +717,7 @@ public class Server_Users_Item : RTab
             if ((DateTime.Now - time) > updateTimeSpan)
                 Connected.v = false;
 
-            RMethod rMethod = null;
-            lock (runMethods)
-            {
-                if (Connected && runMethods.Count > 0)
-                {
-                    rMethod = runMethods[0];
-                    runMethods.RemoveAt(0);
-                }
-            }
+            RMethod rMethod = Connected ? runMethods.Dequeue() : null;
             if (rMethod != null)
             {
                 if (rMethod.method != null)

@@ -69,20 +69,12 @@ public class GPU_Blur : GPU_Base
 		SetShaderVars();
 	}
 
-	Material matInstance;
-
 	public void SetShaderVars()
 	{
 		int w = Screen.width;
 		int h = Screen.height;
 
-		MeshRenderer mr = gpu.gpu_plane.GetComponent<MeshRenderer>();
-		// One copy of the material is made and reused, so these settings do not change the
-		// shared asset.
-		if (matInstance == null)
-			matInstance = new Material(material);
-		mr.sharedMaterial = matInstance;
-		Material mat = matInstance;
+		Material mat = PlaneMaterial(gpu.gpu_plane, material);
 
 		mat.SetTexture("_MainTex", gpu.gpu_texture);
 		// Sizes of one texel in UV space; the "2" values are half a texel. For example, w=1920

@@ -26,8 +26,6 @@ public class GPU_Mandelbrot : GPU_Base
 
 	V2s points = new V2s();
 
-	Material materialInstance;
-
 	public GPU_Mandelbrot()
 	{
 	}
@@ -107,13 +105,7 @@ public class GPU_Mandelbrot : GPU_Base
 		int w = Screen.width;
 		int h = Screen.height;
 
-		var mr = gpu.gpu_plane.GetComponent<MeshRenderer>();
-		// One copy of the material is made and reused, so these settings do not change the
-		// shared asset.
-		if (materialInstance == null)
-			materialInstance = new Material(material);
-		mr.sharedMaterial = materialInstance;
-		var m = materialInstance;
+		var m = PlaneMaterial(gpu.gpu_plane, material);
 
 		m.SetFloat("_aX0", Range.wx.x);
 		m.SetFloat("_aX1", Range.wx.y);

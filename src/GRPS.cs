@@ -24,8 +24,6 @@ public class GPU_RPS : GPU_Base
 
 	public Material material;
 
-	Material materialInstance;
-
 	V2 center0 = V2.Empty, center1 = V2.Empty;
     float distance = 1;
 	V2 pnt0 = V2.Empty, pnt1 = V2.Empty;
@@ -121,13 +119,7 @@ public class GPU_RPS : GPU_Base
 		int w = Screen.width;
 		int h = Screen.height;
 
-		var mr = gpu.gpu_plane.GetComponent<MeshRenderer>();
-		// One copy of the material is made and reused, so these settings do not change the
-		// shared asset.
-		if (materialInstance == null)
-			materialInstance = new Material(material);
-		mr.sharedMaterial = materialInstance;
-		var m = materialInstance;
+		var m = PlaneMaterial(gpu.gpu_plane, material);
 
 		m.SetFloat("_aX0", Range.wx.x);
 		m.SetFloat("_aX1", Range.wx.y);

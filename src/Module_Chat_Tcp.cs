@@ -37,6 +37,8 @@ public class Module_Chat_Tcp : RTab
     public RSaveStream w;
     List<RMethod> ranMethods = new List<RMethod>();
     List<RMethod> runMethods = new List<RMethod>();
+    // the methods the server (a file copy) and other Chat clients (a message) run here; no other method is run
+    static readonly string[] serverMethods = { "Chat", "WriteFile" };
     List<RUser> connectedUsers = new List<RUser>();
     List<RUser> disconnectedUsers = new List<RUser>();
     DateTime time = DateTime.Now;
@@ -102,6 +104,8 @@ public class Module_Chat_Tcp : RTab
 	public void WriteFile(string fromFilename, string toFilename, long i, long n, byte[] bytes)
 	{
 		Log("fromFilename = ", fromFilename, ", ", i, "/", n);
+		if (!System.IO.Path.GetFullPath(toFilename).StartsWith(System.IO.Path.GetFullPath(RFile.ExePath)))
+			return;   // a copy is written only in the program's folder, where TestDownload asks for it
 		WriteFile_fromFilename = fromFilename;
 		WriteFile_toFilename = toFilename;
 		WriteFile_i = i;
@@ -275,7 +279,7 @@ public class Module_Chat_Tcp : RTab
                             for (int i = 0; i < runMethod.args.Length; i++) runMethod.argTypes[i] = runMethod.args[i].GetType();
                             runMethod.method = runMethod.methodClass.GetType().GetMethod(runMethod.methodName, runMethod.argTypes);
                         }
-                        lock (runMethods) runMethods.Add(runMethod);
+                        if (serverMethods.Contains(runMethod.methodName)) lock (runMethods) runMethods.Add(runMethod);
                         break;
                     }
                 case "RanMethod":

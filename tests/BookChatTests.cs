@@ -160,6 +160,14 @@ public class BookChatTests
     int at = o.LastIndexOf("[Label] bob\n"), from = o.LastIndexOf("> screen\n", at) + "> screen\n".Length;
     alice.Send("click #" + (o.Substring(from, at - from).Split('\n').Length - 1), "type Text to send = Hello Bob, it is Alice.", "click Send");
     Until(() => bob.ChatText.v.Contains("alice: Hello Bob, it is Alice."), frames, "the message at bob");
+    // A client's run-method message, sent on through the server, runs only Chat here: ClearText is not run.
+    string self = "bob|bob@example.org|" + bob.Users.Items.Cast<Module_Chat_Tcp_User>().First(u => u.ChatName.v == "alice").Location.v;
+    foreach (object[] args in new[] { new object[] { self, "ClearText", new object[0] }, new object[] { self, "Chat", new object[] { "bob", "ping" } } })
+    {
+      bob.w += "RunMethodNoWait"; bob.w += "RunClientMethod"; bob.w += args; bob.w.Flush();
+    }
+    Until(() => bob.ChatText.v.Contains("bob: ping"), frames, "bob's own ping");
+    Assert.Contains("alice: Hello Bob, it is Alice.", bob.ChatText.v);
     p.Execute("click Clear");
     Assert.Equal(string.Empty, bob.ChatText.v);
   }

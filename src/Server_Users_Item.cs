@@ -279,13 +279,14 @@ public class Server_Users_Item : RTab
             {
                 string filename = r;
                 long fileLength = r;
-                if (filename.Exists())
+                bool inFolder = InFolder(filename, RFile.ExePath);   // a client's file stays in the server's folder
+                if (inFolder && filename.Exists())
                     RFile.Delete(filename);
 
                 int bufferSize = RPackage.maxPacketSize;
                 byte[] buffer = new byte[bufferSize];
 
-                RSaveStream fileStream = new RSaveStream(filename);
+                RSaveStream fileStream = inFolder ? new RSaveStream(filename) : new RSaveStream();   // else the bytes are read and dropped
                 long fileI = 0;
                 while (fileI < fileLength)
                 {
@@ -355,8 +356,9 @@ public class Server_Users_Item : RTab
                     rMethod.method = rMethod.methodClass.GetType().GetMethod(rMethod.methodName, rMethod.argTypes);
                 }
 
-                lock (runMethods)
-                    runMethods.Add(rMethod);
+                if (clientMethods.Contains(rMethod.methodName))
+                    lock (runMethods)
+                        runMethods.Add(rMethod);
                 Checkup();
             }
             else if (tag == "DownloadFileBytes")
@@ -371,6 +373,18 @@ public class Server_Users_Item : RTab
         Connected.v = false;
     }
     List<RMethod> runMethods = new List<RMethod>();
+    // the methods that clients run here; no other method is run for a client
+    static readonly string[] clientMethods = { "Checkup", "UserConnected", "GetUsers", "RunClientMethod", "EmailKeyToUser",
+        "RegisterForTrial", "GetLicenseUpdateInfo", "GetFile", "GetFileBytes", "GetProjects", "DownloadFile", "ReadFileBytes",
+        "WriteFileBytes", "DeleteFile" };
+    // the folder the clients' project files are kept in (Rockery's users' folders are in it)
+    const string webRoot = "C:/inetpub/wwwroot/";
+
+    static bool InFolder(string filename, string folder)
+    {
+        return Path.GetFullPath(filename).StartsWith(Path.GetFullPath(folder), StringComparison.OrdinalIgnoreCase);
+    }
+
     public void Checkup()
     {
         time = DateTime.Now;
@@ -507,6 +521,8 @@ public class Server_Users_Item : RTab
 
     public void WriteFileBytes(string filename, long i, long n, byte[] bytes)
     {
+        if (!InFolder(filename, webRoot))
+            return;
         if (filename.Exists() && i == 0)
             RFile.Delete(filename);
         RFile.CreateDirectory(filename.BeforeLastIncluding("/"));
@@ -586,7 +602,7 @@ public class Server_Users_Item : RTab
 
     public void ReadFileBytes(string filename, long fileI)
     {
-        if (filename.Exists())
+        if (filename.Exists() && InFolder(filename, webRoot))
         {
             try
             {
@@ -613,7 +629,7 @@ public class Server_Users_Item : RTab
     }
     public void DownloadFileBytes(string filename)
     {
-        if (filename.Exists())
+        if (filename.Exists() && InFolder(filename, webRoot))
         {
             FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
             long fileLength = fileStream.Length;
@@ -636,7 +652,7 @@ public class Server_Users_Item : RTab
     }
     public void DeleteFile(string filename)
     {
-        if (filename.Exists())
+        if (filename.Exists() && InFolder(filename, webRoot))
         {
             RFile.Rename(filename, filename.BeforeLastIncluding("/") + "~" + filename.AfterLast("/"));
         }
@@ -817,7 +833,7 @@ public class Server_Users_Item : RTab
 
     public void DownloadFile(string filename)
     {
-        if (filename.Exists())
+        if (filename.Exists() && InFolder(filename, webRoot))
         {
             try
             {
@@ -853,6 +869,8 @@ public class Server_Users_Item : RTab
 
     public void GetProjects(string path, string filename)
     {
+        if (!InFolder(path, webRoot))
+            return;
         string[] filenames = RFile.GetAllFiles(path, filename);
         if (filenames == null)
             return;

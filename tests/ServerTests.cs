@@ -216,12 +216,18 @@ public class ServerTests
 		{
 			AddApp(s, "SNAP_2013");
 			RProject_Select c = Client(out TcpClient tc, "Email", "dana@example.com", "App", "SNAP_2013");
-			string file = Path.Combine(Path.GetTempPath(), "upload-" + Guid.NewGuid().ToString("N"), "Pkg_Project.settings");
+			string file = Path.Combine(RFile.ExePath, "upload-" + Guid.NewGuid().ToString("N"), "Pkg_Project.settings");   // a project in the work folder
+			string outside = Path.Combine(Path.GetTempPath(), "upload-" + Guid.NewGuid().ToString("N"), "Pkg_Project.settings");
 			byte[] bytes = Enumerable.Range(0, 2500).Select(i => (byte)(i * 7)).ToArray();
-			c.w += "SendFile"; c.w += file; c.w += (long)bytes.Length;   // as RPackage.Upload sends a file when UseLocalFiles is off
-			c.w.stream.Write(bytes, 0, bytes.Length);
+			foreach (string f in new[] { outside, file })
+			{
+				c.w += "SendFile"; c.w += f; c.w += (long)bytes.Length;   // as RPackage.Upload sends a file when UseLocalFiles is off
+				c.w.stream.Write(bytes, 0, bytes.Length);
+			}
 			c.w.Flush();
 			Assert.True(Until(p, () => File.Exists(file) && File.ReadAllBytes(file).SequenceEqual(bytes)));
+			Assert.False(File.Exists(outside));   // outside the server's folder: read and dropped
+			c.RunMethodNoWait("SetupAccount");   // not a client's method: no account is made for her here
 			c.RunMethodNoWait("RegisterForTrial", "dana@example.com", "SNAP_2013", 30);
 			c.RunMethodNoWait("EmailKeyToUser", "erin@example.com", "Rockery");
 			Assert.True(Until(p, () => Mails(dir).Length == 2));
@@ -232,6 +238,10 @@ public class ServerTests
 			string[] mails = Mails(dir);
 			Assert.Equal(2, mails.Count(m => m.Contains("To: dana@example.com") && m.Contains("Access Key for Trial upgrade")));
 			Assert.Contains(mails, m => m.Contains("To: erin@example.com") && m.Contains("No account was found"));
+			c.RunMethodNoWait("DownloadFile", file);   // outside the web root the clients' projects are in: not sent
+			Assert.True(Until(p, () => tc.Available > 0));
+			Assert.Equal(("RunMethodNoWait", "DownloadFile_Callback"), ((string)c.r, (string)c.r));
+			Assert.Empty((byte[])((object[])c.r)[1]);
 			c.w += "Disconnect"; c.w.Flush(); tc.Close();
 		}
 		finally { mail.Kill(); }

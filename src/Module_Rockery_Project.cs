@@ -397,6 +397,8 @@ public class Module_Rockery_Project : RTab
     }
 	List<RMethod> ranMethods = new List<RMethod>();
 	List<RMethod> runMethods = new List<RMethod>();
+	// the methods the server runs here; no other method is run
+	static readonly string[] serverMethods = { "SetEmail", "SetProjects", "DownloadFile_Callback", "ReadFileBytes", "WriteFileBytes", "DownloadFileBytes" };
 	List<RUser> connectedUsers = new List<RUser>();
 	List<RUser> disconnectedUsers = new List<RUser>();
 	List<REntryString> parametersChanged = new List<REntryString>();
@@ -434,7 +436,7 @@ public class Module_Rockery_Project : RTab
 					}
 					method.method = method.methodClass.GetType().GetMethod(method.methodName, method.argTypes);
 				}
-				lock (runMethods) runMethods.Add(method);
+				if (serverMethods.Contains(method.methodName)) lock (runMethods) runMethods.Add(method);
 				break;
 			case "RanMethod":
 				method = new RMethod()

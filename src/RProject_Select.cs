@@ -64,6 +64,8 @@ public class RProject_Select : RTab
 
     List<RMethod> ranMethods = new List<RMethod>();
     List<RMethod> runMethods = new List<RMethod>();
+    // the methods the server runs here; no other method is run
+    static readonly string[] serverMethods = { "SetEmail", "SetProjects", "GetAllProjects_Callback", "DownloadFile_Callback" };
     List<RUser> connectedUsers = new List<RUser>();
     List<RUser> disconnectedUsers = new List<RUser>();
     List<REntryString> parametersChanged = new List<REntryString>();
@@ -582,7 +584,7 @@ public class RProject_Select : RTab
                             p.argTypes = p.args.Select((a) => { return a.GetType(); }).ToArray();
                             p.method = p.methodClass.GetType().GetMethod(p.methodName, p.argTypes);
                         }
-                        lock (runMethods) runMethods.Add(p);
+                        if (serverMethods.Contains(p.methodName)) lock (runMethods) runMethods.Add(p);
                     }
                     break;
                 case "RanMethod":

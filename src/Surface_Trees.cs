@@ -57,8 +57,8 @@ public class Surface_TreeZoneProperty : RTab
         {
             // 43560 square feet in an acre, so spacing = sqrt(43560 / TPA); 110 trees/acre gives
             // about 19.9 ft. SwapXY keeps the range ordered low~high, since a larger count gives a
-            // smaller spacing.
-            this.Spacing.v = (43560f / StandingTreesPerAcre.v).Sqrt.SwapXY();
+            // smaller spacing. No trees (0) gives an unbounded spacing, held to the spacing's limits.
+            this.Spacing.v = new V2(43560f / StandingTreesPerAcre.v.x, 43560f / StandingTreesPerAcre.v.y).Sqrt.SwapXY().Clamp(Spacing.min, Spacing.max);
             // Recomputes the source range from the derived one so the two fields agree.
             StandingTreesPerAcre.v = (43560f / this.Spacing.v.Sqr).SwapXY();
         }

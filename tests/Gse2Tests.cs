@@ -112,6 +112,9 @@ public class Gse2Tests
 		Near(10.436, tz.Spacing.v.x); Near(20.871, tz.Spacing.v.y);
 		Exec("type #4 = 10~20", "key Return");
 		Near(108.9, tz.StandingTreesPerAcre.v.x); Near(435.6, tz.StandingTreesPerAcre.v.y);
+		Exec("type #3 = 0~110", "key Return");   // no trees at the low end: the spacing's upper limit, and the count that gives it
+		Near(19.9, tz.Spacing.v.x, 0.01); Near(250, tz.Spacing.v.y);
+		Near(0.697, tz.StandingTreesPerAcre.v.x); Near(110, tz.StandingTreesPerAcre.v.y);
 
 		Open(s.Structures);
 		P.Pkg.characterController.transform.position = new Vector3(0, 1, -10);   // walked there; the tab's third-person view follows

@@ -137,10 +137,10 @@ public class RChronograph_Settings : RTab
                     // Takes the Fahrenheit-to-Celsius reading from the temperature tab. 59.9
                     // becomes 15.5.
                     Chronograph.temperature.SetTemperature(Chronograph.temperature.temperature_C.Round(5));
-                    // Miles per hour to kilometres per hour. 10 becomes 16.09, then rounded.
-                    Chronograph.wind.SetWindSpeed((Chronograph.wind.WindSpeed.v * 1.60934f).Round(5));
-                    // Yards to metres. 20 becomes 18.288, then rounded.
-                    Chronograph.distance.SetDistance((Chronograph.distance.Distance.v * 0.9144f).Round(10));
+                    // ConvertToSI has turned miles per hour into kilometres per hour (10 becomes
+                    // 16.09) and yards into metres (20 becomes 18.288); both are only rounded here.
+                    Chronograph.wind.SetWindSpeed(Chronograph.wind.WindSpeed.v.Round(5));
+                    Chronograph.distance.SetDistance(Chronograph.distance.Distance.v.Round(10));
                     actions.arrowSpeed *= 0.3048f;
                 }
             }

@@ -119,11 +119,14 @@ public class PhoneTests
 		Assert.Equal(60 / (heard - 60 / Sound(100)), Speed(p), 0);
 		p.Execute("click Replay");
 		Assert.True(p.Pkg.GetComponent<AudioSource>().isPlaying);
-		p.Execute("click v");
-		p.Execute("click SI");
+		foreach (string c in new[] { "click Wind", "click 10", "click Dist", "click 40", "click Shoot", "click v", "click SI" }) p.Execute(c);
 		Assert.Equal(60 / (heard - 60 / Sound(100)) * 0.3048, Speed(p), 0);
+		// 10 mph is 16 kph and 40 yd 37 m, to the nearest 5 kph and 10 m; back in US they are 10 mph and 40 yd again.
+		var chrono = p.Pkg.chronograph;
+		Assert.Equal((15f, 40f), (chrono.wind.WindSpeed.v, chrono.distance.Distance.v));
 		p.Execute("click v");
 		p.Execute("click US");
+		Assert.Equal((10f, 40f), (chrono.wind.WindSpeed.v, chrono.distance.Distance.v));
 	}
 
 	[Fact]

@@ -908,11 +908,11 @@ public static void RotateMainCamera(float x, float y, float a) {
     GetComponent<AudioSource>().clip = AudioClip.Create("Chirp", chirpSignal.Length, 1, 44100, false, true, OnAudioRead, OnAudioSetPosition);
     GetComponent<AudioSource>().volume = volume / 100f;
     GetComponent<AudioSource>().Play();
-    GetComponent<AudioSource>().volume = 1f;
   }
   public IEnumerator PlayChirp_Coroutine() {
     PlayChirp(20);
     yield return new WaitForSeconds(.2f);
+    GetComponent<AudioSource>().volume = 1f;
   }
   public bool English {
     get { return

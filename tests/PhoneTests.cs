@@ -127,6 +127,12 @@ public class PhoneTests
 		p.Execute("click v");
 		p.Execute("click US");
 		Assert.Equal((10f, 40f), (chrono.wind.WindSpeed.v, chrono.distance.Distance.v));
+		// With no delay the start chirp sounds at once, at the 20% the countdown asks for; the shot replays at full volume.
+		var audio = p.Pkg.GetComponent<AudioSource>();
+		p.Execute("click Start");
+		Assert.Equal(("Chirp", 0.2f), (audio.clip.name, audio.volume));
+		p.Execute("frames 120");
+		Assert.Equal(1f, audio.volume);
 	}
 
 	[Fact]

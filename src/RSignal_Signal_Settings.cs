@@ -274,13 +274,14 @@ public partial class RSignal_Signal_Settings : RTab
 
 
     /// <summary>
-    /// OnAudioRead must fill the whole buffer, and position advances across calls.
+    /// OnAudioRead must fill the whole buffer, and position advances across calls. The blocks
+    /// asked for need not end with the clip's 4410 samples, so reads wrap at the chirp's end.
     /// </summary>
     void OnAudioRead(float[] data)
     {
         for(int i = 0; i < data.Length; ++i)
         {
-            data[i] = chirpSignal[position++];
+            data[i] = chirpSignal[position++ % chirpSignal.Length];
         }
     }
 

@@ -71,6 +71,9 @@ public class SignalTests
 	public void MicRecordsTheWavAndPlayPlaysIt()
 	{
 		var p = Run.Start("Signal");
+		// The streamed chirp clip of 4410 samples, read as Unity does: blocks of 1024 until its length is covered.
+		var read = (Action<float[]>)Delegate.CreateDelegate(typeof(Action<float[]>), UnityEngine.Object.FindObjectOfType<RSignal>().Signal.settings, "OnAudioRead");
+		for (int i = 0; i < 5; i++) read(new float[1024]);
 		p.Execute("mic " + PhoneTests.Wav("sig.wav", Enumerable.Range(0, 44100).Select(i => i % 100 / 100f).ToArray()));
 		p.Execute("click v");
 		p.Execute("click Mic");

@@ -888,7 +888,7 @@ public static void RotateMainCamera(float x, float y, float a) {
   }
   private void OnAudioRead(float[] data) {
     for (int i = 0; i < data.Length; i++) {
-      data[i] = chirpSignal[position++];
+      data[i] = chirpSignal[position++ % chirpSignal.Length];
     }
   }
   private void OnAudioSetPosition(int newPosition) {

@@ -131,6 +131,9 @@ public class PhoneTests
 		var audio = p.Pkg.GetComponent<AudioSource>();
 		p.Execute("click Start");
 		Assert.Equal(("Chirp", 0.2f), (audio.clip.name, audio.volume));
+		// The streamed chirp clip of 4410 samples, read as Unity does: blocks of 1024 until its length is covered.
+		var read = (Action<float[]>)Delegate.CreateDelegate(typeof(Action<float[]>), p.Pkg, "OnAudioRead");
+		for (int i = 0; i < 5; i++) read(new float[1024]);
 		p.Execute("frames 120");
 		Assert.Equal(1f, audio.volume);
 	}

@@ -70,7 +70,7 @@ public class Module_SlopeSection : RTab
                 slopeSection.vertices[i++] = new Vector3(x, y = Mathf.Min(ySurface, Mathf.Max(y, SoilLayers[iSoil].GetY(x))), z);
             }
 
-            slopeSection.vertices[i++] = new Vector3(x, Mathf.Min(ySurface, min.y), z);
+            slopeSection.vertices[i++] = new Vector3(x, ySurface, z);
 
             x += dx;
         }

@@ -50,7 +50,7 @@ public class GseTests
 	}
 
 	// Typing a point's XY sets the segment before it (angle, L_H, L); typing a segment's L or angle moves every
-	// later point with it. The section mesh joins each column's vertices to the next column's.
+	// later point with it. The section mesh joins each column's vertices, bottom to ground, to the next column's.
 	[Fact]
 	public void SlopePointsCascadeAndSubsurfaceRowsAdd()
 	{
@@ -67,6 +67,8 @@ public class GseTests
 		int[] tri = s.slopeSection.triangles;   // 1 soil layer: 2 vertices a column, 100 columns
 		Assert.Equal(new[] { 0, 2, 3, 0, 3, 1 }, tri.Take(6).ToArray());
 		Assert.Equal(199, tri.Max());
+		Do("type #12 = 10,5", "key Return");   // the 3rd point: each column's top vertex follows the ground (x = 8 at column 58)
+		Assert.Equal(2.5f, s.slopeSection.vertices[2 * 58 + 1].y, 3);
 		Do("click Ground Water", "click +", "click +", "type #5 = -4,3", "key Return");
 		var gw = (Module_SlopeSection_GroundWater_Item)s.GroundWater.Points.Items[0];
 		Near(143.13, gw.Angle.v); Near(-4, gw.HLen.v); Near(5, gw.Len.v);

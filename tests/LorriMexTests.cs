@@ -80,6 +80,11 @@ public class LorriMexTests
 		// A string[] goes out as an object[] (array covariance), as SetProjects(object[]) expects.
 		Assert.Equal(new object[] { "x", null }, (object[])o[4]);
 		Assert.True(r.IsEof);
+		// RBinaryStream's Obj: an int[] or float[] goes out item by item, as an object[] does.
+		System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);   // RStream's GB2312, as the player has it
+		var bin = new RBinaryStream();
+		bin.Obj = new object[] { new int[] { 300, -1 }, new float[] { 1.5f } };
+		Assert.Equal(new object[] { new object[] { 300, -1 }, new object[] { 1.5f } }, (object[])new RBinaryStream(bin.Bytes).Obj);
 
 		// A length prefix beyond the data is refused; a float read of a non-number gives 0.
 		var bad = new RLoadStream(new byte[] { 2, 0xFF, 0xFF, 0xFF, 0x7F, 65, 0 });

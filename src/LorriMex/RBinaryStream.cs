@@ -125,9 +125,9 @@ public class RBinaryStream : RStream
 
 			else if (v is Array               )
 			{ 
-				if (v is object[])
+				if (!(v is byte[]))
 				{
-					var array = (object[])v;
+					var array = (Array)v;
 					bs+=(char)TypeEnum.ObjectArray;
 					bs+=array.Length;
 					foreach (var a in array) Obj = a;

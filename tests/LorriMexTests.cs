@@ -114,6 +114,12 @@ public class LorriMexTests
 			kpg.SetInput(i * 5).WithOutput(kp[i]);
 		Assert.Equal(35f, kpg.SetInput(25).Outputs[0], 2);
 		Assert.Equal(64f, kpg.SetInput(32).Outputs[0], 2);
+
+		// RMapD, a surface as RLayerMapD builds it from V3s: each sample's height comes back at its own x, y.
+		var surface = new RMapD();
+		V3[] ps = { new V3(6, 0, 0), new V3(8, 8, 10), new V3(1, 4, 20), new V3(1, 9, 30) };
+		foreach (V3 p in ps) surface.SetInputWithOutput(p);
+		foreach (V3 p in ps) Assert.Equal(p.z, surface.GetOutputZ(p), 3);
 	}
 
 	[Fact]

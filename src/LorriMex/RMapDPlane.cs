@@ -20,10 +20,10 @@ namespace LorriMex
         public double T;
         public double DT;
 
-        public RMapDPlane(RMapDPoint mapPoint0, RMapDSpace mapSpace)
+        public RMapDPlane(RMapDPoint mapPoint0, RMapDSpace mapSpace0, RMapDSpace mapSpace)
         {
             RMapDPoint mapPoint1 = mapSpace.MapDPoint;
-            mapPoint0.Space = mapSpace;
+            mapPoint0.Space = mapSpace0;
             mapPoint1.Space = mapSpace;
             Point0 = mapPoint0;
             Point1 = mapPoint1;

@@ -113,7 +113,7 @@ namespace LorriMex
         /// </summary>
         public void AddMapDPlane(RMapDSpace mapSpace)
         {
-            RMapDPlane plane = new RMapDPlane(MapDPoint, mapSpace);
+            RMapDPlane plane = new RMapDPlane(MapDPoint, this, mapSpace);
             if (plane.IsOk())
             {
                 Planes.Add(plane);

@@ -120,6 +120,10 @@ public class LorriMexTests
 		V3[] ps = { new V3(6, 0, 0), new V3(8, 8, 10), new V3(1, 4, 20), new V3(1, 9, 30) };
 		foreach (V3 p in ps) surface.SetInputWithOutput(p);
 		foreach (V3 p in ps) Assert.Equal(p.z, surface.GetOutputZ(p), 3);
+
+		// A 2 x 2 grid resampled at index 1 of 0..2 on each axis: halfway between its cells.
+		var grid = new float[,] { { 0, 0 }, { 10, 10 } };
+		Assert.Equal(5f, grid.Interpolate(new V2i(1, 1), new V2i(3, 3)), 3);
 	}
 
 	[Fact]

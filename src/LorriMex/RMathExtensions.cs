@@ -51,12 +51,11 @@ namespace LorriMex {
 
 		/// <summary>
 		/// Bilinear sample of grid vs at index i of an iN grid; i=(2,2), iN=(5,5), n=(4,4) gives
-		/// p=(2,2). Scaling by n rather than n-1 means the last index maps past the grid and is
-		/// clamped to the edge.
+		/// p=(1.5,1.5). Scaling by n-1 maps the last index exactly onto the last cell.
 		/// </summary>
 		public static float Interpolate( this float[,] vs, V2i i, V2i iN ) {
 			var n = new V2i( vs.GetLength( 0 ), vs.GetLength( 1 ) );
-			var p = (V2)i / (iN - 1) * n;
+			var p = (V2)i / (iN - 1) * (n - 1);
 			var f = p.Frac;
 			// Clamping keeps all four corners inside the grid, so edge samples reuse the border
 			// cell instead of throwing.

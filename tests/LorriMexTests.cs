@@ -127,6 +127,14 @@ public class LorriMexTests
 	}
 
 	[Fact]
+	public void Vector3TimesEqualMultipliesInPlace()
+	{
+		var v = new Vector3(1, 2, 3);
+		v.TimesEqual(new Vector3(2, 3, 4));
+		Assert.Equal((2f, 6f, 12f), (v.x, v.y, v.z));
+	}
+
+	[Fact]
 	public void FftPeaksAtTheCosineBinAndInverts()
 	{
 		const int N = 16, k = 3;

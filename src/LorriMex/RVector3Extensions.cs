@@ -523,9 +523,9 @@ namespace LorriMex
       return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
     }
     /// <summary>
-    /// a is passed by value, so the caller's vector is left unchanged.
+    /// a is passed by reference, so the caller's vector is multiplied in place.
     /// </summary>
-    public static void TimesEqual(this Vector3 a, Vector3 b)
+    public static void TimesEqual(ref this Vector3 a, Vector3 b)
     {
       a.x *= b.x;
       a.y *= b.y;

@@ -283,7 +283,7 @@ public class SNProof_Test : RTab
 			legend[4] = Pkg.DrawLine(legend[4], transform, p3, p4, thick, RColor.LightBlue, 0);
 			legend[5] = Pkg.DrawSphere(legend[5], transform, (p3 + p4) / 2, thick, RColor.LightBlue, 10);
 			legendTexts.Add(new RText3D(SNProof.Axes.gameObject, p4 + V3.XAxis * 0.1f,
-				U.IsUS ? "0.8 PL/AE" : "0.14 PL/AE", th, TextAnchor.MiddleLeft));
+				"0.8 PL/AE", th, TextAnchor.MiddleLeft));
 
 			p3 = new V3((SNProof.Axes.minw.x + SNProof.Axes.maxw.x) / 2f, SNProof.Axes.maxw.y + 0.1f, -0.2f);
 			legendTexts.Add(new RText3D(SNProof.Axes.gameObject, p3,
@@ -542,7 +542,7 @@ public class SNProof_Test : RTab
 			for (var i = 0; i < pm1.Count; i++)
 			{
 				var v = pm1[i];
-				PL_AE.Add(new V2(v.x, e * v.x * (U.IsUS ? 0.8f : 4.44822f)));
+				PL_AE.Add(new V2(v.x, e * v.x * (U.IsUS ? 0.8f : 0.8f * 25.4f / 4.44822f)));
 			}
 
 			if (PL_AE.Count > 0)

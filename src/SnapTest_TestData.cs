@@ -370,10 +370,10 @@ public class SnapTest_TestData : RTab
 
 		if (tmaKN_mm > 0)
 		{
-			// Here L is in m and is converted to inches (L / 0.3048 * 12). US plots 0.8 * P * L /
-			// AE; SI multiplies by 4.44822 instead and applies no 0.8 factor.
+			// Here L is in m and is converted to inches (L / 0.3048 * 12), so L / AE is in in/kip.
+			// Both plot 0.8 * P * L / AE; SI converts in/kip to mm/kN by 25.4 / 4.44822.
 			tmaKN_mm = (float)Design.L / 0.3048f * 12 / tmaKN_mm; PL_AE = new V2s();
-			for (int i = 0; i < pmAvg.Count; i++) { V2 v = pmAvg[i]; PL_AE.Add(new V2(v.x, tmaKN_mm * v.x * (U.IsUS ? 0.8f : 4.44822f))); }
+			for (int i = 0; i < pmAvg.Count; i++) { V2 v = pmAvg[i]; PL_AE.Add(new V2(v.x, tmaKN_mm * v.x * (U.IsUS ? 0.8f : 0.8f * 25.4f / 4.44822f))); }
 
 			if (PL_AE.Count > 0)
 			{

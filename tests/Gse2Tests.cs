@@ -144,7 +144,8 @@ public class Gse2Tests
 	{
 		P = Run.Start("SNAP_2");
 		Exec("type Project = Gse2Proof", "key Return", "click SnTest", "click +", "click Proof 1", "click Test");
-		float snapTest = P.Pkg.tabs.OfType<SnapTest>().First().tabs.OfType<SnapTest_TestBase>().First().TestData.Creep.w;
+		SnapTest_TestData snapData = P.Pkg.tabs.OfType<SnapTest>().First().tabs.OfType<SnapTest_TestBase>().First().TestData;
+		float snapTest = snapData.Creep.w, snapTma = snapData.TMA.w;
 		P = Run.Start("GSE", true);
 		SNProof sp = Tab<SNProof>();
 		Assert.DoesNotContain("Testing", P.Screen());
@@ -157,6 +158,7 @@ public class Gse2Tests
 		sample.SampleB();
 		Near(snapTest, sp.Test.Creep.w, 1e-4);
 		Near(0.127, sp.Test.Creep.w);
+		Near(snapTma, sp.Test.TMA.w, 1e-4);   // 0.8 P L / (A E) in mm, as SnapTest
 		Assert.EndsWith("6 min - 2 min reading, Creep acceptance must be less than 1 mm - OK", sp.Test.Creep.Description);
 		Near(0.033 * 25.4, ((SNProof_CreepRate_Data)sp.CreepRate.DataList.Items[0]).Creep1.w);
 		Func<string> rates = () => string.Join(";", sp.CreepRate.DataList.Items.Cast<SNProof_CreepRate_Data>().Select(r => r.LI.v + "@" + r.Time.w));

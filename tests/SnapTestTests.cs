@@ -126,7 +126,8 @@ public class SnapTestTests
 
 	// A proof test typed as a spreadsheet copies it (P in kN, both dials in mm): 10 min reading 2.9 mm, so a
 	// 60 min reading of 4.8 mm passes (1.9 < 2 mm) and 5.0 mm fails; TMA = 0.8 P L / (A E) at 99 kN is
-	// 1.15 mm, passed by a final reading of 2.5 mm, failed by 1.0 mm; a row with a missing column is dropped.
+	// 0.8 * 99 kN * 1.524 m / (510 mm^2 * 199.948 GPa) = 1.18 mm, passed by a final reading of 2.5 mm,
+	// failed by 1.0 mm; a row with a missing column is dropped.
 	static string Table(string d0, string d60, string extra = "")
 	{
 		var rows = new List<string> { "LI\tP\tGauge\tHT\tDial 1\tDial 2", "0.05 DTL\t3\t100\t1 min\t\t" };
@@ -145,7 +146,7 @@ public class SnapTestTests
 		SnapTest_TestData t = Test(Start("StAccept", "click +", "click Proof 1", "click Test", Table("2.5", "4.8"), "click Paste"), "Proof 1").TestData;
 		Near(1.9, t.Creep.w);
 		Assert.EndsWith("60 min - 10 min reading, Creep acceptance must be less than 2 mm - OK", t.Creep.Description);
-		Near(1.1525, t.TMA.w, 0.01);
+		Near(1.1837, t.TMA.w, 0.01);
 		Assert.StartsWith("[Check]", t.TMA.Description);
 		Assert.Equal("", P.Execute(Table("1.0", "5.0", "\\n2.00 DTL\\t132\\t16000\\t0 min\\t5.4")) + P.Execute("click Paste"));
 		Assert.Equal(18, t.DataList.Length);

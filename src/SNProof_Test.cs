@@ -547,8 +547,8 @@ public class SNProof_Test : RTab
 
 			if (PL_AE.Count > 0)
 			{
-				TMA.w = PL_AE[PL_AE.Count - 1].y;
-				TMA.Warning(TMA < (pm1.Count > 0 ? pm1[pm1.Count - 1].y : 0),
+				TMA.v = PL_AE[PL_AE.Count - 1].y;
+				TMA.Warning(TMA.v < (pm1.Count > 0 ? pm1[pm1.Count - 1].y : 0),
 					"TMA OK - Final dial gauge value is greater than TMA result",
 					"Final dial gauge value must be GREATER than TMA result");
 			}

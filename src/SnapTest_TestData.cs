@@ -379,8 +379,8 @@ public class SnapTest_TestData : RTab
 			{
 				// TMA is the last PL/AE point, so it follows the highest-index plotted load and
 				// not necessarily the largest one.
-				TMA.w = PL_AE[PL_AE.Count - 1].y;
-				TMA.Warning(TMA < (pmAvg.Count > 0 ? pmAvg[pmAvg.Count - 1].y : 0), "TMA OK - Final dial gauge value is greater than TMA result", "Final dial gauge value must be GREATER than TMA result");
+				TMA.v = PL_AE[PL_AE.Count - 1].y;
+				TMA.Warning(TMA.v < (pmAvg.Count > 0 ? pmAvg[pmAvg.Count - 1].y : 0), "TMA OK - Final dial gauge value is greater than TMA result", "Final dial gauge value must be GREATER than TMA result");
 			}
 		}
 		/// Gauge 0 default

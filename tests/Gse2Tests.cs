@@ -138,7 +138,7 @@ public class Gse2Tests
 
 	// Behind the login: the design gives the test load; a proof test on the Sample readings gets the
 	// creep SnapTest gets, 6 min - 2 min = 0.127 mm, and the creep rate from the next reading after a loading
-	// step; Copy, Clear, Paste round-trip the readings; the HTML report is written.
+	// step; Copy, Clear, Paste round-trip the readings; the HTML report is written; TMA shows in inches in US units.
 	[Fact]
 	public void SNProofDesignSampleCreepAndReport()
 	{
@@ -179,6 +179,11 @@ public class Gse2Tests
 		sp.Report.HtmlReport();
 		P.Frame(20);
 		Assert.Contains("Creep Rate", File.ReadAllText(RFile.ProjectPath + "SNProof_Report.html"));
+		P.Pkg.ConvertToUS();   // as the project's Units button
+		sp.Test.Calc();
+		Near(sp.Test.PL_AE.Last().y, sp.Test.TMA.v, 1e-5);   // shown in inches
+		Near(snapTma, sp.Test.TMA.w, 1e-3);
+		P.Pkg.ConvertToSI();
 	}
 
 	// SNAP3's GPU tab; Mandelbrot's range (typed, or a rectangle dragged on the view) goes to its shader;

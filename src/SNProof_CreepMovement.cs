@@ -214,7 +214,7 @@ public class SNProof_CreepMovement: RTab
         axes.xTitle = "Time";
         axes.xUnit = "min";
         axes.yTitle = "Creep Movement";
-        axes.yUnit = "mm";
+        axes.yUnit = U.GetUnitFromSI( "mm" );
         axes.Calc_XYAxis( this.SNProof );
     }
 

@@ -139,7 +139,7 @@ public class SNProof_CreepRate : RTab
         axes.xTitle = "Time";
         axes.xUnit = "min";
         axes.yTitle = "Creep Rate";
-        axes.yUnit = "mm/min";
+        axes.yUnit = U.GetUnitFromSI("mm/min");
 
         axes.Calc_XYAxis(SNProof);
     }

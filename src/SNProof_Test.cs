@@ -594,9 +594,9 @@ public class SNProof_Test : RTab
 		a.maxv = mm.Max;
 		RBase.Swap(ref a.minv.v.y, ref a.maxv.v.y);
 		a.xTitle = "Test Load P";
-		a.xUnit = "kN";
+		a.xUnit = U.GetUnitFromSI("kN");
 		a.yTitle = "Movement";
-		a.yUnit = "mm";
+		a.yUnit = U.GetUnitFromSI("mm");
 		a.IsLog10.x = 0;
 		a.Calc_XYAxis(SNProof);
 	}

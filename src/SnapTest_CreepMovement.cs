@@ -182,7 +182,7 @@ public partial class SnapTest_CreepMovement
 	    Axes.xTitle = "Time";
 		Axes.xUnit = "min";
 	    Axes.yTitle = "Creep Movement";
-		Axes.yUnit = "mm";
+		Axes.yUnit = U.GetUnitFromSI("mm");
 		
 	    // Call base
         Axes.Calc_XYAxis(this);

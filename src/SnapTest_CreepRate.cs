@@ -198,7 +198,7 @@ public class SnapTest_CreepRate : RTab
     Axes.xTitle = "Time";
     Axes.xUnit = "min";
     Axes.yTitle = "Creep Rate";
-    Axes.yUnit = "mm/min";
+    Axes.yUnit = U.GetUnitFromSI("mm/min");
 
     Axes.Calc_XYAxis(this);
   }

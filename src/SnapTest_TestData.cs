@@ -414,8 +414,8 @@ public class SnapTest_TestData : RTab
 		RBase.Swap(ref Axes.minv.v.y, ref Axes.maxv.v.y);
 
 		/// CalcAxesScale for graph
-		Axes.xTitle = "Test Load P"; Axes.xUnit = "kN";
-		Axes.yTitle = "Movement"; Axes.yUnit = "mm";
+		Axes.xTitle = "Test Load P"; Axes.xUnit = U.GetUnitFromSI("kN");
+		Axes.yTitle = "Movement"; Axes.yUnit = U.GetUnitFromSI("mm");
 		Axes.IsLog10.x = false; Axes.Calc_XYAxis(this);
 	}
 

@@ -138,7 +138,7 @@ public class Gse2Tests
 
 	// Behind the login: the design gives the test load; a proof test on the Sample readings gets the
 	// creep SnapTest gets, 6 min - 2 min = 0.127 mm, and the creep rate from the next reading after a loading
-	// step; Copy, Clear, Paste round-trip the readings; the HTML report is written; TMA shows in inches in US units.
+	// step; Copy, Clear, Paste round-trip the readings; the HTML report is written; TMA and the plot are in inches in US units.
 	[Fact]
 	public void SNProofDesignSampleCreepAndReport()
 	{
@@ -183,6 +183,8 @@ public class Gse2Tests
 		sp.Test.Calc();
 		Near(sp.Test.PL_AE.Last().y, sp.Test.TMA.v, 1e-5);   // shown in inches
 		Near(snapTma, sp.Test.TMA.w, 1e-3);
+		Open(sp.Test);
+		Assert.Equal(("kip", "in"), (sp.Axes.xUnit, sp.Axes.yUnit));
 		P.Pkg.ConvertToSI();
 	}
 

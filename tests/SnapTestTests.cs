@@ -127,7 +127,7 @@ public class SnapTestTests
 	// A proof test typed as a spreadsheet copies it (P in kN, both dials in mm): 10 min reading 2.9 mm, so a
 	// 60 min reading of 4.8 mm passes (1.9 < 2 mm) and 5.0 mm fails; TMA = 0.8 P L / (A E) at 99 kN is
 	// 0.8 * 99 kN * 1.524 m / (510 mm^2 * 199.948 GPa) = 1.18 mm, passed by a final reading of 2.5 mm,
-	// failed by 1.0 mm; a row with a missing column is dropped. In US units TMA is shown in inches.
+	// failed by 1.0 mm; a row with a missing column is dropped. In US units TMA and the plots are in inches.
 	static string Table(string d0, string d60, string extra = "")
 	{
 		var rows = new List<string> { "LI\tP\tGauge\tHT\tDial 1\tDial 2", "0.05 DTL\t3\t100\t1 min\t\t" };
@@ -156,6 +156,9 @@ public class SnapTestTests
 		Assert.Equal("", P.Execute("click Project") + P.Execute("click Settings") + P.Execute("click US") + P.Execute("click SnTest"));
 		Near(1.1837 / 25.4, t.TMA.v, 0.01);   // shown in inches
 		Assert.EndsWith("Final dial gauge value must be GREATER than TMA result", t.TMA.Description);
+		Assert.Equal(("kip", "in"), (t.Axes.xUnit, t.Axes.yUnit));
+		Assert.Equal("", P.Execute("click Creep Movement"));
+		Assert.Equal("in", t.TestBase.CreepMovement.Axes.yUnit);
 		Assert.Equal("", P.Execute("click Project") + P.Execute("click v") + P.Execute("click SI"));
 	}
 }

@@ -244,12 +244,12 @@ public class SNProof_CreepMovement: RTab
             int curLine = 0;
             int curPnt = 0;
             float radius = 0.25f;
-            // Legend texts are destroyed and rebuilt each pass, but the list is never cleared, so
-            // it keeps the destroyed entries.
+            // Legend texts are destroyed and rebuilt each pass, so the list is cleared with them.
             foreach( RText3D text in legendTexts )
             {
                 GameObject.Destroy( text.gameObject );
             }
+            legendTexts.Clear();
             V3 pos;
 
             V2[] graphPnts;

@@ -138,7 +138,8 @@ public class Gse2Tests
 
 	// Behind the login: the design gives the test load; a proof test on the Sample readings gets the
 	// creep SnapTest gets, 6 min - 2 min = 0.127 mm, and the creep rate from the next reading after a loading
-	// step; Copy, Clear, Paste round-trip the readings; the HTML report is written; TMA and the plot are in inches in US units.
+	// step; Copy, Clear, Paste round-trip the readings; the HTML report is written;
+	// TMA and the plot are in inches in US units; the creep plot keeps only its last legend.
 	[Fact]
 	public void SNProofDesignSampleCreepAndReport()
 	{
@@ -186,6 +187,12 @@ public class Gse2Tests
 		Open(sp.Test);
 		Assert.Equal(("kip", "in"), (sp.Axes.xUnit, sp.Axes.yUnit));
 		P.Pkg.ConvertToSI();
+		sp.selectedTabI = sp.CreepMovement.tabIndex;   // as the report selects it
+		var legend = (List<RText3D>)typeof(SNProof_CreepMovement).GetField("legendTexts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sp.CreepMovement);
+		sp.CreepMovement.CalcGraph();
+		int texts = legend.Count;
+		sp.CreepMovement.CalcGraph();
+		Assert.True(texts > 0 && legend.Count == texts, texts + " then " + legend.Count);   // only the last drawing's legend
 	}
 
 	// SNAP3's GPU tab; Mandelbrot's range (typed, or a rectangle dragged on the view) goes to its shader;

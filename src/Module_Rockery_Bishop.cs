@@ -771,10 +771,10 @@ public class Module_Rockery_Bishop : RTab
 					x1 = slice1.SliceFailure.x;
 
 				// Surface load acts only over the part of the slice inside the road strip between
-				// RoadTop.x and RoadCorner.x; the overlap width times qs is then scaled again by
-				// dx below.
-				if(x0 < w1 && x1 > w0)
-					slice0.Q = (Math.Min(x1, w1) - Math.Max(x0, w0)) * (float)Wall.Geometry.qs;
+				// RoadCorner.x and RoadTop.x: a slice across an end of the strip takes the loaded
+				// share of its width, so that times dx below the load is qs times the loaded length.
+				if(x0 < w1 && x1 > w1 || x0 < w0 && x1 > w0)
+					slice0.Q = (Math.Min(x1, w0) - Math.Max(x0, w1)) / slice0.SliceDx * (float)Wall.Geometry.qs;
 				else if(x0 >= w1 && x1 <= w0)
 					slice0.Q = (float)Wall.Geometry.qs;
 			}

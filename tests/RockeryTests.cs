@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using LorriMex;
 using UnityEngine;
@@ -130,6 +131,15 @@ public class RockeryTests
 		Assert.Equal(-5f, q1.x, 4);
 		Assert.Equal(2, b.LineSegment_Circle_Intersection(new V2(-10, 3), new V2(10, 3), new V2(0, 0), 5, out q1, out q2));
 		Assert.Equal(0, b.LineSegment_Circle_Intersection(new V2(-10, 6), new V2(10, 6), new V2(0, 0), 5, out q1, out q2));
+		// q_s loads the road strip from RoadCorner to RoadTop: the slice across its start carries q_s on its loaded part.
+		p.Execute("click Bishop");
+		Idle(p, rk);
+		MethodInfo calc = typeof(Module_Rockery_Bishop).GetMethod("CalcSafetyFactor", BindingFlags.NonPublic | BindingFlags.Instance);
+		V2 road = rk.Input.RoadCorner;
+		int edge = b.SliceLines.FindLastIndex(s => s.Top.x < road.x);
+		Func<float, object[]> exitAt = x => new object[] { new V2(0, 4), (float)Math.Sqrt(x * x + (4 - road.y) * (4 - road.y)), 0f, 0, 0 };
+		Assert.True((bool)calc.Invoke(b, exitAt(road.x + 0.2f)));
+		Assert.Equal(rk.Input.Geometry.qs.w * (b.SliceLines[edge + 1].Top.x - road.x), b.SliceLines[edge].Q, 3);
 	}
 
 	// With the user interface hidden (click the module's tab), a handle is dragged with the mouse on the diagram.

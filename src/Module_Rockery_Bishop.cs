@@ -762,7 +762,8 @@ public class Module_Rockery_Bishop : RTab
 				tY = Math.Min(y1a, tY);
 			}
 
-			// surface load Q within slice
+			// surface load Q within slice, none outside the road strip
+			slice0.Q = 0;
 			if(Wall.Geometry.qs > 0)
 			{
 				float w1 = Wall.RoadCorner.x,

@@ -131,7 +131,8 @@ public class RockeryTests
 		Assert.Equal(-5f, q1.x, 4);
 		Assert.Equal(2, b.LineSegment_Circle_Intersection(new V2(-10, 3), new V2(10, 3), new V2(0, 0), 5, out q1, out q2));
 		Assert.Equal(0, b.LineSegment_Circle_Intersection(new V2(-10, 6), new V2(10, 6), new V2(0, 0), 5, out q1, out q2));
-		// q_s loads the road strip from RoadCorner to RoadTop: the slice across its start carries q_s on its loaded part.
+		// q_s loads the road strip from RoadCorner to RoadTop: the slice across its start carries q_s on its loaded part,
+		// and nothing in a later circle that ends on it short of the strip.
 		p.Execute("click Bishop");
 		Idle(p, rk);
 		MethodInfo calc = typeof(Module_Rockery_Bishop).GetMethod("CalcSafetyFactor", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -140,6 +141,8 @@ public class RockeryTests
 		Func<float, object[]> exitAt = x => new object[] { new V2(0, 4), (float)Math.Sqrt(x * x + (4 - road.y) * (4 - road.y)), 0f, 0, 0 };
 		Assert.True((bool)calc.Invoke(b, exitAt(road.x + 0.2f)));
 		Assert.Equal(rk.Input.Geometry.qs.w * (b.SliceLines[edge + 1].Top.x - road.x), b.SliceLines[edge].Q, 3);
+		Assert.True((bool)calc.Invoke(b, exitAt(road.x - 0.005f)));   // a circle ending on that slice short of the strip
+		Assert.Equal(0, b.SliceLines[edge].Q);
 	}
 
 	// With the user interface hidden (click the module's tab), a handle is dragged with the mouse on the diagram.

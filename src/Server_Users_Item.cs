@@ -856,11 +856,9 @@ public class Server_Users_Item : RTab
 
     public void SaveProject(string path, byte[] bytes)
     {
-        string root = "C:/inetpub/wwwroot/";
-        string filepath = root + path;
+        string filepath = webRoot + path;
 
-        string fullRoot = Path.GetFullPath(root);
-        if (!Path.GetFullPath(filepath).StartsWith(fullRoot, StringComparison.OrdinalIgnoreCase))
+        if (!InFolder(filepath, webRoot))
             return;
 
         RFile.CreateDirectory(filepath.BeforeLastIncluding("/"));

@@ -65,7 +65,7 @@ public class RProject_Select : RTab
     List<RMethod> ranMethods = new List<RMethod>();
     List<RMethod> runMethods = new List<RMethod>();
     // the methods the server runs here; no other method is run
-    static readonly string[] serverMethods = { "SetEmail", "SetProjects", "GetAllProjects_Callback", "DownloadFile_Callback" };
+    static readonly string[] serverMethods = { "SetEmail", "SetProjects", "DownloadFile_Callback" };
     List<RUser> connectedUsers = new List<RUser>();
     List<RUser> disconnectedUsers = new List<RUser>();
     List<REntryString> parametersChanged = new List<REntryString>();

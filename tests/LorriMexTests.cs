@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using LorriMex;
 using UnityEngine;
 using Xunit;
@@ -80,6 +81,15 @@ public class LorriMexTests
 		// A string[] goes out as an object[] (array covariance), as SetProjects(object[]) expects.
 		Assert.Equal(new object[] { "x", null }, (object[])o[4]);
 		Assert.True(r.IsEof);
+		// Typed arrays come back as their own type, each under its own tag.
+		w = new RSaveStream();
+		w.obj = new float[] { 1.5f };
+		w.obj = new char[] { 'a' };
+		w.obj = new double[] { 2.25 };
+		w.obj = new bool[] { true, false };
+		r = new RLoadStream(w.Bytes);
+		float[] f = r; char[] ch = r; double[] d = r; bool[] b = r;
+		Assert.Equal((1.5f, 'a', 2.25, false), (f[0], ch[0], d[0], b[1]));
 		// RBinaryStream's Obj: an int[] or float[] goes out item by item, as an object[] does.
 		System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);   // RStream's GB2312, as the player has it
 		var bin = new RBinaryStream();
@@ -135,6 +145,18 @@ public class LorriMexTests
 	}
 
 	[Fact]
+	public void PolygonCornersAndTriangles()
+	{
+		// A counter-clockwise L: the inner corner (1,1) is the only concave one; the ears cut off cover its area 3.
+		var l = new V3s(new V3(0, 0, 0), new V3(2, 0, 0), new V3(2, 1, 0), new V3(1, 1, 0), new V3(1, 2, 0), new V3(0, 2, 0));
+		Assert.Equal(new[] { true, true, true, false, true, true }, new[] { 0, 1, 2, 3, 4, 5 }.Select(i => l.IsConvexVertex(i)));
+		Assert.True(l.IsConcaveVertex(3));
+		l.Triangulate();
+		Assert.Equal(12, l.Triangles.Count);
+		Assert.Equal(3f, Enumerable.Range(0, 4).Sum(t => new V3s(l.Triangles[3 * t], l.Triangles[3 * t + 1], l.Triangles[3 * t + 2]).Area(V3.ZAxis)), 4);
+	}
+
+	[Fact]
 	public void FftPeaksAtTheCosineBinAndInverts()
 	{
 		const int N = 16, k = 3;
@@ -152,6 +174,13 @@ public class LorriMexTests
 			Assert.Equal(a[i].x, f[i].x, 4);
 			Assert.Equal(0f, f[i].y, 4);
 		}
+		// The static filter works on a copy: a zero gain empties the result, the caller's samples stay.
+		float[] signal = new float[N], kept = new float[N];
+		for (int i = 0; i < N; i++)
+			signal[i] = kept[i] = (float)Math.Cos(2 * Math.PI * k * i / N);
+		float[] filtered = LorriMex.RWaveform.FreqFilter(signal, new[] { new V2(0, 0), new V2(100, 0) }, N);
+		Assert.Equal(kept, signal);
+		Assert.All(filtered, x => Assert.Equal(0f, x, 4));
 	}
 
 	[Fact]

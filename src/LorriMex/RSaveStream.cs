@@ -427,7 +427,7 @@ namespace LorriMex
         /// </summary>
         public static RSaveStream operator +(RSaveStream s, char[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.CharArray);
             s += v.Length;
             foreach (char vv in v) {
                 s.obj = vv;
@@ -437,7 +437,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, sbyte[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.SByteArray);
             s += v.Length;
             foreach (sbyte vv in v) {
                 s.obj = vv;
@@ -447,7 +447,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, bool[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.BoolArray);
             s += v.Length;
             foreach (bool vv in v) {
                 s.obj = vv;
@@ -467,7 +467,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, float[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.FloatArray);
             s += v.Length;
             foreach (float vv in v) {
                 s.obj = vv;
@@ -477,7 +477,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, double[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.DoubleArray);
             s += v.Length;
             foreach (double vv in v) {
                 s.obj = vv;
@@ -487,7 +487,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, uint[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.UIntArray);
             s += v.Length;
             foreach (uint vv in v) {
                 s.obj = vv;
@@ -497,7 +497,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, short[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.ShortArray);
             s += v.Length;
             foreach (short vv in v) {
                 s.obj = vv;
@@ -507,7 +507,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, ushort[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.UShortArray);
             s += v.Length;
             foreach (ushort vv in v) {
                 s.obj = vv;
@@ -517,7 +517,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, long[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.LongArray);
             s += v.Length;
             foreach (long vv in v) {
                 s.obj = vv;
@@ -527,7 +527,7 @@ namespace LorriMex
 
         public static RSaveStream operator +(RSaveStream s, ulong[] v)
         {
-            s.WriteObjType(ObjTypeEnum.IntArray);
+            s.WriteObjType(ObjTypeEnum.ULongArray);
             s += v.Length;
             foreach (ulong vv in v) {
                 s.obj = vv;

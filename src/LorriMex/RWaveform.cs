@@ -365,14 +365,13 @@ namespace LorriMex
 		}
 
 		/// <summary>
-		/// w.Time is the caller's array itself, and ComputeEnvelopeMedian writes back through
-		/// Time2FreqPhase and FreqPhase2Time, so the input signal is overwritten with its
-		/// high-passed version.
+		/// w.Time is a copy of the caller's array, so the high-pass that ComputeEnvelopeMedian
+		/// writes back through Time2FreqPhase and FreqPhase2Time leaves the input signal as it was.
 		/// </summary>
 		public static float[] GetEnvelopeMedian (float[] signal, int fttWidth)
 		{
 			var w = new RWaveform ();
-			w.Time = signal;
+			w.Time = signal.Copy ();
 			w.ComputeEnvelopeMedian (fttWidth);
 			return w.IAmp;
 		}
@@ -695,7 +694,7 @@ namespace LorriMex
 		public static float[] FreqFilter (float[] signal, V2[] filter, int samplesPerSec)
 		{
 			var w = new RWaveform ();
-			w.Time = signal;
+			w.Time = signal.Copy ();
 			w.SampleN = signal.Length;
 			w.SamplesPerSec = samplesPerSec;
 			w.FreqFilter (filter, samplesPerSec);
@@ -919,7 +918,7 @@ namespace LorriMex
 		public static float[] FreqFilter (float[] signal, int smpPerSec)
 		{
 			var w = new RWaveform ();
-			w.Time = signal;
+			w.Time = signal.Copy ();
 			w.SamplesPerSec = smpPerSec;
 			w.FreqFilter ();
 			return w.FilteredTime;

@@ -323,11 +323,11 @@ namespace LorriMex {
       return IsConvexVertex(i, Normal());
     }
     /// <summary>
-    /// Convex here means the triangle previous-this-next has negative area against normal. i wraps
-    /// at both ends.
+    /// Convex here means the triangle previous-this-next has no negative area against normal: it
+    /// turns the same way as the polygon, or goes straight on. i wraps at both ends.
     /// </summary>
     public bool IsConvexVertex(int i, V3 normal) {
-      return new V3s(this[(i + Count - 1) % Count], this[i], this[(i + 1) % Count]).Area(normal) < 0;
+      return new V3s(this[(i + Count - 1) % Count], this[i], this[(i + 1) % Count]).Area(normal) >= 0;
     }
     public void Triangulate() {
       // Replaced on every call; holds three points per triangle. Fewer than three points leaves it
@@ -349,7 +349,7 @@ namespace LorriMex {
         // Runs backwards so RemoveAt(i) only shifts entries already visited.
         for (int i = points.Count - 1; i >= 0; i--) {
           if (points.Count < 3) break;
-          if (points.IsConcaveVertex(i, normal)) {
+          if (points.IsConvexVertex(i, normal)) {
             for (int j = i - 1; j <= i + 1; j++) {
               Triangles.Add(points[(j + points.Count) % points.Count]);
             }

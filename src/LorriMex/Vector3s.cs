@@ -326,11 +326,11 @@ public bool IsConvexVertex(int i) {
 }
 
 /// <summary>
-/// Judged by the sign of the triangle's area against the normal. Neighbours are not wrapped, so i
-/// must lie between 1 and Count - 2.
+/// Judged by the sign of the triangle's area against the normal: not negative, as the polygon turns.
+/// Neighbours are not wrapped, so i must lie between 1 and Count - 2.
 /// </summary>
 public bool IsConvexVertex(int i, Vector3 normal) { 
-	return new Vector3s(this[i - 1], this[i], this[i + 1]).Area(normal) < 0;
+	return new Vector3s(this[i - 1], this[i], this[i + 1]).Area(normal) >= 0;
 }
 #endregion
 
@@ -354,7 +354,7 @@ public void Triangulate() {
 	var n = Normal();
 	while (poly.Count >= 3) {
 		for (int i = poly.Count - 2; i >= 1 && poly.Count >= 3; i--) {
-			if (poly.IsConcaveVertex(i, n)) {
+			if (poly.IsConvexVertex(i, n)) {
 				for (int j = i - 1; j <= i + 1; j++) {
 					Triangles.Add(poly[j]);
 				}

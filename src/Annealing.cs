@@ -143,8 +143,9 @@ public class TravelingSalesman : RTab {
 		float t = 0.5f;
 		int ncity = cities.Length; 
 		// Each temperature allows up to nover trials and ends early after nlimit accepted moves.
-		// Over 100 steps t falls from 0.5 by a factor of 0.9 each step, to about 1.3e-5.
-		int nover = 100 * ncity, nlimit = 10 * ncity; 
+		// Over 100 steps t falls from 0.5 by a factor of 0.9 each step, to about 1.3e-5. Three or
+		// fewer cities have one tour only, so no trial is made for them.
+		int nover = ncity < 4 ? 0 : 100 * ncity, nlimit = 10 * ncity; 
 		int i;
 		for (i = 0; i < ncity; i++) {
 			path += cities[iorder[i]].Distance(cities[iorder[(i + 1)%ncity]]);
@@ -159,7 +160,7 @@ public class TravelingSalesman : RTab {
 				int nn;
 				// Bumping n[1] past n[0] gives two distinct positions. nn counts the cities
 				// outside the segment n[0]..n[1]. At least two are required, so fewer than four
-				// cities never leave this loop.
+				// cities could never leave this loop.
 				do {
 					n[0] = RRandom.Int(0, ncity - 1);
 					n[1] = RRandom.Int(0, ncity - 2);

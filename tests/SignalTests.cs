@@ -119,6 +119,11 @@ public class SignalTests
 	{
 		var p = Run.Start("Signal");
 		p.Execute("click Annealing");
+		p.Execute("type City # = 3");
+		p.Execute("key Return");
+		// Three cities have one tour: the run shows its length instead of drawing moves forever.
+		Assert.True(System.Threading.Tasks.Task.Run(() => p.Execute("click Run")).Wait(20000));
+		Assert.Contains("[Label] 1.65", p.Screen());
 		p.Execute("type City # = 30");
 		p.Execute("type River Penalty = 0.5");
 		p.Execute("key Return");

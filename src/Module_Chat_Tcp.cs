@@ -202,7 +202,7 @@ public class Module_Chat_Tcp : RTab
                     "App", app);
 
                 RunMethodNoWait("UserConnected", chatName, email, location, app);
-                serverThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { } });   // a read on the closed socket ends the thread
+                serverThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { IsConnected = false; } });   // a read on the closed socket ends the thread and the connection
                 serverThread.IsBackground = true;
                 serverThread.Priority = System.Threading.ThreadPriority.Highest;
                 serverThread.Start();

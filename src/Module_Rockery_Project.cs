@@ -134,7 +134,7 @@ public class Module_Rockery_Project : RTab
                 string email = Email.v;
                 string package = RPackage.This.Package.ToString();
                 SetParameter("Email", email, "App", package);
-                serverThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { } });   // a read on the closed socket ends the thread
+                serverThread = new Thread(() => { try { Listen_Thread(); } catch (Exception) { IsConnected = false; } });   // a read on the closed socket ends the thread and the connection
 				serverThread.IsBackground = true;
 				serverThread.Priority = ThreadPriority.Highest;
                 serverThread.Start();

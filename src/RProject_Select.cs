@@ -638,7 +638,8 @@ public class RProject_Select : RTab
                 }
                 catch (System.Exception e)
                 {
-                    which = null;   // the socket was closed: the thread ends
+                    which = null;   // the socket was closed: the thread ends and the client is disconnected
+                    IsConnected = false;
                 }
             }
         }

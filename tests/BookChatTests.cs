@@ -185,6 +185,11 @@ public class BookChatTests
     p.Execute("click Test Download");
     Until(() => File.Exists(copy) && new FileInfo(copy).Length > 0, () => { p.Frame(5); server.Send("frames 5"); }, "the copy");
     Assert.Equal("file from the server", File.ReadAllText(copy));
+    // The server goes away: the client shows Connect at once, not at a later Checkup.
+    server.Dispose();
+    var gone = Stopwatch.StartNew();
+    Until(() => p.Screen().Contains("[Button] Connect"), () => p.Frame(5), "the lost connection");
+    Assert.True(gone.Elapsed.TotalSeconds < 6);
   }
 
   static string[] NetshLog(int lines, Action act)

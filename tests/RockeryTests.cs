@@ -230,6 +230,10 @@ public class RockeryTests
 		Assert.Equal(4.110f, rk.Input.Safety.FSsl.w, 2);
 		Assert.StartsWith("[Check]", rk.Input.Safety.FSot.Description);
 		Assert.InRange(rk.Bishop.FoS.w, 1.0f, 9.9f);
+		// The server goes away: the project sees its connection end at once, not at a later Checkup.
+		server.Dispose();
+		var gone = Stopwatch.StartNew();
+		Assert.True(Until(p, () => !project.IsConnected) && gone.Elapsed.TotalSeconds < 6);
 	}
 
 	// The Server program runs here; the Rockery program runs in its own process on typed commands; mail goes to aiosmtpd.

@@ -131,6 +131,15 @@ public class ServerTests
 		client.Do(p, "click Disconnect");
 		Assert.True(Until(p, () => !row.Connected.v));
 		Assert.Contains("[Button] Connect", client.Do(p, "screen"));   // the client's thread ended and its socket closed
+		// Connected again, then dropped by the server as silent: the client shows Connect at once, not at a later Checkup.
+		client.Do(p, "click Connect");
+		Server_Users_Item again = null;
+		Assert.True(Until(p, () => (again = s.Users.Users.Items.Cast<Server_Users_Item>().LastOrDefault(u => u != row && u.Connected.v)) != null));
+		typeof(Server_Users_Item).GetField("time", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(again, DateTime.Now.AddSeconds(-31));
+		Assert.True(Until(p, () => !again.Connected.v));
+		DateTime end = DateTime.Now.AddSeconds(6);
+		while (!client.Do(p, "frames 5").Contains("[Button] Connect") && !client.Do(p, "screen").Contains("[Button] Connect"))
+			Assert.True(DateTime.Now < end, "the client still shows its connection");
 	});
 
 	[Fact]

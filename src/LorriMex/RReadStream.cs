@@ -104,26 +104,27 @@ namespace LorriMex
 
 		byte ReadByte()
 		{
-			// Each scalar read fills the shared bytes buffer and returns a value decoded from it.
-			stream.Read(bytes, 0, 1);
+			// Each scalar read fills the shared bytes buffer and returns a value decoded from it; the
+			// end of the stream throws, as in the wider reads, instead of giving the buffer's last byte.
+			ReadFully(bytes, 1);
 			return bytes[0];
 		}
 
 		public char ReadChar()
 		{
-			stream.Read(bytes, 0, 1);
+			ReadFully(bytes, 1);
 			return (char)bytes[0];
 		}
 
 		public bool ReadBool()
 		{
-			stream.Read(bytes, 0, 1);
+			ReadFully(bytes, 1);
 			return (bytes[0] == 0x00) ? false : true;
 		}
 
 		public sbyte ReadSByte()
 		{
-			stream.Read(bytes, 0, 1);
+			ReadFully(bytes, 1);
 			return (sbyte)bytes[0];
 		}
 

@@ -296,8 +296,9 @@ public class SNProof_CreepMovement: RTab
                 {
                     Color c1 = LorriMex.RColor.PaletteColor( ERPalette.Rainbow, cVal, 1.0f );
                     // Legend entries form columns of four; y / 4 picks the column across a quarter
-                    // of the plot width, and the block sits 1.5 below the plot.
-                    pos = new V3( ( axes.maxw.x - axes.minw.x ) * ( y / 4 + 1 ) / 4.0f + axes.minw.x - 2, this.SNProof.Axes.minw.y - 1.5f, -0.2f );
+                    // of the plot width, and the block sits 1.5 below the plot. A series starts at
+                    // the row of the entry before it, so its entries go on below the earlier ones.
+                    pos = new V3( ( axes.maxw.x - axes.minw.x ) * ( y / 4 + 1 ) / 4.0f + axes.minw.x - 2, this.SNProof.Axes.minw.y - 1.5f - 0.5f * ( y % 4 == 0 ? 0 : y % 4 - 1 ), -0.2f );
                     V3 pos2 = pos + V3.XAxis * 1.0f;
                     // Line and sphere objects are reused by index and only added when the pool
                     // runs out; leftovers are removed after drawing.

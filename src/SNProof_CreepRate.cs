@@ -208,8 +208,9 @@ public class SNProof_CreepRate : RTab
                     // Legend entries run in columns of four below the plot. legendI / 4 picks the
                     // column, with each column a quarter of the frame width, and each row steps
                     // down 0.5. For example, with minw.x = -7 and maxw.x = 8, column 0 starts at x
-                    // = 15 * 1 / 4 - 7 - 2 = -5.25.
-                    p1 = new V3((axes.maxw.x - axes.minw.x) * (legendI / 4 + 1) / 4f + axes.minw.x - 2f, this.SNProof.Axes.minw.y - 1.5f, -0.2f);
+                    // = 15 * 1 / 4 - 7 - 2 = -5.25. A series starts at the row of the entry before it,
+                    // so its entries go on below the earlier ones.
+                    p1 = new V3((axes.maxw.x - axes.minw.x) * (legendI / 4 + 1) / 4f + axes.minw.x - 2f, this.SNProof.Axes.minw.y - 1.5f - 0.5f * (legendI % 4 == 0 ? 0 : legendI % 4 - 1), -0.2f);
                     p2 = p1 + V3.XAxis * 1f;
                     if (curLine == this.lines.Count) { this.lines.Add(null); }
                     this.lines[curLine] = RTab.Pkg.DrawLine(this.lines[curLine], base.transform, p1, p2, lineThickness, color, 0);

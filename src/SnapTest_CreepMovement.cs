@@ -259,8 +259,9 @@ public partial class SnapTest_CreepMovement
                     var color = RColor.PaletteColor(ERPalette.Rainbow, colorCurve, 1);
                     // Legend slots fill columns of four. Column c = itemCount / 4 sits at minw.x -
                     // 2 + width * (c + 1) / 4. With minw.x = -7 and maxw.x = 8, column 0 starts at
-                    // x = -5.25 and column 1 at x = -1.5.
-                    legendPos = new V3(((Axes.maxw.x - Axes.minw.x) * ((itemCount / 4) + 1) / 4) + Axes.minw.x - 2, Axes.minw.y - 1.5f, -0.2f);
+                    // x = -5.25 and column 1 at x = -1.5. A series starts at the row of the slot
+                    // before it, so its stages go on below the earlier ones.
+                    legendPos = new V3(((Axes.maxw.x - Axes.minw.x) * ((itemCount / 4) + 1) / 4) + Axes.minw.x - 2, Axes.minw.y - 1.5f - 0.5f * (itemCount % 4 == 0 ? 0 : itemCount % 4 - 1), -0.2f);
                     var legendPos2 = legendPos + V3.XAxis * 1f;
                     // Line and sphere objects are reused by index across redraws. A slot is
                     // appended only when the running count reaches the list length, and extra

@@ -290,16 +290,17 @@ public class SnapTest_CreepRate : RTab
           var color = RColor.PaletteColor(ERPalette.Rainbow, hue);
 
           // Legend columns each hold four entries. Column k starts at x = 15*(k+1)/4 - 9, which is
-          // -5.25 for the first column, and 1.5 below the plot.
-          p = new V3((Axes.maxw.x - Axes.minw.x) * (legendItemI / 4 + 1) / 4 + Axes.minw.x - 2, Axes.minw.y - 1.5f, -0.2f);
+          // -5.25 for the first column, and 1.5 below the plot. A series starts at the row of the
+          // entry before it, so its entries go on below the earlier ones.
+          p = new V3((Axes.maxw.x - Axes.minw.x) * (legendItemI / 4 + 1) / 4 + Axes.minw.x - 2, Axes.minw.y - 1.5f - 0.5f * (legendItemI % 4 == 0 ? 0 : legendItemI % 4 - 1), -0.2f);
           var pEnd = p + V3.XAxis * 1;
           if (lineI == lines.Count)
           {
             lines.Add(null);
           }
 
-          // This line and sphere use the colour before hue is advanced, so they form an extra
-          // swatch with no label text.
+          // This line and sphere use the colour before hue is advanced, so where there are labels
+          // they lie under the swatch of the entry before, or of the column's first entry.
           lines[lineI] = RTab.Pkg.DrawLine(lines[lineI++], transform, p, pEnd, weight, color, 0);
 
           if (lineJ == linePnts.Count)

@@ -105,11 +105,19 @@ public class SnapTestTests
 		Assert.Equal("", P.Execute("click 1.75 DTL"));
 		Assert.True(v.CreepRate.DTL_175.v);
 		Assert.Equal(14, v.CreepMovement.DataList.Items.Count(a => a.CanShow));
+		foreach (SnapTest_TestData_Data d in v.TestData.DataList.Items) (d.Dial2.v, d.Dial2.vStr) = (d.Dial1.v, d.Dial1.vStr);   // gauge 2 reads as gauge 1
+		v.TestData.Calc();
+		// Gauge 2's legend entries go on below gauge 1's, none over another.
+		Func<RTab, List<RText3D>> legend = tab => (List<RText3D>)tab.GetType().GetField("legendTexts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tab);
+		Func<RTab, int> places = tab => legend(tab).Select(t => (t.gameObject.transform.localPosition.x, t.gameObject.transform.localPosition.y)).Distinct().Count();
+		v.CreepMovement.CalcGraph();
+		Assert.Equal((7, 7), (legend(v.CreepMovement).Count, places(v.CreepMovement)));
 		Assert.Equal("", P.Execute("click Creep Rate"));
 		Assert.Equal(14, v.CreepRate.DataList.Items.Count(a => a.CanShow));
 		Assert.True(v.CreepMovement.DTL_175.v);
 		Near(0.003 * 25.4, v.CreepRate.data(2).Creep1.w);
 		Assert.Equal(1, v.CreepRate.Axes.IsLog10.x);
+		Assert.Equal((5, 5), (legend(v.CreepRate).Count, places(v.CreepRate)));
 	}
 
 	// The report and its screenshots go under the project folder; Help needs the Ultimate upgrade.

@@ -39,6 +39,9 @@ public class ServerTests
 		}
 	}
 
+	// When the server last heard from a client; 30 s of silence drops it.
+	static readonly FieldInfo LastHeard = typeof(Server_Users_Item).GetField("time", BindingFlags.Instance | BindingFlags.NonPublic);
+
 	static Server_Users_Item Row(Server s, string email) { return s.Users.Users.Items.Cast<Server_Users_Item>().LastOrDefault(u => u.Email.v == email); }
 
 	// The client side of the protocol, written by the client's own code: SetParameter and RunMethodNoWait.
@@ -135,17 +138,17 @@ public class ServerTests
 		client.Do(p, "click Connect");
 		Server_Users_Item again = null;
 		Assert.True(Until(p, () => (again = s.Users.Users.Items.Cast<Server_Users_Item>().LastOrDefault(u => u != row && u.Connected.v)) != null));
-		typeof(Server_Users_Item).GetField("time", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(again, DateTime.Now.AddSeconds(-31));
+		Assert.True(Until(p, () => again.Version.v == Version));
+		client.Do(p, "frames 5"); client.Do(p, "frames 5");   // the licence answer to the new connection comes and is taken
+		LastHeard.SetValue(again, DateTime.Now.AddSeconds(-31));
 		Assert.True(Until(p, () => !again.Connected.v));
-		DateTime end = DateTime.Now.AddSeconds(6);
-		while (!client.Do(p, "frames 5").Contains("[Button] Connect") && !client.Do(p, "screen").Contains("[Button] Connect"))
+		for (DateTime end = DateTime.Now.AddSeconds(6); !client.Do(p, "screen").Contains("[Button] Connect"); client.Do(p, "frames 5"))
 			Assert.True(DateTime.Now < end, "the client still shows its connection");
 	});
 
 	[Fact]
 	public void SilentClientIsDroppedOnceAndCheckupKeepsItConnected() => WithServer((p, s) =>
 	{
-		FieldInfo last = typeof(Server_Users_Item).GetField("time", BindingFlags.Instance | BindingFlags.NonPublic);
 		RProject_Select watcher = Client(out TcpClient wc, "Email", "watcher@example.com", "App", "SNAP_2013");
 		RProject_Select quiet = Client(out TcpClient qc, "Email", "quiet@example.com", "App", "SNAP_2013");   // before a frame: neither is lost
 		Assert.True(Until(p, () => Row(s, "quiet@example.com") != null && Row(s, "watcher@example.com") != null));
@@ -153,12 +156,12 @@ public class ServerTests
 		Assert.True(Until(p, () => wc.Available > 0));
 		Assert.Equal(("RanMethod", "GetUsers", "Demo|watcher@example.com|?|SNAP_2013|Demo|quiet@example.com|?|SNAP_2013"), ((string)watcher.r, (string)watcher.r, (string)watcher.r));
 		Server_Users_Item row = Row(s, "quiet@example.com");
-		last.SetValue(row, DateTime.Now.AddSeconds(-25));
+		LastHeard.SetValue(row, DateTime.Now.AddSeconds(-25));
 		quiet.RunMethodNoWait("Checkup");
-		Assert.True(Until(p, () => (DateTime)last.GetValue(row) > DateTime.Now.AddSeconds(-5)));
+		Assert.True(Until(p, () => (DateTime)LastHeard.GetValue(row) > DateTime.Now.AddSeconds(-5)));
 		p.Frame(5);
 		Assert.True(row.Connected.v);
-		last.SetValue(row, DateTime.Now.AddSeconds(-31));   // 31 s without a word
+		LastHeard.SetValue(row, DateTime.Now.AddSeconds(-31));   // 31 s without a word
 		p.Frame(5);
 		Assert.False(row.Connected.v);
 		qc.ReceiveTimeout = 5000;
